@@ -1,0 +1,7 @@
+namespace AS
+{
+	public enum Property
+	{
+		instance = 0
+	}
+}

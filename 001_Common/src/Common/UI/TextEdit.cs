@@ -1,0 +1,33 @@
+using Common.Drawbot;
+using Common.Messaging;
+using Common.Utils;
+using System;
+
+namespace Common.UI
+{
+    public class TextEdit : TextEditBase
+    {
+        //
+        // Constructors
+        //
+
+        public TextEdit(IntPtr nativeObj)
+            : base(nativeObj)
+        {
+        }
+
+        public TextEdit()
+            : base()
+        {
+        }
+
+        //
+        // Properties
+        //
+
+        protected override string nativeTypeName
+        {
+            get { return "TextEdit"; }
+        }
+    }
+}

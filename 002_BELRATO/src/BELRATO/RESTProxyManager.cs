@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+
+namespace BELRATO
+{
+    internal class RESTProxyManager
+    {
+        private readonly object mProxiesLock = new object();
+        private List<BCAPIRESTDotnetProxy> mProxies;
+        private List<BCAPIRESTDotnetProxy> mAvailableProxies;
+        private static RESTProxyManager sInstance = null;
+
+        public BCAPIRESTDotnetProxy GetProxy()
+        {
+            BCAPIRESTDotnetProxy proxy = null;
+            lock (mProxiesLock)
+            {
+                if (mAvailableProxies.Count > 0)
+                {
+                    int index = 0;
+                    proxy = mAvailableProxies[index];
+                    mAvailableProxies.RemoveAt(index);
+                }
+                else
+                {
+                    proxy = new BCAPIRESTDotnetProxy();
+                    mProxies.Add(proxy);
+                }
+            }
+
+            return proxy;
+        }
+
+        public void ReleaseProxy(BCAPIRESTDotnetProxy proxy)
+        {
+            lock (mProxiesLock)
+            {
+                proxy.Reset();
+                mAvailableProxies.Add(proxy);
+            }
+        }
+
+        public void Terminate()
+        {
+            foreach (BCAPIRESTDotnetProxy proxy in mProxies)
+            {
+                proxy.Dispose();
+            }
+
+            mAvailableProxies.Clear();
+            mProxies.Clear();
+        }
+
+        public static RESTProxyManager instance
+        {
+            get
+            {
+                if (sInstance == null)
+                    sInstance = new RESTProxyManager();
+
+                return sInstance;
+            }
+        }
+
+        private RESTProxyManager()
+        {
+            mProxies = new List<BCAPIRESTDotnetProxy>();
+            mAvailableProxies = new List<BCAPIRESTDotnetProxy>();
+        }
+    }
+}

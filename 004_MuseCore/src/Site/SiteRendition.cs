@@ -1,0 +1,131 @@
+using System;
+using MuseCore.UI;
+using MuseCore.Utils;
+using Common.FileSystem;
+using System.Diagnostics;
+using System.Collections.Generic;
+using Common.Actionscript;
+
+using Element = Common.XML.Element;
+using Document = Common.Actionscript.Document;
+
+using StringFn = Common.Utils.StringFunction;
+using EnumUtils = Common.Utils.EnumUtils;
+
+using AS.flash.net;
+using AS.flash.errors;
+using AS.com.adobe.muse.site.model;
+using AS.com.adobe.muse.site.diffPageData;
+using AS.com.adobe.net;
+using AS.com.adobe.xml.syndication.rss;
+using AS.flash.events;
+using AS.flash.filesystem;
+using List = System.Collections.Generic.List<object>;
+namespace MuseCore.Site
+{
+    using Actionscript;
+
+
+    using System;
+
+
+    public class SiteRendition
+    {
+
+        public static SiteRendition Wrap(Atom siteAtom)
+        {
+            return new SiteRendition(new AS.com.adobe.muse.site.model.SiteRendition(siteAtom));
+        }
+
+        public static SiteRendition Wrap(Obj siteObj)
+        {
+            return new SiteRendition(new AS.com.adobe.muse.site.model.SiteRendition(siteObj));
+
+        }
+
+        // Wrapping constructor
+        protected internal SiteRendition(AS.com.adobe.muse.site.model.SiteRendition asSiteRendition)
+        {
+            this.asSiteRendition = asSiteRendition;
+        }
+
+        protected SiteRendition() // no construct w/o wrapping
+        {
+        }
+
+        public dynamic asSiteRendition { get; private set; }
+
+        public Obj homePage
+        {
+            get { return asSiteRendition.homePage; }
+        }
+        
+        public Obj GetSiteDefaultsPage() {
+            
+            return asSiteRendition.GetSiteDefaultsPage();
+        }
+
+        public AS.Array masterPages
+        {
+            get { return asSiteRendition.masterPages; }
+        }
+
+        public AS.Array pages
+        {
+            get { return asSiteRendition.pages; }
+        }
+
+    public static SiteRendition FindByDeviceAndScreenWidth(Site site, string device, int screenWidth = -1)
+    {
+      var asResult = AS.com.adobe.muse.site.model.SiteRendition.FindByDeviceAndScreenWidth(site.asSite, device, screenWidth);
+      return asResult;
+    }
+
+
+    public enum Device
+    {
+      NONE,
+      DESKTOP,
+      TABLET,
+      PHONE,
+    }
+
+    public virtual Device device
+    {
+      get
+      {
+        string deviceString = asSiteRendition.device;
+
+        var retVal = Device.NONE;
+        if (EnumUtils.TryGetEnumValue(deviceString, out retVal))
+        {
+          Trace.WriteLine("   Found " + deviceString + " in our Device enum");
+        }
+
+        return retVal;
+      }
+    }
+
+    public virtual int screenWidth
+    {
+      get
+      {
+        return asSiteRendition.screenWidth;
+      }
+    }
+
+    public bool redirect
+    {
+      get
+      {
+        return asSiteRendition.redirect;
+      }
+      set
+      {
+        asSiteRendition.redirect = value;
+      }
+    }
+
+  }
+
+}

@@ -1,0 +1,53 @@
+using System.Windows.Controls;
+using System.Windows.Media;
+using MuseUI.Buildable;
+using System.Windows;
+using Common;
+using Common.Actionscript;
+using Common.UI.Input;
+using Common.UI;
+using Color = System.Windows.Media.Color;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using MuseCore.Dialog;
+using MuseCore;
+using MuseCore.Site;
+using MuseCore.ScriptInterop;
+
+
+
+
+namespace MuseUI.Canvas
+{
+	internal partial class SiteMapNode : DropTargetContainerView
+	{
+        private void CreateSiblingPage(bool duplicate, bool before)
+        {
+            var site = Site.Wrap((Obj)(mPagePageItem as dynamic).museSite);
+            var actionName = duplicate ? StrIDS.SITE_MAP_DUPLICATE : StrIDS.SITE_MAP_NEW_PAGE;
+            if (isMaster) actionName = duplicate ? StrIDS.SITE_MAP_DUPLICATE_MASTER_PAGE : StrIDS.SITE_MAP_NEW_MASTER_PAGE;
+            using (site.BeginUserAction(actionName, false))
+            {
+                var parentNode = isMaster ? null : (mPageNode as dynamic).parentNode;
+                var page = isMaster ? null : parentNode.page;
+                var siteRendition = (mPagePageItem as dynamic).parentSiteRendition;
+                int idx = isMaster ? siteRendition.masterPages.getItemIndex(mPagePageItem) : parentNode.subPages.getItemIndex(mPageNode);
+                if (!before) idx++;
+                var newPage = (site.asSite as dynamic).createNewPage(siteRendition, "", isMaster, page, idx, duplicate, !before);
+                FindAndRenamePage(newPage, siblingNodes);
+            }
+        }
+
+        private void CreateChildPage(bool duplicate)
+        {
+            var site = Site.Wrap((Obj)(mPagePageItem as dynamic).museSite);
+            using (site.BeginUserAction(StrIDS.SITE_MAP_NEW_CHILD_PAGE, false))
+            {
+                collapsed = false;
+                var newPage = (site.asSite as dynamic).createNewPage((mPagePageItem as dynamic).parentSiteRendition, "", false, mPagePageItem, -1, duplicate);
+                FindAndRenamePage(newPage, mChildMapNodes);
+            }
+        }
+	}
+}

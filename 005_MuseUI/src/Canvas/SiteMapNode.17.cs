@@ -1,0 +1,102 @@
+using System;
+using Common.Actionscript;
+using MuseCore.Site;
+using Common;
+using Common.UI;
+using MuseCore.Framework.Queue;
+
+namespace MuseUI.Canvas
+{
+	internal partial class SiteMapNode : DropTargetContainerView
+	{
+		private void CollapsePage(bool value)
+		{
+			using (Site.Wrap((Obj)mPagePageItem.museSite).BeginUserAction(value ? StrIDS.COLLAPSE_PAGE : StrIDS.EXPAND_PAGE, false))
+			{
+				mPageNode.collapsed = value;
+			}
+			mCollapsed = value;
+			
+			mDiscloseHierarchyButton.toolTipID = mCollapsed ? StrIDS.DISCLOSE_PAGE : StrIDS.UNDISCLOSE_PAGE;
+			
+			InvalidateTreeSize();
+			UpdateUI();
+		}
+		
+		/// <summary>
+		/// Confirms deletion with the user (unless force=true)
+		/// </summary>
+		/// <param name="force">Whether to delete without confirmation</param>
+		private void DeletePage(bool force)
+		{
+
+			if (!canDelete)
+				return;
+
+			bool deleteConfirmed = true;
+
+			if (!force &&
+				!mPagePageItem.allLayersEmpty)
+			{
+				// The page contains stuff, show a confirm dialog
+				string pgName = mPagePageItem.title;
+				deleteConfirmed = Common.UI.Alert.Message(Common.LocStrings.Get(StrIDS.DELETE_PAGE_TITLE), Common.LocStrings.Get(StrIDS.DELETE_PAGE_MESSAGE, new Common.LocStrings.Substitution("title", pgName)), Common.UI.Alert.ResultButtons.OK_CANCEL, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.Icon.WARNING) == Common.UI.Alert.ResultButtons.OK;
+			}
+
+			if (deleteConfirmed)
+			{
+				mDeletePending = true;
+			
+				IdleTaskQueue.QueueForSite(Site.Wrap(mPagePageItem.museSite)).Add(new PageActionTask(mPagePageItem, new System.Action<dynamic>((page) =>
+				{
+					page.museSite.deletePage(page);
+				})));
+			}
+		}
+		
+		private void ChildPageNodesCollectionChanged(dynamic collectionChangedEvent)
+		{
+			using (collectionChangedEvent)
+			{
+				CollectionOp type;
+				
+				type = (CollectionOp) Enum.Parse(typeof(CollectionOp), (string)collectionChangedEvent.kind);
+				
+				switch(type)
+				{
+					case CollectionOp.add:
+					case CollectionOp.move:
+					case CollectionOp.remove:
+						SyncChildNodes();
+						LayoutChildren();
+						break;
+						
+					case CollectionOp.reset:
+					case CollectionOp.update:
+					case CollectionOp.replace:
+					default:
+						break;
+				}
+			}
+		}
+		
+		private void PageThumbnailChanged(dynamic thumbnailChangedEvent)
+		{
+			using (thumbnailChangedEvent)
+			using (Obj pageData = (Obj)thumbnailChangedEvent.target)
+			{
+				if (pageData.atom.atom == mPagePageItem.atom.atom)
+				{
+					mThumbnailGenerated = false;
+	
+					Invalidate();
+					
+					if (forceThumbnailGeneration)
+					{
+						GetThumbnailBitmap();
+					}
+				}
+			}
+		}
+	}
+}

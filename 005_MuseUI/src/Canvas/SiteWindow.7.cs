@@ -1,0 +1,182 @@
+using System;
+using Common.UI;
+using Common.Geometry;
+using Common.Input;
+using MuseCore;
+using MuseCore.Actionscript;
+using MuseCore.Canvas;
+using MuseCore.Site;
+using MuseUI.AgCanvas;
+using MuseUI.AgCanvas.Input;
+using MuseUI.Motion;
+using MuseUI.Dialogs;
+using MuseUI.Widgets.Text;
+using MuseCore.PreferredFonts;
+using Common;
+using Common.Actionscript;
+using Common.Resources;
+using MuseUI.Projects.Forms;
+using System.IO;
+using Common.Auth.Service;
+using Common.Commands;
+using Common.Util;
+using MuseUI.Canvas.Input;
+using MuseUI.ProjectHome.Dialogs;
+using Common.Reporting;
+using Common.UI.Dialogs;
+using Common.Utils;
+using Path = System.IO.Path;
+
+namespace MuseUI.Canvas {
+  public partial class SiteWindow : Common.UI.DocumentWindow {
+
+    public partial class Shim : Common.Actionscript.Shim {
+      public static string New(Obj asSite) {
+        return new SiteWindow(MuseCore.Site.Site.Wrap(asSite)).shim.guidString;
+      }
+
+      public static void SetShimCanvas(string guidString, Obj asCanvas) {
+        var window = GetWindow(guidString);
+        window.SetShimCanvas(asCanvas);
+        window.Activate();
+      }
+      
+      public static string GetTitle(string guidString) {
+        return GetWindow(guidString).label;
+      }
+      
+      public static void SetTitle(string guidString, string title) {
+        GetWindow(guidString).label = title;
+      }
+      
+      public static Obj GetAssociatedDocument(string guidString) {
+        return (Obj) GetWindow(guidString).mSite.asSite;
+      }
+    }
+
+    protected static WillSetSiteCallbackDelegate willSetSiteCallback = null;
+    protected static DidSetSiteCallbackDelegate didSetSiteCallback = null;
+
+    private static SetShimCanvasCallbackDelegate setShimCanvasCallback = null;
+
+    private void SetVertical(bool vertical)
+    {
+      if (vertical != mSite.asSite.planViewVertical)
+      {
+        using (mSite.BeginUserAction(StrIDS.kLayoutMenu, false))
+        {
+          mSite.asSite.planViewVertical = vertical;
+          ApplicationProperties.sitemapLayoutVertical = vertical;
+        }
+      }
+    }
+
+    private void UpdateViewMode()
+    {
+      bool vertical = (bool) mSite.asSite.planViewVertical;
+      mPagesMap.viewMode = mMasterMap.viewMode = vertical ? SiteMap.ViewMode.kVertical : SiteMap.ViewMode.kHorizontal;
+      if (vertical)
+      {
+        mPagesMap.scrollerBounds = bounds.Inset(mMasterMap.desiredWidth + mMasterMap.scrollBarSize, 0, 0, 0);
+        mMasterMap.scrollerBounds = bounds.Inset(0, 0, mPagesMap.scrollerBounds.width, 0);
+        mMasterMap.binding = SiteMap.EdgeBinding.kLeft;
+        mPagesMap.binding = SiteMap.EdgeBinding.kRight;
+      }
+      else
+      {
+        mPagesMap.scrollerBounds = bounds.Inset(0, 0, 0, mMasterMap.desiredHeight + mMasterMap.scrollBarSize);
+        mMasterMap.scrollerBounds = bounds.Inset(0, mPagesMap.scrollerBounds.height, 0, 0);
+        mMasterMap.binding = SiteMap.EdgeBinding.kBottom;
+        mPagesMap.binding = SiteMap.EdgeBinding.kTop;
+      }
+    }
+
+    private int thumbSize
+    {
+      get { return mPagesMap.thumbSize; }
+      set { mPagesMap.thumbSize = mMasterMap.thumbSize = value; }
+    }
+
+    private bool vertical
+    {
+      get { return mSite != null && mSite.asSite.planViewVertical; }
+      set { SetVertical(value); }
+    }
+
+    #region Callbacks
+
+    private static bool sCallbacksRegistered = false;
+    private static readonly object sCallbackLock = new object();
+    private static bool IsShowingThumbnailsCallback(long objID) { return FromID(objID).showThumbnails; }
+    private static void SetShowThumbnailsCallback(long objID, bool show) { FromID(objID).showThumbnails = show; }
+    private static bool IsShowingMasterBadgesCallback(long objID) { return FromID(objID).showMasterBadges; }
+    private static void SetShowMasterBadgesCallback(long objID, bool show) { FromID(objID).showMasterBadges = show; }
+    private static int GetThumbnailSizeCallback(long objID) { return FromID(objID).thumbnailSize; }
+    private static void SetThumbnailSizeCallback(long objID, int size) { FromID(objID).thumbnailSize = size; }
+    private static bool IsVerticalCallback(long objID) { return FromID(objID).vertical; }
+    private static void SetVerticalCallback(long objID, bool vertical) { FromID(objID).vertical = vertical; }
+    private static bool IsGeneratingThumbnailsCallback(long objID) { return FromID(objID).IsGeneratingThumbnails(); }
+    private static void PreviewThumbnailSizeCallback(long objID, int size) { FromID(objID).PreviewThumbnailSize(size); }
+    private static void SetSiteRenditionCallback(long objID, int renditionType) { FromID(objID).siteRendition = renditionType; }
+    private static void CreateNewPageCallback(long objID) { FromID(objID).CreateNewPage(false); }
+    private static void CreateNewMasterPageCallback(long objID) { FromID(objID).CreateNewPage(true); }
+    private static SiteWindow FromID(long objID) { return (SiteWindow) Common.Utils.ProxyManager.GetProxiedObject(objID); }
+
+    private static void RegisterCallbacks()
+    {
+			if (!sCallbacksRegistered)
+			{
+				lock (sCallbackLock)
+				{
+					if (!sCallbacksRegistered)
+					{
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsShowingThumbnailsDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetShowThumbnailsDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsShowingMasterBadgesDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetShowMasterBadgesDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.GetThumbnailSizeDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetThumbnailSizeDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsVerticalDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetVerticalDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsGeneratingThumbnailsDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.PreviewThumbnailSizeDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetSiteRenditionDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.CreateNewPageDelegate));
+						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.CreateNewMasterPageDelegate));
+						sCallbacksRegistered = true;
+					}
+				}
+			}
+    }
+
+    #endregion
+
+    private void CloseCallback(dynamic e)
+    {
+      using (e)
+      {
+        base.Close();
+      }
+    }
+
+    private void SiteRenditionDeletedCallback(dynamic e)
+    {
+      using (e)
+      {
+        SiteMap.Device device;
+        if (Enum.TryParse(e.oldValue.device, out device))
+        {
+          SiteRenditionDeleted(e.oldIndex, device, MuseCore.Site.Site.Wrap(e.currentTarget));
+        }
+      }
+    }
+
+    private void SiteCount(dynamic e)
+    {
+      using (e)
+      {
+        UpdateTitles();
+      }
+    }
+  }
+}

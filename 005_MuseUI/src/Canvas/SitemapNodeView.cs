@@ -1,0 +1,197 @@
+using AS;
+using BridgeClient;
+using Common;
+using Common.Actionscript;
+using Common.Geometry;
+using Common.UI;
+using Common.UI.DataTypes;
+using Microsoft.CSharp.RuntimeBinder;
+using MuseCore;
+using MuseCore.Actionscript;
+using MuseCore.Actionscript.FileSystem;
+using MuseCore.Actionscript.Net;
+using MuseCore.Actionscript.NetStream;
+using MuseCore.Actionscript.Security;
+using MuseCore.Actionscript.TextChangeRecord;
+using MuseCore.Actionscript.Touch;
+using MuseCore.Actionscript.Utils;
+using MuseCore.Bridge;
+using MuseCore.Comments;
+using MuseCore.Content;
+using MuseCore.Content.Reader2;
+using MuseCore.Elements.Tid;
+using MuseCore.Engine;
+using MuseCore.Framework.Job;
+using MuseCore.Framework.Queue;
+using MuseCore.Interface.Queries;
+using MuseCore.Library;
+using MuseCore.Library.Data;
+using MuseCore.Library.Events;
+using MuseCore.Library.Filter;
+using MuseCore.Library.History;
+using MuseCore.Library.Log;
+using MuseCore.Library.PictureTaker;
+using MuseCore.Library.Queries;
+using MuseCore.Library.Sort;
+using MuseCore.Library.ThumbnailBank;
+using MuseCore.Library.ThumbnailBank.Model;
+using MuseCore.Library.ThumbnailBank.Model.Persisted;
+using MuseCore.Library.ThumbnailBank.Model.Runtime;
+using MuseCore.Library.ThumbnailBank.Status;
+using MuseCore.NewLibraries;
+using MuseCore.Render;
+using MuseCore.Site;
+using MuseCore.Site.Commands;
+using MuseCore.Ui;
+using MuseCore.UI.Comments;
+using MuseCore.UI.Dialogs;
+using MuseCore.UI.Widget;
+using MuseCore.UI.Widget.Scroller;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace MuseUI.Canvas
+{
+    partial class SiteMapNode: DropTargetContainerView
+    {
+        void SyncChildNodes()
+        {
+            List<IntPtr> currentNodePageAtomRefs = mChildMapNodes.Select(node => node.node.atom.atom).ToList();
+
+            HashSet<IntPtr> pageAtomRefs = new HashSet<IntPtr>
+                (mChildPageNodes.Select(page => page.atom));
+
+            HashSet<IntPtr> newPageAtomRefs = new HashSet<IntPtr>(pageAtomRefs.Where(
+                atom => !currentNodePageAtomRefs.Contains(atom)));
+            
+            HashSet<IntPtr> removedPageAtomRefs = new HashSet<IntPtr>(
+                currentNodePageAtomRefs.Where(atom => !pageAtomRefs.Contains(atom)));
+
+            List<SiteMapNode> deletedChildNodes = mChildMapNodes.Where(node =>
+                removedPageAtomRefs.Contains(node.node.atom.atom)).ToList();
+
+            List<Atom> pagesForNewNodes = mChildPageNodes.Where(atom => 
+                newPageAtomRefs.Contains(atom.atom)).ToList();
+
+            foreach (SiteMapNode deletedNode in deletedChildNodes)
+            {
+                deletedNode.visible = false;
+                base.RemoveChild(deletedNode);
+                RemoveChildNode(deletedNode);
+                deletedNode.Dispose();
+            }
+
+            foreach (Atom newPageNode in pagesForNewNodes)    
+            {
+                CreateChildNode(newPageNode);
+            }
+
+            if (deletedChildNodes.Any() || pagesForNewNodes.Any())
+                desiredSizeChanged(this, desiredWidth, desiredHeight);
+        }
+        
+        bool NodeClicked(Widget thiz, int x, int y, Widget.MouseButton button, int clickCount)
+        {
+            bool result = false;
+            var exclusionRegion = viewMode == SiteMap.ViewMode.kList ? 
+                currentNodeLayout.buttonExclusionRegion : currentNodeLayout.thumbnailRegion;
+                
+            RectF32 toolbarBounds = currentNodeLayout.nameBounds;
+            PointF32 mousePt = new PointF32(x, y);
+
+            mMouseDown = false;
+
+            if (exclusionRegion.Contains(mousePt) &&
+                !toolbarBounds.Contains(mousePt) && 
+                button == Widget.MouseButton.Left &&
+                clickCount == 2)
+            {
+                if (mSuspendToolTips == null)
+                    mSuspendToolTips = new SuspendToolTips(this);
+
+                IdleTaskQueue.QueueForSite(MuseCore.Site.Site.Wrap(mPagePageItem.museSite)).Add(new SwitchPageTask(this));
+                result = true;
+            }
+                        
+            return result;
+        }
+
+        bool NodeMouseDown(Widget thiz, int x, int y, Widget.MouseButton button, int clickCount)
+        {
+            bool result = false;
+            var exclusionRegion = viewMode == SiteMap.ViewMode.kList ? 
+                currentNodeLayout.buttonExclusionRegion : currentNodeLayout.thumbnailRegion;            
+
+            PointF32 mousePt = new PointF32(x, y);
+
+            if (exclusionRegion.Contains(mousePt))
+            {
+                if (button == Widget.MouseButton.Right && clickCount == 1)
+                {                                        
+                    ShowContextMenu(mousePt);
+                }
+                else if (button == Widget.MouseButton.Left && clickCount == 1)
+                {
+                    mMouseDownPt = mousePt;
+                    mMouseDown = true;
+                }
+
+                result = true;
+            }
+
+            return result;
+        }
+
+        bool NodeMouseMove(Widget thiz, int x, int y)
+        {
+            bool result = false;
+            PointF32 mousePt = new PointF32(x, y);
+
+            showButtons = currentNodeLayout.bounds.Contains(mousePt);
+            mouseOverThumb = currentNodeLayout.thumbnailBounds.Contains(mousePt);
+
+            if (mMouseDown && mousePt.DistanceTo(mMouseDownPt) > 4 && !mDragging)
+            {
+                RectF32 bounds = currentNodeLayout.thumbnailBounds;
+
+                mDragging = true;
+
+                using (SendData data = base.BeginDrag())
+                {
+                    data.AddBytes(TransferType.ePageSNMHost,
+                        BitConverter.GetBytes((long)(mPagePageItem.atom.atom)));
+
+                    data.SetDragImageVisual(typeof(DragVisual), bounds.size,
+                        bounds.topLeft - mousePt, this);
+
+                    data.DoDragAndDrop(DropAction.eSNM);
+                    
+                    mDragging = false;
+                    mMouseDown = false;
+                    
+                    result = true;
+                }
+
+            }
+
+            return mouseOverThumb || result;
+        }
+
+        void NodeSizeChanged(Widget thiz)
+        {
+            PointF32 mousePt = mousePosition;
+            
+            if (currentNodeLayout.bounds.Contains(mousePt))
+            {
+                NodeMouseMove(this, (int)mousePt.x, (int)mousePt.y);
+            }
+            else
+            {
+                showButtons = false;
+                mouseOverThumb = false;
+            }                
+        }        
+    }    
+}

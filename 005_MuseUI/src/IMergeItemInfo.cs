@@ -1,0 +1,7 @@
+namespace MuseUI
+{
+    public interface IMergeItemInfo
+    {
+        string caption { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MuseUI
+{
+    public interface IPageMergeInfo : ITopLevelMergeItemInfo, IMergeItemInfo, IBreakpointListInfo
+    {
+        void ShowPage();
+    }
+}

@@ -1,0 +1,46 @@
+namespace MuseUI
+{
+    using AS.com.adobe.muse.pageitem.responsive;
+    using Common.Actionscript;
+    using Common.Actionscript.By;
+    using Common.ASCallWrap;
+    using Common.ExternalException;
+    using Common.Utils;
+    using MuseCore.Site;
+    using MuseCore.WPF;
+    using System;
+    using Common;
+
+    public partial class PagePropertiesDialog : ResponsivePropertiesDialog
+    {
+        private bool isHomePage;
+        private bool isMasterPage;
+        private object metaDataObject;
+        private bool pageIncludedInExport;
+        private object seoSettings;
+
+        public PagePropertiesDialog(MuseCore.Site.Site site, Obj page, ResponsiveContext responsiveContext, ResponsiveBreakpoint breakpointToTarget, ResponsivePropertiesDialog.CONFIGURATION configType) : base(site, page, responsiveContext, configType)
+        {
+            this.activeRendition = SiteRendition.Wrap(this.targetPage.parentSiteRendition);
+            this.targetBreakpoint = breakpointToTarget;
+            this.isHomePage = this.targetPage.Equals(this.targetPage.parentSiteRendition.homePage);
+            this.isMasterPage = this.targetPage.pageIsMasterPage;
+            if (this.configuration == ResponsivePropertiesDialog.CONFIGURATION.MasterPageProperties)
+            {
+                this.metaDataObject = (null != this.targetPage.metaData) ? this.targetPage.metaData : this.targetPage.getDefaultMetaDataObject();
+            }
+            if (this.configuration == ResponsivePropertiesDialog.CONFIGURATION.PageProperties)
+            {
+                this.seoSettings = (null != this.targetPage.seoSettings) ? this.targetPage.seoSettings : this.targetPage.getDefaultPageSEOSettings();
+                this.pageIncludedInExport = this.targetPage.exportPolicy == EnumUtils.StringValue(ExportPolicyKind.ALWAYS_EXPORT);
+            }
+        }
+
+        private FaviconEditor faviconEditor { get; set; }
+
+        protected override void beginUserAction()
+        {
+            this.userAction = this.targetSite.BeginUserAction(StrIDS.UndoPageProperties, true);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using Common;
+
+using AS;
+using AR = AS.Reflect;
+using AS.com.adobe.muse;
+using AS.com.adobe.muse.data;
+using AS.flash.display;
+using AS.flash.events;
+using AS.flash.geom;
+using AS.mx.core;
+using AS.mx.events;
+using AS.mx.controls;
+using ComInterop = Common.Interop.ComInterop;
+using Common.Debugging;
+using Common.Resources;
+using Common.UI;
+using Common.UI.ColorControls;
+using Common.Util.ResourceLists;
+using AS.com.adobe.muse.dom.mockdom;
+using System.Runtime.CompilerServices;
+
+using Common.Actionscript;
+
+namespace MuseUI
+{
+	public abstract partial class ResponsivePropertiesDialog : EveDialogController
+	{
+		protected partial class LayoutWidgetRecenterer : IDisposable
+		{
+			private void UpdateTargetBreakpoint() { if (mLayoutWidget != null) { Obj page = mWhichBP.GetPage(); if (page != mLayoutWidget.layoutPage) { mWhichBP = new AS.com.adobe.muse.pageitem.responsive.ResponsiveBreakpoint((Obj)mLayoutWidget.layoutPage.breakpointToUseWhenOpeningPageInLayoutWidget); } } }
+			#region IDisposable Members 
+			public void Dispose() { if (mLayoutWidget != null) { mLayoutWidget.recenter(mWhichBP.obj.atom); } GC.SuppressFinalize(this); }  
+			#endregion
+		}
+	}
+}

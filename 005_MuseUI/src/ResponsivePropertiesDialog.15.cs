@@ -1,0 +1,26 @@
+using System.ComponentModel;
+using Common.Actionscript;
+using Common.Script.Utils;
+using Common.UI;
+namespace MuseUI {
+    public abstract partial class ResponsivePropertiesDialog : EveDialogController {
+               public enum CONFIGURATION {
+            NewSite,
+            SiteProperties,
+            PageProperties,
+            MasterPageProperties,
+            BreakpointProperties
+        }
+        public enum PageScrollingTypes {
+            [Description("auto_scroll")]
+            AUTO,
+            [Description("always_scroll")]
+            ALWAYS
+        }
+        public enum ACTION {
+            ok_button,
+            cancel_button
+        }
+        public delegate void AdjustLayoutDelegate();
+    }
+}
