@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Diagnostics;
-using System.Windows;
 using Common.UI;
 using MuseBCAPI.Site.DataContract;
 using MuseCore;

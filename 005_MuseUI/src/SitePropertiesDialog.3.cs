@@ -16,10 +16,8 @@ using ICE;
 using MuseCommands;
 using Common.Utils;
 using AS.com.adobe.muse.site.cssstyles;
-using System.Windows;
 using AS.com.adobe.muse.site;
 using AS.com.adobe.muse.cfg;
-using System.Windows.Controls;
 using AS.com.adobe.muse;
 using Core.Desktop.UI.Helpers;
 

@@ -1,5 +1,4 @@
 using System.Drawing.Design;
-using System.Windows.Forms;
 using System.Xml.XPath;
 using CSForm = System.Windows.Forms.Form;
 

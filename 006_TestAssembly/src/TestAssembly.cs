@@ -1,4 +1,3 @@
-using System.Windows;
 using MuseUI;
 using Path = System.IO.Path;
 

@@ -61,7 +61,7 @@ namespace AS
             obj = Obj.Wrap(toWrap.atom);
         }
 
-        protected Wrapper(object[] constructorArgs)
+        protected Wrapper(params object[] constructorArgs)
         {
             // GetType inside expectedASClass yields the concrete subclass even while this base
             // constructor runs, so the created script instance matches the derived wrapper.

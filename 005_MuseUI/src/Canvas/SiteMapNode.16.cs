@@ -1,7 +1,4 @@
-using System.Windows.Controls;
-using System.Windows.Media;
 using MuseUI.Buildable;
-using System.Windows;
 using Common;
 using Common.Actionscript;
 using Common.UI.Input;

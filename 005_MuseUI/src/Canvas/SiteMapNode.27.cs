@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Windows.Forms;
 using MuseCore.Site;
 using MuseCore;
 using Common.UI;

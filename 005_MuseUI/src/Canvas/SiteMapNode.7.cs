@@ -1,7 +1,4 @@
 using System;
-using System.Windows;
-using System.Windows.Media.Effects;
-using System.Windows.Controls;
 using Common.UI;
 using MuseUI.Actions;
 

@@ -6,8 +6,6 @@ using MuseCore.Site;
 using MuseCore.Utilities.Log;
 using System;
 using System.Security.Cryptography;
-using System.Windows;
-using System.Windows.Media.Effects;
 
 namespace MuseUI.Canvas
 {

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using MuseCore.Actions;
 using MuseCore.Site;
 using Common;

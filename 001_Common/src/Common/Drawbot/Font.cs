@@ -96,7 +96,7 @@ namespace Common.Drawbot
 			return getStringWidthCallback (nativeObjPtr, str);
 		}
 
-		public float GetStringHeight (string str, float widthLimit)
+		public float GetStringHeight (string str, float widthLimit = 0)
 		{
 			return getStringHeightCallback (nativeObjPtr, widthLimit, str);
 		}

@@ -57,7 +57,7 @@ namespace Common.Drawbot {
 				mPath = value.Clone();
 			}
 		}
-		protected Path mPath = new Path(0);
+		protected Path mPath = new Path();
 
 		// Drawing
 		protected override void DoDraw(IntPtr drawbot) {

@@ -3,7 +3,6 @@
  * native handle or without one.
  */
 using Common.Geometry;
-using Common.Layouts;
 using System;
 
 namespace Common.UI

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 using Common.Utils;
 using Common.Actionscript;
-using Common.Globalization;
 
 namespace Common.UI
 {

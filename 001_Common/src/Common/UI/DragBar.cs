@@ -45,7 +45,7 @@ namespace Common.UI
       wantsCapture = true;
       // The cursor is chosen once here, from the size at this moment, and does not follow later
       // size changes.
-      cursorID = horizontal ? CursorID.kResizingLeftRight :  CursorID.kResizingUpDown;
+      cursorID = horizontal ? CursorID.kResizeHorizontal :  CursorID.kResizeVertical;
 
       mouseDown += HandleMouseDown;
       mouseMoved += HandleMouseMoved;

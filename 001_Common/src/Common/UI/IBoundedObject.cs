@@ -2,7 +2,6 @@ using Common.Geometry;
 
 using Common.Drawbot;
 using Common.Actionscript;
-using Common.Controllers;
 
 namespace Common.UI
 {

@@ -1,6 +1,5 @@
 using Common.Drawbot;
 using Common.Geometry;
-using Common.Messaging;
 using System;
 using System.Linq;
 
@@ -10,7 +9,7 @@ namespace Common.UI
     {
         public LinkText()
         {
-            if (Native.platform == Native.Platform.kMacOSX)
+            if (Native.platform == Native.Platform.kMac)
             {
                 mFont = "LucidaGrande";
                 mStyle = "Regular";

@@ -76,7 +76,7 @@ namespace Common.UI
 		#region Private
 		private void PopupSizeChangedHandler(Widget sender)
 		{
-			Bounds bounds = sender.bounds;	
+			Common.Geometry.RectF32 bounds = sender.bounds;	
 		}
 		private ListBox mPopupList = null;
 		#endregion

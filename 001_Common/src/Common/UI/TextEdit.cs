@@ -1,5 +1,4 @@
 using Common.Drawbot;
-using Common.Messaging;
 using Common.Utils;
 using System;
 

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using Common.Geometry;
-using Common.UI.Controllers;
 using Common.Utils;
 
 namespace Common.UI {
@@ -574,7 +573,7 @@ namespace Common.UI {
                 get {
                     switch(Native.platform) {
                         default: return mac;
-                        case Native.Platform.Windows: return win; 
+                        case Native.Platform.kWindows: return win; 
                     }
                 }
             }

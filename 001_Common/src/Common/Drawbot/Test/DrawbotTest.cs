@@ -185,7 +185,7 @@ namespace Common.Drawbot.Test
 
 			try
 			{
-				var img1 = new Image(Native.GetPath(Native.PathID.kUserDoc, "Ducky.png"));
+				var img1 = new Image(Native.GetPath(Native.PathID.kUserDoc, "Ducky.png", false));
 				mDisplayObject.AddChild(img1);
 				img1.width = 250f;
 				img1.height = 250f;
@@ -243,7 +243,7 @@ namespace Common.Drawbot.Test
 			DisplayObject textContainer = new DisplayObject();
 
 			// basic single-line text; declare a 72-point font and let it measure a string
-			TextLine title = new TextLine("The quick brown fox jumps over a lazy dog", new Font("Comic Sans MS", "Regular", 72, TextDecoration.kNone));
+			TextLine title = new TextLine("The quick brown fox jumps over a lazy dog", new Font("Comic Sans MS", "Regular", 72));
 			textContainer.AddChild(title);
 			title.x = 10;
 			title.y = 10;
@@ -265,7 +265,7 @@ namespace Common.Drawbot.Test
 				tColor.saturation = 1;
 				tColor.lightness = Math.Min(tColor.lightness, 0.25f);
 
-				Font font = new Font("Arial", faces[i], 20, TextDecoration.kNone);
+				Font font = new Font("Arial", faces[i], 20);
 				TextLine textLine = new TextLine(strings[i], font, tColor);
 				textContainer.AddChild(textLine);
 				textLine.truncation = truncations[i];
@@ -284,7 +284,7 @@ namespace Common.Drawbot.Test
 			alignmentAxis.stroke = new Stroke(ColorRGBA.kBlack, 1);
 			for(int i = 0; i < alignments.Length; ++i)
 			{
-				TextLine textLine = new TextLine(alignmentStrings[i], new Font("Courier New", "Regular", 20, TextDecoration.kNone));
+				TextLine textLine = new TextLine(alignmentStrings[i], new Font("Courier New", "Regular", 20));
 				textContainer.AddChild(textLine);
 				textLine.alignment = alignments[i];
 				textLine.x = 200f;
@@ -304,7 +304,7 @@ namespace Common.Drawbot.Test
 				float bodyHeight = 150;
 				float spacing = 5;
 
-				Font font = new Font("Georgia", faces[i], 12, TextDecoration.kNone);
+				Font font = new Font("Georgia", faces[i], 12);
 				RectF32 bounds = new RectF32(0, 0, bodyWidth, bodyHeight);
 
 				TextArea body = new TextArea(mLongText, bounds, font, tColor);
@@ -368,7 +368,7 @@ namespace Common.Drawbot.Test
 			float bodyWidth = 300;
 			float bodyHeight = 150;
 
-			Font font = new Font("Georgia", "Bold", 20, TextDecoration.kNone);
+			Font font = new Font("Georgia", "Bold", 20);
 			RectF32 bounds = new RectF32(0, 0, bodyWidth, bodyHeight);
 
 			TextArea body = new TextArea(mLongText, bounds, font);

@@ -1,12 +1,9 @@
-using org.osmf.zuiprotocol;
-using Common.MicroContainer;
 using Avm = Common.Actionscript;
 using AS.com.adobe.pash.ape;
 using AS.com.adobe.muse.site.model;
 
 
 namespace AS.com.adobe.muse.framework {
-	using AS.com.adobe.muse.mm.sharedObjects;
 	using AS.com.adobe.muse.pageitem.page;
 	
 	public class ActiveContext : Wrapper {

@@ -1,7 +1,6 @@
 namespace AS.com.adobe.muse.framework {
     using Common.Actionscript;
 
-    using Common.Actionscript.Helpers;
 
     public class ApplicationProperties : Wrapper {
 

@@ -1,10 +1,7 @@
-using org.osmf.zuiprotocol;
-using Common.MicroContainer;
 using Avm = Common.Actionscript;
 using AS.com.adobe.pash.ape;
 
 namespace AS.com.adobe.muse.framework.pash {
-	using AS.com.adobe.muse.shared;
 	
 	public class MuseApp : Wrapper {
 		private static MuseApp sInstance = null;

@@ -2,7 +2,6 @@ using System;
 using Common.Actionscript;
 using AS.com.adobe.muse.pageitem.common.model;
 using AS.com.adobe.muse.pageitem.responsive;
-using AS.com.adobe.muse.pageitem.styles.enableeffectsmanager;
 
 namespace AS.com.adobe.muse.pageitem.image
 {

@@ -2,7 +2,6 @@ using AS.com.adobe.muse.pageitem.text;
 using AS.com.adobe.muse.pageitem.common.model;
 using AS.com.adobe.muse.site.model;
 using AS.flash.display;
-using AS.flash.events;
 using System;
 using Common.Actionscript;
 namespace AS.com.adobe.muse.pageitem.text

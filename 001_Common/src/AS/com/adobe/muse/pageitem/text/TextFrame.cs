@@ -5,7 +5,6 @@ using AS.com.adobe.muse.site.model;
 using AS.com.adobe.muse.framework.undo;
 using AS.flash.geom;
 using AS.flash.display;
-using AS.flash.events;
 using System;
 using System.Linq;
 using Common.Actionscript;

@@ -1,5 +1,3 @@
-using org.osmf.zuiprotocol;
-using Common.MicroContainer;
 using Avm = Common.Actionscript;
 using AS.com.adobe.muse.framework;
 using AS.com.adobe.pash.ape;

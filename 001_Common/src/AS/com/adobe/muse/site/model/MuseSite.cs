@@ -4,8 +4,6 @@ using Common.Actionscript;
 using Common;
 using AS.com.adobe.muse.framework.objectModel;
 using AS.com.adobe.muse.framework.undo;
-using AS.com.adobe.common.collection;
-using AS.com.adobe.common.document;
 using AS.com.adobe.common.utils;
 
 namespace AS.com.adobe.muse.site.model

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using org.osmf.zuiprotocol;
-using Common.MicroContainer;
 using Avm = Common.Actionscript;
 using AS.com.adobe.pash.ape;
 

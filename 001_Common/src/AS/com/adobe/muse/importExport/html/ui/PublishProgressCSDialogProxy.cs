@@ -1,6 +1,4 @@
 using System;
-using org.osmf.zuiprotocol;
-using Common.MicroContainer;
 using Avm = Common.Actionscript;
 using AS.com.adobe.pash.ape;
 

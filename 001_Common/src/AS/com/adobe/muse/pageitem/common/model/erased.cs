@@ -20,8 +20,8 @@ namespace AS.com.adobe.muse.pageitem.common.model
 		/// GetClass and GetASClass both use the generic Wrapper lookups keyed on this C# type, so
 		/// the class handle and the host class name always refer to PageItem.
 		/// </summary>
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.common.model.PageItem> GetClass() { return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.common.model.PageItem>(); }
-		public static string GetASClass() { return global::Common.Actionscript.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.common.model.PageItem>(); }
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.common.model.PageItem> GetClass() { return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.common.model.PageItem>(); }
+		public static string GetASClass() { return global::AS.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.common.model.PageItem>(); }
 		public PageItem(global::Common.Actionscript.Atom toWrap) : base(toWrap) {}
 		public PageItem(global::Common.Actionscript.Obj obj) : base(obj) {}
 		/// <summary>
@@ -64,7 +64,7 @@ namespace AS.com.adobe.muse.pageitem.common.model
 		/// Static, so it is invoked on the class object rather than an instance. The host array
 		/// that comes back is converted to string[] by Array.ToArray&lt;string&gt;.
 		/// </summary>
-		public static string[] getSupportedIBEMergeOperations() { return new global::Common.Actionscript.Array(GetClass().obj.CallMethod(Method.getSupportedIBEMergeOperations, new object[0])).ToArray<string>(); }
+		public static string[] getSupportedIBEMergeOperations() { return new global::AS.Array(GetClass().obj.CallMethod(Method.getSupportedIBEMergeOperations, new object[0])).ToArray<string>(); }
 		public string name {
 			get { return (string)obj.GetProperty(Property.name); }
 		}
@@ -97,11 +97,11 @@ namespace AS.com.adobe.muse.pageitem.common.model
 	/// A stateless facade with no instances. Every method calls a class-level host function through
 	/// GetClass().obj and passes the wrapped handles pi.obj and rc.obj, not the C# wrappers.
 	/// </summary>
-	public class PageItemUtils : global::Common.Actionscript.Wrapper
+	public class PageItemUtils : global::AS.Wrapper
 	{
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.common.model.PageItemUtils> GetClass() 
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.common.model.PageItemUtils> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.common.model.PageItemUtils>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.common.model.PageItemUtils>();
 		}
 		public static void setAltText(global::AS.com.adobe.muse.pageitem.common.model.PageItem pi, string altText) 
 		{
@@ -142,12 +142,12 @@ namespace AS.com.adobe.muse.pageitem.common.graphics.library
 	/// Declares no constructors of its own. It only provides the class handle and a file-name
 	/// constant.
 	/// </summary>
-	public class GraphicLibrary : global::Common.Actionscript.Wrapper
+	public class GraphicLibrary : global::AS.Wrapper
 	{
 		public const string kBlankFilename = "blank.gif";
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.common.graphics.library.GraphicLibrary> GetClass() 
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.common.graphics.library.GraphicLibrary> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.common.graphics.library.GraphicLibrary>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.common.graphics.library.GraphicLibrary>();
 		}
 	}
 }
@@ -161,11 +161,11 @@ namespace AS.com.adobe.muse.pageitem.data
 	{
 		public static string GetASClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionRecord>();
+			return global::AS.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionRecord>();
 		}
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollectionRecord> GetClass() 
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollectionRecord> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionRecord>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionRecord>();
 		}
 		public ContentCollectionRecord(global::Common.Actionscript.Atom toWrap) : base(toWrap) {}
 		public ContentCollectionRecord(global::Common.Actionscript.Obj obj) : base(obj) {}
@@ -177,7 +177,7 @@ namespace AS.com.adobe.muse.pageitem.data
 		}
 		public static string[] getSupportedIBEMergeOperations() 
 		{
-			return new global::Common.Actionscript.Array(GetClass().obj.CallMethod(Methods.getSupportedIBEMergeOperations, new object[0])).ToArray<string>();
+			return new global::AS.Array(GetClass().obj.CallMethod(Methods.getSupportedIBEMergeOperations, new object[0])).ToArray<string>();
 		}
 		/// <summary>
 		/// The record is the receiver and the field travels as dataField.obj, so a null dataField
@@ -204,10 +204,10 @@ namespace AS.com.adobe.muse.pageitem.data
 	public class ContentCollection : AS.com.adobe.muse.framework.objectModel.IPersist
 	{
 		public const string kJsonVersionKey = "generator";
-		public static string GetASClass() { return global::Common.Actionscript.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.data.ContentCollection>(); }
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollection> GetClass() 
+		public static string GetASClass() { return global::AS.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.data.ContentCollection>(); }
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollection> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollection>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollection>();
 		}
 		public ContentCollection(global::Common.Actionscript.Atom toWrap) : base(toWrap) {}
 		public ContentCollection(global::Common.Actionscript.Obj obj) : base(obj) {}
@@ -227,11 +227,11 @@ namespace AS.com.adobe.muse.pageitem.data
 	{
 		public static string GetASClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionField>();
+			return global::AS.Wrapper.GetASClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionField>();
 		}
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollectionField> GetClass() 
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollectionField> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionField>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionField>();
 		}
 		public ContentCollectionField(global::Common.Actionscript.Atom toWrap) : base(toWrap) {}
 		public ContentCollectionField(global::Common.Actionscript.Obj obj) : base(obj) {}
@@ -247,11 +247,11 @@ namespace AS.com.adobe.muse.pageitem.data
 	/// Moves field data between a record and a text-flow object through class-level host functions.
 	/// The text flow stays an opaque host Obj and is never wrapped in a C# type.
 	/// </summary>
-	public class ContentCollectionFacade : global::Common.Actionscript.Wrapper
+	public class ContentCollectionFacade : global::AS.Wrapper
 	{
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollectionFacade> GetClass() 
+		public static global::AS.Class<global::AS.com.adobe.muse.pageitem.data.ContentCollectionFacade> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionFacade>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.muse.pageitem.data.ContentCollectionFacade>();
 		}
 		/// <summary>
 		/// The host result is cast to Obj and returned as is, so the caller receives the host's
@@ -273,9 +273,9 @@ namespace AS.com.adobe.muse.pageitem.data
 		/// The result is wrapped in an Array without converting its elements, so callers unwrap the
 		/// page items themselves.
 		/// </summary>
-		public static global::Common.Actionscript.Array calculatePageItemsTaggedByField(global::AS.com.adobe.muse.pageitem.data.ContentCollectionField ccf) 
+		public static global::AS.Array calculatePageItemsTaggedByField(global::AS.com.adobe.muse.pageitem.data.ContentCollectionField ccf) 
 		{
-			return new global::Common.Actionscript.Array(GetClass().obj.CallMethod(Method.calculatePageItemsTaggedByField, new object[] { ccf.obj }));
+			return new global::AS.Array(GetClass().obj.CallMethod(Method.calculatePageItemsTaggedByField, new object[] { ccf.obj }));
 		}
 		private enum Method
 		{
@@ -291,7 +291,7 @@ namespace AS.com.adobe.pash.ape
 	/// The constructors build obj with Obj.Wrap instead of chaining to a base constructor. The Obj
 	/// overload rewraps toWrap.atom.
 	/// </summary>
-	public class Host : global::Common.Actionscript.Wrapper
+	public class Host : global::AS.Wrapper
 	{
 		public Host(global::Common.Actionscript.Atom toWrap){ obj = global::Common.Actionscript.Obj.Wrap(toWrap); }
 		public Host(global::Common.Actionscript.Obj toWrap){ obj = global::Common.Actionscript.Obj.Wrap(toWrap.atom); }
@@ -306,7 +306,7 @@ namespace AS.com.adobe.pash.ape
 			keychain,
 		}
 	}
-	public class APEKeychain : global::Common.Actionscript.Wrapper
+	public class APEKeychain : global::AS.Wrapper
 	{
 		public APEKeychain(global::Common.Actionscript.Atom toWrap) : base(toWrap) {}
 		public APEKeychain(global::Common.Actionscript.Obj obj) : base(obj) {}
@@ -339,7 +339,7 @@ namespace AS.com.adobe.pash.events
 	/// Constructing it creates a host object with no arguments and caches that object's callback
 	/// property atom once. The callback getter then returns the same atom every time.
 	/// </summary>
-	public class DotNetCallback : global::Common.Actionscript.Wrapper
+	public class DotNetCallback : global::AS.Wrapper
 	{
 		public DotNetCallback() : base(new object[0]) { mCallbackAtom = obj.GetProperty(Property.callback); }
 		public global::Common.Actionscript.Atom callback {
@@ -367,11 +367,11 @@ namespace AS.com.adobe.serialization.json
 	/// Both methods call class-level host functions. Encode sends obj.atom, and Decode casts the
 	/// host result to Obj.
 	/// </summary>
-	public class JSON : global::Common.Actionscript.Wrapper
+	public class JSON : global::AS.Wrapper
 	{
-		public static global::Common.Actionscript.Class<global::AS.com.adobe.serialization.json.JSON> GetClass() 
+		public static global::AS.Class<global::AS.com.adobe.serialization.json.JSON> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.com.adobe.serialization.json.JSON>();
+			return global::AS.Wrapper.GetClass<global::AS.com.adobe.serialization.json.JSON>();
 		}
 		public static global::Common.Actionscript.Obj Decode(string jsonString) 
 		{
@@ -390,11 +390,11 @@ namespace AS.com.adobe.serialization.json
 }
 namespace AS.flash.display
 {
-	public class BitmapData : global::Common.Actionscript.Wrapper
+	public class BitmapData : global::AS.Wrapper
 	{
-		public static global::Common.Actionscript.Class<global::AS.flash.display.BitmapData> GetClass() 
+		public static global::AS.Class<global::AS.flash.display.BitmapData> GetClass() 
 		{
-			return global::Common.Actionscript.Wrapper.GetClass<global::AS.flash.display.BitmapData>();
+			return global::AS.Wrapper.GetClass<global::AS.flash.display.BitmapData>();
 		}
 		public BitmapData(global::Common.Actionscript.Obj o) : base(o) {}
 		public BitmapData(global::Common.Actionscript.Atom a) : base(a) {}
@@ -406,7 +406,7 @@ namespace AS.flash.utils
 	/// The byte[] constructor turns data into an Atom with Atom.FromObject before wrapping it. The
 	/// data getter casts that same atom back to byte[].
 	/// </summary>
-	public class ByteArray : global::Common.Actionscript.Wrapper
+	public class ByteArray : global::AS.Wrapper
 	{
 		public ByteArray(byte[] data) : base(global::Common.Actionscript.Atom.FromObject(data)) {}
 		public ByteArray(global::Common.Actionscript.Atom asByteArray) : base(asByteArray) {}
@@ -472,7 +472,7 @@ namespace AS.flash.geom
 	/// The constructor hands x, y, width and height to the host in that order. Every getter asks
 	/// the host again and keeps no local copy.
 	/// </summary>
-	public class Rectangle : global::Common.Actionscript.Wrapper
+	public class Rectangle : global::AS.Wrapper
 	{
 		public Rectangle(float x, float y, float width, float height) : base(new object[] { x, y, width, height }) {}
 		public float x {

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Threading;
+using MuseHost;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	// The program as the host stand-in starts it, on a main thread of its own that pumps the idle queue;
+	// a test's work runs on that thread, the way the host calls into the parts.
+	public static class Program
+	{
+		static readonly BlockingCollection<Action> sWork = new BlockingCollection<Action>();
+		static readonly Lazy<bool> sStarted = new Lazy<bool>(() =>
+		{
+			var ready = new ManualResetEventSlim();
+			Exception failure = null;
+			var main = new Thread(() =>
+			{
+				try
+				{
+					var bin = Path.GetDirectoryName(typeof(Host).Assembly.Location);
+					Host.Start(bin, Path.Combine(Path.GetTempPath(), "musehost-tests-" + Guid.NewGuid().ToString("N")), "--testing\t-t\tsmoke");
+					mainThread = Thread.CurrentThread;
+				}
+				catch (Exception e) { failure = e; }
+				ready.Set();
+				while (true)
+				{
+					Action work;
+					if (sWork.TryTake(out work, 10)) work();
+					else Host.Idle();
+				}
+			}) { IsBackground = true };
+			main.Start();
+			ready.Wait();
+			if (failure != null) throw failure;
+			return true;
+		});
+
+		public static Thread mainThread;
+
+		public static T Run<T>(Func<T> work)
+		{
+			var ignored = sStarted.Value;
+			T result = default(T);
+			Exception failure = null;
+			using (var done = new ManualResetEventSlim())
+			{
+				sWork.Add(() =>
+				{
+					try { result = work(); }
+					catch (Exception e) { failure = e; }
+					done.Set();
+				});
+				if (!done.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException();
+			}
+			if (failure != null) throw new AggregateException(failure);
+			return result;
+		}
+
+		public static void Run(Action work) { Run(() => { work(); return 0; }); }
+
+		// Typed commands, as a person types them; answers what the host printed.
+		public static string Type(params string[] lines)
+		{
+			return Run(() =>
+			{
+				var output = new StringWriter();
+				var saved = Console.Out;
+				Console.SetOut(output);
+				try { foreach (var line in lines) Commands.Run(line); }
+				finally { Console.SetOut(saved); }
+				return output.ToString();
+			});
+		}
+
+		// Waits (off the main thread) until the pump has made condition true.
+		public static void WaitFor(Func<bool> condition, int seconds = 20)
+		{
+			var until = DateTime.UtcNow.AddSeconds(seconds);
+			while (!Run(condition))
+			{
+				if (DateTime.UtcNow > until) throw new TimeoutException("condition never became true");
+				Thread.Sleep(20);
+			}
+		}
+	}
+}
