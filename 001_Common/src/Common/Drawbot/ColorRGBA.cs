@@ -422,6 +422,8 @@ namespace Common.Drawbot
 
 			kToolDragFeedback,
 			
+			kDisclosureTriangleNormalEnabled,
+			kDisclosureTrianglePressedEnabled,
 			/// <summary>
 			/// Its value equals the number of members above it. It is still a member, though, so
 			/// Enum.GetValues returns it along with the real colors.

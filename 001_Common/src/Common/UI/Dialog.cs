@@ -151,7 +151,7 @@ namespace Common.UI
 					resourceName          = "CSResizeGripperIcon_N",
 					visible               = true
 				};
-				resizeGripper.leftBinding = resizeGripper.topBinding = resizeGripper.rightBinding = resizeGripper.bottomBinding = Widget.LayoutBindingEdge.kDistance;
+				resizeGripper.leftBinding = resizeGripper.topBinding = resizeGripper.rightBinding = resizeGripper.bottomBinding = Widget.LayoutBindingEdge.kFar;
 				AddChild(resizeGripper);
 			}
 		}

@@ -69,7 +69,7 @@ namespace Common.UI
 
 				RectF32 insetBounds = bounds.Inset(4);
 
-				Path path = new Path(Drawbot.Path.FillRule.kEvenOdd);
+				Path path = new Path { fillType = PathFillType.kEvenOdd };
 
 				float offsetToCenterLine = (float)System.Math.Floor(-insetBounds.height / 2);
 

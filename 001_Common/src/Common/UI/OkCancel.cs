@@ -21,10 +21,10 @@ namespace Common.UI
 				return mBounds;
 			}
 			set {
-				ButtonBase leftButton  = (Native.platform == Native.Platform.Windows) ? cancelButton : okButton;
-				ButtonBase rightButton = (Native.platform == Native.Platform.Windows) ? okButton     : cancelButton;
-				bool showLeft  = (Native.platform == Native.Platform.Windows) ? mShowCancel : mShowOk;
-				bool showRight = (Native.platform == Native.Platform.Windows) ? mShowOk     : mShowCancel;
+				ButtonBase leftButton  = (Native.platform == Native.Platform.kWindows) ? cancelButton : okButton;
+				ButtonBase rightButton = (Native.platform == Native.Platform.kWindows) ? okButton     : cancelButton;
+				bool showLeft  = (Native.platform == Native.Platform.kWindows) ? mShowCancel : mShowOk;
+				bool showRight = (Native.platform == Native.Platform.kWindows) ? mShowOk     : mShowCancel;
 
 				mBounds = value;
 				float width = System.Math.Min(kWidth, mBounds.width / 2 - kGap);
@@ -131,8 +131,8 @@ namespace Common.UI
 			}
 
 			RecalculateBounds();
-			okButton.leftBinding   = okButton.topBinding    = okButton.rightBinding  = okButton.bottomBinding    = Widget.LayoutBindingEdge.kDistance;
-			cancelButton.leftBinding = cancelButton.topBinding = cancelButton.rightBinding = cancelButton.bottomBinding = Widget.LayoutBindingEdge.kDistance;
+			okButton.leftBinding   = okButton.topBinding    = okButton.rightBinding  = okButton.bottomBinding    = Widget.LayoutBindingEdge.kFar;
+			cancelButton.leftBinding = cancelButton.topBinding = cancelButton.rightBinding = cancelButton.bottomBinding = Widget.LayoutBindingEdge.kFar;
 
 			okButton.visible = showOk;
 			cancelButton.visible = showCancel;
