@@ -8,23 +8,14 @@ using System.IO;
 using System.Net;
 using AS;
 using AS.com.adobe.muse.framework;
-using AS.com.adobe.muse.framework.managers.layers;
 using AS.flash.utils;
-using flash.events;
 using Common;
 using Common.UI;
-using Common.UI.Touch;
 using Common.Drawbot;
-using Common.Drawbot.Drawing;
 using Common.Actionscript;
-using Common.Actionscript.Interpreter;
 using MuseUI;
 using MuseCore;
 using MuseCore.Site;
-using MuseCore.Site.ModeModifiers;
-using MuseCore.Site.ResizeModifiers;
-using MuseCore.Site.Widget.Properties;
-using Common.Actionscript.Player;
 using System.Linq;
 using UI = Common.UI;
 using Geometry = Common.Geometry;
@@ -437,8 +428,8 @@ public class TestMe
 				container.visible = (!myIconButton.marked);
 
 				var result = UI.Alert.Message("Test Alert", "This is a test.",
-					(UI.Alert.ResultButtons.Yes | UI.Alert.ResultButtons.No), UI.Alert.ResultButtons.Yes,
-					UI.Alert.Icon.Warning);
+					(UI.Alert.ResultButtons.kYes | UI.Alert.ResultButtons.kNo), UI.Alert.ResultButtons.kYes,
+					UI.Alert.Icon.kWarn);
 				Trace.WriteLine("You chose " + result);
 			};
 
@@ -482,7 +473,7 @@ public class TestMe
 				AddChild(info);
 				info.x = 192.0f;
 				info.y = 57.0f;
-				info.infoTip = Common.StrIDS.NS_COMMON_ADD_BUTTON;
+				info.infoTip = Common.StrIDS.IDS__Dialogs__Add;
 				info.visible = true;
 			}
 
@@ -522,9 +513,9 @@ public class TestMe
 				Trace.WriteLine(value + " Index: " + myPopup.selectedIndex);
 			};
 
-			myPopup.get_PopupItem(0).iconID = "SP_AlignBottom_Md_N";
-			myPopup.get_PopupItem(1).iconID = "SP_AlignMiddle_Md_N";
-			myPopup.get_PopupItem(2).iconID = "SP_AlignTop_Md_N";
+			myPopup[0].iconID = "SP_AlignBottom_Md_N";
+			myPopup[1].iconID = "SP_AlignMiddle_Md_N";
+			myPopup[2].iconID = "SP_AlignTop_Md_N";
 
 			var myComboBox = new UI.ComboBox();
 			topContainer.AddChild(myComboBox);
@@ -561,7 +552,7 @@ public class TestMe
 			hotTextEdit.bounds = new Geometry.RectF32(0.0f, 165.0f, 200.0f, 20.0f);
 			hotTextEdit.text = "Centered text that should be far too long to fit in this edit field";
 			hotTextEdit.visible = true;
-			hotTextEdit.alignment = UI.HotTextEdit.Alignment.HotTextEditAlignmentCenter;
+			hotTextEdit.alignment = UI.HotTextEdit.Alignment.kCenter;
 
 
 			var vertDivivder = new UI.Divider();
@@ -615,7 +606,7 @@ public class TestMe
 			var myNumericEdit = new UI.NumericTextEdit();
 			AddChild(myNumericEdit);
 			myNumericEdit.bounds = new Geometry.RectF32(220.0f, 140.0f, 100.0f, 20.0f);
-			myNumericEdit.unit = UI.NumericTextEdit.Unit.Percent;
+			myNumericEdit.unit = UI.NumericTextEdit.Unit.kPercent;
 			myNumericEdit.minValue = 0.0;
 			myNumericEdit.maxValue = 100.0;
 			myNumericEdit.value = 50.0;
@@ -676,10 +667,10 @@ public class TestMe
 			myListBox.AppendItem(MakeTextItem("Charlie"));
 			myListBox.AppendItem(MakeTextItem("Ronnie"));
 			myListBox.AddSeparator(myListBox.numItems - 4);
-			myListBox.get_ListItem(12).data = "Jagger";
-			myListBox.get_ListItem(13).data = "Richards";
-			myListBox.get_ListItem(14).data = "Watts";
-			myListBox.get_ListItem(15).data = "Wood";
+			myListBox[12].data = "Jagger";
+			myListBox[13].data = "Richards";
+			myListBox[14].data = "Watts";
+			myListBox[15].data = "Wood";
 			myListBox.visible = true;
 			myListBox.AppendSeparator();
 			myListBox.AppendEditableString("Anything you want");
@@ -691,9 +682,9 @@ public class TestMe
 					String.Join(", ", myListBox.selectedData.Except(new object[] { null })));
 			};
 
-			myListBox.get_ListItem(1).SetSelected(true, true);
+			myListBox[1].SetSelected(true, true);
 			for (int i = 0; i < (int)myListBox.numItems; i++) {
-				myListBox.get_ListItem(i).selected = ((i % 2) == 1);
+				myListBox[i].selected = ((i % 2) == 1);
 			}
 
 
