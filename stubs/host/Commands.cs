@@ -49,7 +49,7 @@ namespace MuseHost
 				Console.WriteLine(a[0] + " = " + Runtime.Describe(Globals[a[0]]));
 			});
 			Add("get", "get PATH                              print a script value (name.prop..., pkg::Class.prop)", a => Print(ParseValue(a[0])));
-			Add("set", "set PATH VALUE                        set a script property", a =>
+			Add("put", "put PATH VALUE                        set a script property", a =>
 			{
 				var dot = a[0].LastIndexOf('.');
 				Runtime.SetProperty(ParseValue(a[0].Substring(0, dot)), a[0].Substring(dot + 1), ParseValue(a[1]));

@@ -53,6 +53,7 @@ namespace MuseHost
 			Engine.Runtime.RegisterClasses(typeof(Host).Assembly);
 			MuseExports.Install();
 			NativeObjects.Install();
+			Toolkit.Install(Path.Combine(partsDirectory, "layouts"));
 			Engine.Player.Install();
 			Bridge.Install();
 			Bridge.InstallRegistrations();

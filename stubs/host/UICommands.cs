@@ -1,0 +1,77 @@
+/*
+ * Part of the stand-in for the absent native widget toolkit: the typed commands by which a person uses
+ * the open windows and dialogs (see README, "Typed commands").
+ */
+using System;
+using System.Linq;
+
+namespace MuseHost
+{
+	public static partial class Toolkit
+	{
+		static readonly string[] kModKeys = { "ctrl", "shift", "cmd", "caps", "alt", "altgr" };
+
+		static void InstallCommands()
+		{
+			Commands.Add("windows", "windows                               the open windows and dialogs, front last", a =>
+			{
+				foreach (var w in Windows) Console.WriteLine("{0} \"{1}\" #{2:x}", w.typeName, Title(w), w.handle.ToInt64());
+			});
+			Commands.Add("show", "show [ID]                             the front window's widgets (ids, types, values, cells, drawing)", a =>
+			{
+				var o = a.Count > 0 ? Find(a[0]) : Front;
+				if (o == null) { Console.WriteLine("no window is open"); return; }
+				Show(o);
+				var eve = Eve(o);
+				if (eve != null) foreach (var c in eve.cells) Console.WriteLine("  cell " + c.Key + " = " + c.Value);
+			});
+			Commands.Add("set", "set ID|CELL VALUE                     type a value into a widget (or set a dialog cell)", a =>
+			{
+				var value = string.Join(" ", a.Skip(1)).Trim('"');
+				var front = Front;
+				if (front != null && Eve(front) != null && Eve(front).cells.ContainsKey(a[0]) && !Descendants(Container(front)).Any(w => ID(w) == a[0] || Get<string>(w, "Cell") == a[0]))
+					ChangeCell(front, a[0], AnyValue.Parse(value, Eve(front).cells[a[0]]));
+				else
+					SetValue(Find(a[0]), value);
+			});
+			Commands.Add("click", "click ID [shift|alt|ctrl|cmd...]      click a button (with modifier keys)", a =>
+			{
+				byte keys = 0;
+				foreach (var k in a.Skip(1)) keys |= (byte)(1 << Array.IndexOf(kModKeys, k));
+				Click(Find(a[0]), keys);
+			});
+			Commands.Add("check", "check ID [true|false]                 check or uncheck a checkbox or radio button", a =>
+				SetChecked(Find(a[0]), a.Count < 2 || bool.Parse(a[1])));
+			Commands.Add("action", "action NAME [VALUE]                   run a named action of the front dialog", a =>
+				EveAction(Front, a[0], a.Count > 1 ? AnyValue.Parse(string.Join(" ", a.Skip(1)).Trim('"')) : null));
+			Commands.Add("ok", "ok                                    OK (Enter) in the front dialog", a => Confirm(true));
+			Commands.Add("cancel", "cancel                                Cancel (Escape) in the front dialog", a => Confirm(false));
+			Commands.Add("answer", "answer ok|cancel|yes|no|retry         answer the alert that is showing", a =>
+			{
+				var alert = Front;
+				if (alert == null || alert.typeName != "Alert") { Console.WriteLine("no alert is showing"); return; }
+				var bit = kAlertBits[Array.IndexOf(kAlertButtons, a[0])];
+				if ((Get<int>(alert, "Buttons") & bit) == 0) { Console.WriteLine("the alert has no " + a[0] + " button"); return; }
+				alert.values["Answer"] = bit;
+				Close(alert);
+			});
+			Commands.Add("close", "close                                 close the front window as its close box does", a =>
+			{
+				var w = Front;
+				if (w == null) return;
+				var allowed = Raise(w, "UserCloseCallback");
+				if (allowed == null || (bool)allowed) CloseWindow(w);
+			});
+		}
+
+		static void Confirm(bool ok)
+		{
+			var front = Front;
+			if (front == null) { Console.WriteLine("no dialog is open"); return; }
+			if (front.typeName == "EveDialogController") { if (ok) EveOk(front); else EveCancel(front); return; }
+			var button = NativeObjects.Find(Get<object>(front, ok ? "OKButton" : "CancelButton"));
+			if (button != null) Click(button);
+			else EndDialog(front, ok ? 1 : 0);
+		}
+	}
+}

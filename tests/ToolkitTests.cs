@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common;
+using Common.Geometry;
+using Common.UI;
+using MuseHost;
+using Xunit;
+
+namespace Tests
+{
+	// Dialogs, widgets and alerts of 001_Common as the widget-toolkit stand-in runs them, driven by typed commands.
+	public class ToolkitTests
+	{
+		class FormDialog : Dialog
+		{
+			public FormDialog() : base("Form", new PointF32(300, 200)) { }
+			public TextEdit name;
+			public Checkbox agree;
+			public readonly List<string> heard = new List<string>();
+
+			public override void CreateChildren()
+			{
+				base.CreateChildren();
+				name = new TextEdit { id = "name" };
+				AddChild(name);
+				agree = new Checkbox { id = "agree", label = "Agree" };
+				AddChild(agree);
+				name.changed += (sender, text) => heard.Add("name:" + text);
+				agree.changed += (sender, value) => heard.Add("agree:" + value);
+				new OkCancel(this);
+			}
+		}
+
+		class FormEve : EveDialogController
+		{
+			public FormEve() : base("ToolkitTest") { }
+			public readonly List<string> heard = new List<string>();
+			public bool acceptOk;
+			public string result;
+
+			public override void InitControls() { AddAdamCell("name", this); AddAdamCell("agree", this); }
+			public override void ConnectControls()
+			{
+				cells["name"].changed += (cell, value) => heard.Add(cell + "=" + value.stringValue);
+				cells["agree"].changed += (cell, value) => heard.Add(cell + "=" + value.boolValue);
+			}
+			public override void HandleAction(string action, any_regular_t value) { heard.Add("action " + action); acceptOk |= action == "set_ok"; }
+			public override bool CloseOnOk()
+			{
+				var r = get_cell_value("result");
+				result = r.GetDictionaryValueForKey("name").stringValue + "/" + r.GetDictionaryValueForKey("count").intValue + "/" + r.GetDictionaryValueForKey("agree").boolValue;
+				return acceptOk;
+			}
+			public override bool CloseOnCancel() { return true; }
+		}
+
+		static T RunWhileTyping<T>(Func<T> modal, params string[] lines)
+		{
+			var run = Task.Run(() => Program.Run(modal));
+			foreach (var line in lines) Host.Enqueue(line);
+			Assert.True(run.Wait(TimeSpan.FromSeconds(30)), "the modal run did not end");
+			return run.Result;
+		}
+
+		[Fact]
+		public void CodeBuiltDialogRunsUntilOkAndHearsItsWidgets()
+		{
+			FormDialog dialog = null;
+			var response = RunWhileTyping(() => { dialog = new FormDialog(); return dialog.RunModal(); },
+				"set name Hello there", "check agree", "ok");
+			Assert.Equal(Dialog.Response.kOK, response);
+			Assert.Equal(new[] { "name:Hello there", "agree:True" }, dialog.heard);
+			Assert.Equal("Hello there", Program.Run(() => dialog.name.text));
+		}
+
+		[Fact]
+		public void CancelButtonOfOkCancelEndsTheDialogWithCancel()
+		{
+			var response = RunWhileTyping(() => new FormDialog().RunModal(), "click IDS__Dialogs__Cancel");
+			Assert.Equal(Dialog.Response.kCancel, response);
+		}
+
+		[Fact]
+		public void EveDialogCellsActionsAndCloseOnOk()
+		{
+			FormEve dialog = null;
+			RunWhileTyping(() =>
+			{
+				dialog = new FormEve();
+				dialog.CreateEveDialog();
+				dialog.UpdatePropertyModel();
+				dialog.RunModal();
+				return 0;
+			}, "set nameEdit Alex", "click agreeBox", "click go", "ok", "set count 7", "action set_ok", "ok");
+			// The first OK is refused (CloseOnOk answered false); the action lets the second through.
+			Assert.Equal(new[] { "name=Alex", "agree=True", "action go_action", "action set_ok" }, dialog.heard);
+			Assert.Equal("Alex/7/True", dialog.result);
+		}
+
+		[Fact]
+		public void AlertIsAnsweredByCommand()
+		{
+			var answer = RunWhileTyping(() => Alert.Message("Title", "Proceed?", Alert.ResultButtons.kYesNo, Alert.ResultButtons.kYes, Alert.Icon.kWarn),
+				"answer no");
+			Assert.Equal(Alert.ResultButtons.kNo, answer);
+		}
+	}
+}
