@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using Common;
-using Common.Logging;
 
 namespace MuseCore
 {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using AS.com.adobe.muse.framework.network;
 using MuseCore;
 
 namespace MuseCore

@@ -16,17 +16,10 @@ using AS.com.adobe.common.utils;
 using AS.com.adobe.muse.framework.pash;
 using AS.com.adobe.muse.importExport.html.classes;
 using AS.com.adobe.muse.site.model;
-using Actionscript.Object;
 using MuseCore;
 using Common.UI;
 using Common;
 using Common.Actionscript;
-using Com;
-using com.adobe.dct.site;
-using AS.Toe;
-using AS.com.adobe.msm.services;
-using AS.Wrapper;
-using PlatformLib;
 using System.Net.NetworkInformation;
 
 namespace MuseUI

@@ -4,17 +4,10 @@
  */
 using BCAPI;
 using AS.com.adobe.common.utils;
-using Actionscript.Object;
 using MuseCore;
 using Common.UI;
 using Common;
 using Common.Actionscript;
-using Com;
-using com.adobe.dct.site;
-using AS.Toe;
-using AS.com.adobe.msm.services;
-using AS.Wrapper;
-using PlatformLib;
 
 namespace MuseUI
 {

@@ -1,14 +1,12 @@
 using System;
 using System.Diagnostics;
 
-using MuseCore.Utilities;
 
 using Common.UI;
 using Common.Drawbot;
 using Common.Actionscript;
 using MuseCore.Site;
 
-using Common.DSON;
 using AS.com.adobe.muse.pageitem.responsive;
 using AS;
 using AS.com.adobe.muse.framework;

@@ -7,7 +7,6 @@ using Common.Drawbot;
 using Common.Geometry;
 using Common.UI;
 using AS.com.adobe.muse;
-using AS.com.adobe.muse.mcl;
 using AS.com.adobe.muse.pageitem.text.ICE;
 
 namespace MuseUI

@@ -4,14 +4,11 @@ using AS;
 using Common;
 using Common.Actionscript;
 using Common.UI;
-using AS.com.adobe.muse.dialog;
 using AS.com.adobe.muse.pageitem.responsive;
 
 using MuseCore.Site;
 using AS.com.adobe.muse.site.model;
 using AS.com.adobe.muse.framework;
-using AS.com.adobe.muse.site.include;
-using AS.com.adobe.common.wedgetsui;
 using AS.com.adobe.muse.utils;
 
 namespace MuseUI

@@ -1,9 +1,5 @@
-using AS.com.adobe.muse.diffing;
-using AS.com.adobe.muse.dom;
 using AS.com.adobe.muse.importExport.html;
-using AS.IO;
 using Common;
-using Common.Model;
 using Common.UI;
 
 namespace MuseUI

@@ -1,17 +1,5 @@
-using com.adobe.livecycle.dm.client;
 using AS.com.adobe.muse.pageitem.page;
-using com.adobe.muse.dom;
 using com.adobe.muse.@internal.pageitem.legacy;
-using com.adobe.muse.command;
-using com.adobe.muse.coreExtBridge;
-using com.adobe.muse.pageitem.page.command;
-using com.adobe.muse.pageitem.page.model;
-using AS.com.adobe.muse.viewbase;
-using AS.com.adobe.spry.controls;
-using com.adobe.dp.epub.links;
-using com.adobe.muse.data;
-using AS.com.adobe.muse.pageitem.site;
-using com.adobe.spry;
 
 namespace MuseUI
 {

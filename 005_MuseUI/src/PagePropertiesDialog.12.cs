@@ -1,7 +1,5 @@
 using System.Diagnostics;
-using Common.UI.EveController;
 using Common.Utils;
-using MuseCore.BCNavigation;
 using AS.com.adobe.muse.importExport.html;
 using Common;
 

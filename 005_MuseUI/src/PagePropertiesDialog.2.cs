@@ -1,14 +1,11 @@
-using MuseCore.Framework.Dialog;
 using MuseCore.Site;
 using MuseCore.Framework.Queue;
-using MuseCore.Platform.UI.Interfaces.Views;
 using MuseUI;
 
 namespace MuseUI
 {
     using System.Diagnostics;
     using MuseCore.Site;
-    using MuseCore.Platform.UI.Enums;
     using MuseUI;
     using Common.Actionscript;
 

@@ -2,12 +2,8 @@ namespace MuseUI
 {
     using AS.com.adobe.muse.pageitem.responsive;
     using Common.Actionscript;
-    using Common.Actionscript.By;
-    using Common.ASCallWrap;
-    using Common.ExternalException;
     using Common.Utils;
     using MuseCore.Site;
-    using MuseCore.WPF;
     using System;
     using Common;
 

@@ -4,22 +4,8 @@ using System.Diagnostics;
 using Common;
 using Common.UI;
 using Common.Utils;
-using Muse.BrowserConnectAPI.Tasks;
-using Muse.SEO;
-using Muse.UI;
-using Muse.UI.Macros;
-using AS.com.adobe.cc.sitespecifics;
-using AS.AppFrame;
 using AS.com.adobe.muse;
 using AS.com.adobe.muse.pageitem.responsive;
-using com.adobe.cc.fonts;
-using com.adobe.cc.events;
-using com.adobe.cc.community;
-using Common.UISpecifics;
-using MuseCore.UI.Shared;
-using com.adobe.livereview;
-using Muse.App.Interactions;
-using Muse.SEO.Interactions;
 
 namespace MuseUI
 {

@@ -1,8 +1,4 @@
-using AS.com.adobe.muse.dom;
-using AS.com.adobe.muse.core;
-using AS.com.adobe.muse.pageitem.spread;
 using AS.com.adobe.muse.pageitem.page;
-using AS.com.adobe.muse.pageitem.masterpage;
 
 using System.Diagnostics;
 

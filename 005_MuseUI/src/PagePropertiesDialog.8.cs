@@ -8,14 +8,11 @@ using System.Diagnostics;
 namespace MuseUI
 {
     using AS.com.adobe.muse.pageitem.responsive;
-    using AS.com.adobe.muse.recorder;
     using AS.com.adobe.muse.framework;
     using Common;
     using Common.Actionscript;
     using Common.Drawbot;
-    using Common.Model;
     using Common.UI;
-    using MuseUI.HelpTips;
     using System.Net.NetworkInformation;
     using Common.Utils;
     using AS.com.adobe.muse;

@@ -7,24 +7,18 @@ using System;
 using System.Diagnostics;
 
 using Common.UI;
-using com.adobe.linguistic;
 
 using AS.com.adobe.muse.pageitem.responsive;
 using AS.com.adobe.muse.pageitem.page;
-using AS.com.adobe.muse.application.menu;
 
 using AS.com.adobe.muse.site;
-using AS.com.adobe.muse.site.rendition;
-using AS.com.adobe.muse.pageitem.metadata;
 
 namespace MuseUI
 {
 	using System.Text.RegularExpressions;
 	using System.Threading.Tasks;
 	
-	using Common.Linguistic;
 	
-	using Win32.Extensions;
 	
 	using Native = Common.Native;
 

@@ -2,11 +2,7 @@ namespace MuseUI
 {
     using System;
     using AS;
-    using AS.avm2.errors;
-    using AS.com.adobe.muse.dialogs;
-    using AS.com.adobe.muse.loc;
     using AS.com.adobe.muse.pageitem.text;
-    using AS.com.adobe.utils;
     using Common.Actionscript;
     using Common.UI;
     using Common.Utils;

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Common.Actionscript;
-using Common.Script.Utils;
 using Common.UI;
 namespace MuseUI {
     public abstract partial class ResponsivePropertiesDialog : EveDialogController {

@@ -1,21 +1,15 @@
 #define TRACE
 using System;
 using AS;
-using AS.flash.events;
 using AS.com.adobe.muse.pageitem.responsive;
 using Common;
 using Common.Actionscript;
 using Common.UI;
 using MuseCore;
 using MuseCore.Site;
-using MuseData.UI;
 
-using MuseCommands.Command;
 using System.Diagnostics;
-using MuseData;
 using MuseUI;
-using MuseUI.UndoFramework;
-using MuseUI.Muse.Utils;
 
 namespace MuseUI {
     public abstract partial class ResponsivePropertiesDialog : EveDialogController {

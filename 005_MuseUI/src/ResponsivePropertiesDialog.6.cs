@@ -1,14 +1,9 @@
 namespace MuseUI {
     using System;
-    using AS.com.adobe.muse.library;
     using Common.Actionscript;
     using Common.UI;
-    using muse.entity;
-    using muse.entity.util;
     using AS.com.adobe.muse.pageitem.responsive;
-    using muse.util;
     using AS.com.adobe.muse.pageitem;
-    using Common.Files;
     using System.Diagnostics;
 
     /// <summary>

@@ -1,17 +1,9 @@
 using System;
 using MuseCore;
-using MuseCore.Analytics;
 using Common;
 using Common.UI;
 using Common.Actionscript;
-using MuseCore.ApplicationFramework;
-using AS.com.adobe.muse.css3.ffi;
-using AS.com.adobe.muse.content;
-using AS.com.adobe.dct.library;
 using AS.com.adobe.muse.pageitem.responsive;
-using AS.com.adobe.muse.pageitem.responsive.ffi;
-using AS.Drawing;
-using Common.UI.Event;
 using System.Diagnostics;
 
 namespace MuseUI

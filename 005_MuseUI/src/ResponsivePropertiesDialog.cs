@@ -2,10 +2,8 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using Common.UI;
-using MuseBCAPI.Site.DataContract;
 using MuseCore;
 using MuseCore.Site;
-using MuseUI.ThemeResources;
 
 using AS.com.adobe.muse.pageitem.responsive;
 

@@ -2,9 +2,7 @@ using Common.UI;
 using Common.Actionscript;
 using Common.Drawbot;
 using Common;
-using Common.Platform.Display;
 using Common.Geometry;
-using MuseCore.Document.MuseNodes;
 
 namespace MuseUI {
 	public class SitePagePreview : DropTargetContainerView {

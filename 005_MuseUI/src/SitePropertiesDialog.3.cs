@@ -1,25 +1,11 @@
 using Common.UI;
-using MM;
-using Common.Commands;
-using AS.com.adobe.muse.document;
-using AS.com.adobe.utils;
-using BridgeCommon;
-using AS.com.adobe.muse.util.text;
 using Common.Drawbot;
-using Common.Fonts;
 using AS.com.adobe.muse.site.styles;
 using Common;
-using Common.Menus;
 using System.Diagnostics;
-using Common.Strings;
-using ICE;
-using MuseCommands;
 using Common.Utils;
-using AS.com.adobe.muse.site.cssstyles;
 using AS.com.adobe.muse.site;
-using AS.com.adobe.muse.cfg;
 using AS.com.adobe.muse;
-using Core.Desktop.UI.Helpers;
 
 namespace MuseUI
 {

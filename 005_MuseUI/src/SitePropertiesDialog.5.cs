@@ -1,36 +1,10 @@
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using AS.com.adobe.icn.bridge;
-using AS.com.adobe.icn.muse;
-using AS.com.adobe.icn.muse.document;
-using AS.com.adobe.icn.muse.search;
-using AS.com.adobe.icn.muse.site;
-using AS.com.adobe.icn.muse.site.styles;
-using AS.com.adobe.icn.muse.versions;
-using AS.org.apache.commons.lang;
-using AS.org.apache.commons.logging;
-using AS.org.xml.xmlcommons;
-using BridgeClient;
-using BridgeClient.Generic;
 using Common;
-using Common.Collections;
 using Common.Utils;
 using Common.Actionscript;
-using Common.ExceptionHandling;
-using Common.FileSystem;
-using Common.Services;
 using Common.UI;
-using Common.UI.TextEditor;
-using Common.UI.VisualEditor;
-using MuseAppService;
-using MuseAppService.Browser;
 using MuseCore.Site;
-using MuseCore.Site.Catalog;
-using MuseDOM;
-using MuseDOM.ServerState;
-using MuseUI.Editors;
-using BridgeClient.FlashInterface;
-using BridgeClient.WebPlatformInterface;
 // ReSharper disable UseNullPropagation
 
 namespace MuseUI

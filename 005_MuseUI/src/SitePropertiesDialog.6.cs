@@ -3,11 +3,8 @@ using System.Linq;
 
 using Common;
 using Common.UI;
-using Common.Xd;
 using Common.Actionscript;
-using Common.Menu;
 
-using muse;
 
 namespace MuseUI
 {

@@ -6,10 +6,8 @@ namespace MuseUI
     using Common.UI;
     using Microsoft.CSharp.RuntimeBinder;
     using MuseCore;
-    using MuseCore.ColorClasses;
     using MuseCore.Site;
     using MuseUI;
-    using MuseUI.Print;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
 

@@ -1,7 +1,6 @@
 using Common;
 using Common.Actionscript;
 using Common.UI;
-using MuseCore.Framework.Command;
 using MuseCore.Framework.Queue;
 using MuseCore.Site;
 using System;

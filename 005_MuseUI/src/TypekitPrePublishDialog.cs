@@ -10,14 +10,10 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using Common;
-using Common.Net;
 using Common.UI;
 using Common.Actionscript;
 using Common.Drawbot;
-using Common.Data;
-using Common.Fonts;
 using Common.Geometry;
-using Common.ECMAScript;
 using AS.com.adobe.common.utils;
 
 namespace MuseUI

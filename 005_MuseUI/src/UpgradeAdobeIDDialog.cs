@@ -10,15 +10,10 @@
 using System;
 
 using Common;
-using Common.Net;
 using Common.UI;
 using Common.Actionscript;
 using Common.Drawbot;
-using Common.Data;
-using Common.Fonts;
 using Common.Geometry;
-using Common.ECMAScript;
-using Common.FXG;
 using AS.com.adobe.common.utils;
 
 using System.Diagnostics;

@@ -9,13 +9,9 @@
  */
 using System;
 
-using AS.Wrapper;
 using AS.com.adobe.common.utils;
 using Common;
-using Com;
 using BCAPI;
-using Actionscript.Object;
-using AS.Toe;
 using Common.UI;
 
 

@@ -32,22 +32,25 @@ namespace MuseHost
 
 		public static NativeObject Create(string typeName, long objID, string constructorData)
 		{
-			var o = new NativeObject { handle = (IntPtr)(sNext += 16), typeName = typeName, objID = objID, constructorData = constructorData };
-			All[o.handle] = o;
-			return o;
+			lock (All)
+			{
+				var o = new NativeObject { handle = (IntPtr)(sNext += 16), typeName = typeName, objID = objID, constructorData = constructorData };
+				All[o.handle] = o;
+				return o;
+			}
 		}
 
 		public static NativeObject Find(object pointer)
 		{
 			NativeObject o;
-			return pointer is IntPtr && All.TryGetValue((IntPtr)pointer, out o) ? o : null;
+			lock (All) return pointer is IntPtr && All.TryGetValue((IntPtr)pointer, out o) ? o : null;
 		}
 
 		public static void Install()
 		{
 			Native.Export("CreateHybridNativeObject", new CreateHybridHandler((type, objID) => Create(Native.Utf8(type), objID, null).handle));
 			Native.Export("CreateProxiedNativeObject", new CreateProxiedHandler((type, data) => Create(Native.Utf8(type), 0, Native.Utf8(data)).handle));
-			Native.Export("ReleaseProxiedNativeObject", new ReleaseHandler(p => All.Remove(p)));
+			Native.Export("ReleaseProxiedNativeObject", new ReleaseHandler(p => { lock (All) All.Remove(p); }));
 		}
 	}
 }

@@ -3,7 +3,7 @@
  * executable with an embedded script engine and widget toolkit). It does that host's part and nothing
  * more: installs its exports, starts the parts, pumps their idle queue and reads typed commands.
  *
- *   mono MuseHost.exe [--run DIR] [--trace] [-- OPTION...]
+ *   mono MuseHost.exe [--run DIR] [--trace] [--pref STORE.KEY=VALUE]... [-- OPTION...]
  *
  * OPTIONs are the program's own start options (e.g. --testing), handed to Program.Init tab-separated.
  */
@@ -26,11 +26,20 @@ namespace MuseHost
 			var dir = Path.GetDirectoryName(typeof(Host).Assembly.Location);
 			var run = Path.Combine(Directory.GetCurrentDirectory(), "run");
 			var rest = new string[0];
+			var prefs = new System.Collections.Generic.List<string>();
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--run") run = Path.GetFullPath(args[++i]);
 				else if (args[i] == "--trace") MuseExports.EchoTrace = true;
+				else if (args[i] == "--pref") prefs.Add(args[++i]);
 				else if (args[i] == "--") { rest = args.Skip(i + 1).ToArray(); break; }
+			}
+			MuseExports.RunDirectory = run;
+			// --pref STORE.KEY=VALUE: a preference set before the parts start (e.g. InternalPrefs.BC_DOMAIN).
+			foreach (var p in prefs)
+			{
+				int dot = p.IndexOf('.'), eq = p.IndexOf('=');
+				Prefs.Set(p.Substring(0, dot), p.Substring(dot + 1, eq - dot - 1), p.Substring(eq + 1));
 			}
 			Start(dir, run, string.Join("\t", rest));
 			var reader = new Thread(() =>

@@ -17,6 +17,7 @@ namespace MuseHost
 			LayoutDirectory = layoutDirectory;
 			Bridge.NativeFunction = Call;
 			InstallEve();
+			InstallServices();
 			InstallCommands();
 			// Widgets and containers
 			On("setBoundsCallback", (o, a) =>

@@ -83,7 +83,7 @@ namespace BCAPI
             BCAPIREST.RequestResult requestResult = restFileUploader.DoRequest();
             BCAPI.Status status = requestResult.status;
 
-            if(status != BCAPI.Status.STATUS_OK)
+            if(status == BCAPI.Status.STATUS_OK)
             {
                 json = requestResult.rawResponse;
             }
@@ -123,7 +123,7 @@ namespace BCAPI
             BCAPIREST.RequestResult requestResult = restFileUploader.DoRequest();
             BCAPI.Status status = requestResult.status;
 
-            if(status != BCAPI.Status.STATUS_OK)
+            if(status == BCAPI.Status.STATUS_OK)
             {
                 json = requestResult.rawResponse;
             }
@@ -156,7 +156,7 @@ namespace BCAPI
             BCAPIREST.RequestResult requestResult = restFileGetter.DoRequest();
             BCAPI.BCAPIStatus bcStatus = new BCAPI.BCAPIStatus(requestResult.status, requestResult.subStatus);
 
-            if(bcStatus.status != BCAPI.Status.STATUS_OK)
+            if(bcStatus.status == BCAPI.Status.STATUS_OK)
             {
                 data = requestResult.GetRequestDataBinary();
             }
@@ -182,7 +182,7 @@ namespace BCAPI
             BCAPIREST.RequestResult requestResult = restFileGetter.DoRequest();
             BCAPI.BCAPIStatus status = new BCAPI.BCAPIStatus(requestResult.status, requestResult.subStatus);
 
-            if(status.status != BCAPI.Status.STATUS_OK)
+            if(status.status == BCAPI.Status.STATUS_OK)
             {
                 json = requestResult.rawResponse;
             }
@@ -206,7 +206,7 @@ namespace BCAPI
             BCAPIREST.RequestResult requestResult = restFileGetter.DoRequest();
             BCAPI.Status status = requestResult.status;
 
-            if(status != BCAPI.Status.STATUS_OK)
+            if(status == BCAPI.Status.STATUS_OK)
             {
                 json = requestResult.rawResponse;
             }

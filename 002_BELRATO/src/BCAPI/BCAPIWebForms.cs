@@ -2,6 +2,7 @@ using System;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Status = BCAPI.BCAPI.Status;
 
 using Common;
 

@@ -44,7 +44,7 @@ namespace BCAPI
             BCAPIREST.RequestResult result = restRequestPayload.DoRequest();
             BCAPI.Status status = result.status; 
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
 
@@ -77,7 +77,7 @@ namespace BCAPI
             BCAPIREST.RequestResult result = restRequestPayload.DoRequest();
             BCAPI.Status status = result.status;
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
                 return status;
@@ -109,7 +109,7 @@ namespace BCAPI
             BCAPI.Status status = result.status; 
 
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
 
@@ -147,7 +147,7 @@ namespace BCAPI
             BCAPIREST.RequestResult result = restRequestPayload.DoRequest();
             BCAPI.Status status = result.status;
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
                 return status;
@@ -171,7 +171,7 @@ namespace BCAPI
 
             BCAPI.Status status = result.status;
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
 
@@ -196,7 +196,7 @@ namespace BCAPI
 
             BCAPI.Status status = result.status;
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
 
@@ -221,7 +221,7 @@ namespace BCAPI
 
             BCAPI.Status status = result.status;
 
-            if (status != BCAPI.Status.STATUS_UNKNOWN)
+            if (status != BCAPI.Status.STATUS_NO_RESPONSE)
             {
                 json = result.rawResponse;
 

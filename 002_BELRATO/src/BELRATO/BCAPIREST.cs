@@ -7,8 +7,9 @@ using System.ComponentModel;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Status = BCAPI.BCAPI.Status;
 
-namespace BELRATO
+namespace BCAPI
 {
     /// <summary>
     /// 
@@ -30,7 +31,7 @@ namespace BELRATO
             private string _rawResponse = null;
             private JToken _jsonToken = null; // avoid re-parse
 
-            public RequestResult(BELRATO.Status status)
+            public RequestResult(BCAPI.Status status)
             {
                 this.status = status;
                 this.location = null;
@@ -38,7 +39,7 @@ namespace BELRATO
                 this.responseStatusDescription = null;
             }
 
-            public RequestResult(BELRATO.Status status, byte[] respData, string type, string responseDescription, string loc)
+            public RequestResult(BCAPI.Status status, byte[] respData, string type, string responseDescription, string loc)
             {
                 this.status = status;
                 this.location = loc;
@@ -85,21 +86,21 @@ namespace BELRATO
                 }
             }
 
-            public BELRATO.Status status
+            public BCAPI.Status status
             {
                 get;
                 private set;
             }
 
-            public BELRATO.Status subStatus
+            public BCAPI.Status subStatus
             {
                 get
                 {
-                    Status ret = BELRATO.Status.STATUS_NO_RESPONSE;
+                    Status ret = BCAPI.Status.STATUS_NO_RESPONSE;
                     JToken tokenStatus;
                     if (this.isJson && this.jsonObject != null && this.jsonObject.TryGetValue("code", out tokenStatus))
                     {
-                        ret = (BELRATO.Status)((int)tokenStatus);
+                        ret = (BCAPI.Status)((int)tokenStatus);
                     }
                     return ret;
                 }
@@ -233,17 +234,17 @@ namespace BELRATO
 
             if (this.bcReqType != BCReqType.SYSTEM)
             {
-                this.token = BELRATOLogin.instance.authTokenGeneric;
+                this.token = BCAPILogin.instance.authTokenGeneric;
             }
         }
 
-        internal BCAPIREST(string reqUrl, Method method, BELRATOSite site)
+        internal BCAPIREST(string reqUrl, Method method, BCAPISite site)
         {
             url = reqUrl;
             requestMethod = method;
             bcReqType = BCReqType.SITE;
             siteID = site.id;
-            this.token = BELRATOSiteManager.instance.GetSite(site.id).token;
+            this.token = BCAPISiteManager.instance.GetSite(site.id).token;
         }
 
         internal BCAPIREST(string reqUrl, Method method, string siteId)
@@ -252,7 +253,7 @@ namespace BELRATO
             requestMethod = method;
             bcReqType = BCReqType.SITE;
             siteID = siteId;
-            this.token = BELRATOSiteManager.instance.GetSite(siteID).token;
+            this.token = BCAPISiteManager.instance.GetSite(siteID).token;
         }
 
         // Callers should use mthods below to fill the payload
@@ -326,10 +327,10 @@ namespace BELRATO
                     {
                         if (rc == mRetryCount)
                         {
-                            if (BELRATOLogin.instance.ReLogin().status != Status.STATUS_OK)
+                            if (BCAPILogin.instance.ReLogin().status != Status.STATUS_OK)
                                 this.loginAndRetryOnAuthFailure = false;
                         }
-                        else if (!BELRATOLogin.instance.isSignedIn)
+                        else if (!BCAPILogin.instance.isSignedIn)
                         {
                             // In case abnormal we have marked as logoff
                             this.loginAndRetryOnAuthFailure = false;
@@ -341,27 +342,27 @@ namespace BELRATO
                             {
                                 if (this.bcReqType != BCReqType.SYSTEM)
                                 {
-                                    this.token = BELRATOLogin.instance.authTokenGeneric;
+                                    this.token = BCAPILogin.instance.authTokenGeneric;
                                 }
                             }
                             else
                             {
-                                BELRATOSite site = BELRATOSiteManager.instance.GetSite(this.siteID);
+                                BCAPISite site = BCAPISiteManager.instance.GetSite(this.siteID);
                                 if (site == null)
                                 {
-                                    site = BELRATOSiteMethods.instance.GetBELRATOSiteByID(this.siteID);
+                                    site = BCAPISiteMethods.instance.GetBELRATOSiteByID(this.siteID);
                                     if (site != null)
-                                        BELRATOSiteManager.instance.AddSite(site);
+                                        BCAPISiteManager.instance.AddSite(site);
                                 }
 
                                 if (site != null)
                                 {
                                     if (!site.IsLoggedIn())
-                                        BELRATOLogin.instance.LoginSite(this.siteID);
+                                        BCAPILogin.instance.LoginSite(this.siteID);
 
                                     if (site.IsLoggedIn())
                                     {
-                                        this.token = BELRATOSiteManager.instance.GetSite(this.siteID).token;
+                                        this.token = BCAPISiteManager.instance.GetSite(this.siteID).token;
                                     }
                                     else
                                     {
@@ -388,7 +389,7 @@ namespace BELRATO
             Trace("Request status = " + requestResult.status, "BELRATO:REST");
             Trace("-- End request (" + apiMethodName + ")--\n\n\n", "BELRATO:REST");
 
-            BELRATODebug.instance.PerfLog("BELRATORest", apiMethodName, t0, DateTime.Now.Ticks);
+            BCAPIDebug.instance.PerfLog("BCAPIRest", apiMethodName, t0, DateTime.Now.Ticks);
 
             return requestResult;
         }
@@ -494,7 +495,7 @@ namespace BELRATO
 
         private void DoRequestCurl()
         {
-            BELRATO.Status httpResponseStatus;
+            BCAPI.Status httpResponseStatus;
             byte[] response;
             string respType;
             string respDes;

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 using System;
 using System.Text;
 
-namespace BELRATO
+namespace BCAPI
 {
 
     /// <summary>
@@ -119,7 +119,7 @@ namespace BELRATO
             return ret;
         }
 
-        public int DoRequest(out BELRATO.Status httpRespCode, out byte[] response, out string respType, out string errorDesp, out string location)
+        public int DoRequest(out BCAPI.Status httpRespCode, out byte[] response, out string respType, out string errorDesp, out string location)
         {
             int respSize = 0;
             int contentSize = 0;
@@ -130,7 +130,7 @@ namespace BELRATO
             byte[] locBuff = (locSize > 0) ? new byte[locSize] : null;
             int intRespCode = getRequestResultCallback(this.nativeObjPtr, respBuff, respContentBuff, locBuff);
 
-            httpRespCode = (BELRATO.Status)intRespCode;
+            httpRespCode = (BCAPI.Status)intRespCode;
             response = respBuff;
 
             respType = String.Empty;

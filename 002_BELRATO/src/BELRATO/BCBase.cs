@@ -14,7 +14,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 
 
-namespace BELRATO
+namespace BCAPI
 {
     #region BCRESTObject
 
@@ -155,22 +155,22 @@ namespace BELRATO
 
     }
     #endregion BCRESTObject
-    #region BELRATOFile
+    #region BCAPIFile
 
-    public class BELRATOFile : BaseBCResponse, IEquatable<BELRATOFile>
+    public class BCAPIFile : BaseBCResponse, IEquatable<BCAPIFile>
     {
         public int size { get; private set; }
-        public IList<BELRATOFile> contents { get; private set; }
+        public IList<BCAPIFile> contents { get; private set; }
         public DateTime lastModified { get; private set; }
 
         /// <summary>
         /// Defaults mark unread values: size -1, lastModified at the Unix epoch in UTC. contents
         /// starts non-null.
         /// </summary>
-        public BELRATOFile()
+        public BCAPIFile()
         {
             this.size = -1;
-            this.contents = new List<BELRATOFile>();
+            this.contents = new List<BCAPIFile>();
             this.lastModified = new DateTime(1970, 01, 01, 0, 0, 0, DateTimeKind.Utc);
         }
 
@@ -178,14 +178,14 @@ namespace BELRATO
         /// Blank or whitespace text keeps the defaults; other text goes to JObject.Parse, which
         /// throws on malformed JSON.
         /// </summary>
-        public BELRATOFile(string jsonString) : this()
+        public BCAPIFile(string jsonString) : this()
         {
             if(!string.IsNullOrWhiteSpace(jsonString))
             {
                 InitializeFromJSON(JObject.Parse(jsonString));
             }
         }
-        public BELRATOFile(JObject jFile) : this()
+        public BCAPIFile(JObject jFile) : this()
         {
             InitializeFromJSON(jFile);
         }
@@ -231,7 +231,7 @@ namespace BELRATO
                 {
                     // Each child is built through the JObject constructor, so nested contents are
                     // parsed recursively; the cast throws if an entry is not an object.
-                    contents.Add(new BELRATOFile((JObject)jInnerFile));
+                    contents.Add(new BCAPIFile((JObject)jInnerFile));
                 }
             }
         }
@@ -243,14 +243,14 @@ namespace BELRATO
         public override void CopyFrom(BaseBCResponse other)
         {
             base.CopyFrom(other);
-            BELRATOFile aWord = other as BELRATOFile;
+            BCAPIFile aWord = other as BCAPIFile;
             if (aWord != null)
             {
                 this.size = aWord.size;
                 this.lastModified = aWord.lastModified;
-                foreach (BELRATOFile inFile in aWord.contents)
+                foreach (BCAPIFile inFile in aWord.contents)
                 {
-                    BELRATOFile nuFile = new BELRATOFile();
+                    BCAPIFile nuFile = new BCAPIFile();
                     nuFile.CopyFrom(inFile);
                     this.contents.Add(nuFile);
                 }
@@ -262,7 +262,7 @@ namespace BELRATO
         /// found in this list by Contains, which calls Equals recursively, so child order does not
         /// matter.
         /// </summary>
-        public bool Equals (BELRATOFile other)
+        public bool Equals (BCAPIFile other)
         {
             if(other == null) return false;
             bool isEqual = base.Equals(other);
@@ -276,7 +276,7 @@ namespace BELRATO
             }
             if(isEqual)
             {
-                foreach (BELRATOFile file in other.contents)
+                foreach (BCAPIFile file in other.contents)
                 {
                     isEqual = contents.Contains(file);
                     if (!isEqual)
@@ -291,7 +291,7 @@ namespace BELRATO
 
         public override bool Equals(object obj)
         {
-            return Equals(obj as BELRATOFile);
+            return Equals(obj as BCAPIFile);
         }
 
         /// <summary>
@@ -300,23 +300,23 @@ namespace BELRATO
         public override int GetHashCode()
         {
             int hashCode = base.GetHashCode() ^ size.GetHashCode() ^ lastModified.GetHashCode();
-            foreach (BELRATOFile file in contents)
+            foreach (BCAPIFile file in contents)
             {
                 hashCode ^= file.GetHashCode();
             }
             return hashCode;
         }
 
-        public static bool operator ==(BELRATOFile file1, BELRATOFile file2)
+        public static bool operator ==(BCAPIFile file1, BCAPIFile file2)
         {
             if ((object)file1 == null)
                 return (Object)file2 == null;
             return file1.Equals(file2);
         }
-        public static bool operator !=(BELRATOFile file1, BELRATOFile file2)
+        public static bool operator !=(BCAPIFile file1, BCAPIFile file2)
         {
             return !(file1 == file2);
         }
     }
-    #endregion BELRATOFile
+    #endregion BCAPIFile
 }

@@ -3,11 +3,11 @@
  */
 using System;
 
-namespace BELRATO
+namespace BCAPI
 {
 	//Note - this is ints so we can consume as flags
     [Flags]
-    public enum BELRATOSiteStatus : uint 
+    public enum BCAPISiteStatus : uint 
     { 
 		UNKNOWN = 0, TRIAL_IN_PROGRESS = 1, 
 		TRIAL_EXPIRED = 2 , 

@@ -9,10 +9,11 @@ using System.Xml.Serialization;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Status = BCAPI.BCAPI.Status;
 
-namespace BELRATO
+namespace BCAPI
 {
-    public class BELRATOContract
+    public class BCAPIContract
     {
         [DataContract(Name = "RESTData")]
         public class Contract
@@ -28,13 +29,13 @@ namespace BELRATO
 
     // API calls related to users
 
-    public class BELRATOUserMethods
+    public class BCAPIUserMethods
     {
         /// <summary>
         /// Never calls the service: always completes at once with an unauthorized result and a null
         /// list, whatever site is passed.
         /// </summary>
-        public Task<VectorOfUsersAPIResult> GetUserList(BELRATOSite site)
+        public Task<VectorOfUsersAPIResult> GetUserList(BCAPISite site)
         {
             Task<VectorOfUsersAPIResult> ootth = Task.FromResult<VectorOfUsersAPIResult>(new VectorOfUsersAPIResult(Status.STATUS_UNAUTHORIZED, null));
             return ootth;
@@ -56,16 +57,16 @@ namespace BELRATO
         /// Never calls the service: always completes at once with an unauthorized result and a null
         /// user, and leaves the passed user unchanged.
         /// </summary>
-        public Task<GetUserAPIResult> PopulateUserDetails(BELRATOUser user, BELRATOSite site)
+        public Task<GetUserAPIResult> PopulateUserDetails(BCAPIUser user, BCAPISite site)
         {
             Task<GetUserAPIResult> ootth = Task.FromResult<GetUserAPIResult>(new GetUserAPIResult(Status.STATUS_UNAUTHORIZED, null));
             return ootth;
         }
     }
 
-    public class BELRATOUser : BCRESTObject
+    public class BCAPIUser : BCRESTObject
     {
-        public BELRATOUser()
+        public BCAPIUser()
             : base()
         {
         }
@@ -81,7 +82,7 @@ namespace BELRATO
         /// The status is only known when a response came back; with no response httpStatus stays 0.
         /// The ok flag is never set here, so it is always false unless a caller sets it.
         /// </summary>
-        private BCFileAPIResult(BELRATOContract.Contract data, HttpWebResponse response, WebException exception)
+        private BCFileAPIResult(BCAPIContract.Contract data, HttpWebResponse response, WebException exception)
         {
             this.data = data;
             if (response != null)
@@ -98,7 +99,7 @@ namespace BELRATO
 
         public bool ok { get; set; }
         public Status httpStatus { get; set; }
-        public BELRATOContract.Contract data { get; set; }
+        public BCAPIContract.Contract data { get; set; }
         public string errorString { get; set; }
 
         public static BCFileAPIResult Fail(HttpWebResponse response, WebException exception)
@@ -106,7 +107,7 @@ namespace BELRATO
             return new BCFileAPIResult(null, response, exception);
         }
 
-        public static BCFileAPIResult Success(BELRATOContract.Contract data)
+        public static BCFileAPIResult Success(BCAPIContract.Contract data)
         {
             return new BCFileAPIResult(data, null, null);
         }
@@ -117,7 +118,7 @@ namespace BELRATO
     public class BCRESTAPIResult
     {
         private const string API_PREFIX = "//api-";
-        public BCRESTAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString)
+        public BCRESTAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString)
         {
             httpStatus = status;
             this.data = data;
@@ -137,7 +138,7 @@ namespace BELRATO
         public bool ok { get; set; }
         public Status httpStatus { get; set; }
         public Status subStatus { get; set; }
-        public BELRATOContract.Contract data { get; set; }
+        public BCAPIContract.Contract data { get; set; }
         public string errorString { get; set; }
         public string apiCallStack { get; set; }
         public string apiURL { get; set; }
@@ -179,17 +180,17 @@ namespace BELRATO
         /// The sub-status is fixed to NO_RESPONSE and no body or error text is kept, so ok depends
         /// only on status being OK.
         /// </summary>
-        public VectorOfUsersAPIResult(Status status, List<BELRATOUser> vector)
+        public VectorOfUsersAPIResult(Status status, List<BCAPIUser> vector)
             : base(status, Status.STATUS_NO_RESPONSE, null, null)
         {
             this.vector = vector;
         }
-        public List<BELRATOUser> vector { get; private set; }
+        public List<BCAPIUser> vector { get; private set; }
     }
 
     public class VectorOfObjectsAPIResult : BCRESTAPIResult
     {
-        public VectorOfObjectsAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, List<BCRESTObject> vector)
+        public VectorOfObjectsAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, List<BCRESTObject> vector)
             : base(status, subStatus, data, errorString)
         {
             this.vector = vector;
@@ -199,7 +200,7 @@ namespace BELRATO
 
     public class NewObjectAPIResult : BCRESTAPIResult
     {
-        public NewObjectAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, BCRESTObject newObject)
+        public NewObjectAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, BCRESTObject newObject)
             : base(status, subStatus, data, errorString)
         {
             this.newObject = newObject;
@@ -213,12 +214,12 @@ namespace BELRATO
         /// Same fixed NO_RESPONSE sub-status as the user list result; the user may be null, as the
         /// stub lookups always return.
         /// </summary>
-        public GetUserAPIResult(Status status, BELRATOUser user)
+        public GetUserAPIResult(Status status, BCAPIUser user)
             : base(status, Status.STATUS_NO_RESPONSE, null, null)
         {
             this.user = user;
         }
-        public BELRATOUser user { get; private set; }
+        public BCAPIUser user { get; private set; }
     }
 
     // dedicated classes for different result types
@@ -227,7 +228,7 @@ namespace BELRATO
 
     public class GetFileInfoAPIResult : BCRESTAPIResult
     {
-        public GetFileInfoAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString)
+        public GetFileInfoAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString)
             : base(status, subStatus, data, errorString)
         {
         }
@@ -246,7 +247,7 @@ namespace BELRATO
         /// Every form detail is optional so a failed call can be built from the status fields
         /// alone.
         /// </summary>
-        public FormInfoAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, string name = null, bool sendAutoResponse = false, string workflowCMSID = null, bool hasSubmissions = false)
+        public FormInfoAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, string name = null, bool sendAutoResponse = false, string workflowCMSID = null, bool hasSubmissions = false)
             : base(status, subStatus, data, errorString)
         {
             this.name = name;
@@ -262,7 +263,7 @@ namespace BELRATO
 
     public class VectorOfFormObjectsAPIResult : BCRESTAPIResult
     {
-        public VectorOfFormObjectsAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, List<BCFormRESTObject> vector)
+        public VectorOfFormObjectsAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, List<BCFormRESTObject> vector)
             : base(status, subStatus, data, errorString)
         {
             this.vector = vector;
@@ -272,7 +273,7 @@ namespace BELRATO
 
     public class NewFormObjectAPIResult : BCRESTAPIResult
     {
-        public NewFormObjectAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, BCFormRESTObject newObject)
+        public NewFormObjectAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, BCFormRESTObject newObject)
             : base(status, subStatus, data, errorString)
         {
             this.newObject = newObject;
@@ -288,7 +289,7 @@ namespace BELRATO
 
     public class FormFieldInfoAPIResult : BCRESTAPIResult
     {
-        public FormFieldInfoAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, bool hasCRMData)
+        public FormFieldInfoAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, bool hasCRMData)
             : base(status, subStatus, data, errorString)
         {
             this.hasCRMData = hasCRMData;
@@ -299,7 +300,7 @@ namespace BELRATO
 
     public class VectorOfFormFieldObjectsAPIResult : BCRESTAPIResult
     {
-        public VectorOfFormFieldObjectsAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, List<FormFieldRESTObject> vector)
+        public VectorOfFormFieldObjectsAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, List<FormFieldRESTObject> vector)
             : base(status, subStatus, data, errorString)
         {
             this.vector = vector;
@@ -319,7 +320,7 @@ namespace BELRATO
 
     public class VectorOfWorkflowStepObjectsAPIResult : BCRESTAPIResult
     {
-        public VectorOfWorkflowStepObjectsAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, List<BCWorkflowStepRESTObject> vector)
+        public VectorOfWorkflowStepObjectsAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, List<BCWorkflowStepRESTObject> vector)
             : base(status, subStatus, data, errorString)
         {
             this.vector = vector;
@@ -329,7 +330,7 @@ namespace BELRATO
 
     public class GetWorkflowAPIResult : BCRESTAPIResult
     {
-        public GetWorkflowAPIResult(Status status, Status subStatus, BELRATOContract.Contract data, string errorString, BCRESTObject bcWorkflow)
+        public GetWorkflowAPIResult(Status status, Status subStatus, BCAPIContract.Contract data, string errorString, BCRESTObject bcWorkflow)
             : base(status, subStatus, data, errorString)
         {
             this.bcWorkflow = bcWorkflow;

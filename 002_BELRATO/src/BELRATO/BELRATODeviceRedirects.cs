@@ -7,9 +7,9 @@ using System.Text;
 using System.Diagnostics;
 using System.Linq;
 
-namespace BELRATO
+namespace BCAPI
 {
-	public class BELRATODeviceRedirects : Dictionary<String,String>
+	public class BCAPIDeviceRedirects : Dictionary<String,String>
 	{
 		[DataContract(Name = "Redirect")]
 		public class RedirectContract
@@ -82,18 +82,18 @@ namespace BELRATO
 			return retVal;
 		}
 
-		public static BELRATODeviceRedirects	FromJSON(Array jsonObj)
+		public static BCAPIDeviceRedirects	FromJSON(Array jsonObj)
 		{
-			BELRATODeviceRedirects												retVal = new BELRATODeviceRedirects();
+			BCAPIDeviceRedirects												retVal = new BCAPIDeviceRedirects();
 
 			retVal.InitializeFromJSON(jsonObj);
 
 			return retVal;
 		}
 
-		public static BELRATODeviceRedirects	FromJSONString(String jsonStr)
+		public static BCAPIDeviceRedirects	FromJSONString(String jsonStr)
 		{
-			BELRATODeviceRedirects												retVal = null;
+			BCAPIDeviceRedirects												retVal = null;
 
 			using (MemoryStream inputStream = new MemoryStream(Encoding.Unicode.GetBytes(jsonStr ?? "")))
 			{
@@ -103,7 +103,7 @@ namespace BELRATO
 
 				if (currObj != null)
 				{
-					retVal = BELRATODeviceRedirects.FromJSON(currObj);
+					retVal = BCAPIDeviceRedirects.FromJSON(currObj);
 				}
 			}
 			return retVal;
@@ -113,14 +113,14 @@ namespace BELRATO
 		{
 			Boolean																	retVal = true;
 			
-			BELRATODeviceRedirects												testSet1 = new BELRATODeviceRedirects();
+			BCAPIDeviceRedirects												testSet1 = new BCAPIDeviceRedirects();
 			testSet1.Add("abc", "some.redirect.path");
 			testSet1.Add("def", "some.other.redirect.path");
 			testSet1.Add("ghi", "yet.another.redirect.path");
 
 			String																testStr = testSet1.ToJSONString();
 
-			BELRATODeviceRedirects												testSet2 = FromJSONString(testStr);
+			BCAPIDeviceRedirects												testSet2 = FromJSONString(testStr);
 
 			Trace.WriteLine ("Got JSON data:");
 			Trace.WriteLine (testStr);

@@ -7,15 +7,15 @@ using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
-namespace BELRATO
+namespace BCAPI
 {
-    //  BELRATOSiteMethods
+    //  BCAPISiteMethods
     //  A singleton object for the public BELRATO to containg methods related to
     //  Site management. One instance is maintained
     //
-    //  BELRATOSiteMethods provides access to the Site management features
+    //  BCAPISiteMethods provides access to the Site management features
 
-    internal class BELRATOSiteMethods
+    internal class BCAPISiteMethods
     {
 
         //=====================================================================
@@ -36,23 +36,23 @@ namespace BELRATO
         //=====================================================================
         //                        Singleton
         //=====================================================================
-        private static BELRATOSiteMethods sInstance;
+        private static BCAPISiteMethods sInstance;
 
-        public static BELRATOSiteMethods instance
+        public static BCAPISiteMethods instance
         {
             get
             {
                 if (sInstance == null)
                 {
-                    sInstance = new BELRATOSiteMethods();
+                    sInstance = new BCAPISiteMethods();
                 }
                 return sInstance;
             }
         }
 
-        private BELRATOSiteMethods()
+        private BCAPISiteMethods()
         {
-            mGenericURLSites = BELRATO.instance.bcServer + GENERIC_URL_SITES_PATH;
+            mGenericURLSites = BCAPI.instance.bcServer + GENERIC_URL_SITES_PATH;
             mURLSiteFilter = mGenericURLSites + URL_SITE_FILTER_PATH;
         }
 
@@ -63,28 +63,28 @@ namespace BELRATO
 
         //  Get sitelist of all sites the current user is authorized to view
         //          SiteStatus.TRIALINPROGRESS | SiteStatus.TRIALEXPIRED | SiteStatus.PAID,
-        public BELRATO.Status GetSiteList(List<BELRATOSite> siteList)
+        public BCAPI.Status GetSiteList(List<BCAPISite> siteList)
         {
             //  Call 1 to retrieve unpaid sites
             Dictionary<string, string> queryParams = new Dictionary<string, string>();
-            queryParams["status"] = ((BELRATOSiteStatus)(BELRATOSiteStatus.TRIAL_IN_PROGRESS |
-                BELRATOSiteStatus.TRIAL_EXPIRED |
-                BELRATOSiteStatus.GRACE_PERIOD)).ToString("D");
+            queryParams["status"] = ((BCAPISiteStatus)(BCAPISiteStatus.TRIAL_IN_PROGRESS |
+                BCAPISiteStatus.TRIAL_EXPIRED |
+                BCAPISiteStatus.GRACE_PERIOD)).ToString("D");
             queryParams["excludePartnerSite"] = "true";
 
-            BELRATO.Status status = GetSiteListGeneric(siteList, queryParams);
-            if (status == BELRATO.Status.STATUS_OK)
+            BCAPI.Status status = GetSiteListGeneric(siteList, queryParams);
+            if (status == BCAPI.Status.STATUS_OK)
             {
                 //  Call 2 to retrieve paid sites
                 Dictionary<string, string> paidQueryParams = new Dictionary<string, string>();
-                paidQueryParams["status"] = ((BELRATOSiteStatus)(BELRATOSiteStatus.PAID)).
+                paidQueryParams["status"] = ((BCAPISiteStatus)(BCAPISiteStatus.PAID)).
                     ToString("D");
                 paidQueryParams["excludePartnerSite"] = "false";
 
-                List<BELRATOSite> paidSiteList = new List<BELRATOSite>();
+                List<BCAPISite> paidSiteList = new List<BCAPISite>();
 
                 status = GetSiteListGeneric(paidSiteList, paidQueryParams);
-                if (status == BELRATO.Status.STATUS_OK && paidSiteList != null)
+                if (status == BCAPI.Status.STATUS_OK && paidSiteList != null)
                 {
                     //  Need a merge vs Union because of obj instances
                     //  Shouldnt be too many sites -- 
@@ -113,11 +113,11 @@ namespace BELRATO
             return status;
         }
 
-        private BELRATO.Status GetSiteListGeneric(List<BELRATOSite> siteList, Dictionary<string, string> queryParams)
+        private BCAPI.Status GetSiteListGeneric(List<BCAPISite> siteList, Dictionary<string, string> queryParams)
         {
-            BELRATO.Status status = BELRATO.Status.STATUS_UNAUTHORIZED;
+            BCAPI.Status status = BCAPI.Status.STATUS_UNAUTHORIZED;
 
-            if (BELRATO.instance.isSignedIn)
+            if (BCAPI.instance.isSignedIn)
             {
                 BCAPIREST sitesRequest = new BCAPIREST(
                     mGenericURLSites,
@@ -131,19 +131,19 @@ namespace BELRATO
                 BCAPIREST.RequestResult result = sitesRequest.DoRequest();
                 status = result.status;
 
-                if (status == BELRATO.Status.STATUS_OK)
+                if (status == BCAPI.Status.STATUS_OK)
                 {
                     //  Got the http body at least
                     JArray items = result.jsonObject.GetValue("items").Value<JArray>();
                     Trace.WriteLine("GetSiteListGeneric retrieve " + items.Count + " sites", "BELRATO:REST");
 
-                    //  Convert the items into BELRATOSites
+                    //  Convert the items into BCAPISites
                     foreach (JToken item in items)
                     {
                         JObject siteObj = item.Value<JObject>();
-                        BELRATOSite site = new BELRATOSite("", BELRATOSite.DataSource.kUnknown);
+                        BCAPISite site = new BCAPISite("", BCAPISite.DataSource.kUnknown);
 
-                        site.FromJSON(siteObj, BELRATOSite.DataSource.kBCGenericList);
+                        site.FromJSON(siteObj, BCAPISite.DataSource.kBCGenericList);
 
                         siteList.Add(site);
                     }
@@ -153,24 +153,24 @@ namespace BELRATO
             return status;
         }
 
-        //  PopulateSiteDetails - use to fully populate a BELRATOSite object
+        //  PopulateSiteDetails - use to fully populate a BCAPISite object
         //      It is broken out from get sitelists to avoid bandwidth constraints for larger login lists
-        public BELRATO.Status PopulateSiteDetails(string siteID)
+        public BCAPI.Status PopulateSiteDetails(string siteID)
         {
-            BELRATOSite site = BELRATOSiteManager.instance.GetSite(siteID);
+            BCAPISite site = BCAPISiteManager.instance.GetSite(siteID);
 
-            BELRATO.Status status;
+            BCAPI.Status status;
             if (site.IsLoggedIn())
             {
                 // Already logged into this site
-                status = BELRATO.Status.STATUS_OK;
+                status = BCAPI.Status.STATUS_OK;
             }
             else
             {
-                status = BELRATO.instance.SignInToSite(site);
+                status = BCAPI.instance.SignInToSite(site);
             }
 
-            if (status == BELRATO.Status.STATUS_OK)
+            if (status == BCAPI.Status.STATUS_OK)
             {
                 BCAPIREST details_t = new BCAPIREST(
                     site.restURL,
@@ -182,14 +182,14 @@ namespace BELRATO
                 status = result.status;
 
                 // if we got 200, the site list is a 
-                if (status == BELRATO.Status.STATUS_OK && result.jsonObject != null)
+                if (status == BCAPI.Status.STATUS_OK && result.jsonObject != null)
                 {
-                    BELRATOSite sitelistObj = new BELRATOSite("",
-                        BELRATOSite.DataSource.kUnknown);
+                    BCAPISite sitelistObj = new BCAPISite("",
+                        BCAPISite.DataSource.kUnknown);
                     sitelistObj.FromJSON(result.jsonObject,
-                        BELRATOSite.DataSource.kBCDetailAfterLogin);
+                        BCAPISite.DataSource.kBCDetailAfterLogin);
 
-                    BELRATOSiteManager.instance.UpdateSite(sitelistObj);
+                    BCAPISiteManager.instance.UpdateSite(sitelistObj);
                 }
             }
 
@@ -197,9 +197,9 @@ namespace BELRATO
         }
 
 
-        public BELRATO.Status PopulateSignedInSiteDomains(string siteID)
+        public BCAPI.Status PopulateSignedInSiteDomains(string siteID)
         {
-            BELRATOSite site = BELRATOSiteManager.instance.GetSite(siteID);
+            BCAPISite site = BCAPISiteManager.instance.GetSite(siteID);
 
             BCAPIREST site_t = new BCAPIREST(
                 site.domainsURL,
@@ -209,10 +209,10 @@ namespace BELRATO
             site_t.SetRetryOnAuthFailure();
             var result = site_t.DoRequest();
 
-            BELRATO.Status status = result.status;
+            BCAPI.Status status = result.status;
 
             // if we got 200, the site list is a 
-            if (status == BELRATO.Status.STATUS_OK)
+            if (status == BCAPI.Status.STATUS_OK)
             {
                 JArray domains = result.jsonObject.GetValue("items").Value<JArray>();
                 if (domains != null)
@@ -227,7 +227,7 @@ namespace BELRATO
                 }
                 else
                 {
-                    status = BELRATO.Status.STATUS_BAD_REQUEST;
+                    status = BCAPI.Status.STATUS_BAD_REQUEST;
                 }
             }
 
@@ -239,13 +239,13 @@ namespace BELRATO
         //  To be used only by Trial & Migration for now
         //  -- will request the Generic API (which both users with and without sites have access to)
         //  and bubble up the right site or 
-        public BELRATO.Status GetBasicSiteDetailsByID(string siteID)
+        public BCAPI.Status GetBasicSiteDetailsByID(string siteID)
         {
-            BELRATO.Status status = BELRATO.Status.STATUS_UNAUTHORIZED;
+            BCAPI.Status status = BCAPI.Status.STATUS_UNAUTHORIZED;
 
-            if (BELRATO.instance.isSignedIn)
+            if (BCAPI.instance.isSignedIn)
             {
-                BELRATOSiteStatus filterSiteStatus = BELRATOSiteStatus.TRIAL_IN_PROGRESS | BELRATOSiteStatus.TRIAL_EXPIRED | BELRATOSiteStatus.GRACE_PERIOD | BELRATOSiteStatus.PAID;
+                BCAPISiteStatus filterSiteStatus = BCAPISiteStatus.TRIAL_IN_PROGRESS | BCAPISiteStatus.TRIAL_EXPIRED | BCAPISiteStatus.GRACE_PERIOD | BCAPISiteStatus.PAID;
                 BCAPIREST sitesRequest = new BCAPIREST(
                     String.Format(mURLSiteFilter,filterSiteStatus.ToString("D"), siteID),
                     BCAPIREST.Method.GET,
@@ -255,20 +255,20 @@ namespace BELRATO
                 BCAPIREST.RequestResult result = sitesRequest.DoRequest();
                 status = result.status;
 
-                if (status == BELRATO.Status.STATUS_OK)
+                if (status == BCAPI.Status.STATUS_OK)
                 {
                     //  Got the http body at least
                     JArray items = result.jsonObject.GetValue("items").Value<JArray>();
 
                     if (items != null && items.Count > 0)
                     {
-                        BELRATOSite site = new BELRATOSite("", BELRATOSite.DataSource.kUnknown);
-                        site.FromJSON(items[0].Value<JObject>(), BELRATOSite.DataSource.kBCDetailByID);
-                        BELRATOSiteManager.instance.UpdateSite(site);
+                        BCAPISite site = new BCAPISite("", BCAPISite.DataSource.kUnknown);
+                        site.FromJSON(items[0].Value<JObject>(), BCAPISite.DataSource.kBCDetailByID);
+                        BCAPISiteManager.instance.UpdateSite(site);
                     }
                     else
                     {
-                        status = BELRATO.Status.STATUS_BC_SITE_USER_MISMATCH;
+                        status = BCAPI.Status.STATUS_BC_SITE_USER_MISMATCH;
                     }
                 }
             }
@@ -277,14 +277,14 @@ namespace BELRATO
         }
 
         //  Used by Migration site selection
-        internal BELRATOSite GetBELRATOSiteByID(string siteID)
+        internal BCAPISite GetBELRATOSiteByID(string siteID)
         {
-            BELRATOSite site = null;
+            BCAPISite site = null;
         
-            if (BELRATO.instance.isSignedIn)
+            if (BCAPI.instance.isSignedIn)
             {
-                BELRATOSiteStatus filterSiteStatus = BELRATOSiteStatus.TRIAL_IN_PROGRESS | 
-                    BELRATOSiteStatus.TRIAL_EXPIRED | BELRATOSiteStatus.GRACE_PERIOD | BELRATOSiteStatus.PAID;
+                BCAPISiteStatus filterSiteStatus = BCAPISiteStatus.TRIAL_IN_PROGRESS | 
+                    BCAPISiteStatus.TRIAL_EXPIRED | BCAPISiteStatus.GRACE_PERIOD | BCAPISiteStatus.PAID;
                 BCAPIREST sitesRequest = new BCAPIREST(
                     String.Format(mURLSiteFilter, filterSiteStatus.ToString("D"), siteID),
                     BCAPIREST.Method.GET,
@@ -293,15 +293,15 @@ namespace BELRATO
 
                 sitesRequest.SetRetryOnAuthFailure();
                 BCAPIREST.RequestResult result = sitesRequest.DoRequest();
-                if (result.status == BELRATO.Status.STATUS_OK)
+                if (result.status == BCAPI.Status.STATUS_OK)
                 {
                     //  Got the http body at least
                     JArray items = result.jsonObject.GetValue("items").Value<JArray>();
 
                     if (items != null && items.Count > 0)
                     {
-                        site = new BELRATOSite("", BELRATOSite.DataSource.kUnknown);
-                        site.FromJSON(items[0].Value<JObject>(), BELRATOSite.DataSource.kBCDetailByID);
+                        site = new BCAPISite("", BCAPISite.DataSource.kUnknown);
+                        site.FromJSON(items[0].Value<JObject>(), BCAPISite.DataSource.kBCDetailByID);
                     }
                 }
             }
@@ -310,13 +310,13 @@ namespace BELRATO
         }
 
         //  Create a site in the background
-        public BELRATO.BELRATOStatus CreateTrialSite(string subDomain, 
+        public BCAPI.BCAPIStatus CreateTrialSite(string subDomain, 
             string company, string countryCode, int timeZoneId, int dataCenterId, out string siteID)
         {
             siteID = null;
-            BELRATO.Status status = BELRATO.Status.STATUS_UNAUTHORIZED;
-            BELRATO.Status substatus = BELRATO.Status.STATUS_NO_RESPONSE;
-            if (BELRATO.instance.isSignedIn)
+            BCAPI.Status status = BCAPI.Status.STATUS_UNAUTHORIZED;
+            BCAPI.Status substatus = BCAPI.Status.STATUS_NO_RESPONSE;
+            if (BCAPI.instance.isSignedIn)
             {
                 dynamic payloadObject = new JObject();
                 // Set agreed to TOS to true because we do not display TOS anywhere
@@ -357,35 +357,35 @@ namespace BELRATO
                 BCAPIREST.RequestResult result = sitecreateRequest.DoRequest();
                 status = result.status;
                 substatus = result.subStatus;
-                if (status == BELRATO.Status.STATUS_CREATED)
+                if (status == BCAPI.Status.STATUS_CREATED)
                 {
                     // then a site creation was successful
                     string strResponseLocationHeader = result.location;
 
                     if (string.IsNullOrEmpty(strResponseLocationHeader))
                     {
-                        status = BELRATO.Status.STATUS_BAD_REQUEST;
+                        status = BCAPI.Status.STATUS_BAD_REQUEST;
                     }
                     else
                     {
-                        BELRATOSite site = null;
+                        BCAPISite site = null;
 
                         // Determine what the site id is
-                        BELRATO.Status ListSiteStatus = BELRATO.Status.STATUS_BC_SITE_UNDER_SPECD;
+                        BCAPI.Status ListSiteStatus = BCAPI.Status.STATUS_BC_SITE_UNDER_SPECD;
 
                         // Find the site list item that the redirect site is pointing at
                         if (!String.IsNullOrEmpty(strResponseLocationHeader))
                         {
-                            List<BELRATOSite> sitelist = new List<BELRATOSite>();
+                            List<BCAPISite> sitelist = new List<BCAPISite>();
 
                             ListSiteStatus = GetSiteList(sitelist);
-                            if (ListSiteStatus == BELRATO.Status.STATUS_OK)
+                            if (ListSiteStatus == BCAPI.Status.STATUS_OK)
                             {
                                 if (sitelist.Count > 0)
                                 {
                                     // find the right site 
                                     bool foundSiteInSiteListAPI = false;
-                                    foreach (BELRATOSite _site in sitelist)
+                                    foreach (BCAPISite _site in sitelist)
                                     {
                                         if (strResponseLocationHeader == _site.restURL)
                                         {
@@ -398,7 +398,7 @@ namespace BELRATO
 
                                     if (!foundSiteInSiteListAPI)
                                     {
-                                        status = BELRATO.Status.STATUS_BC_SITE_USER_MISMATCH;
+                                        status = BCAPI.Status.STATUS_BC_SITE_USER_MISMATCH;
                                     }
 
                                 }
@@ -409,9 +409,9 @@ namespace BELRATO
                         // Now that we have the site, update the DB
                         if (site != null)
                         {
-                            BELRATOSiteManager.instance.AddSite(site);
+                            BCAPISiteManager.instance.AddSite(site);
                         }
-                        if (ListSiteStatus != BELRATO.Status.STATUS_OK)
+                        if (ListSiteStatus != BCAPI.Status.STATUS_OK)
                         {
                             status = ListSiteStatus;
                         }
@@ -420,7 +420,7 @@ namespace BELRATO
                 }
             }
 
-            return new BELRATO.BELRATOStatus(status, substatus);
+            return new BCAPI.BCAPIStatus(status, substatus);
 
         }
     }

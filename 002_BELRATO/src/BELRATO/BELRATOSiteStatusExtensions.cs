@@ -1,22 +1,22 @@
 using System;
 
-namespace BELRATO
+namespace BCAPI
 {
-	public static class BELRATOSiteStatusExtensions
+	public static class BCAPISiteStatusExtensions
 	{
-		public static Boolean isExpired(this BELRATOSiteStatus val)
+		public static Boolean isExpired(this BCAPISiteStatus val)
 		{
-			return val.HasFlag( BELRATOSiteStatus.TRIAL_EXPIRED );
+			return val.HasFlag( BCAPISiteStatus.TRIAL_EXPIRED );
 		}
 		
-		public static Boolean isPaid(this BELRATOSiteStatus val)
+		public static Boolean isPaid(this BCAPISiteStatus val)
 		{
-			return val.HasFlag( BELRATOSiteStatus.PAID );
+			return val.HasFlag( BCAPISiteStatus.PAID );
 		}
 		
-		public static Boolean isManageable(this BELRATOSiteStatus val)
+		public static Boolean isManageable(this BCAPISiteStatus val)
 		{
-			return (!val.HasFlag( BELRATOSiteStatus.DELETED ) && !val.HasFlag( BELRATOSiteStatus.DISABLED ));
+			return (!val.HasFlag( BCAPISiteStatus.DELETED ) && !val.HasFlag( BCAPISiteStatus.DISABLED ));
 		}
 	}
 }

@@ -1,17 +1,17 @@
 using System;
 
-namespace BELRATO
+namespace BCAPI
 {
-	public class BELRATOStartPage : BCRESTObject
+	public class BCAPIStartPage : BCRESTObject
 	{
 		public String absolutePath { get; set;}
 
-		public BELRATOStartPage()
+		public BCAPIStartPage()
 		{
 			
 		}
 		
-		public override void		CopyFrom(BCRESTObject other)
+		public override void		CopyFrom(BaseBCResponse other)
 		{
 			base.CopyFrom(other);
 		}

@@ -5,20 +5,20 @@ using Newtonsoft.Json.Linq;
 using System.Security.Cryptography.X509Certificates;
 
 
-namespace BELRATO
+namespace BCAPI
 {
-    //  BELRATOSystemMethods
+    //  BCAPISystemMethods
     //  A singleton object for the public BELRATO to containg methods related to
     //  System management. One instance is maintained
     //
-    //  BELRATOSystemMethods provides access to the System management features
-    internal class BELRATOSystemMethods
+    //  BCAPISystemMethods provides access to the System management features
+    internal class BCAPISystemMethods
     {
         //=====================================================================
         //                        Static factory for unity builds
         //=====================================================================
-        private static readonly BELRATOSystemMethods sInstance = new BELRATOSystemMethods();
-        public static BELRATOSystemMethods instance
+        private static readonly BCAPISystemMethods sInstance = new BCAPISystemMethods();
+        public static BCAPISystemMethods instance
         {
             get
             {
@@ -29,8 +29,8 @@ namespace BELRATO
         //=====================================================================
         //                        Private constants
         //=====================================================================
-        private List<BELRATODataCenter> mDataCenterList;
-        private List<BELRATOTimeZone> mTimeZoneList;
+        private List<BCAPIDataCenter> mDataCenterList;
+        private List<BCAPITimeZone> mTimeZoneList;
 
         private const string GENERIC_URL_SYSTEM_PATH = "/api/v1/admin/system";
 
@@ -45,14 +45,14 @@ namespace BELRATO
         //=====================================================================
         //                        Public methods
         //=====================================================================
-        public BELRATOSystemMethods()
+        public BCAPISystemMethods()
         {
-            mGenericUrlSystem = BELRATO.instance.bcServer + GENERIC_URL_SYSTEM_PATH; ;
+            mGenericUrlSystem = BCAPI.instance.bcServer + GENERIC_URL_SYSTEM_PATH; ;
         }
 
         //  Returns an auto-generated domain from the name of the site
         //      If you will call CreateSite with this domain, use GenerateUniqueSubdomain1
-        public BELRATO.Status GenerateUniqueSubdomain(string siteName, out string uniqueDomain)
+        public BCAPI.Status GenerateUniqueSubdomain(string siteName, out string uniqueDomain)
         {
             uniqueDomain = string.Empty;
 
@@ -67,8 +67,8 @@ namespace BELRATO
             subdomain_t.SetRetryOnAuthFailure();
             subdomain_t.SetQuery(queryParams);
             var result = subdomain_t.DoRequest();
-            BELRATO.Status status = result.status;
-            if (status == BELRATO.Status.STATUS_OK)
+            BCAPI.Status status = result.status;
+            if (status == BCAPI.Status.STATUS_OK)
             {
                 uniqueDomain = result.jsonObject.GetValue("Subdomain").Value<string>();
             }
@@ -76,25 +76,25 @@ namespace BELRATO
             return status;
         }
 
-        private void CopyTimeZoneList(List<BELRATOTimeZone> timeZones)
+        private void CopyTimeZoneList(List<BCAPITimeZone> timeZones)
         {
             // return a copy of the local list
             foreach (var aZone in mTimeZoneList)
             {
-                timeZones.Add(new BELRATOTimeZone(aZone.name, aZone.id));
+                timeZones.Add(new BCAPITimeZone(aZone.name, aZone.id));
             }
         }
 
-        public BELRATO.Status GetTimeZoneList(List<BELRATOTimeZone> timeZones)
+        public BCAPI.Status GetTimeZoneList(List<BCAPITimeZone> timeZones)
         {
            
             if (mTimeZoneList != null)
             {
                 CopyTimeZoneList(timeZones);
-                return BELRATO.Status.STATUS_OK;
+                return BCAPI.Status.STATUS_OK;
             }
 
-            BELRATO.Status status = BELRATO.Status.STATUS_UNAUTHORIZED;
+            BCAPI.Status status = BCAPI.Status.STATUS_UNAUTHORIZED;
             
             BCAPIREST timezone_t = new BCAPIREST(
                 mGenericUrlSystem + "/timezones",
@@ -115,19 +115,19 @@ namespace BELRATO
                           "toUtctime": "+0540"
                       },...
              */
-            if (status == BELRATO.Status.STATUS_OK)
+            if (status == BCAPI.Status.STATUS_OK)
             {
                 JArray items = result.jsonObject.GetValue("items").Value<JArray>();
                 if (items.Count > 0)
                 {
-                    mTimeZoneList = new List<BELRATOTimeZone>();
+                    mTimeZoneList = new List<BCAPITimeZone>();
 
                     foreach (JToken item in items)
                     {
                         JObject zoneObj = item.Value<JObject>();
                         string displayName = zoneObj.GetValue("displayName").Value<string>();
                         string zoneId = zoneObj.GetValue("id").Value<string>();
-                        BELRATOTimeZone timezone = new BELRATOTimeZone(displayName, zoneId);
+                        BCAPITimeZone timezone = new BCAPITimeZone(displayName, zoneId);
                         mTimeZoneList.Add(timezone);
                     }
                     CopyTimeZoneList(timeZones);
@@ -138,26 +138,26 @@ namespace BELRATO
            
         }
 
-        private void CopyDataCenterList(List<BELRATODataCenter> dataCenters)
+        private void CopyDataCenterList(List<BCAPIDataCenter> dataCenters)
         {
             // return a copy of the local list
             foreach (var aZone in mDataCenterList)
             {
-                dataCenters.Add(new BELRATODataCenter(aZone.name, aZone.id));
+                dataCenters.Add(new BCAPIDataCenter(aZone.name, aZone.id));
             }
         }
 
-        public BELRATO.Status GetDatacenterList(List<BELRATODataCenter> dataCenters)
+        public BCAPI.Status GetDatacenterList(List<BCAPIDataCenter> dataCenters)
         {
             if (mDataCenterList != null)
             {
                 CopyDataCenterList(dataCenters);
-                return BELRATO.Status.STATUS_OK;
+                return BCAPI.Status.STATUS_OK;
             }
 
-            BELRATO.Status status = BELRATO.Status.STATUS_UNAUTHORIZED;
+            BCAPI.Status status = BCAPI.Status.STATUS_UNAUTHORIZED;
 
-            if (BELRATO.instance.isSignedIn)
+            if (BCAPI.instance.isSignedIn)
             {
                 /**
                  * GET {{API_VERSION}}datacenters?active=true
@@ -214,20 +214,20 @@ type  string Type of data center. The zerotouch indicates that the data center a
                     },
                 */
 
-                if (status == BELRATO.Status.STATUS_OK)
+                if (status == BCAPI.Status.STATUS_OK)
                 {
                     JArray items = result.jsonObject.GetValue("items").Value<JArray>();
 
                     if (items.Count > 0)
                     {
-                        mDataCenterList = new List<BELRATODataCenter>();
+                        mDataCenterList = new List<BCAPIDataCenter>();
 
                         foreach (JToken item in items)
                         {
                             JObject centerObj = item.Value<JObject>();
                             string datacenterName = centerObj.GetValue("name").Value<string>();
                             string datacenterId = centerObj.GetValue("id").Value<string>();
-                            BELRATODataCenter datacenter = new BELRATODataCenter(datacenterName, datacenterId);
+                            BCAPIDataCenter datacenter = new BCAPIDataCenter(datacenterName, datacenterId);
                             mDataCenterList.Add(datacenter);
                         }
                         CopyDataCenterList(dataCenters);
@@ -242,6 +242,6 @@ type  string Type of data center. The zerotouch indicates that the data center a
         }
 
 
-    } // end of BELRATOSystemMethods
+    } // end of BCAPISystemMethods
 
 } // end of BELRATO

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BELRATO
+namespace BCAPI
 {
     internal class RESTProxyManager
     {

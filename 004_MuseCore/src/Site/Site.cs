@@ -7,7 +7,6 @@ using AS.com.adobe.muse.site.model;
 using System;
 using Common;
 using System.Collections.Generic;
-using Common.Logging;
 
 namespace MuseCore.Site {
     public class Site {

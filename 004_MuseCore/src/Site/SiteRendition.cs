@@ -1,7 +1,4 @@
 using System;
-using MuseCore.UI;
-using MuseCore.Utils;
-using Common.FileSystem;
 using System.Diagnostics;
 using System.Collections.Generic;
 using Common.Actionscript;
@@ -12,18 +9,10 @@ using Document = Common.Actionscript.Document;
 using StringFn = Common.Utils.StringFunction;
 using EnumUtils = Common.Utils.EnumUtils;
 
-using AS.flash.net;
-using AS.flash.errors;
 using AS.com.adobe.muse.site.model;
-using AS.com.adobe.muse.site.diffPageData;
-using AS.com.adobe.net;
-using AS.com.adobe.xml.syndication.rss;
-using AS.flash.events;
-using AS.flash.filesystem;
 using List = System.Collections.Generic.List<object>;
 namespace MuseCore.Site
 {
-    using Actionscript;
 
 
     using System;

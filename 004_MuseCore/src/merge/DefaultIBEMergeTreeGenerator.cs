@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using AS.com.adobe.muse.pageitem.common.model;
 using Common;
-using Common.UI.Alert;
 
 namespace MuseCore.merge
 {

@@ -11,7 +11,6 @@ using AS.com.adobe.muse.framework.headlights;
 using AS.com.adobe.muse.pageitem.text.ICE;
 using Common;
 using Common.UI;
-using UI_Util_As;
 
 namespace MuseCore.merge
 {

@@ -17,7 +17,6 @@ using AS.com.adobe.muse.site.model;
 using AS.com.adobe.muse.pageitem.common.model;
 using AS.com.adobe.muse.pageitem.data;
 using AS.com.adobe.muse.pageitem.image;
-using AS.com.adobe.muse.pageitem.layout;
 using AS.com.adobe.muse.pageitem.page;
 using AS.com.adobe.muse.pageitem.responsive;
 using AS.com.adobe.muse.pageitem.text;

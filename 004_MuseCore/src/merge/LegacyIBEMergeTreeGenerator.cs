@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using AS.com.adobe.muse.pageitem.common.model;
 using System.Text.RegularExpressions;
-using Common.UI.Alert;
 
 namespace MuseCore.merge
 {

@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using AS.com.adobe.ars.muse;
 using AS.com.adobe.common.utils;
 using AS.com.adobe.muse.framework;
 using AS.com.adobe.muse.framework.objectModel;
-using AS.com.adobe.muse.framework.objectModel.util;
-using AS.com.adobe.muse.framework.objectModel.view;
 using AS.com.adobe.muse.pageitem;
-using AS.com.adobe.muse.pageitem.actions;
 using AS.com.adobe.muse.pageitem.responsive;
-using AS.com.adobe.responsive;
 using Common;
-using Common.Actions;
 using MuseCore.merge;
 using MuseCore.Site;
 

@@ -1,20 +1,12 @@
 using AS.com.adobe.muse.pageitem.page;
-using Checker;
 using Common;
 using Common.Actionscript;
-using Common.Actionscript.Text.Events;
 using Common.Drawbot;
-using Common.FontHelpers;
 using Common.UI;
-using MuseCore.Utils;
-using MuseCore.ViewMappingUI;
 using System;
 using System.Collections.Generic;
-using AS.flash.events;
 using OThread = System.Threading.Thread;
 using System.Threading;
-using MuseCore.GoLiveDoc.Library;
-using Muse.GoLiveDoc.Library;
 
 namespace MuseUI.Canvas
 {

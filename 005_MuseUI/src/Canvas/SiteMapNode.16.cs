@@ -1,16 +1,12 @@
-using MuseUI.Buildable;
 using Common;
 using Common.Actionscript;
-using Common.UI.Input;
 using Common.UI;
 using Color = System.Windows.Media.Color;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using MuseCore.Dialog;
 using MuseCore;
 using MuseCore.Site;
-using MuseCore.ScriptInterop;
 
 
 

@@ -3,15 +3,12 @@ using System.Linq;
 
 using Common.Geometry;
 using Common.UI;
-using Common.UI.WidgetContainer;
 
-using Muse.AssertOrThrow;
 
 using MuseCore;
 using MuseCore.Framework.Queue;
 using MuseCore.Site;
 
-using MuseModel;
 
 namespace MuseUI.Canvas
 {

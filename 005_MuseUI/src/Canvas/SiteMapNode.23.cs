@@ -1,18 +1,13 @@
 using AS.com.adobe.muse.framework;
-using AS.com.adobe.muse.pageitem.folder;
-using AS.com.adobe.muse.pageitem.masterpage;
 using AS.com.adobe.muse.pageitem.page;
 using AS.com.adobe.muse.site;
 using Common;
 using Common.Actionscript;
 using Common.Geometry;
-using Common.Log;
 using Common.UI;
-using MuseCore.AS;
 using MuseCore.Framework;
 using MuseCore.Framework.Queue;
 using MuseCore.Site;
-using MuseCore.Viewport;
 using System;
 
 namespace MuseUI.Canvas

@@ -1,4 +1,3 @@
-using BC.BCAPI;
 using Common;
 using Common.Actionscript;
 using Common.Drawbot;
@@ -6,15 +5,6 @@ using Common.Geometry;
 using Common.UI;
 using System;
 using System.Linq;
-using MuseCore.SDK.Animation;
-using MuseCore.SDK.PageData;
-using MuseUI.ContentGenerator;
-using MuseUI.Editors.SiteMap;
-using MuseUI.Filters;
-using MuseUI.Framework.UI.AssetBrowserItems;
-using MuseUI.Menus;
-using MuseUI.Panels;
-using MuseUI.Util;
 using MuseCore.Framework.Queue;
 namespace MuseUI.Canvas
 {

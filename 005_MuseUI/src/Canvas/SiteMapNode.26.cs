@@ -1,22 +1,14 @@
-using AS.com.adobe.fc.framework.env;
 using AS.com.adobe.muse.pageitem.page;
 
 using Common.Actionscript;
-using Common.Behaviors;
 using Common.Drawbot;
 using Common.Geometry;
-using Common.Preferences;
-using Common.Thread;
 using Common.UI;
-using Common.Zui;
 
 using MuseCore;
 using MuseCore.Framework.Queue;
 
-using MuseCore.Managers;
 using MuseCore.Site;
-using MuseCore.Site.Action;
-using MuseCore.Utils;
 
 
 

@@ -1,6 +1,5 @@
 using Common.UI;
 using Common.Geometry;
-using Muse.Util;
 
 namespace MuseUI.Canvas
 {

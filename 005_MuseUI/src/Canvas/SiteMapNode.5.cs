@@ -3,7 +3,6 @@ using System;
 using Common.Actionscript;
 using Common.UI;
 using Common.Drawbot;
-using Common.MVC;
 
 namespace MuseUI.Canvas
 {

@@ -1,35 +1,14 @@
 using System;
-using MuseCore.AttributeListUtil;
 using Common.UI;
-using Common.Program;
 using Common.Geometry;
 using MuseCore;
-using MuseCore.DocumentModel.Layout;
 using MuseCore.Site;
-using MuseCore.Objects;
-using AS.CS.com.adobe.muse.api;
-using MuseCore.WidgetCommands;
-using MuseCore.Objects.Widget;
-using Common.StandardServices;
-using MuseCore.AttributeIDs;
-using AS.com.adobe.muse.widgets;
-using Common.UI.Dialogs;
 using Common.Actionscript;
 using AST = org.as3.MetaData.AST;
-using MuseCore.AssetLibrary;
-using Common.Framework;
-using MuseCore.Strings;
-using MuseCore.Clipboard;
 using AS.com.adobe.muse.pageitem.page;
-using MuseCore.Widget;
-using MuseCore.SystemSetting;
 using AS.com.adobe.muse;
-using Common.UI.GLView;
 
 using NativeEvent = global::System.Object;
-using Common.FSM;
-using MuseUI.UIAssets;
-using Common.Misc;
 using MuseUI.Canvas;
 
 namespace MuseUI.Canvas {

@@ -1,23 +1,8 @@
 using System;
 using Common.UI;
-using MuseUI.Actions;
 
 using BCAPI;
 using Common.Actionscript;
-using MuseUI.Adorn;
-using Common.Debug;
-using NativeUtility.Utility;
-using Common.Extensions;
-using Common.Controls;
-using Common.Menus;
-using Common.Actions;
-using MuseUI.Components.Genern;
-using Translation;
-using Events;
-using Common.Drawing;
-using Common.Drag;
-using Common.Util;
-using MuseUI.SiteMap;
 
 namespace MuseUI.Canvas
 {

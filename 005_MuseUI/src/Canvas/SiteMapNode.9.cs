@@ -3,16 +3,10 @@ using System.Linq;
 
 using Common;
 using Common.UI;
-using Common.Framework;
 
 using MuseCore;
-using MuseCore.Applet;
 using MuseCore.Framework;
-using MuseCore.UI;
-using MuseCore.Essentials;
-using MuseCore.Graphic;
 using MuseCore.Site;
-using MuseCore.ActionScript;
 
 using Rendition = MuseCore.Site.SiteRendition;
 

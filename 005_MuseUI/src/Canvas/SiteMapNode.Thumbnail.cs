@@ -1,9 +1,7 @@
 using Common.Actionscript;
 using MuseCore;
 using MuseCore.Framework.Queue;
-using MuseCore.Services;
 using MuseCore.Site;
-using MuseCore.Utilities.Log;
 using System;
 using System.Security.Cryptography;
 

@@ -1,22 +1,14 @@
 using System;
 using AS;
-using AS.com.adobe.muse.site.events;
 using AS.com.adobe.muse.site.model;
-using AS.com.adobe.muse.controls.list;
 using AS.com.adobe.muse.utils;
 using AS.com.adobe.muse.site;
 using Common.Actionscript;
 using Common.UI;
 using MuseCore;
 using System.Web;
-using MuseCore.Framework.Action;
-using MuseCore.Framework.Dialog;
 using MuseCore.Framework.Queue;
-using MuseCore.MVC;
 using MuseCore.Site;
-using MuseCore.Site.Live;
-using MuseCore.SiteThumbnails;
-using MuseUI.Core.MVC.View;
 
 namespace MuseUI.Canvas
 {

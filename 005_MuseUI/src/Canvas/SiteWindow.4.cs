@@ -1,16 +1,7 @@
 using System;
 using Common.Actionscript;
-using Common.Commands;
 using Common.UI;
 using MuseCore.Site;
-using Common.Campfire.Dialog;
-using Common.Commands.Keyboard;
-using Common.Logging;
-using MuseCore.Globalization;
-using Common.Shapes;
-using Common.UI.Overlay;
-using Common.Geom;
-using Common.Keyboard;
 
 namespace MuseUI.Canvas {
     public partial class SiteWindow : DocumentWindow { //------------------------------------------------------------------

@@ -1,14 +1,9 @@
 using System;
-using AS.com.adobe.air.widget;
-using AS.com.adobe.muse.data;
-using AS.com.adobe.muse.presentation;
 using AS.com.adobe.muse.site.model;
 using Common.Actionscript;
-using Common.Args;
 using Common.Geometry;
 using Common.UI;
 using MuseCore;
-using MuseCore.Dialogs;
 using MuseCore.Framework.Queue;
 using MuseCore.Site;
 using MuseUI.Canvas;

@@ -3,17 +3,11 @@ using System.Linq;
 using MuseCore.Site;
 using MuseCore.Framework;
 using Common;
-using Sharing;
 using AS.com.adobe.muse.framework;
 using Common.UI;
-using SiteMap;
-using MuseUI.PropertyEditors;
-using Mainframe;
-using AS.com.adobe.util;
 using MuseCore;
 using MuseDialogResult = Common.UI.MuseDialogResult;
 using MuseDialogButton = Common.UI.MuseDialogButton;
-using ServicesClient;
 using Version = System.Version;
 using MuseCore.Framework.Queue;
 

@@ -1,13 +1,10 @@
 namespace MuseUI.Canvas {
 using System;
 using Common;
-using Common.Filters;
 using Common.UI;
 using Common.Actionscript;
 using Common.Geometry;
-using Common.Strings;
 using Common.Utils;
-using MuseCore.Utils;
 using MuseCore.Site;
 using MuseCore.Framework.Queue;
 

@@ -1,10 +1,8 @@
-using MuseCore.Actions;
 using MuseCore.Site;
 using Common;
 using Common.Actionscript;
 using Common.UI;
 using MuseUI;
-using MuseCore.Diagnostics;
 using MuseCore;
 
 namespace MuseUI.Canvas

@@ -365,6 +365,7 @@ namespace MuseHost.Engine
 		public static string Describe(object v)
 		{
 			if (v is string) return "\"" + v + "\"";
+			if (v is ByteArrayObject) return string.Format("[object {0} 0x{1:x} {2} bytes \"{3}\"]", ((ASObject)v).className, ToAtom(v).ToInt64(), ((ByteArrayObject)v).length, ((ByteArrayObject)v).toString());
 			if (v is ASObject) return string.Format("[object {0} 0x{1:x}]", ((ASObject)v).className, ToAtom(v).ToInt64());
 			return ToStringValue(v);
 		}
