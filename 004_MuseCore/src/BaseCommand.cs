@@ -29,10 +29,10 @@ namespace MuseCore
 		{
 			return "";
 		}
-		private static void DoCommandCallback( long objID ){ ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).DoCommand(); }
-		private static void DoCalcEnabledCallback( long objID ){ ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).DoCalcEnabled(); }
-		private static void IsEnabledInModalCallback( long objID ){ ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).IsEnabledInModal(); }
-		private static void DoCalcCheckedCallback( long objID ){ ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).DoCalcChecked(); }
+		private static bool DoCommandCallback( long objID ){ return ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).DoCommand(); }
+		private static bool DoCalcEnabledCallback( long objID ){ return ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).DoCalcEnabled(); }
+		private static bool IsEnabledInModalCallback( long objID ){ return ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).IsEnabledInModal(); }
+		private static bool DoCalcCheckedCallback( long objID ){ return ( ( BaseCommand )ProxyManager.GetProxiedObject( objID ) ).DoCalcChecked(); }
 		private static string DoGetUpdatedLabelCallback( long objID ) { return ((BaseCommand) ProxyManager.GetProxiedObject(objID)).DoGetUpdatedLabel();}
 		private static void RegisterCallbacks()
 		{
@@ -52,10 +52,14 @@ namespace MuseCore
 				}
 			}
 		}
-		private delegate void DoCommandDelegate( long objID );
-		private delegate void DoCalcEnabledDelegate( long objID );
-		private delegate void IsEnabledInModalDelegate( long objID );
-		private delegate void DoCalcCheckedDelegate( long objID );
+		[return: System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]
+		private delegate bool DoCommandDelegate( long objID );
+		[return: System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]
+		private delegate bool DoCalcEnabledDelegate( long objID );
+		[return: System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]
+		private delegate bool IsEnabledInModalDelegate( long objID );
+		[return: System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1 )]
+		private delegate bool DoCalcCheckedDelegate( long objID );
 		[return: System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.LPWStr )]
 		private delegate string DoGetUpdatedLabelDelegate( long objID );
 	}

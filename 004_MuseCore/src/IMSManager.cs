@@ -55,7 +55,7 @@ namespace MuseCore
 		public virtual void GetIMSToken(IMSTokenFetchedCallbackFn callback, bool failSilent = false, bool forceRetrieve = true)
 		{
 			bool bFireCallbackImmediately = false;
-			IMS_STATUS imsStatus = IMS_STATUS.SHARED_NOACCT_ERROR;
+			IMS_STATUS imsStatus = IMS_STATUS.MUSE_IMS_NOACCT;
 			string token = "";
 			string id = "";
 			GetAdobeID(ref id);
@@ -64,7 +64,7 @@ namespace MuseCore
 				if (!forceRetrieve)
 				{
 					imsStatus = GetIMSTokenSync(ref token, ref id);
-					if (imsStatus == IMS_STATUS.NOERROR && token.Length > 0 && id.Length > 0)
+					if (imsStatus == IMS_STATUS.IMS_SUCCESS && token.Length > 0 && id.Length > 0)
 					{
 						bFireCallbackImmediately = true;
 					}
@@ -134,17 +134,17 @@ namespace MuseCore
 
 		private void HandleIMSError(IMS_STATUS imsStatus)
 		{
-			if (imsStatus == IMS_STATUS.SHARED_SYNC_TOKEN_INTERUPT)
+			if (imsStatus == IMS_STATUS.MUSE_IMS_TIMEOUT)
 			{
 				LocalizableString title = new LocalizableString("SiteSetup::imsErrorTitle", true);
 				LocalizableString msg = new LocalizableString("SiteSetup::imsTimeoutError", true);
-				Common.UI.Alert.Message(title.text, msg.text, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.Icon.Warning);
+				Common.UI.Alert.Message(title.text, msg.text, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.Icon.kWarn);
 			}
-			else if (imsStatus == IMS_STATUS.SHARED_NOACCT_ERROR)
+			else if (imsStatus == IMS_STATUS.MUSE_IMS_NOACCT)
 			{
 				LocalizableString title = new LocalizableString("SiteSetup::imsErrorTitle", true);
 				LocalizableString msg = new LocalizableString("SiteSetup::imsTimeoutError", true);
-				Common.UI.Alert.Message(title.text, msg.text, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.Icon.Warning);
+				Common.UI.Alert.Message(title.text, msg.text, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.Icon.kWarn);
 			}
 			else
 			{
@@ -161,13 +161,13 @@ namespace MuseCore
 				{
 					LocalizableString title = new LocalizableString("SiteSetup::imsType2IDErrorTitle", true);
 					LocalizableString msg = new LocalizableString("SiteSetup::imsType2IDError", true);
-					Common.UI.Alert.Message(title.text, msg.text, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.Icon.Warning);
+					Common.UI.Alert.Message(title.text, msg.text, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.Icon.kWarn);
 				}
 				else
 				{
 					LocalizableString title = new LocalizableString("SiteSetup::imsErrorTitle", true);
 					string msg = new LocalizableString("SiteSetup::imsUnknownError", true).text;
-					if (imsStatus == IMS_STATUS.SHARED_NOACCT_ERROR)
+					if (imsStatus == IMS_STATUS.MUSE_IMS_NOACCT)
 						msg += " (SHARED_NOACCT_ERROR)";
 					else
 					{
@@ -176,7 +176,7 @@ namespace MuseCore
 							msg += ":" + (int)imsStatus;
 						msg += ")";
 					}
-					Common.UI.Alert.Message(title.text, msg, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.Icon.Warning);
+					Common.UI.Alert.Message(title.text, msg, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.Icon.kWarn);
 				}
 			}
 		}
@@ -185,7 +185,7 @@ namespace MuseCore
 		{
 			tokenTimeoutTimer.Stop();
 			tokenTimeoutTimer = null;
-			SendToken(IMS_STATUS.SHARED_SYNC_TOKEN_INTERUPT, String.Empty, String.Empty);
+			SendToken(IMS_STATUS.MUSE_IMS_TIMEOUT, String.Empty, String.Empty);
 		}
 
 		public void SendToken(IMS_STATUS imsStatus, string token, string id)
@@ -203,7 +203,7 @@ namespace MuseCore
 					System.Collections.Generic.List<GetTokenCallBackWrapper>.Enumerator i = callbackList.GetEnumerator();
 					while (i.MoveNext())
 					{
-						if (imsStatus != IMS_STATUS.NOERROR && i.Current.showIMSError)
+						if (imsStatus != IMS_STATUS.IMS_SUCCESS && i.Current.showIMSError)
 						{
 							HandleIMSError(imsStatus);
 						}
@@ -224,7 +224,7 @@ namespace MuseCore
 			StringBuilder resUserGUID = new StringBuilder(256);
 
 			IMS_STATUS imsStatus = (IMS_STATUS)GetIMSTokenSyncDotnet(resToken, resUserGUID);
-			if (imsStatus == IMS_STATUS.NOERROR)
+			if (imsStatus == IMS_STATUS.IMS_SUCCESS)
 			{
 				if (resToken.Length > 0)
 				{
@@ -233,7 +233,7 @@ namespace MuseCore
 				}
 				else
 				{
-					imsStatus = IMS_STATUS.SHARED_SYNC_TOKEN_INTERUPT;
+					imsStatus = IMS_STATUS.MUSE_IMS_TIMEOUT;
 				}
 			}
 
@@ -243,11 +243,11 @@ namespace MuseCore
 		public void IMSTokenFetchedCallback(int status, string token, string id)
 		{
 			IMS_STATUS imsStatus = (IMS_STATUS)status;
-			if (imsStatus == IMS_STATUS.NOERROR)
+			if (imsStatus == IMS_STATUS.IMS_SUCCESS)
 			{
 				if (token.Length == 0)
 				{
-					imsStatus = IMS_STATUS.SHARED_SYNC_TOKEN_INTERUPT;
+					imsStatus = IMS_STATUS.MUSE_IMS_TIMEOUT;
 				}
 				if (BCAPI.BCAPI.instance.isSignedIn)
 				{

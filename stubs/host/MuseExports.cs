@@ -29,6 +29,8 @@ namespace MuseHost
 		public static TextWriter Log = TextWriter.Null;
 		public static bool EchoTrace;
 		public static int Platform = 1;
+		// The program reported its start complete.
+		public static bool Ready;
 		static readonly List<KeyValuePair<string, string>> sSubstitutions = new List<KeyValuePair<string, string>>();
 
 		public static void Trace(string category, string message)
@@ -65,6 +67,7 @@ namespace MuseHost
 		public static void Install()
 		{
 			Native.Export("GetPlayer", new PointerHandler(() => Engine.Player.Handle));
+			Native.Export("StartupComplete", new VoidHandler(() => { Ready = true; Console.WriteLine("[ready]"); }));
 			Native.Export("DotNetTrace", new TextHandler(m => Trace(null, Native.Utf8(m))));
 			Native.Export("DotNetLog", new TextTextHandler((c, m) => Trace(Native.Utf8(c), Native.Utf8(m))));
 			Native.Export("DotNetAssertionFailedMessage", new TextHandler(m => Trace("ASSERT", Native.Utf8(m))));
@@ -76,7 +79,13 @@ namespace MuseHost
 			}));
 			Native.Export("MuseSysGetPlatform", new IntHandler(() => Platform));
 			Native.Export("MuseSysGetPathSeperator", new BufferHandler((buffer, capacity) => Native.WriteUtf16(Path.DirectorySeparatorChar.ToString(), buffer, capacity)));
-			Native.Export("MuseStringGetTranslatedString", new StringHandler((id, buffer, size) => Native.WriteUtf8(StringFor(id), buffer, size)));
+			// Substitutions apply to the string that is read next (its size query and its fill).
+			Native.Export("MuseStringGetTranslatedString", new StringHandler((id, buffer, size) =>
+			{
+				var n = Native.WriteUtf8(StringFor(id), buffer, size);
+				if (buffer != IntPtr.Zero) sSubstitutions.Clear();
+				return n;
+			}));
 			Native.Export("MuseStringAddSubstitution", new TextTextHandler((key, value) => sSubstitutions.Add(new KeyValuePair<string, string>(Native.Utf8(key), Native.Utf8(value)))));
 			Native.Export("MuseStringClearSubstitutions", new VoidHandler(() => sSubstitutions.Clear()));
 			Native.Export("MuseGetLocale", new BufferHandler((buffer, size) => Native.WriteUtf8("en_US", buffer, size)));

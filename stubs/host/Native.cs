@@ -16,6 +16,10 @@ namespace MuseHost
 		[DllImport("musehost", CallingConvention = CallingConvention.Cdecl)]
 		static extern IntPtr HostGetSlot(int index);
 
+		// When the process ends, finalizers of the parts' objects may still call the host: they then reach nothing.
+		[DllImport("musehost", CallingConvention = CallingConvention.Cdecl)]
+		public static extern void HostDisableExports();
+
 		[DllImport("musehost", CallingConvention = CallingConvention.Cdecl)]
 		static extern void HostSetSlot(int index, IntPtr fn);
 

@@ -58,6 +58,8 @@ namespace MuseHost
 		{
 			MuseExports.RunDirectory = runDirectory;
 			Directory.CreateDirectory(runDirectory);
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => Native.HostDisableExports();
+			AppDomain.CurrentDomain.DomainUnload += (s, e) => Native.HostDisableExports();
 			MuseExports.Log = new StreamWriter(Path.Combine(runDirectory, "host.log"), false);
 			Engine.Runtime.RegisterClasses(typeof(Host).Assembly);
 			MuseExports.Install();
@@ -97,6 +99,7 @@ namespace MuseHost
 			var idle = Bridge.Callback("Muse", "idle");
 			if (idle != null) idle.DynamicInvoke();
 			Engine.TimerObject.Tick();
+			Engine.Later.RunPending();
 		}
 
 		// Reads and runs commands, pumping idle in between, until done() (a modal run nests a loop of its own).

@@ -1637,5 +1637,6 @@ namespace Common
 		IDS__KBShortcuts__Debug__OpenMostRecentDocument,
 		IDS__KBShortcuts__Tools__ToggleSharedTextFormatting,
 		IDS__strID_Last,
+		fixup,
 	};
 }

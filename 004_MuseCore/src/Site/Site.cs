@@ -19,7 +19,7 @@ namespace MuseCore.Site {
         /// <param name="docComplete">Document creation complete delegate</param>
         /// <param name="withUI">true = Create a new site with UI, false = Create a new site without UI</param>
         /// <param name="name">The sitename</param>
-        public static void Create(DocumentCreationCompleteDelegate docComplete, bool withUI, string name)
+        public static void Create(global::MuseCore.MuseCore.DocumentCreationCompleteDelegate docComplete, bool withUI, string name)
         {
             if (withUI)
                 SiteFacade.NewDocumentWithUI(s => docComplete(s.asSite.obj.atom.atom), name);

@@ -59,7 +59,7 @@ namespace MuseCore.Site
 
 		public static string GetDuplicatedPageTitle (dynamic page)
 		{
-			return GetDuplicatedPageTitle (page, StrIDS.duplicate);
+			return GetDuplicatedPageTitle (page, StrIDS.IDS__SitePlan__DuplicateTitle);
 		}
 		
 		public static string GetDuplicatedPageTitle (dynamic page, StrIDS titleTemplate)
@@ -99,7 +99,7 @@ namespace MuseCore.Site
 			bool found = false;
 			string preferredFileName = page.metaData.pageFilename;
 
-			string newFilename = LocStrings.Get (StrIDS.duplicate, 
+			string newFilename = LocStrings.Get (StrIDS.IDS__SitePlan__DuplicateTitle, 
 				new LocStrings.Substitution ("original", preferredFileName), 
 				new LocStrings.Substitution ("number", "")).Trim ();
 			int counter = 2;
@@ -110,7 +110,7 @@ namespace MuseCore.Site
 				if (!found)
 				{
 					// Generate a new title if the page filename is not unique.
-					newFilename = LocStrings.Get (StrIDS.duplicate, 
+					newFilename = LocStrings.Get (StrIDS.IDS__SitePlan__DuplicateTitle, 
 					                           new LocStrings.Substitution ("original", preferredFileName),
 					                           new LocStrings.Substitution ("number", counter.ToString ())).Trim ();
 					newFilename = ShortenCopyNameToMaxLength (newFilename, preferredFileName);
@@ -161,7 +161,7 @@ namespace MuseCore.Site
 		{
 			page.metaData.autoPageFilename = true;
 
-			if (PageFacade.ValidatePageName (page.title, page) != PageFacade.Validation.Valid)
+			if (PageFacade.ValidatePageName (page.title, page) != PageFacade.Validation.kSuccess)
 			{
 				page.title = GetDuplicatedPageTitle (page, StrIDS.fixup);
 			}

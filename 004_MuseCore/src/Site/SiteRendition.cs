@@ -3,10 +3,7 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using Common.Actionscript;
 
-using Element = Common.XML.Element;
-using Document = Common.Actionscript.Document;
 
-using StringFn = Common.Utils.StringFunction;
 using EnumUtils = Common.Utils.EnumUtils;
 
 using AS.com.adobe.muse.site.model;
@@ -67,7 +64,7 @@ namespace MuseCore.Site
     public static SiteRendition FindByDeviceAndScreenWidth(Site site, string device, int screenWidth = -1)
     {
       var asResult = AS.com.adobe.muse.site.model.SiteRendition.FindByDeviceAndScreenWidth(site.asSite, device, screenWidth);
-      return asResult;
+      return new SiteRendition(asResult);
     }
 
 

@@ -2,8 +2,37 @@
  * Part of the stand-in for the absent script engine: the application's own script classes that the
  * managed parts call (preferences keys, keychain, ...), each doing the real work on its input.
  */
+using System;
+using System.Collections.Generic;
+
 namespace MuseHost.Engine
 {
+	// Work the engine runs after what is going on now: on the host's next idle.
+	public static class Later
+	{
+		static readonly Queue<Action> sQueue = new Queue<Action>();
+		public static void Run(Action action) { lock (sQueue) sQueue.Enqueue(action); }
+		internal static void RunPending()
+		{
+			while (true)
+			{
+				Action next;
+				lock (sQueue) { if (sQueue.Count == 0) return; next = sQueue.Dequeue(); }
+				next();
+			}
+		}
+	}
+
+	// The model's database. There is no recovery to wait for here: a function asked to run after it runs next.
+	[ScriptClass("com.adobe.muse.framework.objectModel::DataBase")]
+	public class DataBase : EventDispatcher
+	{
+		public static void afterRecoveryRunFunc(FunctionObject fn)
+		{
+			Later.Run(() => fn.Call(null, new object[0]));
+		}
+	}
+
 	// The keys of the internal preferences (the host's "InternalPrefs" store).
 	[ScriptClass("com.adobe.common.utils::InternalPrefKeys")]
 	public class InternalPrefKeys : ASObject

@@ -46,6 +46,13 @@ __attribute__((visibility("default"))) int HostSetExport(const char *name, void 
     return 0;
 }
 
+/* After this, every export does nothing and answers 0: the process is ending and managed code may be gone. */
+static long Nothing(void) { return 0; }
+__attribute__((visibility("default"))) void HostDisableExports(void)
+{
+    for (unsigned i = 0; i < sizeof(sExports) / sizeof(sExports[0]); i++) *sExports[i].target = (void *)Nothing;
+}
+
 #define SLOT_COUNT 256
 static void *sSlots[SLOT_COUNT] __attribute__((used));
 extern char sSlotCode[];

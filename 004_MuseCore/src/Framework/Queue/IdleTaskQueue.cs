@@ -117,7 +117,7 @@ namespace MuseCore.Framework.Queue
 			}
 			public static Shim GetShim (string shimGUID)
 			{
-				return ShimStore.Get (Guid.Parse (shimGUID)) as Shim;
+				return ShimStore.Get (System.Guid.Parse (shimGUID)) as Shim;
 			}
 			public static IdleTaskQueue GetQueue (string shimGUID)
 			{
