@@ -1,6 +1,14 @@
 #!/bin/bash
-# Builds, then starts the program: the host stand-in, reading typed commands from stdin ("help" lists them).
+# Builds, then starts the program: the host stand-in with the stand-in site-hosting service beside it, reading
+# typed commands from stdin ("help" lists them). Extra arguments go to the host (see README, "Start").
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Muse.slnx -nologo -v quiet >&2
-exec mono bin/MuseHost.exe "$@"
+server_out="$(mktemp)"
+mono bin/BcServer.exe --user "${BC_USER:-sam}:${BC_PASSWORD:-secret}" --site "${BC_USER:-sam}:mysite" > "$server_out" &
+server=$!
+trap 'kill $server 2>/dev/null; rm -f "$server_out"' EXIT
+for _ in $(seq 100); do grep -q listening "$server_out" && break; sleep 0.1; done
+url="$(sed -n 's/^BC server listening on //p' "$server_out")"
+echo "site-hosting service stand-in at $url (account ${BC_USER:-sam}/${BC_PASSWORD:-secret}, site 1001)" >&2
+mono bin/MuseHost.exe --pref "InternalPrefs.BC_DOMAIN=$url" "$@"

@@ -23,7 +23,12 @@ namespace Tests
 				try
 				{
 					var bin = Path.GetDirectoryName(typeof(Host).Assembly.Location);
-					Host.Start(bin, Path.Combine(Path.GetTempPath(), "musehost-tests-" + Guid.NewGuid().ToString("N")), "--testing\t-t\tsmoke");
+					var run = Path.Combine(Path.GetTempPath(), "musehost-tests-" + Guid.NewGuid().ToString("N"));
+					// The site-hosting service's stand-in, found through the internal pref BC_DOMAIN as the client finds it.
+					serverURL = BcServer.BcServerHost.Start();
+					MuseExports.RunDirectory = run;
+					Prefs.Set("InternalPrefs", "BC_DOMAIN", serverURL);
+					Host.Start(bin, run, "--testing\t-t\tsmoke");
 					mainThread = Thread.CurrentThread;
 				}
 				catch (Exception e) { failure = e; }
@@ -42,6 +47,7 @@ namespace Tests
 		});
 
 		public static Thread mainThread;
+		public static string serverURL;
 
 		public static T Run<T>(Func<T> work)
 		{

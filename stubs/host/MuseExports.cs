@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 namespace MuseHost
 {
-	static class MuseExports
+	public static class MuseExports
 	{
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr PointerHandler();
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int IntHandler();

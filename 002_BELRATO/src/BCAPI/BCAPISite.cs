@@ -1,6 +1,7 @@
 /*
  * A site of the hosting service as the service describes it: its id and status, and the links ("siteLinks",
- * by rel) to everything that is done with it; the site token once signed in to it. The manager keeps one
+ * by rel: login, storage, forms, workflows, deviceRedirects, domains, oneTimeToken, system, default) to
+ * everything that is done with it; the site token once signed in to it. The manager keeps one
  * entry per site id, made on first use.
  */
 using System;
@@ -31,15 +32,21 @@ namespace BCAPI
 		public string token { get; set; }
 		public List<string> domains { get; set; }
 
-		public string loginURL { get; private set; }
-		public string storageURL { get; private set; }
-		public string formsURL { get; private set; }
-		public string workflowsURL { get; private set; }
-		public string deviceRedirectsURL { get; private set; }
-		public string domainsURL { get; private set; }
-		public string oneTimeTokenURL { get; private set; }
-		public string systemURL { get; private set; }
-		public string defaultURL { get; private set; }
+		public string loginURL { get { return Link("login"); } }
+		public string storageURL { get { return Link("storage"); } }
+		public string formsURL { get { return Link("forms"); } }
+		public string workflowsURL { get { return Link("workflows"); } }
+		public string deviceRedirectsURL { get { return Link("deviceRedirects"); } }
+		public string domainsURL { get { return Link("domains"); } }
+		public string oneTimeTokenURL { get { return Link("oneTimeToken"); } }
+		public string systemURL { get { return Link("system"); } }
+		public string defaultURL { get { return Link("default"); } }
+
+		private string Link(string rel)
+		{
+			string uri;
+			return links.TryGetValue(rel, out uri) ? uri : null;
+		}
 
 		public bool isIdentifiable { get { return !string.IsNullOrEmpty(id); } }
 		public bool isLoginCapable { get { return !string.IsNullOrEmpty(loginURL); } }
@@ -67,23 +74,6 @@ namespace BCAPI
 			JToken value;
 			if (json.TryGetValue("status", out value)) status = (BCAPISiteStatus)value.Value<uint>();
 			if (json.TryGetValue("server", out value)) server = value.Value<string>();
-		}
-
-		public override void AddLink(string rel, string uri)
-		{
-			base.AddLink(rel, uri);
-			switch (rel)
-			{
-				case "login": loginURL = uri; break;
-				case "storage": storageURL = uri; break;
-				case "forms": formsURL = uri; break;
-				case "workflows": workflowsURL = uri; break;
-				case "deviceRedirects": deviceRedirectsURL = uri; break;
-				case "domains": domainsURL = uri; break;
-				case "oneTimeToken": oneTimeTokenURL = uri; break;
-				case "system": systemURL = uri; break;
-				case "default": defaultURL = uri; break;
-			}
 		}
 
 		// Keeps the token of a site that is already signed in.

@@ -375,8 +375,8 @@ namespace MuseHost.Engine
 	public class ByteArrayObject : ASObject
 	{
 		public ByteArrayObject() { }
-		internal ByteArrayObject(byte[] bytes) { data.AddRange(bytes); }
-		internal readonly List<byte> data = new List<byte>();
+		public ByteArrayObject(byte[] bytes) { data.AddRange(bytes); }
+		public readonly List<byte> data = new List<byte>();
 		internal override bool isSealed { get { return true; } }
 		public int length { get { return data.Count; } set { if (value < data.Count) data.RemoveRange(value, data.Count - value); while (data.Count < value) data.Add(0); } }
 		public int position { get; set; }
