@@ -154,11 +154,29 @@ namespace MuseHost
 		// Managed values for the parameters of a delegate or method: enums by name, atoms from script values.
 		public static object Convert(string word, Type type)
 		{
+			if (typeof(Delegate).IsAssignableFrom(type) && (word == "fn" || word.StartsWith("fn:"))) return PrintingDelegate(type, word.Length > 3 ? word.Substring(3) : "fn");
 			if (type == typeof(string)) return Unquote(word);
 			if (type.IsEnum) return Enum.Parse(type, word);
 			if (type == typeof(IntPtr)) return Runtime.ToAtom(ParseValue(word));
 			if (type == typeof(bool)) return bool.Parse(word);
 			return System.Convert.ChangeType(Unquote(word), type, CultureInfo.InvariantCulture);
+		}
+
+		// A delegate of that type that prints what it is called with (an atom as the script value it stands for).
+		public static Delegate PrintingDelegate(Type type, string label)
+		{
+			var ps = type.GetMethod("Invoke").GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+			Action<object[]> print = args => Console.WriteLine(label + " called with (" + string.Join(", ", args.Select(ShowArgument)) + ")");
+			var body = System.Linq.Expressions.Expression.Invoke(System.Linq.Expressions.Expression.Constant(print),
+				System.Linq.Expressions.Expression.NewArrayInit(typeof(object), ps.Select(p => System.Linq.Expressions.Expression.Convert(p, typeof(object)))));
+			return System.Linq.Expressions.Expression.Lambda(type, body, ps).Compile();
+		}
+
+		static string ShowArgument(object a)
+		{
+			if (a is IntPtr && (IntPtr)a != IntPtr.Zero)
+				try { return Runtime.Describe(Runtime.FromAtom((IntPtr)a)); } catch (ArgumentException) { }
+			return Show(a);
 		}
 
 		static void Invoke(List<string> a)

@@ -25,7 +25,7 @@ namespace MuseHost.Engine
 
 	// The model's database. There is no recovery to wait for here: a function asked to run after it runs next.
 	[ScriptClass("com.adobe.muse.framework.objectModel::DataBase")]
-	public class DataBase : EventDispatcher
+	public partial class DataBase : EventDispatcher
 	{
 		public static void afterRecoveryRunFunc(FunctionObject fn)
 		{

@@ -1,0 +1,267 @@
+/*
+ * Part of the stand-in for the absent script engine: the site model that the managed parts call. A site
+ * has renditions (a desktop one to start with) whose site map holds page nodes; the undo manager records
+ * the property changes made inside a user action so that a rollback undoes them. Plain C# classes doing
+ * the real work on their input; members the parts do not call are left out.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace MuseHost.Engine
+{
+	[ScriptClass("com.adobe.common.utils::LocalizableString")]
+	public class LocalizableString : ASObject
+	{
+		public LocalizableString(string key = "", bool translate = true) { this.key = key ?? ""; translated = translate; }
+		public string key { get; private set; }
+		public bool translated { get; private set; }
+		public string getUnTranslatedOrTranslatedString() { return key; }
+		public override string toString() { return key; }
+	}
+
+	[ScriptClass("com.adobe.muse.framework.undo::UserAction")]
+	public class UserAction : ASObject
+	{
+		public const string BEGUN = "begun", ENDED = "ended", ROLLEDBACK = "rolledBack";
+		internal UserAction(UndoManager manager, object name, bool abortable, string id)
+		{
+			mManager = manager; actionName = name; isAbortable = abortable; actionID = id; actionState = BEGUN;
+		}
+		readonly UndoManager mManager;
+		internal readonly List<Tuple<ASObject, string, object>> changes = new List<Tuple<ASObject, string, object>>();
+		public object actionName { get; private set; }
+		public bool isAbortable { get; private set; }
+		public string actionID { get; private set; }
+		public string actionState { get; private set; }
+		public void endUserAction(object mergeHandler = null) { if (actionState == BEGUN) { actionState = ENDED; mManager.Finish(this, false); } }
+		public void rollbackUserAction() { if (actionState == BEGUN) { actionState = ROLLEDBACK; mManager.Finish(this, true); } }
+	}
+
+	[ScriptClass("com.adobe.muse.framework.undo::UndoManager")]
+	public class UndoManager : ASObject
+	{
+		readonly List<UserAction> mOpen = new List<UserAction>();
+		readonly List<UserAction> mDone = new List<UserAction>();
+		public bool inUserAction { get { return mOpen.Count > 0; } }
+		public bool inUndoRedo { get; private set; }
+		public int undoCount { get { return mDone.Count; } }
+
+		public UserAction beginUserAction(object name, bool isAbortable = false, string actionID = null)
+		{
+			var action = new UserAction(this, name, isAbortable, actionID);
+			mOpen.Add(action);
+			return action;
+		}
+
+		// A change made while an action is open belongs to the innermost one.
+		internal void Record(ASObject target, string key, object oldValue)
+		{
+			if (mOpen.Count > 0 && !inUndoRedo) mOpen[mOpen.Count - 1].changes.Add(Tuple.Create(target, key, oldValue));
+		}
+
+		internal void Finish(UserAction action, bool rollback)
+		{
+			mOpen.Remove(action);
+			if (rollback)
+			{
+				inUndoRedo = true;
+				try { foreach (var c in Enumerable.Reverse(action.changes)) Runtime.SetProperty(c.Item1, c.Item2, c.Item3); }
+				finally { inUndoRedo = false; }
+			}
+			else if (mOpen.Count > 0) mOpen[mOpen.Count - 1].changes.AddRange(action.changes);
+			else mDone.Add(action);
+		}
+	}
+
+	// A model object of a site: its property changes go to the site's undo manager.
+	public class ModelObject : EventDispatcher
+	{
+		internal MuseSite site;
+		internal override void PropertyChanged(string key, object oldValue, object newValue)
+		{
+			if (site != null) site.undoMgr.Record(this, key, oldValue);
+			base.PropertyChanged(key, oldValue, newValue);
+		}
+	}
+
+	[ScriptClass("com.adobe.muse.pageitem.page::PagePageItem")]
+	public class PagePageItem : ModelObject
+	{
+		public string title { get; set; }
+		public string name { get { return title; } set { title = value; } }
+		public bool pageIsMasterPage { get; set; }
+		public PagePageItem masterPage { get; set; }
+		public SiteNode siteNode { get; internal set; }
+		public SiteRendition parentSiteRendition { get; internal set; }
+		public string exportPolicy { get; set; } = "default";
+		public string navigationOption { get; set; } = "includeWithHyperlink";
+		public string uid { get; internal set; }
+	}
+
+	[ScriptClass("com.adobe.muse.site.model::SiteNode")]
+	public class SiteNode : ModelObject
+	{
+		public PagePageItem page { get; internal set; }
+		public bool collapsed { get; set; }
+		public ArrayCollection subPages { get; private set; } = new ArrayCollection();
+	}
+
+	[ScriptClass("com.adobe.muse.site.model::SiteRendition")]
+	public class SiteRendition : ModelObject
+	{
+		public string device { get; set; } = "desktop";
+		public int screenWidth { get; set; } = 960;
+		public PagePageItem homePage { get; set; }
+		public ArrayCollection pages { get; private set; } = new ArrayCollection();
+		public ArrayCollection masterPages { get; private set; } = new ArrayCollection();
+		public SiteNode siteMap { get; private set; } = new SiteNode();
+		public MuseSite museSite { get { return site; } }
+		public PagePageItem getSiteDefaultsPage() { return homePage; }
+
+		internal PagePageItem NewPage(string title, bool master, SiteNode parent)
+		{
+			var page = new PagePageItem { title = title, pageIsMasterPage = master, parentSiteRendition = this, site = site, uid = "u" + (++site.nextUID) };
+			if (master) masterPages.addItem(page);
+			else
+			{
+				var node = new SiteNode { page = page, site = site };
+				page.siteNode = node;
+				parent.subPages.addItem(node);
+				pages.addItem(page);
+			}
+			return page;
+		}
+
+		public static SiteRendition findByDeviceAndScreenWidth(MuseSite site, string device, int screenWidth = -1)
+		{
+			return site.siteRenditions.items.Cast<SiteRendition>().FirstOrDefault(r => r.device == device && (screenWidth < 0 || r.screenWidth == screenWidth));
+		}
+	}
+
+	[ScriptClass("com.adobe.muse.site.model::SiteResolution")]
+	public class SiteResolution : ASObject
+	{
+		internal SiteResolution(int id, string label, int multiplier, string srcAttrName) { this.id = id; this.label = label; this.multiplier = multiplier; this.srcAttrName = srcAttrName; }
+		public int id { get; private set; }
+		public string label { get; private set; }
+		public int multiplier { get; private set; }
+		public string srcAttrName { get; private set; }
+		public bool isStandard { get { return multiplier == 1; } }
+	}
+
+	[ScriptClass("com.adobe.muse.site.model::MuseSite")]
+	public class MuseSite : ModelObject
+	{
+		internal int nextUID;
+		public MuseSite(string name = null)
+		{
+			site = this;
+			undoMgr = new UndoManager();
+			db = new DataBase();
+			this.name = string.IsNullOrEmpty(name) ? "Untitled Site" : name;
+			var desktop = new SiteRendition { site = this };
+			siteRenditions.push(desktop);
+			var master = desktop.NewPage("A-Master", true, null);
+			desktop.homePage = desktop.NewPage("Home", false, desktop.siteMap);
+			desktop.homePage.masterPage = master;
+		}
+		public string name { get; set; }
+		public string language { get; set; } = "en_US";
+		public bool isClosed { get; private set; }
+		public ArrayObject siteRenditions { get; private set; } = new ArrayObject();
+		public SiteRendition defaultSiteRendition { get { return (SiteRendition)siteRenditions.items[0]; } }
+		public ArrayObject supportedResolutions { get; private set; } = new ArrayObject(new SiteResolution(0, "Standard", 1, "src"), new SiteResolution(1, "HiDPI (2x)", 2, "data-hidpi-src"));
+		public ArrayObject resolutions { get { return new ArrayObject(supportedResolutions.items[0]); } }
+		public UndoManager undoMgr { get; private set; }
+		public DataBase db { get; private set; }
+		public object file { get; internal set; }
+		public string siteGuid { get; private set; } = System.Guid.NewGuid().ToString();
+		public ArrayObject paragraphStyleList { get; private set; } = new ArrayObject();
+		public ArrayObject characterStyleList { get; private set; } = new ArrayObject();
+		public ArrayObject textLinkStyleList { get; private set; } = new ArrayObject();
+		public ArrayObject graphicStyleList { get; private set; } = new ArrayObject();
+		public string ftpServer { get; set; } = "";
+		public string ftpUsername { get; set; } = "";
+		public string ftpPassword { get; set; } = "";
+		public int preflightNoticeListLength { get { return 0; } }
+		public bool iceEnabled { get; set; }
+		public bool unsavedAfterPublishOrFTP { get; set; }
+		public bool inStarterFileFirstPublishHoneymoon { get; set; }
+		public bool prepublishCheckFoundTypekitFont { get; set; }
+		public string getEffectiveLanguage() { return language; }
+		public string getEffectiveLocale() { return language.Replace('-', '_'); }
+
+		public void close()
+		{
+			if (isClosed) return;
+			db.isClosing = true;
+			isClosed = true;
+			db.isClosed = true;
+			dispatchEvent(new EventObject("MuseSite.siteClosed"));
+		}
+	}
+
+	// The model's database: its state, and the functions run once recovery (none here) is over.
+	public partial class DataBase
+	{
+		public bool isClosing { get; internal set; }
+		public bool isClosed { get; internal set; }
+		public bool saveNeeded { get; set; }
+		public bool hasPendingProcesses() { return false; }
+	}
+
+	[ScriptClass("com.adobe.muse.site::SiteFacade")]
+	public class SiteFacade : ASObject
+	{
+		public static readonly List<MuseSite> Sites = new List<MuseSite>();
+
+		// The new site is handed to onComplete once the engine is done with what it is doing.
+		public static void newDocumentNoUI(FunctionObject onComplete, string name = null)
+		{
+			var site = new MuseSite(name);
+			Sites.Add(site);
+			Later.Run(() => onComplete.Call(null, new object[] { site }));
+		}
+
+		public static void newDocumentWithUI(FunctionObject onComplete, string name = null)
+		{
+			var site = new MuseSite(name);
+			Sites.Add(site);
+			Later.Run(() =>
+			{
+				openUIForSite(site);
+				onComplete.Call(null, new object[] { site });
+			});
+		}
+
+		// The site's window is the managed site map window (MuseUI), opened the way the engine opens it.
+		public static void openUIForSite(MuseSite site)
+		{
+			object window;
+			if (!Bridge.TryCallMethod("MuseUI.Canvas.SiteWindow+Shim, MuseUI", "New", new object[] { site }, out window))
+				MuseExports.Trace("engine", "open UI for site " + site.name + ": the site window is not in the build");
+		}
+
+		public static bool canCloseFromNative(MuseSite site) { return !site.db.hasPendingProcesses(); }
+
+		public static void closeFromNative(MuseSite site)
+		{
+			site.close();
+			Sites.Remove(site);
+		}
+	}
+
+	[ScriptClass("com.adobe.muse.framework::ActiveContext")]
+	public class ActiveContext : EventDispatcher
+	{
+		public static ActiveContext instance { get; } = new ActiveContext();
+		public object activePage { get; set; }
+		public object frontDoc { get; set; }
+		public object frontCanvas { get; set; }
+		public object frontPageCanvas { get; set; }
+		public int currentMode { get; set; }
+	}
+}

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using Common.Actionscript;
+using MuseHost;
+using MuseHost.Engine;
+using Xunit;
+using Site = MuseCore.Site.Site;
+using UserAction = MuseCore.UserAction;
+
+namespace Tests
+{
+	// MuseCore (004) from the start: start-up, new sites, preferences, undo scopes.
+	public class MuseCoreTests
+	{
+		static MuseSite NewSite(bool withUI, string name)
+		{
+			IntPtr atom = IntPtr.Zero;
+			var newDocument = Bridge.Callback("MuseCore", "newDocument");
+			var done = Delegate.CreateDelegate(newDocument.Method.GetParameters()[0].ParameterType,
+				new Action<IntPtr>(a => atom = a).Target, new Action<IntPtr>(a => atom = a).Method);
+			Program.Run(() => newDocument.DynamicInvoke(done, withUI, name));
+			Program.WaitFor(() => atom != IntPtr.Zero);
+			return (MuseSite)Runtime.FromAtom(atom);
+		}
+
+		[Fact]
+		public void StartReachesDoneAndTheProgramReportsReady()
+		{
+			Program.WaitFor(() => MuseExports.Ready);
+			Assert.NotNull(Bridge.Callback("MuseCore", "startupStateChanged"));
+		}
+
+		[Fact]
+		public void NewSiteFromTheHostIsMadeInTheEngineAndHandedBack()
+		{
+			var site = NewSite(false, "My Site");
+			Assert.Equal("My Site", site.name);
+			Assert.Equal("Home", site.defaultSiteRendition.homePage.title);
+			Assert.Equal("A-Master", site.defaultSiteRendition.homePage.masterPage.title);
+			var named = Program.Run(() => Site.Wrap(new Atom(Runtime.ToAtom(site))).name);
+			Assert.Equal("My Site", named);
+		}
+
+		[Fact]
+		public void PreferencesAreTypedDefaultedStoredAndAnnounced()
+		{
+			const string Props = "MuseCore.ApplicationProperties, MuseCore";
+			var heard = new System.Collections.Generic.List<string>();
+			var listener = new FunctionObject("l", (self, args) => { var e = (PropertyChangeEventObject)args[0]; heard.Add(e.property + ":" + e.oldValue + "->" + e.newValue); return Undefined.Value; });
+			ActiveContext.instance.addEventListener("propertyChange", listener);
+			try
+			{
+				object value;
+				Assert.Equal(true, Program.Run(() => { object v; Bridge.TryCallMethod(Props, "Get", new object[] { "showRulers" }, out v); return v; }));
+				Program.Run(() => Bridge.TryCallMethod(Props, "SetInt", new object[] { "showCopyPasteTipCount", 7 }, out value));
+				Assert.Equal(7, Program.Run(() => { object v; Bridge.TryCallMethod(Props, "Get", new object[] { "showCopyPasteTipCount" }, out v); return v; }));
+				Assert.Contains("showCopyPasteTipCount:0->7", heard);
+				// A flushed preference is in the store's file, where the next start reads it.
+				var file = Path.Combine(MuseExports.RunDirectory, "prefs", "siteProperties.json");
+				Assert.Contains("\"showCopyPasteTipCount\": 7", File.ReadAllText(file));
+			}
+			finally { ActiveContext.instance.removeEventListener("propertyChange", listener); }
+		}
+
+		[Fact]
+		public void UserActionRollbackUndoesItsChangesAndNestedOnesJoinTheOuter()
+		{
+			var site = NewSite(false, "Undo");
+			var states = Program.Run(() =>
+			{
+				var s = Site.Wrap(new Atom(Runtime.ToAtom(site)));
+				using (var action = s.BeginUserAction("Rename", true))
+				{
+					s.name = "Renamed";
+					action.Rollback();
+				}
+				var afterRollback = s.name;
+				var outer = s.BeginUserAction("Outer", true);
+				using (var inner = s.BeginUserAction("Inner"))
+				{
+					s.name = "Inner name";
+					inner.End();
+				}
+				var inOuter = s.name;
+				outer.Rollback();
+				var kept = s.BeginUserAction("Keep");
+				s.name = "Kept";
+				kept.End();
+				return new object[] { afterRollback, inOuter, s.name, outer.GetState() };
+			});
+			Assert.Equal(new object[] { "Undo", "Inner name", "Kept", UserAction.ActionState.kRolledBack }, states);
+		}
+	}
+}
