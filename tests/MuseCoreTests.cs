@@ -91,5 +91,50 @@ namespace Tests
 			});
 			Assert.Equal(new object[] { "Undo", "Inner name", "Kept", UserAction.ActionState.kRolledBack }, states);
 		}
+	
+		[Fact]
+		public void HostShowsLinksByTheirPagesAnchorsAndUploads()
+		{
+			var site = NewSite(false, "Links");
+			var rendition = site.defaultSiteRendition;
+			var about = Program.Run(() => rendition.NewPage("About", false, rendition.homePage.siteNode));
+			var anchor = Program.Run(() => rendition.NewAnchor("top").uid);
+			var upload = Program.Run(() => rendition.NewUpload("doc.pdf").uid);
+			Program.Run(() => Commands.Globals["links"] = site);
+			var output = Program.Type("linktext links \"page:" + about.siteNode.uid + "\"", "linktext links \"anchor:x:" + anchor + "\"",
+				"linktext links \"upload:" + upload + "\"", "linktext links \"http://example.test/a\"");
+			Assert.Equal(new[] { "=> \"Home:About\"", "=> \"top\"", "=> \"doc.pdf\"", "=> \"http://example.test/a\"" },
+				output.Replace("\r", "").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		[Fact]
+		public void SiteNameRulesCleanUpAndFindDuplicates()
+		{
+			var site = NewSite(false, "Names");
+			var result = Program.Run(() =>
+			{
+				dynamic rendition = Obj.Wrap(new Atom(Runtime.ToAtom(site.defaultSiteRendition)));
+				return new object[]
+				{
+					MuseCore.Site.SiteNameUtils.CleanupFileName(" My Page?#1. "),
+					MuseCore.Site.SiteNameUtils.IsNameUnique("Home", rendition, false),
+					MuseCore.Site.SiteNameUtils.IsNameUnique("Other", rendition, false),
+					MuseCore.Site.SiteNameUtils.IsNameUnique("A-Master", rendition, true),
+				};
+			});
+			Assert.Equal(new object[] { "-my-page-1.-", false, true, false }, result);
+		}
+
+		[Fact]
+		public void DataErrorTextAndLog()
+		{
+			var texts = Program.Run(() => new[]
+			{
+				new MuseCore.DataError(91000).text().text,
+				new MuseCore.DataError(404, new AS.com.adobe.common.utils.LocalizableString("Not there", false)).text().text,
+			});
+			Assert.Equal(new[] { "DataErrors::x91000", "Not there" }, texts);
+			Assert.Contains("[headlights] DataError", Program.Type("log 200"));
+		}
 	}
 }

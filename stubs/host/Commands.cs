@@ -56,6 +56,25 @@ namespace MuseHost
 			});
 			Add("callfn", "callfn PATH METHOD [VALUE...]         call a script method", a =>
 				Console.WriteLine("=> " + Runtime.Describe(Runtime.Invoke(ParseValue(a[0]), a[1], a.Skip(2).Select(ParseValue).ToArray()))));
+			Add("linktext", "linktext SITEPATH URL                  the text the host shows for a link (HyperlinkUtils, acquired as the host does)", a =>
+			{
+				var acquire = Bridge.Callback("Muse", "acquireDelegateCallback");
+				var pointer = (IntPtr)acquire.DynamicInvoke("MuseCore", "MuseCore.Site.Styles.HyperlinkUtils", "GetDisplayTextForHyperlink");
+				var type = Type.GetType("MuseCore.Site.Styles.HyperlinkUtils+getDisplayTextForHyperlinkDelegate, MuseCore", true);
+				var url = Marshal.StringToHGlobalUni(Unquote(a[1]));
+				var buffer = Marshal.AllocHGlobal(4096);
+				try
+				{
+					var size = (int)Marshal.GetDelegateForFunctionPointer(pointer, type).DynamicInvoke(Runtime.ToAtom(ParseValue(a[0])), url, buffer, 4096);
+					Console.WriteLine("=> \"" + Marshal.PtrToStringUni(buffer, Math.Max(0, size / 2 - 1)) + "\"");
+				}
+				finally
+				{
+					Marshal.FreeHGlobal(url);
+					Marshal.FreeHGlobal(buffer);
+					Bridge.Callback("Muse", "releaseDelegateCallback").DynamicInvoke(pointer);
+				}
+			});
 			Add("types", "types                                 the drag data types registered", a => Bridge.DataTypes.ForEach(Console.WriteLine));
 			Add("tables", "tables                                the callback tables the parts registered", a =>
 			{
@@ -117,6 +136,7 @@ namespace MuseHost
 				return new FunctionObject(label, (self, args) =>
 				{
 					Console.WriteLine(label + " called with (" + string.Join(", ", args.Select(Runtime.Describe)) + ")");
+					if (args.Length > 0) Globals[label] = args[0];
 					return Undefined.Value;
 				});
 			}
@@ -166,7 +186,12 @@ namespace MuseHost
 		public static Delegate PrintingDelegate(Type type, string label)
 		{
 			var ps = type.GetMethod("Invoke").GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType, p.Name)).ToArray();
-			Action<object[]> print = args => Console.WriteLine(label + " called with (" + string.Join(", ", args.Select(ShowArgument)) + ")");
+			Action<object[]> print = args =>
+			{
+				Console.WriteLine(label + " called with (" + string.Join(", ", args.Select(ShowArgument)) + ")");
+				if (args.Length > 0 && args[0] is IntPtr)
+					try { Globals[label] = Runtime.FromAtom((IntPtr)args[0]); } catch (ArgumentException) { }
+			};
 			var body = System.Linq.Expressions.Expression.Invoke(System.Linq.Expressions.Expression.Constant(print),
 				System.Linq.Expressions.Expression.NewArrayInit(typeof(object), ps.Select(p => System.Linq.Expressions.Expression.Convert(p, typeof(object)))));
 			return System.Linq.Expressions.Expression.Lambda(type, body, ps).Compile();

@@ -14,6 +14,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace MuseHost
 {
 	public static class Host

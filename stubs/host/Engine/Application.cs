@@ -39,4 +39,23 @@ namespace MuseHost.Engine
 	{
 		public static string BC_DOMAIN { get { return "BC_DOMAIN"; } }
 	}
+
+	// Usage events: written to the host's log.
+	[ScriptClass("com.adobe.muse.framework.headlights::MuseHeadlightsManager")]
+	public class MuseHeadlightsManager : ASObject
+	{
+		public static MuseHeadlightsManager instance { get; } = new MuseHeadlightsManager();
+		public void logEvent(string category, string subcategory, string eventName, string docGUID = "")
+		{
+			MuseExports.Trace("headlights", string.Join(" | ", category, subcategory, eventName, docGUID));
+		}
+	}
+
+	// The string table is absent: a key translates to itself.
+	[ScriptClass("com.adobe.common.utils::LocalizeUtils")]
+	public class LocalizeUtils : ASObject
+	{
+		public static string translate(string key) { return key; }
+		public static string getLanguageCode() { return "en"; }
+	}
 }

@@ -97,6 +97,17 @@ namespace MuseHost.Engine
 		public SiteNode siteNode { get; internal set; }
 		public SiteRendition parentSiteRendition { get; internal set; }
 		public string exportPolicy { get; set; } = "default";
+		public PlainObject metaData { get; private set; } = new PlainObject();
+		// The page's file name: its own, else its title made fit for a file name.
+		public string finalFileName
+		{
+			get
+			{
+				object own;
+				if (metaData.dynamicProperties.TryGetValue("pageFilename", out own) && own is string && ((string)own).Length > 0) return (string)own;
+				return System.Text.RegularExpressions.Regex.Replace((title ?? "").ToLowerInvariant(), @"\s", "-");
+			}
+		}
 		public string navigationOption { get; set; } = "includeWithHyperlink";
 		public string uid { get; internal set; }
 	}
@@ -105,6 +116,8 @@ namespace MuseHost.Engine
 	public class SiteNode : ModelObject
 	{
 		public PagePageItem page { get; internal set; }
+		public SiteNode parentNode { get; internal set; }
+		public string uid { get; internal set; }
 		public bool collapsed { get; set; }
 		public ArrayCollection subPages { get; private set; } = new ArrayCollection();
 	}
@@ -124,20 +137,72 @@ namespace MuseHost.Engine
 		internal PagePageItem NewPage(string title, bool master, SiteNode parent)
 		{
 			var page = new PagePageItem { title = title, pageIsMasterPage = master, parentSiteRendition = this, site = site, uid = "u" + (++site.nextUID) };
+			site.persistContext.Add(page);
 			if (master) masterPages.addItem(page);
 			else
 			{
-				var node = new SiteNode { page = page, site = site };
+				var node = new SiteNode { page = page, site = site, parentNode = parent.page != null ? parent : null, uid = "u" + (++site.nextUID) };
 				page.siteNode = node;
+				site.persistContext.Add(node);
 				parent.subPages.addItem(node);
 				pages.addItem(page);
 			}
 			return page;
 		}
 
+		internal AnchorPageItem NewAnchor(string name)
+		{
+			var anchor = new AnchorPageItem { name = name, parentSiteRendition = this, site = site, uid = "u" + (++site.nextUID) };
+			site.persistContext.Add(anchor);
+			return anchor;
+		}
+
+		internal UploadedAsset NewUpload(string fileName)
+		{
+			var link = new PlainObject();
+			link.dynamicProperties["name"] = fileName;
+			var asset = new UploadedAsset { parentLink = link, site = site, uid = "u" + (++site.nextUID) };
+			site.persistContext.Add(asset);
+			return asset;
+		}
+
 		public static SiteRendition findByDeviceAndScreenWidth(MuseSite site, string device, int screenWidth = -1)
 		{
 			return site.siteRenditions.items.Cast<SiteRendition>().FirstOrDefault(r => r.device == device && (screenWidth < 0 || r.screenWidth == screenWidth));
+		}
+	}
+
+	// The site's objects by uid, as its links name them (page:, anchor:, upload:).
+	[ScriptClass("com.adobe.muse.framework.objectModel::PersistContext")]
+	public class PersistContext : ASObject
+	{
+		readonly Dictionary<string, ASObject> mObjects = new Dictionary<string, ASObject>();
+		public void Add(ASObject o) { mObjects[Runtime.ToStringValue(Runtime.GetProperty(o, "uid"))] = o; }
+		public object instantiate(string uid) { ASObject o; return mObjects.TryGetValue(uid, out o) ? o : null; }
+	}
+
+	[ScriptClass("com.adobe.muse.pageitem.anchor::AnchorPageItem")]
+	public class AnchorPageItem : ModelObject
+	{
+		public string name { get; set; }
+		public string uid { get; internal set; }
+		public SiteRendition parentSiteRendition { get; internal set; }
+	}
+
+	// An uploaded file that a link points at; parentLink is its entry in the site's upload manifest.
+	[ScriptClass("com.adobe.muse.site.model::UploadedAsset")]
+	public class UploadedAsset : ModelObject
+	{
+		public string uid { get; internal set; }
+		public ASObject parentLink { get; internal set; }
+	}
+
+	[ScriptClass("com.adobe.muse.site.model::SiteRenditionTypes")]
+	public class SiteRenditionTypes : ASObject
+	{
+		public static string getBracketedDeviceString(string device)
+		{
+			return string.IsNullOrEmpty(device) ? "" : "[" + char.ToUpperInvariant(device[0]) + device.Substring(1) + "]";
 		}
 	}
 
@@ -159,6 +224,7 @@ namespace MuseHost.Engine
 		public MuseSite(string name = null)
 		{
 			site = this;
+			persistContext = new PersistContext();
 			undoMgr = new UndoManager();
 			db = new DataBase();
 			this.name = string.IsNullOrEmpty(name) ? "Untitled Site" : name;
@@ -176,6 +242,7 @@ namespace MuseHost.Engine
 		public ArrayObject supportedResolutions { get; private set; } = new ArrayObject(new SiteResolution(0, "Standard", 1, "src"), new SiteResolution(1, "HiDPI (2x)", 2, "data-hidpi-src"));
 		public ArrayObject resolutions { get { return new ArrayObject(supportedResolutions.items[0]); } }
 		public UndoManager undoMgr { get; private set; }
+		public PersistContext persistContext { get; private set; }
 		public DataBase db { get; private set; }
 		public object file { get; internal set; }
 		public string siteGuid { get; private set; } = System.Guid.NewGuid().ToString();
