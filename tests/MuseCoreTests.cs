@@ -136,5 +136,46 @@ namespace Tests
 			Assert.Equal(new[] { "DataErrors::x91000", "Not there" }, texts);
 			Assert.Contains("[headlights] DataError", Program.Type("log 200"));
 		}
+	
+		[Fact]
+		public void IdleTaskQueueRunsEngineTasksByPriorityWithEventsAndDropsASitesQueueOnClose()
+		{
+			var order = new System.Collections.Generic.List<string>();
+			Func<string, FunctionObject> work = n => new FunctionObject(n, (self, args) => { order.Add(n); return Undefined.Value; });
+			var events = new System.Collections.Generic.List<string>();
+			var listener = new FunctionObject("events", (self, args) => { var e = (MuseQueueEvent)args[0]; events.Add(e.type + (e.task != null ? " " + e.task.name : "")); return Undefined.Value; });
+			var queue = Program.Run(() =>
+			{
+				var q = new MuseQueue();
+				q.addEventListener("MuseQueueEvent::TASK_COMPLETE", listener);
+				q.addEventListener("MuseQueueEvent::QUEUE_COMPLETE", listener);
+				q.addTask(new MuseTask(100, work("first"), "first"));
+				q.addTask(new MuseTask(1000, work("low"), "low"));
+				q.addTask(new MuseTask(10, work("high"), "high"));
+				q.addTask(new MuseTask(500, work("gone"), "gone"));
+				var removed = q.removeTasks(new FunctionObject("c", (self, args) => ((MuseTask)args[0]).name == "gone"));
+				Assert.Equal(1, removed);
+				return q;
+			});
+			Program.WaitFor(() => queue.isEmpty());
+			Assert.Equal(new[] { "first", "high", "low" }, order);
+			Assert.Equal(new[] { "MuseQueueEvent::TASK_COMPLETE first", "MuseQueueEvent::TASK_COMPLETE high", "MuseQueueEvent::TASK_COMPLETE low", "MuseQueueEvent::QUEUE_COMPLETE" }, events);
+
+			var site = NewSite(false, "Queued");
+			var same = Program.Run(() =>
+			{
+				var s = Site.Wrap(new Atom(Runtime.ToAtom(site)));
+				var before = MuseCore.Framework.Queue.IdleTaskQueue.QueueForSite(s);
+				var again = MuseCore.Framework.Queue.IdleTaskQueue.QueueForSite(s);
+				s.Close();
+				return new[] { ReferenceEquals(before, again), ShimFound(before) };
+			});
+			Assert.Equal(new[] { true, false }, same);
+		}
+
+		static bool ShimFound(MuseCore.Framework.Queue.IdleTaskQueue queue)
+		{
+			return Common.Actionscript.ShimStore.Get(queue.shim.guid) != null;
+		}
 	}
 }

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace MuseHost.Engine
 {
@@ -38,6 +39,15 @@ namespace MuseHost.Engine
 	public class InternalPrefKeys : ASObject
 	{
 		public static string BC_DOMAIN { get { return "BC_DOMAIN"; } }
+	}
+
+	// Whether the application is tracking a mouse gesture or is in a modal state (never, here: the host runs no gesture).
+	[ScriptClass("com.adobe.common.utils::ApplicationState")]
+	public class ApplicationState : EventDispatcher
+	{
+		public static ApplicationState instance { get; } = new ApplicationState();
+		public bool trackerActive { get; set; }
+		public bool isAppInModalState { get { return MuseHost.Toolkit.Windows.Any(w => w.typeName != "DocWindow"); } }
 	}
 
 	// Usage events: written to the host's log.

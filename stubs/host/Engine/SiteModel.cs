@@ -243,6 +243,8 @@ namespace MuseHost.Engine
 		public ArrayObject resolutions { get { return new ArrayObject(supportedResolutions.items[0]); } }
 		public UndoManager undoMgr { get; private set; }
 		public PersistContext persistContext { get; private set; }
+		MuseQueue mTaskQueue;
+		public MuseQueue taskQueue { get { return mTaskQueue ?? (mTaskQueue = new MuseQueue()); } }
 		public DataBase db { get; private set; }
 		public object file { get; internal set; }
 		public string siteGuid { get; private set; } = System.Guid.NewGuid().ToString();
@@ -331,4 +333,62 @@ namespace MuseHost.Engine
 		public object frontPageCanvas { get; set; }
 		public int currentMode { get; set; }
 	}
+}
+
+namespace MuseHost.Engine
+{
+	// The engine's task queue: its tasks run in the managed idle task queue, which it reaches through
+	// IdleTaskQueue.Shim by name, as the engine does.
+	[ScriptClass("com.adobe.muse.framework.queue::MuseQueue")]
+	public class MuseQueue : EventDispatcher
+	{
+		const string Shim = "MuseCore.Framework.Queue.IdleTaskQueue+Shim, MuseCore";
+		public MuseQueue()
+		{
+			guid = (string)Bridge.CallMethod(Shim, "New");
+			Bridge.CallMethod(Shim, "AttachListeners", guid, this);
+		}
+		public string guid { get; private set; }
+		public readonly List<string> log = new List<string>();
+		public void addTask(MuseTask task) { Bridge.CallMethod(Shim, "AddTask", guid, task); }
+		public void clear() { Bridge.CallMethod(Shim, "ClearQueue", guid); }
+		public int removeTasks(FunctionObject condition) { return (int)Bridge.CallMethod(Shim, "RemoveTask", guid, condition); }
+		public bool isEmpty() { return (bool)Bridge.CallMethod(Shim, "QueueIsEmpty", guid); }
+		public void taskStarted(MuseTask task) { task.state = "running"; }
+		public void taskComplete(MuseTask task) { task.state = "complete"; }
+		public void release() { Bridge.CallMethod(Shim, "ReleaseQueue", guid); }
+	}
+
+	[ScriptClass("com.adobe.muse.framework.queue::MuseQueueEvent")]
+	public class MuseQueueEvent : EventObject
+	{
+		public MuseQueueEvent(string type, MuseTask task = null) : base(type) { this.task = task; }
+		public MuseTask task { get; private set; }
+	}
+
+	// A task of the queue: start runs its work, then calls the completeCallback that the queue set.
+	[ScriptClass("com.adobe.muse.framework.queue::MuseTask")]
+	public class MuseTask : ASObject
+	{
+		public MuseTask(int priority, FunctionObject work, string name = null) { this.priority = priority; mWork = work; this.name = name ?? "task"; }
+		readonly FunctionObject mWork;
+		public int priority { get; private set; }
+		public string name { get; private set; }
+		public string state { get; internal set; } = "queued";
+		public FunctionObject completeCallback { get; set; }
+		public void start()
+		{
+			mWork.Call(null, new object[] { this });
+			if (state != "cancelled" && completeCallback != null) completeCallback.Call(null, new object[0]);
+		}
+		public void cancel()
+		{
+			state = "cancelled";
+			if (completeCallback != null) completeCallback.Call(null, new object[0]);
+		}
+		public void release() { if (state == "queued") state = "released"; }
+		public bool equals(object other) { return ReferenceEquals(this, other); }
+		public override string toString() { return name; }
+	}
+
 }
