@@ -143,5 +143,23 @@ namespace Tests
 			Assert.Equal(200, Call("DeleteForm", site, formURL)[0]);
 			Assert.Equal(200, Call("DeleteWorkflow", site, workflowURL)[0]);
 		}
+	
+		[Fact]
+		public void DebugMenuCommandsAreCreatedByNameAskedAndRun()
+		{
+			var user = NewAccount();
+			SignIn(user);
+			var output = Program.Type("command MuseUI.BCAPISignOut run");
+			Assert.Contains("BCAPISignOut: enabled=true", output);
+			Program.WaitFor(() => !BCAPI.BCAPI.instance.isSignedIn);
+			Assert.Contains("BCAPISignOut: enabled=false", Program.Type("command MuseUI.BCAPISignOut"));
+
+			var file = Program.Run(() => Common.Native.GetPath(Common.Native.PathID.kPathInTemplateContent, "BCAPIDebugResult.xml", false));
+			System.IO.File.WriteAllText(file, "<results><result api=\"SignIn\" status=\"200\"/></results>");
+			Program.Type("command MuseUI.BCAPILoadDebugApiResult run");
+			Assert.NotNull(BCAPI.BCAPIDebug.instance.debugApiResult);
+			Program.Type("command MuseUI.BCAPIResetDebugApiResult run");
+			Assert.Null(BCAPI.BCAPIDebug.instance.debugApiResult);
+		}
 	}
 }

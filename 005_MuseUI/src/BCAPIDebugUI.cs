@@ -27,7 +27,7 @@ namespace MuseUI
 		{
 			BCAPI.BCAPI.BCAPIStatusSubstatusCallbackFn callback = (BCAPI.BCAPI.Status bcCode, BCAPI.BCAPI.Status subStatus) =>
 				{
-					if (bcCode != BCAPI.BCAPI.Status.kSuccess)
+					if (bcCode != BCAPI.BCAPI.Status.STATUS_OK)
 					{
 						Trace.WriteLine("SignIn failed!");
 					}
@@ -55,7 +55,7 @@ namespace MuseUI
 		{
 			BCAPI.BCAPI.BCAPIStatusCallbackFn callback = (BCAPI.BCAPI.Status bcCode) =>
 				{
-					if (bcCode != BCAPI.BCAPI.Status.kSuccess)
+					if (bcCode != BCAPI.BCAPI.Status.STATUS_OK)
 					{
 						Trace.WriteLine("SignOut failed!");
 					}

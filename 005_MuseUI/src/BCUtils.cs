@@ -46,13 +46,13 @@ namespace MuseUI
         {
             if (BCAPIDebug.instance.failSignIn)
             {
-                callback(BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED, 0);
+                callback(BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED, 0);
                 return;
             }
 
             if (BCAPI.BCAPI.instance.isSignedIn)
             {
-                callback(BCAPI.BCAPI.Status.BC_OK, 0);
+                callback(BCAPI.BCAPI.Status.STATUS_OK, 0);
                 return;
             }
 
@@ -89,24 +89,24 @@ namespace MuseUI
                                 // Token failures map to 401 codes: USER_RECOVERABLE adds
                                 // BC_IMS_LOGIN_CANCELED, USER_FIXABLE keeps the sub-status at 0,
                                 // and anything else adds BC_IMS_LOGIN_TOKEN_INVALID.
-                                if (imsStatus == IMS_STATUS.ZERO_OK)
+                                if (imsStatus == IMS_STATUS.IMS_SUCCESS)
                                 {
                                     status = BCAPI.BCAPI.instance.SignInIMSToken(token, guid);
                                 }
                                 /* If IMS SignIn failed then don't show BC Sign in dialog and return status to show IMS SignIn failed */
-                                   else if(imsStatus == IMS_STATUS.USER_RECOVERABLE)
+                                   else if(imsStatus == IMS_STATUS.IMS_ERROR_CANCEL)
                                    {
-                                       status.status = BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED;
-                                       status.subStatus = BCAPI.BCAPI.Status.BC_IMS_LOGIN_CANCELED;
+                                       status.status = BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED;
+                                       status.subStatus = BCAPI.BCAPI.Status.SUBSTATUS_IMS_TOKEN_NOT_AVAILABLE;
                                    }
                                    else if(imsStatus == IMS_STATUS.USER_FIXABLE)
                                    {
-                                       status.status = BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED;
+                                       status.status = BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED;
                                    }
                                    else
                                    {
-                                       status.status = BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED;
-                                       status.subStatus = BCAPI.BCAPI.Status.BC_IMS_LOGIN_TOKEN_INVALID;
+                                       status.status = BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED;
+                                       status.subStatus = BCAPI.BCAPI.Status.SUBSTATUS_INVALID_TOKEN;
                                    }
                                }, true, false);
                        }
@@ -132,7 +132,7 @@ namespace MuseUI
         {
             if (BCAPIDebug.instance.failSignIn)
             {
-                callback(BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED, 0);
+                callback(BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED, 0);
                 return;
             }
 
@@ -165,12 +165,12 @@ namespace MuseUI
                 // failures may show an alert before callback runs.
                 BCAPI.BCAPI.BCAPIStatusSubstatusCallbackFn onSignIn = delegate(BCAPI.BCAPI.Status bcCode, BCAPI.BCAPI.Status subStatus)
                 {
-                    if (bcCode == BCAPI.BCAPI.Status.BC_OK)
+                    if (bcCode == BCAPI.BCAPI.Status.STATUS_OK)
                     {
                         callback(bcCode, subStatus);
                         return;
                     }
-                    else if( bcCode == BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_BAD_REQUEST && subStatus == BCAPI.BCAPI.Status.BC_IMS_TOKEN_VERIFICATION_REQUIRED)
+                    else if( bcCode == BCAPI.BCAPI.Status.STATUS_BAD_REQUEST && subStatus == BCAPI.BCAPI.Status.BC_IMS_TOKEN_VERIFICATION_REQUIRED)
                     {
                         // Reached on BAD_REQUEST with BC_IMS_TOKEN_VERIFICATION_REQUIRED. The
                         // token is fetched synchronously for the upgrade dialog, whose answer
@@ -182,11 +182,11 @@ namespace MuseUI
                         {
                             if(upgradeDialog.OpenDialog())
                             {
-                                bcCode= BCAPI.BCAPI.Status.BC_OK;
+                                bcCode= BCAPI.BCAPI.Status.STATUS_OK;
                             }
                             else
                             {
-                                bcCode = BCAPI.BCAPI.Status.BC_INTERNAL_LOGIN_CANCELED;
+                                bcCode = BCAPI.BCAPI.Status.STATUS_REQUEST_CANCELLED;
                             }
                         }
                         callback(bcCode, 0);
@@ -204,15 +204,15 @@ namespace MuseUI
 
                     // A cancel, including one returned by the credential dialog, is reported
                     // without an alert.
-                    if (bcCode == BCAPI.BCAPI.Status.BC_INTERNAL_LOGIN_CANCELED)
+                    if (bcCode == BCAPI.BCAPI.Status.STATUS_REQUEST_CANCELLED)
                     {
                         privDisplay = false;
                     }
-                    else if (bcCode == BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED)
+                    else if (bcCode == BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED)
                     {//401 
                         // IMS cancel and invalid-token sub-statuses stay silent; any other 401
                         // result shows imsInvalidError.
-                        if((subStatus == BCAPI.BCAPI.Status.BC_IMS_LOGIN_CANCELED) || (subStatus == BCAPI.BCAPI.Status.BC_IMS_LOGIN_TOKEN_INVALID))
+                        if((subStatus == BCAPI.BCAPI.Status.SUBSTATUS_IMS_TOKEN_NOT_AVAILABLE) || (subStatus == BCAPI.BCAPI.Status.SUBSTATUS_INVALID_TOKEN))
                         {
                             privDisplay = false;
                         }
@@ -221,7 +221,7 @@ namespace MuseUI
                             displayErrorString = new LocalizableString("SiteSetup::imsInvalidError");
                         }
                     }
-                    else if (bcCode == BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_BAD_REQUEST)
+                    else if (bcCode == BCAPI.BCAPI.Status.STATUS_BAD_REQUEST)
                     {
                         //400
                         switch (subStatus)
@@ -229,38 +229,38 @@ namespace MuseUI
                             {
                                 // A sub-status without a case here leaves both messages null and
                                 // falls through to the generic alert.
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_ALREADY_A_PARTNER:
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_PARTNERSIGNUP_ALREADY_A_PARTNER:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_ACTIVE_EMAIL_DUPLICATED:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_INACTIVE_EMAIL_DUPLICATED:
                                     {
                                         displayErrorString = new LocalizableString("SiteSetup::alreadyAPartnerStatus");
                                         break;
                                     }
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_PARTNERSIGNUP_INVALID_COMPANY:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_INVALID_COMPANY:
                                     {
                                         displayErrorString = new LocalizableString("SiteSetup::partnerInvalidCompany");
                                         break;
                                     }
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_PARTNERSIGNUP_INVALID_EMAIL:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_INVALID_EMAIL:
                                     {
                                         displayErrorString = new LocalizableString("SiteSetup::partnerInvalidEmail");
                                         break;
                                     }
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_PARTNERSIGNUP_INVALID_FIRSTNAME:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_INVALID_FIRSTNAME:
                                     {
                                         displayErrorString = new LocalizableString("SiteSetup::partnerInvalidFirstName");
                                         break;
                                     }
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_PARTNERSIGNUP_INVALID_LASTNAME:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_INVALID_LASTNAME:
                                     {
                                         displayErrorString = new LocalizableString("SiteSetup::partnerInvalidLastName");
                                         break;
                                     }
-                                case BCAPI.BCAPI.Status.BC_CREATE_SITE_PARTNERSIGNUP_INVALID_PASSWORD:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_PARTNER_INVALID_PASSWORD:
                                     {
                                         displayErrorString = new LocalizableString("SiteSetup::partnerInvalidPassword");
                                         break;
                                     }
-                                case BCAPI.BCAPI.Status.BC_USERLOGIN_ID_NOT_AVAILABLE:
+                                case BCAPI.BCAPI.Status.SUBSTATUS_USER_ALREADY_REGISTERED:
                                     {
                                        displayErrorString=new LocalizableString("SiteSetup::imsValidationError");
                                         break;
@@ -306,14 +306,14 @@ namespace MuseUI
 
                     if (privDisplay == true)
                     {
-                        Alert.ResultButtons buttons = Alert.ResultButtons.Ok;
+                        Alert.ResultButtons buttons = Alert.ResultButtons.kOk;
                         // Nothing matched, for example a 403 or an unlisted 400 sub-status. The
                         // alert shows bcLoginCreatePartnerError with both codes substituted and
                         // offers OK and Cancel.
                         if(displayErrorString == null && StatusMessage == null)
                         {
                              displayErrorString = LocalizeUtils.Substitute("SiteSetup::bcLoginCreatePartnerError", new Object[] { bcCode, subStatus });
-                             buttons = Alert.ResultButtons.OkCancel;
+                             buttons = Alert.ResultButtons.kOkCancel;
                              supportCase = true;
                         }
                         string message = StatusMessage;
@@ -323,7 +323,7 @@ namespace MuseUI
                         }
                         Alert.ResultButtons response = Alert.Message(new LocalizableString("SiteSetup::connectionErrorTitle").text,
                             message,
-                             buttons, Alert.ResultButtons.Ok, Alert.Icon.Warning);
+                             buttons, Alert.ResultButtons.kOk, Alert.Icon.kWarn);
 
                         // callback runs after the alert is dismissed and before the status page
                         // opens.
@@ -331,7 +331,7 @@ namespace MuseUI
 
                         // Only the generic alert opens the status page, and only when the user
                         // answers OK.
-                        if (supportCase && response == Alert.ResultButtons.Ok)
+                        if (supportCase && response == Alert.ResultButtons.kOk)
                         {
                             OpenURL(STATUS_URL);
                         }
@@ -350,24 +350,24 @@ namespace MuseUI
 
                     IMSManager.instance.GetIMSToken(delegate(IMS_STATUS imsStatus, string token, string guid)
                     {
-                        if (imsStatus == IMS_STATUS.ZERO_OK)
+                        if (imsStatus == IMS_STATUS.IMS_SUCCESS)
                         {
                             api.SignInIMSToken(onSignIn, token, guid);
                         }
                        /*
                          If IMS SignIn failed then don't show BC Sign in dialog and return status to show IMS SignIn failed 
                         */
-                        else if(imsStatus == IMS_STATUS.USER_RECOVERABLE)
+                        else if(imsStatus == IMS_STATUS.IMS_ERROR_CANCEL)
                         {
-                            callback(BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED, BCAPI.BCAPI.Status.BC_IMS_LOGIN_CANCELED);
+                            callback(BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED, BCAPI.BCAPI.Status.SUBSTATUS_IMS_TOKEN_NOT_AVAILABLE);
                         }
                         else if(imsStatus == IMS_STATUS.USER_FIXABLE)
                         {
-                            callback(BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED, 0);
+                            callback(BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED, 0);
                         }
                         else
                         {
-                            callback(BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED, BCAPI.BCAPI.Status.BC_IMS_LOGIN_TOKEN_INVALID);
+                            callback(BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED, BCAPI.BCAPI.Status.SUBSTATUS_INVALID_TOKEN);
                         }
                     }, false, false); 
                 
@@ -395,7 +395,7 @@ namespace MuseUI
             else
             {
                 // Already signed in: report success without looking up any credentials.
-                callback(BCAPI.BCAPI.Status.BC_OK, 0);
+                callback(BCAPI.BCAPI.Status.STATUS_OK, 0);
             }
         }
 
@@ -411,7 +411,7 @@ namespace MuseUI
             string genericToken = null;
             DataError dataError = null;
             LocalizableString errorString = null;
-            BCAPI.BCAPI.Status bcapiStatus = BCAPI.BCAPI.Status.BC_OK;
+            BCAPI.BCAPI.Status bcapiStatus = BCAPI.BCAPI.Status.STATUS_OK;
 
             // The site id comes from the document's export preferences and is read on the calling
             // thread before the task starts.
@@ -428,13 +428,13 @@ namespace MuseUI
                     bcapiStatus = BCAPI.BCAPI.instance.PopulateSiteDetails(siteID);
                     // Both tokens are requested only after the details populate successfully and
                     // the site reports it is manageable.
-                    if (bcapiStatus == BCAPI.BCAPI.Status.BC_OK && site.IsManageable())
+                    if (bcapiStatus == BCAPI.BCAPI.Status.STATUS_OK && site.IsManageable())
                     {
                         bcapiStatus = BCAPI.BCAPI.instance.GetGenericOneTimeToken(ref genericToken);
-                        if (bcapiStatus == BCAPI.BCAPI.Status.BC_OK)
+                        if (bcapiStatus == BCAPI.BCAPI.Status.STATUS_OK)
                         {
                             bcapiStatus = BCAPI.BCAPI.instance.GetSiteOneTimeToken(siteID, ref siteToken);
-                            if (bcapiStatus != BCAPI.BCAPI.Status.BC_OK)
+                            if (bcapiStatus != BCAPI.BCAPI.Status.STATUS_OK)
                             {
                                 errorString = new LocalizableString("gotSiteToken failed", false);
                                 dataError = new DataError((int)bcapiStatus, errorString);
@@ -459,7 +459,7 @@ namespace MuseUI
                     {
                         siteDelete = true;
                         errorString = new LocalizableString("Site was deleted", false);
-                        dataError = new DataError((int)BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_BAD_REQUEST, errorString);
+                        dataError = new DataError((int)BCAPI.BCAPI.Status.STATUS_BAD_REQUEST, errorString);
                         return;
                     }
                     else
@@ -495,7 +495,7 @@ namespace MuseUI
                         errorMessageHeading = new LocalizableString("CommonUI::manage_site_error_title");
                         errorMessage = new LocalizableString("CommonUI::manage_site_error_message");
                     }
-                    Alert.Message(errorMessageHeading.text, errorMessage.text, Alert.ResultButtons.Ok, Alert.ResultButtons.Ok, Alert.Icon.Warning);
+                    Alert.Message(errorMessageHeading.text, errorMessage.text, Alert.ResultButtons.kOk, Alert.ResultButtons.kOk, Alert.Icon.kWarn);
                     return;
                 }
 

@@ -1,6 +1,6 @@
 /*
  * Lets callers that hold an Obj completion function use BCUtils.SignInAndCreatePartnerIfNecessary,
- * by wrapping it in a BCCallbackWrapper whose StatusSubStatusCallback receives the status pair.
+ * by wrapping it in a ASCallBackWrapper whose StatusSubStatusCallback receives the status pair.
  */
 using BCAPI;
 using AS.com.adobe.common.utils;
@@ -15,7 +15,7 @@ namespace MuseUI
     {
         public static void SignInAndCreatePartnerIfNecessary(Obj completeFunc)
         {
-            BCCallbackWrapper myWrap = new BCCallbackWrapper(completeFunc, "");
+            ASCallBackWrapper myWrap = new ASCallBackWrapper(completeFunc, "");
             BCUtils.SignInAndCreatePartnerIfNecessary(myWrap.StatusSubStatusCallback);
         }
     }

@@ -137,7 +137,7 @@ namespace MuseUI
             Trace.WriteLine("UpgradeAdobeIDDialog: CreationComplete");
 
             // Force focus 
-            mPasswordEdit.GainFocus(Widget.FocusChangeReason.kClicked);
+            mPasswordEdit.GainFocus(Widget.FocusChangeReason.CLICK);
             
         }
 
@@ -217,7 +217,7 @@ namespace MuseUI
 
                        // Only kSuccess sets mMergeResult, which makes the next CloseOnOk return
                        // true.
-                       if (status == BCAPI.BCAPI.Status.kSuccess)
+                       if (status == BCAPI.BCAPI.Status.STATUS_OK)
                        {
                            // success
                            mMergeResult = true;
@@ -237,19 +237,19 @@ namespace MuseUI
                            // Unauthorised responses are split by sub-status. A missing user or too
                            // many attempts also moves focus back to the password box for a retry.
                            // A taken email address or any other sub-status only sets a message.
-                           if (status == BCAPI.BCAPI.Status.kHTTPUnauthorised)
+                           if (status == BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED)
                            {
-                               if (sub == BCAPI.BCAPI.Status.kIMSUserAccessNotExisting)
+                               if (sub == BCAPI.BCAPI.Status.SUBSTATUS_INVALID_CREDENTIALS)
                                {
                                    mStatusMessage.text = new LocalizableString("SiteSetup::switch_user_invalid_password", true).text;
-                                   mPasswordEdit.GainFocus(Widget.FocusChangeReason.kClicked);
+                                   mPasswordEdit.GainFocus(Widget.FocusChangeReason.CLICK);
                                }
-                               else if (sub == BCAPI.BCAPI.Status.kIMSUserTooManyAttempts)
+                               else if (sub == BCAPI.BCAPI.Status.SUBSTATUS_TOO_MANY_LOGIN_ATTEMPTS)
                                {
                                    mStatusMessage.text = new LocalizableString("SiteSetup::invalidTooManyLoginAttemptsStatus", true).text;
-                                   mPasswordEdit.GainFocus(Widget.FocusChangeReason.kClicked);
+                                   mPasswordEdit.GainFocus(Widget.FocusChangeReason.CLICK);
                                }
-                               else if (sub == BCAPI.BCAPI.Status.kIMSUserEmailAlreadyBeingUsed)
+                               else if (sub == BCAPI.BCAPI.Status.SUBSTATUS_EMAIL_ALREADY_EXISTS)
                                {
                                    mStatusMessage.text = new LocalizableString("SiteSetup::invalidEMailAlreadyExistsStatus", true).text;
                                }
@@ -258,9 +258,9 @@ namespace MuseUI
                                    mStatusMessage.text = new LocalizableString("SiteSetup::invalidLoginStatus", true).text;
                                }
                            }
-                           else if (status == BCAPI.BCAPI.Status.kHTTPForbidden)
+                           else if (status == BCAPI.BCAPI.Status.STATUS_FORBIDDEN)
                            {
-                               if (sub == BCAPI.BCAPI.Status.kIMSNoUserTermsSigned)
+                               if (sub == BCAPI.BCAPI.Status.SUBSTATUS_TOU_NOT_SIGNED)
                                {
                                    mStatusMessage.text = new LocalizableString("SiteSetup::touNotSignedStatus", true).text;
                                }

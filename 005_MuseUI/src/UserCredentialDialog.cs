@@ -50,7 +50,7 @@ namespace MuseUI
         /// The result pair handed back by OpenDialog. It starts at the canceled status, so a dialog
         /// closed before any sign-in finishes reports a cancel; sub-status 0 carries no detail.
         /// </summary>
-        BCAPI.BCAPI.Status mStatus = BCAPI.BCAPI.Status.BC_INTERNAL_LOGIN_CANCELED;
+        BCAPI.BCAPI.Status mStatus = BCAPI.BCAPI.Status.STATUS_REQUEST_CANCELLED;
         BCAPI.BCAPI.Status mSubStatus = 0;
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace MuseUI
             mOKButton.enabled = false;
             mCancelButton.enabled = false;
             cells[kStatusMsg].boolValue = true;
-            mTextStatusMessage.text = LocStrings.Get(StrIDS.BC_SIGN_IN_SIGNING_IN);
+            mTextStatusMessage.text = LocStrings.Get(StrIDS.IDS__Dialogs__Publish__signingInProgressText);
             cells[kShowTextStatusString].boolValue = true;
             cells[kShowBCProgress].boolValue = true;
 
@@ -194,7 +194,7 @@ namespace MuseUI
 
                 // On success mStatus is already BC_OK when the simulated OK closes the dialog, so
                 // OpenDialog returns BC_OK.
-                if (mStatus == BCAPI.BCAPI.Status.BC_OK)
+                if (mStatus == BCAPI.BCAPI.Status.STATUS_OK)
                 {
                     mSimulateOKClose = true;
                     SimulateCloseOnOk(true);
@@ -212,16 +212,16 @@ namespace MuseUI
                 {
                     statusMessage = new LocalizableString("SiteSetup::noResponseStatus").text;
                 }
-                else if (mStatus == BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_AUTHORIZATION_REQUIRED)
+                else if (mStatus == BCAPI.BCAPI.Status.STATUS_UNAUTHORIZED)
                 {
                     // A wrong user name or password gets a rich-text message carrying the sign-up
                     // link.
-                    if (mSubStatus == BCAPI.BCAPI.Status.BC_USERLOGIN_INVALID_USERNAME_OR_PASSWORD)
+                    if (mSubStatus == BCAPI.BCAPI.Status.SUBSTATUS_INVALID_CREDENTIALS)
                     {
                         statusMessage = BuildStatusMessageInvalidCredentials();
                         useRTF = true;
                     }
-                    else if (mSubStatus == BCAPI.BCAPI.Status.BC_USERLOGIN_TOO_MANY_INVALID_LOGIN_ATTEMPTS)
+                    else if (mSubStatus == BCAPI.BCAPI.Status.SUBSTATUS_TOO_MANY_LOGIN_ATTEMPTS)
                     {
                         statusMessage = new LocalizableString("SiteSetup::invalidTooManyLoginAttemptsStatus").text;
                     }
@@ -230,17 +230,17 @@ namespace MuseUI
                         statusMessage = new LocalizableString("SiteSetup::invalidLoginStatus").text;
                     }
                 }
-                else if (mStatus == BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_BAD_REQUEST
-                    && mSubStatus == BCAPI.BCAPI.Status.BC_USERLOGIN_AUTH_FIELDS_MISSING_OR_INVALID)
+                else if (mStatus == BCAPI.BCAPI.Status.STATUS_BAD_REQUEST
+                    && mSubStatus == BCAPI.BCAPI.Status.SUBSTATUS_INVALID_LOGIN)
                 {
                     statusMessage = BuildStatusMessageInvalidCredentials();
                     useRTF = true;
                 }
-                else if (mStatus == BCAPI.BCAPI.Status.BC_SERVER_RESPONSE_FORBIDDEN)
+                else if (mStatus == BCAPI.BCAPI.Status.STATUS_FORBIDDEN)
                 {
                     // A user with no site gets a rich-text message linking to the admin page
                     // through kBCAdminLink.
-                    if (mSubStatus == BCAPI.BCAPI.Status.BC_USERLOGIN_USER_HAS_NO_BC_SITE)
+                    if (mSubStatus == BCAPI.BCAPI.Status.SUBSTATUS_TOU_NOT_SIGNED)
                     {
                         statusMessage = BuildStatusMessageWithHyperlink();
                         useRTF = true;
@@ -283,8 +283,8 @@ namespace MuseUI
         string BuildStatusMessageWithHyperlink()
         {
             // uses bc theme accent color for hyperlink text
-            string hyperlinkedMsg = LocStrings.Get(StrIDS.INVALID_NO_HYPERLINKED_PART_STATUS);
-            string hyperlinkText = LocStrings.Get(StrIDS.INVALID_HYPERLINKED_PART_STATUS);
+            string hyperlinkedMsg = LocStrings.Get(StrIDS.IDS__Dialogs__UserCredential__touNotSignedStatus);
+            string hyperlinkText = LocStrings.Get(StrIDS.IDS__Dialogs__UserCredential__touNotSignedStatusLinkText);
             RTFStringBuilder sb = new RTFStringBuilder();
             string[] parts = hyperlinkedMsg.Split(new string[] { "{0}" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var part in parts)
@@ -309,8 +309,8 @@ namespace MuseUI
         string BuildStatusMessageInvalidCredentials()
         {
             // uses bc theme accent color for hyperlink text
-            string hyperlinkedMsg = LocStrings.Get(StrIDS.INVALID_SIGNIN_CREDENTIALS_NO_HYPERLINKED_PART);
-            string hyperlinkText = LocStrings.Get(StrIDS.INVALID_SIGNIN_CREDENTIALS_HYPERLINKED_PART);
+            string hyperlinkedMsg = LocStrings.Get(StrIDS.IDS__Dialogs__UserCredential__switch_user_invalid_credentials);
+            string hyperlinkText = LocStrings.Get(StrIDS.IDS__Dialogs__UserCredential__invalidCredentialsLinkText);
             RTFStringBuilder sb = new RTFStringBuilder();
             string[] parts = hyperlinkedMsg.Split(new string[] { "{0}" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var part in parts)
@@ -336,7 +336,7 @@ namespace MuseUI
         {
 			System.Diagnostics.Trace.WriteLine("UserCredentialDialog::CloseOnCancel : Cancel clicked");
 
-            mStatus = BCAPI.BCAPI.Status.BC_INTERNAL_LOGIN_CANCELED;
+            mStatus = BCAPI.BCAPI.Status.STATUS_REQUEST_CANCELLED;
             mSubStatus = 0;
 
             return true;

@@ -151,7 +151,7 @@ namespace TestAssembly {
         }
         public static void BCSignIn() {
             BCAPI.BCAPI.BCAPIStatusSubstatusCallbackFn bcCallback = (BCAPI.BCAPI.Status bcCode, BCAPI.BCAPI.Status subStatus) => {
-                if (bcCode == BCAPI.BCAPI.Status.kBCAPIStatusSuccess) {
+                if (bcCode == BCAPI.BCAPI.Status.STATUS_OK) {
                     System.Diagnostics.Trace.WriteLine("Login OK!");
                 } else {
                     System.Diagnostics.Trace.WriteLine("Login Fail!");
@@ -162,7 +162,7 @@ namespace TestAssembly {
 
         public static void BCSignInNamePass(string name, string pass) {
             BCAPI.BCAPI.BCAPIStatusSubstatusCallbackFn bcCallback = (BCAPI.BCAPI.Status bcCode, BCAPI.BCAPI.Status subStatus) => {
-                if (bcCode == BCAPI.BCAPI.Status.kBCAPIStatusSuccess) {
+                if (bcCode == BCAPI.BCAPI.Status.STATUS_OK) {
                     System.Diagnostics.Trace.WriteLine("Login OK!");
                 } else {
                     System.Diagnostics.Trace.WriteLine("Login Fail!");
@@ -178,7 +178,7 @@ namespace TestAssembly {
 
         public static void BCSignOut() {
             BCAPI.BCAPI.BCAPIStatusCallbackFn bcCallback = (BCAPI.BCAPI.Status bcCode) => {
-                if (bcCode == BCAPI.BCAPI.Status.kBCAPIStatusSuccess) {
+                if (bcCode == BCAPI.BCAPI.Status.STATUS_OK) {
                     System.Diagnostics.Trace.WriteLine("Logout OK!");
                 } else {
                     System.Diagnostics.Trace.WriteLine("Logout Fail!");

@@ -75,6 +75,18 @@ namespace MuseHost
 					Bridge.Callback("Muse", "releaseDelegateCallback").DynamicInvoke(pointer);
 				}
 			});
+			Add("command", "command TYPE [run]                    create a menu command by type name; show enabled/checked/label; run it", a =>
+			{
+				var type = Toolkit.FindType(a[0]);
+				if (type == null) { Console.WriteLine("no command type " + a[0]); return; }
+				var objID = (long)Bridge.Callback("Muse", "createProxiedManagedObject").DynamicInvoke(type.Assembly.GetName().Name, type.FullName);
+				var command = Toolkit.Managed(objID);
+				Console.WriteLine(string.Format("{0}: enabled={1} enabledInModal={2} checked={3} label=\"{4}\"", type.Name,
+					Show(Bridge.CallManaged(command, "DoCalcEnabledCallback")), Show(Bridge.CallManaged(command, "IsEnabledInModalCallback")),
+					Show(Bridge.CallManaged(command, "DoCalcCheckedCallback")), Bridge.CallManaged(command, "DoGetUpdatedLabelCallback")));
+				if (a.Count > 1 && a[1] == "run") Console.WriteLine("=> " + Show(Bridge.CallManaged(command, "DoCommandCallback")));
+				Bridge.Callback("Muse", "releaseProxiedManagedObject").DynamicInvoke(objID);
+			});
 			Add("types", "types                                 the drag data types registered", a => Bridge.DataTypes.ForEach(Console.WriteLine));
 			Add("tables", "tables                                the callback tables the parts registered", a =>
 			{

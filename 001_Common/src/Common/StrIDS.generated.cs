@@ -1638,5 +1638,7 @@ namespace Common
 		IDS__KBShortcuts__Tools__ToggleSharedTextFormatting,
 		IDS__strID_Last,
 		fixup,
+		SC_INVALID_CONNECTION_SUPPORT,
+		SC_INVALID_CONNECTION_LOCAL,
 	};
 }

@@ -424,6 +424,7 @@ namespace Common.Drawbot
 			
 			kDisclosureTriangleNormalEnabled,
 			kDisclosureTrianglePressedEnabled,
+			linkBlue,
 			/// <summary>
 			/// Its value equals the number of members above it. It is still a member, though, so
 			/// Enum.GetValues returns it along with the real colors.

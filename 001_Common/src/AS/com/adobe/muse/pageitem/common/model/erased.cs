@@ -693,6 +693,7 @@ namespace Common
 			kTemp,
 			kGlobalCommonFile,
 			kAssemblies,
+			kPathInTemplateContent,
 		}
 		/// <summary>
 		/// Returned by the native call as an integer: 0 maps to kMac and 1 to kWindows.
