@@ -33,6 +33,11 @@ namespace MuseHost
 			{
 				for (int i = 0, n = a.Count > 0 ? int.Parse(a[0]) : 1; i < n; i++) Host.Idle();
 			});
+			Add("wait", "wait MS                               pump the idle queue for MS milliseconds (lets work in flight finish)", a =>
+			{
+				var until = DateTime.UtcNow.AddMilliseconds(int.Parse(a[0]));
+				while (DateTime.UtcNow < until) { Host.Idle(); System.Threading.Thread.Sleep(10); }
+			});
 			Add("invoke", "invoke PART.CALLBACK [ARG...]         call a callback that a part registered", Invoke);
 			Add("call", "call \"TYPE, ASSEMBLY\" METHOD [VALUE...] the engine calls a managed static (callMethod)", a =>
 			{
