@@ -43,6 +43,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SavedSiteOpensWithItsPagesAndMasters()
+		{
+			var site = NewSite(false, "Round trip");
+			var opened = Program.Run(() =>
+			{
+				var r = site.defaultSiteRendition;
+				r.NewPage("About", false, r.homePage.siteNode).masterPage = r.homePage.masterPage;
+				SiteFacade.saveWithUI(site);
+				return SiteFacade.openDocumentWithURL((string)site.file);
+			});
+			var home = opened.defaultSiteRendition.homePage;
+			var child = (SiteNode)home.siteNode.subPages.getItemAt(0);
+			Assert.Equal(new object[] { "Round trip", "Home", "About", "A-Master", "Home" },
+				new object[] { opened.name, home.title, child.page.title, child.page.masterPage.title, child.parentNode.page.title });
+		}
+
+		[Fact]
 		public void PreferencesAreTypedDefaultedStoredAndAnnounced()
 		{
 			const string Props = "MuseCore.ApplicationProperties, MuseCore";

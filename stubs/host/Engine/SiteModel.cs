@@ -221,13 +221,17 @@ namespace MuseHost.Engine
 	public class MuseSite : ModelObject
 	{
 		internal int nextUID;
-		public MuseSite(string name = null)
+		public MuseSite(string name = null) : this(name, true) { }
+
+		// A new site has a desktop rendition with a home page and a master page; an opened one is filled from its file.
+		internal MuseSite(string name, bool withDefaultPages)
 		{
 			site = this;
 			persistContext = new PersistContext();
 			undoMgr = new UndoManager();
 			db = new DataBase();
 			this.name = string.IsNullOrEmpty(name) ? "Untitled Site" : name;
+			if (!withDefaultPages) return;
 			var desktop = new SiteRendition { site = this };
 			siteRenditions.push(desktop);
 			var master = desktop.NewPage("A-Master", true, null);
@@ -315,6 +319,58 @@ namespace MuseHost.Engine
 		}
 
 		public static bool canCloseFromNative(MuseSite site) { return !site.db.hasPendingProcesses(); }
+
+		// Saving writes the site's model to its file (a new site gets one under the user's documents).
+		public static bool saveWithUI(MuseSite site)
+		{
+			var path = site.file as string ?? Path.Combine(MuseExports.PathFor(6), site.name + ".muse");  // kUserDoc
+			var renditions = new JArray(site.siteRenditions.items.Cast<SiteRendition>().Select(r => new JObject
+			{
+				{ "device", r.device }, { "screenWidth", r.screenWidth },
+				{ "masters", new JArray(r.masterPages.source.items.Cast<PagePageItem>().Select(m => m.title)) },
+				{ "pages", SaveNodes(r.siteMap) },
+			}));
+			File.WriteAllText(path, new JObject { { "name", site.name }, { "language", site.language }, { "renditions", renditions } }.ToString());
+			site.file = path;
+			site.db.saveNeeded = false;
+			return true;
+		}
+
+		static JArray SaveNodes(SiteNode parent)
+		{
+			return new JArray(parent.subPages.source.items.Cast<SiteNode>().Select(n => new JObject
+			{
+				{ "title", n.page.title }, { "master", n.page.masterPage != null ? n.page.masterPage.title : null }, { "pages", SaveNodes(n) },
+			}));
+		}
+
+		// Opening reads a saved site back and opens its window.
+		public static MuseSite openDocumentWithURL(string url)
+		{
+			var json = JObject.Parse(File.ReadAllText(url));
+			var site = new MuseSite((string)json["name"], false) { language = (string)json["language"], file = url };
+			foreach (JObject r in json["renditions"])
+			{
+				var rendition = new SiteRendition { site = site, device = (string)r["device"], screenWidth = (int)r["screenWidth"] };
+				site.siteRenditions.push(rendition);
+				var masters = r["masters"].Select(m => rendition.NewPage((string)m, true, null)).ToList();
+				OpenNodes(rendition, rendition.siteMap, (JArray)r["pages"], masters);
+				rendition.homePage = rendition.pages.length > 0 ? (PagePageItem)rendition.pages.getItemAt(0) : null;
+			}
+			Sites.Add(site);
+			openUIForSite(site);
+			return site;
+		}
+
+		static void OpenNodes(SiteRendition rendition, SiteNode parent, JArray nodes, List<PagePageItem> masters)
+		{
+			foreach (JObject n in nodes)
+			{
+				var page = rendition.NewPage((string)n["title"], false, parent);
+				page.masterPage = masters.FirstOrDefault(m => m.title == (string)n["master"]);
+				OpenNodes(rendition, page.siteNode, (JArray)n["pages"], masters);
+			}
+		}
 
 		public static void closeFromNative(MuseSite site)
 		{
