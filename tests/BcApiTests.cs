@@ -161,5 +161,49 @@ namespace Tests
 			Program.Type("command MuseUI.BCAPIResetDebugApiResult run");
 			Assert.Null(BCAPI.BCAPIDebug.instance.debugApiResult);
 		}
+	
+		static object[] SignInAsTheEngineDoes(params string[] typed)
+		{
+			if ((bool)Value("IsSignedIn")) Call("SignOut");
+			var done = new Recorder();
+			var call = System.Threading.Tasks.Task.Run(() => Program.Run(() =>
+			{
+				object r;
+				return Bridge.TryCallMethod("MuseUI.BCUtilsShim, MuseUI", "SignInAndCreatePartnerIfNecessary", new object[] { done.fn }, out r);
+			}));
+			foreach (var line in typed) Host.Enqueue(line);
+			Assert.True(call.Wait(TimeSpan.FromSeconds(30)) && call.Result);
+			return done.Wait();
+		}
+
+		static void SetPref(string store, string key, object value) { Program.Run(() => { Prefs.Set(store, key, value); return 0; }); }
+
+		[Fact]
+		public void SignInUsesRememberedCredentialsThenTheIMSTokenThenTheDialog()
+		{
+			const string Props = "MuseCore.ApplicationProperties, MuseCore";
+			var remembered = NewAccount();
+			Program.Run(() => { object r; return Bridge.TryCallMethod(Props, "SetBool", new object[] { "rememberAlternateBCCreds", true }, out r); });
+			SetPref("Keychain", "username", remembered);
+			SetPref("Keychain", "password", "secret");
+			Assert.Equal(new object[] { 200, 0 }, SignInAsTheEngineDoes());
+			Assert.Equal(remembered, Value("Username"));
+			Program.Run(() => { object r; return Bridge.TryCallMethod(Props, "SetBool", new object[] { "rememberAlternateBCCreds", false }, out r); });
+
+			var imsUser = NewAccount();
+			BcServerHost.AddImsToken("ims-" + imsUser, imsUser);
+			SetPref("IMS", "adobeID", imsUser + "@example.test");
+			SetPref("IMS", "userGUID", "GUID-" + imsUser);
+			SetPref("IMS", "token", "ims-" + imsUser);
+			Assert.Equal(new object[] { 200, 0 }, SignInAsTheEngineDoes());
+			Assert.False((bool)Value("UseCredentials"));
+			SetPref("IMS", "adobeID", "");
+			SetPref("IMS", "token", "");
+
+			var typed = NewAccount();
+			Assert.Equal(new object[] { 200, 0 }, SignInAsTheEngineDoes(
+				"set uc_UserNameEdit " + typed, "set uc_PasswordEdit wrong", "ok", "wait 500", "set uc_PasswordEdit secret", "ok"));
+			Assert.Equal(typed, Value("Username"));
+		}
 	}
 }

@@ -24,6 +24,14 @@ namespace MuseHost
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int BufferHandler(IntPtr buffer, int capacity);
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int StringHandler(int id, IntPtr buffer, int size);
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int UnitHandler(double value, int decimals, int unit, IntPtr buffer, int capacity);
+		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int TextOutHandler(IntPtr buffer);
+		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int TokenHandler(IntPtr token, IntPtr userGUID);
+		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int FetchHandler(int forceRetrieve);
+		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] [return: MarshalAs(UnmanagedType.I4)] delegate int CheckHandler(IntPtr token, IntPtr userGUID);
+
+		// The sign-in service (IMS) stand-in answers from the "IMS" preference store: adobeID, userGUID, token.
+		static string Ims(string key) { return Prefs.Get("IMS", key) as string ?? ""; }
+		const int kImsSuccess = 0, kImsNoAccount = 1001;
 
 		public static string RunDirectory;
 		public static TextWriter Log = TextWriter.Null;
@@ -88,6 +96,26 @@ namespace MuseHost
 			}));
 			Native.Export("MuseStringAddSubstitution", new TextTextHandler((key, value) => sSubstitutions.Add(new KeyValuePair<string, string>(Native.Utf8(key), Native.Utf8(value)))));
 			Native.Export("MuseStringClearSubstitutions", new VoidHandler(() => sSubstitutions.Clear()));
+			Native.Export("MuseAMTGetAdobeID", new TextOutHandler(buffer => { Native.WriteUtf16(Ims("adobeID"), buffer, 256); return Ims("adobeID").Length > 0 ? 1 : 0; }));
+			Native.Export("MuseAMTGetUserGUID", new TextOutHandler(buffer => { Native.WriteUtf16(Ims("userGUID"), buffer, 256); return Ims("userGUID").Length > 0 ? 1 : 0; }));
+			Native.Export("GetIMSTokenSync", new TokenHandler((token, guid) =>
+			{
+				if (Ims("token").Length == 0) return kImsNoAccount;
+				Native.WriteUtf16(Ims("token"), token, 2048);
+				Native.WriteUtf16(Ims("userGUID"), guid, 256);
+				return kImsSuccess;
+			}));
+			// The token arrives later, through MuseCore's imsTokenFetched callback.
+			Native.Export("GetIMSToken", new FetchHandler(force =>
+			{
+				Engine.Later.Run(() =>
+				{
+					var fetched = Bridge.Callback("MuseCore", "imsTokenFetched");
+					if (fetched != null) fetched.DynamicInvoke(Ims("token").Length > 0 ? kImsSuccess : kImsNoAccount, Ims("token"), Ims("userGUID"));
+				});
+				return 0;
+			}));
+			Native.Export("CheckIMSToken", new CheckHandler((token, guid) => Native.Utf8(token) == Ims("token") && Ims("token").Length > 0 ? 1 : 0));
 			Native.Export("MuseGetLocale", new BufferHandler((buffer, size) => Native.WriteUtf8("en_US", buffer, size)));
 			Native.Export("MuseStringGetUnitString", new UnitHandler((value, decimals, unit, buffer, capacity) =>
 			{

@@ -50,6 +50,30 @@ namespace MuseHost.Engine
 		public bool isAppInModalState { get { return MuseHost.Toolkit.Windows.Any(w => w.typeName != "DocWindow"); } }
 	}
 
+	[ScriptClass("com.adobe.muse.framework.pash::MuseApp")]
+	public class MuseApp : ASObject
+	{
+		public static MuseApp instance { get; } = new MuseApp();
+		public AppHost host { get; } = new AppHost();
+	}
+
+	[ScriptClass("com.adobe.pash.ape::Host")]
+	public class AppHost : ASObject
+	{
+		public APEKeychain keychain { get; } = new APEKeychain();
+	}
+
+	// The credentials the user chose to remember: the host's "Keychain" preference store.
+	[ScriptClass("com.adobe.pash.ape::APEKeychain")]
+	public class APEKeychain : ASObject
+	{
+		public void getBCCredentials(ASObject result, string userNameKey, string passwordKey)
+		{
+			Runtime.SetProperty(result, userNameKey, MuseHost.Prefs.Get("Keychain", "username") as string ?? "");
+			Runtime.SetProperty(result, passwordKey, MuseHost.Prefs.Get("Keychain", "password") as string ?? "");
+		}
+	}
+
 	// Usage events: written to the host's log.
 	[ScriptClass("com.adobe.muse.framework.headlights::MuseHeadlightsManager")]
 	public class MuseHeadlightsManager : ASObject
