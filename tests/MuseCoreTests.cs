@@ -194,5 +194,54 @@ namespace Tests
 		{
 			return Common.Actionscript.ShimStore.Get(queue.shim.guid) != null;
 		}
+	
+		class Monitor : MuseCore.ProgressMonitor
+		{
+			public readonly System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
+			public override void FileDownloadStarted(string remotePath, string localPath) { heard.Add("file started " + remotePath); }
+			public override bool FileDownloadProgress(string remotePath, string localPath, ulong total, ulong current) { return true; }
+			public override void FileDownloadError(string remotePath, string localPath, int code) { heard.Add("file error " + code); }
+			public override void FileDownloadComplete(string remotePath, string localPath) { heard.Add("file complete " + File.ReadAllText(localPath)); }
+			public override void DataDownloadStarted(string remotePath) { heard.Add("started " + remotePath); }
+			public override bool DataDownloadProgress(string remotePath, ulong total, ulong current) { heard.Add("progress " + current + "/" + total); return true; }
+			public override void DataDownloadError(string remotePath, int code) { heard.Add("error " + remotePath + " " + code); }
+			public override void DataDownloadComplete(string remotePath, byte[] data) { heard.Add("complete " + System.Text.Encoding.UTF8.GetString(data)); }
+			public override void DownloadQueueEmpty() { heard.Add("empty"); }
+		}
+
+		[Fact]
+		public void HttpSessionDownloadsAndQueuedDownloadsReportToTheirMonitor()
+		{
+			var user = "dl" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			BcServer.BcServerHost.AddAccount(user, "pw");
+			var site = BcServer.BcServerHost.AddSite(user, "downloads");
+			var done = new System.Collections.Generic.List<object[]>();
+			var fn = new FunctionObject("f", (self, args) => { lock (done) done.Add(args); return Undefined.Value; });
+			Func<string, object[], int> call = (method, args) =>
+			{
+				lock (done) done.Clear();
+				Program.Run(() => { object r; return Bridge.TryCallMethod("BCAPI.BCAPIASShim, BCAPI", method, args.Contains(fn) ? args : args.Concat(new object[] { fn }).ToArray(), out r); });
+				Program.WaitFor(() => { lock (done) return done.Count > 0; });
+				lock (done) return (int)done[0][0];
+			};
+			if (Program.Run(() => BCAPI.BCAPI.instance.isSignedIn)) call("SignOut", new object[0]);
+			Assert.Equal(200, call("SignIn", new object[] { fn, user, "pw" }));
+			Assert.Equal(200, call("SignInToSite", new object[] { site }));
+			Assert.Equal(200, call("UploadTextFile", new object[] { site, "/page.html", "<p>published</p>", 30, 1 }));
+
+			var monitor = Program.Run(() => new Monitor());
+			var direct = Program.Run(() =>
+			{
+				var session = new MuseCore.HTTPSessionProxy(Program.serverURL + "/public/" + site);
+				byte[] data;
+				var code = session.DownloadData("page.html", out data);
+				session.QueueDownload("page.html", monitor);
+				session.QueueDownload("missing.html", monitor);
+				return code + " " + System.Text.Encoding.UTF8.GetString(data);
+			});
+			Assert.Equal("0 <p>published</p>", direct);
+			Program.WaitFor(() => monitor.heard.Contains("empty"));
+			Assert.Equal(new[] { "started page.html", "started missing.html", "progress 16/16", "complete <p>published</p>", "error missing.html 404", "empty" }, monitor.heard);
+		}
 	}
 }

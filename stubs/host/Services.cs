@@ -1,7 +1,9 @@
 /*
  * Part of the stand-in for the absent native host: its I/O objects that managed proxies drive. The REST
  * proxy ("BCAPIRESTNativeProxy") sends its request with HttpWebRequest; the preference proxy
- * ("PreferenceProxy") keeps each store as a JSON file under the run directory (prefs/STORE.json).
+ * ("PreferenceProxy") keeps each store as a JSON file under the run directory (prefs/STORE.json); the HTTP
+ * session ("HTTPSessionObj") downloads with HttpWebRequest, queued downloads reporting to their progress
+ * monitor ("ProgressMonitorProxy") on the main thread.
  */
 using System;
 using System.Collections.Generic;
@@ -76,7 +78,102 @@ namespace MuseHost
 				On("PreferenceProxy.get" + kind + "Callback", (o, a) => Prefs.Get(o.constructorData, (string)a[1]) ?? a[2]);
 				On("PreferenceProxy.set" + kind + "Callback", (o, a) => { Prefs.Set(o.constructorData, (string)a[1], a[2]); return null; });
 			}
+			On("HTTPSessionObj.getContentLengthCallback", (o, a) =>
+			{
+				byte[] data; DateTime modified;
+				var code = Download(o, (string)a[1], out data, out modified);
+				a[2] = data != null ? (double)data.Length : 0.0;
+				return code;
+			});
+			On("HTTPSessionObj.getFileTimestampCallback", (o, a) =>
+			{
+				byte[] data; DateTime modified;
+				var code = Download(o, (string)a[1], out data, out modified);
+				a[2] = (int)(modified.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+				return code;
+			});
+			On("HTTPSessionObj.downloadDataCallback", (o, a) =>
+			{
+				byte[] data; DateTime modified;
+				var code = Download(o, (string)a[1], out data, out modified);
+				if (data != null) System.Runtime.InteropServices.Marshal.Copy(data, 0, (IntPtr)a[2], Math.Min(data.Length, (int)a[3]));
+				return code;
+			});
+			On("HTTPSessionObj.downloadToFileCallback", (o, a) =>
+			{
+				byte[] data; DateTime modified;
+				var code = Download(o, (string)a[1], out data, out modified);
+				if (data != null) File.WriteAllBytes((string)a[2], data);
+				return code;
+			});
+			On("HTTPSessionObj.queueDownloadCallback", (o, a) => { Queue(o, (string)a[1], null, NativeObjects.Find(a[2])); return null; });
+			On("HTTPSessionObj.queueDownloadToFileCallback", (o, a) => { Queue(o, (string)a[1], (string)a[2], NativeObjects.Find(a[3])); return null; });
+			On("HTTPSessionObj.closeCallback", (o, a) => null);
 			On("PreferenceProxy.flushCallback", (o, a) => { Prefs.Save(o.constructorData); return null; });
+		}
+
+		const int kNoConnection = 10001;
+
+		// GETs the session's URL plus path: 0, or the HTTP status of a failure, or kNoConnection.
+		static int Download(NativeObject session, string path, out byte[] data, out DateTime modified)
+		{
+			data = null;
+			modified = DateTime.MinValue;
+			try
+			{
+				var url = session.constructorData.TrimEnd('/') + "/" + path.TrimStart('/');
+				using (var response = (HttpWebResponse)WebRequest.Create(url).GetResponse())
+				using (var s = response.GetResponseStream())
+				using (var m = new MemoryStream())
+				{
+					s.CopyTo(m);
+					data = m.ToArray();
+					modified = response.LastModified;
+					return 0;
+				}
+			}
+			catch (WebException e) when (e.Response is HttpWebResponse) { return (int)((HttpWebResponse)e.Response).StatusCode; }
+			catch (WebException) { return kNoConnection; }
+		}
+
+		// A queued download runs in the background; its monitor hears of it on the main thread, in order.
+		static void Queue(NativeObject session, string path, string localPath, NativeObject monitor)
+		{
+			var file = localPath != null;
+			Engine.Later.Run(() => Raise(monitor, file ? "FileDownloadStartedCallback" : "DataDownloadStartedCallback", file ? new object[] { path, localPath } : new object[] { path }));
+			// One download after the other, in the order they were queued.
+			var previous = Get<System.Threading.Tasks.Task>(session, "Queue") ?? System.Threading.Tasks.Task.FromResult(0);
+			session.values["Queue"] = previous.ContinueWith(_ =>
+			{
+				byte[] data; DateTime modified;
+				var code = Download(session, path, out data, out modified);
+				Engine.Later.Run(() =>
+				{
+					if (code != 0)
+						Raise(monitor, file ? "FileDownloadErrorCallback" : "DataDownloadErrorCallback", file ? new object[] { path, localPath, code } : new object[] { path, code });
+					else if (file)
+					{
+						File.WriteAllBytes(localPath, data);
+						Raise(monitor, "FileDownloadProgressCallback", path, localPath, (ulong)data.Length, (ulong)data.Length);
+						Raise(monitor, "FileDownloadCompleteCallback", path, localPath);
+					}
+					else
+					{
+						Raise(monitor, "DataDownloadProgressCallback", path, (ulong)data.Length, (ulong)data.Length);
+						var buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(Math.Max(1, data.Length));
+						try
+						{
+							System.Runtime.InteropServices.Marshal.Copy(data, 0, buffer, data.Length);
+							Raise(monitor, "DataDownloadCompleteCallback", path, buffer, (ulong)data.Length);
+						}
+						finally { System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer); }
+					}
+					var pending = Get<int>(monitor, "Pending") - 1;
+					monitor.values["Pending"] = pending;
+					if (pending == 0) Raise(monitor, "DownloadQueueEmptyCallback");
+				});
+			});
+			monitor.values["Pending"] = Get<int>(monitor, "Pending") + 1;
 		}
 
 		static void Fill(byte[] target, byte[] source)

@@ -19,7 +19,12 @@ namespace MuseHost.Engine
 			{
 				Action next;
 				lock (sQueue) { if (sQueue.Count == 0) return; next = sQueue.Dequeue(); }
-				next();
+				try { next(); }
+				catch (Exception e)
+				{
+					while (e is System.Reflection.TargetInvocationException && e.InnerException != null) e = e.InnerException;
+					MuseExports.Trace("engine", "deferred work failed: " + e);
+				}
 			}
 		}
 	}
