@@ -200,6 +200,19 @@ namespace Tests
 			SetPref("IMS", "adobeID", "");
 			SetPref("IMS", "token", "");
 
+			// An IMS account the service wants verified: the upgrade dialog merges it with the account's password.
+			var email = NewAccount() + "@example.test";
+			BcServerHost.AddAccount(email, "merge-pw");
+			BcServerHost.AddUnverifiedImsToken("ims-" + email, email);
+			SetPref("IMS", "adobeID", email);
+			SetPref("IMS", "userGUID", "GUID-" + email);
+			SetPref("IMS", "token", "ims-" + email);
+			Assert.Equal(new object[] { 200, 0 }, SignInAsTheEngineDoes(
+				"set uaid_PasswordEdit wrong", "ok", "wait 500", "set uaid_PasswordEdit merge-pw", "ok", "wait 500", "ok"));
+			Assert.True((bool)Value("IsSignedIn"));
+			SetPref("IMS", "adobeID", "");
+			SetPref("IMS", "token", "");
+
 			var typed = NewAccount();
 			Assert.Equal(new object[] { 200, 0 }, SignInAsTheEngineDoes(
 				"set uc_UserNameEdit " + typed, "set uc_PasswordEdit wrong", "ok", "wait 500", "set uc_PasswordEdit secret", "ok"));

@@ -73,6 +73,9 @@ namespace BcServer
         internal static List<Site> sites = new List<Site>();
         internal static Dictionary<string, Token> tokens = new Dictionary<string, Token>();
         internal static Dictionary<string, string> imsTokens = new Dictionary<string, string>();   // IMS token -> user (null: none yet)
+        internal static HashSet<string> unverifiedImsTokens = new HashSet<string>();
+        // The client's code for "the IMS token's account needs verifying" (BCAPI.Status.BC_IMS_TOKEN_VERIFICATION_REQUIRED).
+        internal const int kVerificationRequired = 90008;
         internal static int nextSiteID = 1001, nextItemID = 1;
         internal static string baseUrl;
         static HttpListener listener;
@@ -125,7 +128,7 @@ namespace BcServer
                 l = listener;
                 listener = null;
                 baseUrl = null;
-                accounts.Clear(); sites.Clear(); tokens.Clear(); imsTokens.Clear();
+                accounts.Clear(); sites.Clear(); tokens.Clear(); imsTokens.Clear(); unverifiedImsTokens.Clear();
                 nextSiteID = 1001; nextItemID = 1;
                 lifetime = TimeSpan.FromHours(8);
             }
@@ -148,6 +151,12 @@ namespace BcServer
         public static void AddImsToken(string imsToken, string user)
         {
             lock (Gate) imsTokens[imsToken] = user;
+        }
+
+        /// <summary>An IMS token of an existing account that must be verified (merged with the account's password) before it signs in.</summary>
+        public static void AddUnverifiedImsToken(string imsToken, string user)
+        {
+            lock (Gate) { imsTokens[imsToken] = user; unverifiedImsTokens.Add(imsToken); }
         }
 
         /// <summary>The site's device redirects as JSON text (null if no such site), for tests.</summary>

@@ -60,6 +60,8 @@ namespace BcServer
                 string ims = (string)r.Obj()["accessToken"];
                 if (ims == null || !H.imsTokens.TryGetValue(ims, out string user))
                     throw new ApiError(401, 101005, "invalid IMS token");
+                if (H.unverifiedImsTokens.Contains(ims))
+                    throw new ApiError(400, H.kVerificationRequired, "the account of this IMS token must be verified");
                 if (user == null)
                     H.imsTokens[ims] = user = ims;   // a free account named after the token
                 if (!H.accounts.ContainsKey(user))
@@ -74,6 +76,7 @@ namespace BcServer
                 if (string.IsNullOrEmpty(ims))
                     throw new ApiError(400, 0, "imsAccessToken.token missing");
                 H.imsTokens[ims] = user;
+                H.unverifiedImsTokens.Remove(ims);
                 return TokenReply(H.NewToken('G', user));
             }
             if (r.Is("DELETE", "api", "v1", "admin", "tokens"))
