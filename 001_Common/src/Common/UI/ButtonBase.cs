@@ -9,21 +9,9 @@ namespace Common.UI
 	// A push button, or a toggle button when isToggle is set; the kinds of button derive from it.
 	public abstract class ButtonBase : Widget
 	{
-		[Flags]
-		public enum ModKey : byte
-		{
-			NONE = 0,
-			CONTROL = 0x1,
-			SHIFT = 0x2,
-			CMD = 0x4,
-			CAPS_LOCK = 0x8,
-			OPTION_ALT = 0x10,
-			ALTGR = 0x20
-		}
-
 		// Managed events
 		public event Action<ButtonBase> clicked = delegate { };
-		public event Action<ButtonBase, ModKey> clickedWithModifiers = delegate { };
+		public event Action<ButtonBase, ModKey.Keys> clickedWithModifiers = delegate { };
 
 		// Callback registration and delegation
 		static bool sCallbacksRegistered = false;
@@ -62,13 +50,13 @@ namespace Common.UI
 		}
 
 		// native callback handling
-		private static void HandleClickCallback(long objID, ModKey modKeys)
+		private static void HandleClickCallback(long objID, ModKey.Keys modKeys)
 		{
 			ButtonBase b = (ButtonBase)ProxyManager.GetProxiedObject(objID);
 			b.HandleClick(modKeys);
 		}
 
-		protected virtual void HandleClick(ModKey modKeys)
+		protected virtual void HandleClick(ModKey.Keys modKeys)
 		{
 			clicked(this);
 			clickedWithModifiers(this, modKeys);
@@ -114,7 +102,7 @@ namespace Common.UI
 		delegate void ShowBordersCallbackDelegate(IntPtr nativeObj, [MarshalAs(UnmanagedType.U1)] bool show);
 
 		// Callbacks C++ -> C#
-		delegate void HandleClickDelegate(long objID, ModKey modKeys);
+		delegate void HandleClickDelegate(long objID, ModKey.Keys modKeys);
 	}
 
 	public class TextButton : ButtonBase
