@@ -5,10 +5,14 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Muse.slnx -nologo -v quiet >&2
 server_out="$(mktemp)"
-mono bin/BcServer.exe --user "${BC_USER:-sam}:${BC_PASSWORD:-secret}" --site "${BC_USER:-sam}:mysite" > "$server_out" &
+ims=()
+if [ -n "${IMS_TOKEN:-}" ]; then ims=(--ims-token "$IMS_TOKEN:${BC_USER:-sam}"); fi
+mono bin/BcServer.exe --user "${BC_USER:-sam}:${BC_PASSWORD:-secret}" --site "${BC_USER:-sam}:mysite" "${ims[@]}" > "$server_out" &
 server=$!
 trap 'kill $server 2>/dev/null; rm -f "$server_out"' EXIT
 for _ in $(seq 100); do grep -q listening "$server_out" && break; sleep 0.1; done
 url="$(sed -n 's/^BC server listening on //p' "$server_out")"
 echo "site-hosting service stand-in at $url (account ${BC_USER:-sam}/${BC_PASSWORD:-secret}, site 1001)" >&2
-mono bin/MuseHost.exe --pref "InternalPrefs.BC_DOMAIN=$url" "$@"
+signin=()
+if [ -n "${IMS_TOKEN:-}" ]; then signin=(--pref "IMS.token=$IMS_TOKEN" --pref "IMS.adobeID=${BC_USER:-sam}@example.test" --pref "IMS.userGUID=GUID-${BC_USER:-sam}"); fi
+mono bin/MuseHost.exe --pref "InternalPrefs.BC_DOMAIN=$url" "${signin[@]}" "$@"
