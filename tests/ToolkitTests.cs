@@ -105,5 +105,36 @@ namespace Tests
 				"answer no");
 			Assert.Equal(Alert.ResultButtons.kNo, answer);
 		}
+	
+		[Fact]
+		public void ContextMenuChoiceSelectsItsItemAndPopupChoiceIsHeard()
+		{
+			var chosen = RunWhileTyping(() =>
+			{
+				using (var view = new ContainerView())
+				{
+					var menu = new PopupMenu();
+					var picked = new List<string>();
+					menu.AppendString("Cut").selected += item => picked.Add("Cut");
+					menu.AppendString("Paste").selected += item => picked.Add("Paste");
+					var first = view.DoContextMenu(new PointF32(1, 2), menu);
+					var none = view.DoContextMenu(new PointF32(1, 2), menu);
+					return string.Join(",", picked) + "|" + (none == null);
+				}
+			}, "menu Paste", "menu none");
+			Assert.Equal("Paste|True", chosen);
+
+			var heard = Program.Run(() =>
+			{
+				var popup = new Popup { id = "size" };
+				var values = new List<string>();
+				popup.AppendString("Small");
+				popup.AppendString("Large");
+				popup.changed += (p, value) => values.Add(value + "@" + p.selectedIndex);
+				Commands.Run("select #" + popup.nativeWidget.ToInt64().ToString("x") + " Large");
+				return string.Join(",", values);
+			});
+			Assert.Equal("Large@1", heard);
+		}
 	}
 }

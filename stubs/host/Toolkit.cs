@@ -28,7 +28,7 @@ namespace MuseHost
 			if (sRecording != null && target != null && target.typeName.StartsWith("DotNet"))
 				sRecording.Add(target.typeName.Substring(6) + "." + field.Replace("Callback", "") + "(" + string.Join(", ", args.Skip(1).Select(ShowArg)) + ")");
 			Func<NativeObject, object[], object> handler;
-			if (sHandlers.TryGetValue(type.Name + "." + field, out handler) || (target != null && sHandlers.TryGetValue(target.typeName + "." + field, out handler))
+			if ((target != null && sHandlers.TryGetValue(target.typeName + "." + field, out handler)) || sHandlers.TryGetValue(type.Name + "." + field, out handler)
 				|| sHandlers.TryGetValue(field, out handler))
 				return handler(target, args);
 			return Generic(target, type, field, args);

@@ -55,6 +55,11 @@ namespace MuseHost
 				alert.values["Answer"] = bit;
 				Close(alert);
 			});
+			Commands.Add("keys", "keys [shift|alt|ctrl|cmd...]          the modifier keys held down from now on (none: release them)", a =>
+			{
+				HeldKeys = 0;
+				foreach (var k in a) HeldKeys |= (byte)(1 << Array.IndexOf(kModKeys, k));
+			});
 			Commands.Add("close", "close                                 close the front window as its close box does", a =>
 			{
 				var w = Front;

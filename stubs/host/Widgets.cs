@@ -18,6 +18,8 @@ namespace MuseHost
 			Bridge.NativeFunction = Call;
 			InstallEve();
 			InstallServices();
+			InstallMenus();
+			InstallLists();
 			InstallCommands();
 			// Widgets and containers
 			On("setBoundsCallback", (o, a) =>
@@ -80,6 +82,15 @@ namespace MuseHost
 			On("Window.activateCallback", (o, a) => { Windows.Remove(o); Windows.Add(o); Raise(o, "ActivatedCallback"); return null; });
 			On("Window.isActiveCallback", (o, a) => Front == o);
 
+			Native.Export("GetDVAThemeColor", new ColorHandler((id, color) => ThemeColor(id.ToInt32(), color)));
+			Native.Export("GetOWLThemeColor", new ColorHandler((name, color) => ThemeColor((Native.Utf8(name) ?? "").GetHashCode() & 0xff, color)));
+			Native.Export("GetBrightness", new BrightnessHandler(() => Brightness));
+			Native.Export("SetBrightness", new SetBrightnessHandler(b => Brightness = b));
+			Native.Export("DVAGetCurrentModKeys", new KeysHandler(() => HeldKeys));
+			Native.Export("DVAAreModKeysDown", new KeysDownHandler(keys => (byte)((HeldKeys & keys) != 0 ? 1 : 0)));
+			Native.Export("OWLAdjustUIVisibility", new IntArgHandler(option => 0));
+			Native.Export("GetOWLPaletteState", new KeysHandler(() => 0));
+
 			// Alerts: printed, answered by command.
 			Native.Export("DotNetAlert", new AlertHandler((title, message, buttons, defaultButton, icon) =>
 			{
@@ -96,6 +107,31 @@ namespace MuseHost
 
 		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
 		delegate int AlertHandler(IntPtr title, IntPtr message, int buttons, int defaultButton, int icon);
+		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		delegate byte ColorHandler(IntPtr id, IntPtr color);
+		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		delegate double BrightnessHandler();
+		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		delegate void SetBrightnessHandler(float brightness);
+		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		delegate byte KeysHandler();
+		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		delegate byte KeysDownHandler(byte keys);
+		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+		delegate int IntArgHandler(int value);
+
+		// The theme: one brightness; a colour is a grey that follows it, told apart per colour id.
+		public static float Brightness = 0.5f;
+		// The modifier keys held down (typed with `keys`).
+		public static byte HeldKeys;
+
+		static byte ThemeColor(int id, IntPtr color)
+		{
+			var level = Math.Max(0f, Math.Min(1f, Brightness * 0.8f + (id % 16) / 80f));
+			foreach (var i in new[] { 0, 1, 2 }) System.Runtime.InteropServices.Marshal.Copy(new[] { level }, 0, color + i * 4, 1);
+			System.Runtime.InteropServices.Marshal.Copy(new[] { 1f }, 0, color + 12, 1);
+			return 1;
+		}
 
 		static readonly string[] kAlertButtons = { "ok", "cancel", "yes", "no", "save", "retry" };
 		static readonly int[] kAlertBits = { 0x01, 0x02, 0x04, 0x08, 0x10, 0x20 };
