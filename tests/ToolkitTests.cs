@@ -136,5 +136,31 @@ namespace Tests
 			});
 			Assert.Equal("Large@1", heard);
 		}
+	
+		class DrawingWindow : DocumentWindow
+		{
+			public DrawingWindow() { drawbotType = typeof(Common.Drawbot.Test.TestDrawbot); }
+			protected override void UpdateTitles() { label = "Drawing"; base.UpdateTitles(); }
+		}
+
+		[Fact]
+		public void WindowOpensAndItsDrawbotDrawingIsRecorded()
+		{
+			var output = Program.Run(() =>
+			{
+				var window = new DrawingWindow();
+				window.bounds = new RectF32(0, 0, 1400, 800);
+				var shown = new System.IO.StringWriter();
+				var saved = Console.Out;
+				Console.SetOut(shown);
+				try { Commands.Run("show"); } finally { Console.SetOut(saved); }
+				window.Close();
+				return shown.ToString();
+			});
+			Assert.Contains("DocWindow \"Drawing\"", output);
+			Assert.Contains("| Path.moveTo", output);
+			Assert.Contains("| Fill.fillPath", output);
+			Assert.Contains("| Font.drawString", output);
+		}
 	}
 }

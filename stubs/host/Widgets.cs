@@ -72,8 +72,9 @@ namespace MuseHost
 			// Windows
 			On("Window.initializeWindowCallback", (o, a) =>
 			{
-				Open(o);
 				Raise(o, "CreateChildrenCallback");
+				if (o.typeName == "DocWindow") Raise(o, "UpdateTitlesCallback");
+				Open(o);
 				Raise(o, "DidShowCallback");
 				Raise(o, "ActivatedCallback");
 				return null;
