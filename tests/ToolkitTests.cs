@@ -162,5 +162,22 @@ namespace Tests
 			Assert.Contains("| Fill.fillPath", output);
 			Assert.Contains("| Font.drawString", output);
 		}
+	
+		[Fact]
+		public void FileChooserIsAnsweredWithPathsOrCancelled()
+		{
+			var chosen = RunWhileTyping(() =>
+			{
+				var browser = new BrowseDialog
+				{
+					title = "Choose images",
+					filters = new BrowseDialog.BrowseFilterList(new BrowseDialog.BrowseFilter("Images", "*.png;*.ico")),
+				};
+				var first = browser.BrowseForOpen(true) ? string.Join(",", browser.chosenPaths) : "none";
+				var second = browser.BrowseForOpen() ? "chosen" : "cancelled";
+				return first + "|" + second;
+			}, "browse /tmp/a.png /tmp/b.ico", "browse cancel");
+			Assert.Equal("/tmp/a.png,/tmp/b.ico|cancelled", chosen);
+		}
 	}
 }

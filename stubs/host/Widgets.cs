@@ -20,6 +20,7 @@ namespace MuseHost
 			InstallServices();
 			InstallMenus();
 			InstallLists();
+			InstallBrowse();
 			InstallCommands();
 			// Widgets and containers
 			On("setBoundsCallback", (o, a) =>
