@@ -179,5 +179,25 @@ namespace Tests
 			}, "browse /tmp/a.png /tmp/b.ico", "browse cancel");
 			Assert.Equal("/tmp/a.png,/tmp/b.ico|cancelled", chosen);
 		}
+	
+		[Fact]
+		public void ListBoxSelectionByCodeAndByThePerson()
+		{
+			var result = Program.Run(() =>
+			{
+				var list = new ListBox { id = "names" };
+				list.allowMultipleSelection = true;
+				list.AppendString("Mick");
+				list.AppendString("Keith");
+				list.AppendString("Charlie");
+				var userPicked = new List<string>();
+				list.selectionUserChanged += (box, item, selected) => { if (selected) userPicked.Add(item.text); };
+				list[0].SetSelected(true, true);
+				var byCode = string.Join(",", list.selectedLabels);
+				Commands.Run("select #" + list.nativeWidget.ToInt64().ToString("x") + " Keith 2");
+				return byCode + "|" + string.Join(",", list.selectedLabels) + "|" + string.Join(",", userPicked);
+			});
+			Assert.Equal("Mick|Keith,Charlie|Keith,Charlie", result);
+		}
 	}
 }

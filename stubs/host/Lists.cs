@@ -35,6 +35,28 @@ namespace MuseHost
 			return id;
 		}
 
+		static long NewListItem(NativeObject list, string label, int index, bool separator)
+		{
+			var item = Create("ListBoxItem");
+			item.values["Label"] = label;
+			item.values["Separator"] = separator;
+			AddChild(list, item, index);
+			return Wrap(item, "Common.UI.ListBox+Item");
+		}
+
+		static void SelectListItem(NativeObject item, bool selected, bool exclusive, bool user, bool tell = true)
+		{
+			if (exclusive && item.parent != null) foreach (var c in item.parent.children) c.values["Selected"] = false;
+			item.values["Selected"] = selected;
+			if (tell && item.parent != null) ListChanged(item.parent, user);
+		}
+
+		static void ListChanged(NativeObject list, bool user)
+		{
+			var indices = list.children.Select((c, i) => Get<bool>(c, "Selected") ? (long)i : -1).Where(i => i >= 0).Select(i => (ulong)i).ToArray();
+			Raise(list, "HandleChangeCallback", indices, (ulong)indices.Length, user);
+		}
+
 		static ListItem PopupItem(NativeObject popup, object id) { return PopupItems(popup).FirstOrDefault(i => i.id == (long)id); }
 
 		static void InstallLists()
@@ -71,9 +93,37 @@ namespace MuseHost
 				});
 			}
 
-			Commands.Add("select", "select ID LABEL|INDEX                 choose an item of a popup or combo box", a =>
+			// List boxes: their items are ListBoxItem widgets, children of the list.
+			foreach (var type in new[] { "ListBox", "HorizontalListBox" })
+			{
+				On(type + ".getNumItemsCallback", (o, a) => (ulong)o.children.Count);
+				On(type + ".addStringItemCallback", (o, a) => NewListItem(o, (string)a[1], -1, false));
+				On(type + ".addStringItemAtCallback", (o, a) => NewListItem(o, (string)a[1], (int)(ulong)a[2], false));
+				On(type + ".addSeparatorItemCallback", (o, a) => NewListItem(o, null, -1, true));
+				On(type + ".addSeparatorItemAtCallback", (o, a) => NewListItem(o, null, (int)(ulong)a[1], true));
+				On(type + ".addItemCallback", (o, a) => { AddChild(o, NativeObjects.Find(a[1])); return null; });
+				On(type + ".addItemAtCallback", (o, a) => { AddChild(o, NativeObjects.Find(a[1]), (int)(ulong)a[2]); return null; });
+				On(type + ".getItemIndexCallback", (o, a) => (ulong)o.children.IndexOf(NativeObjects.Find(a[1])));
+				On(type + ".removeItemCallback", (o, a) => { o.children.Remove(NativeObjects.Find(a[1])); return null; });
+				On(type + ".removeAllItemsCallback", (o, a) => { o.children.Clear(); return null; });
+			}
+			On("ListBoxItem.makeStringItemCallback", (o, a) => { o.values["Label"] = a[1]; return null; });
+			On("ListBoxItem.setSelectedCallback", (o, a) => { SelectListItem(o, (bool)a[1], (bool)a[2], false); return null; });
+			On("ListBoxItem.isSelectedCallback", (o, a) => Get<bool>(o, "Selected"));
+			On("ListBoxItem.isSelectableCallback", (o, a) => Get<bool>(o, "Selectable", !Get<bool>(o, "Separator")));
+
+			Commands.Add("select", "select ID LABEL|INDEX...              choose an item of a popup, combo box or list box", a =>
 			{
 				var popup = Find(a[0]);
+				if (popup.typeName.EndsWith("ListBox"))
+				{
+					var rows = a.Skip(1).Select(w => popup.children.FirstOrDefault(c => Text(c) == w.Trim('"')) ?? (int.TryParse(w, out var i) && i >= 0 && i < popup.children.Count ? popup.children[i] : null)).ToList();
+					if (rows.Any(r => r == null)) { Console.WriteLine("no such item"); return; }
+					foreach (var c in popup.children) c.values["Selected"] = false;
+					foreach (var r in rows) SelectListItem(r, true, false, true, false);
+					ListChanged(popup, true);
+					return;
+				}
 				var word = string.Join(" ", a.Skip(1)).Trim('"');
 				int index;
 				var items = PopupItems(popup);
