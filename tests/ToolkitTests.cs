@@ -105,7 +105,7 @@ namespace Tests
 				"answer no");
 			Assert.Equal(Alert.ResultButtons.kNo, answer);
 		}
-	
+
 		[Fact]
 		public void ContextMenuChoiceSelectsItsItemAndPopupChoiceIsHeard()
 		{
@@ -136,7 +136,7 @@ namespace Tests
 			});
 			Assert.Equal("Large@1", heard);
 		}
-	
+
 		class DrawingWindow : DocumentWindow
 		{
 			public DrawingWindow() { drawbotType = typeof(Common.Drawbot.Test.TestDrawbot); }
@@ -162,7 +162,7 @@ namespace Tests
 			Assert.Contains("| Fill.fillPath", output);
 			Assert.Contains("| Font.drawString", output);
 		}
-	
+
 		[Fact]
 		public void FileChooserIsAnsweredWithPathsOrCancelled()
 		{
@@ -179,7 +179,7 @@ namespace Tests
 			}, "browse /tmp/a.png /tmp/b.ico", "browse cancel");
 			Assert.Equal("/tmp/a.png,/tmp/b.ico|cancelled", chosen);
 		}
-	
+
 		[Fact]
 		public void ListBoxSelectionByCodeAndByThePerson()
 		{
@@ -198,6 +198,38 @@ namespace Tests
 				return byCode + "|" + string.Join(",", list.selectedLabels) + "|" + string.Join(",", userPicked);
 			});
 			Assert.Equal("Mick|Keith,Charlie|Keith,Charlie", result);
+		}
+
+		[Fact]
+		public void NumericEditKeepsItsRangeAndIgnoresText()
+		{
+			var values = Program.Run(() =>
+			{
+				var edit = new NumericTextEdit { id = "pct", minValue = 0, maxValue = 100 };
+				edit.value = 40;
+				var heard = new List<string>();
+				edit.changed += (sender, text) => heard.Add(text);
+				var handle = "#" + edit.nativeWidget.ToInt64().ToString("x");
+				Commands.Run("set " + handle + " 150");
+				var clamped = edit.value;
+				Commands.Run("set " + handle + " abc");
+				return clamped + "," + edit.value + "," + string.Join("/", heard);
+			});
+			Assert.Equal("100,100,100", values);
+		}
+
+		[Fact]
+		public void SwatchHearsTheChosenColour()
+		{
+			var values = Program.Run(() =>
+			{
+				var swatch = new Swatch { id = "fill" };
+				var heard = new List<string>();
+				swatch.swatchChanged += (sender, color, uid) => heard.Add(color.red + "/" + color.green + "/" + color.blue + "/" + color.alpha);
+				Commands.Run("color #" + swatch.nativeWidget.ToInt64().ToString("x") + " 1 0.5 0");
+				return string.Join(",", heard) + " " + swatch.color.green;
+			});
+			Assert.Equal("1/0.5/0/1 0.5", values);
 		}
 	}
 }

@@ -197,7 +197,9 @@ namespace MuseHost
 					if (!ManagedCallbacks.TryGetValue(type.FullName + "." + callbackName, out fn)) continue;
 				var delegateType = type.GetNestedType(callbackName.Replace("Callback", "Delegate"), BindingFlags.Public | BindingFlags.NonPublic);
 				var objID = (long)managedObject.GetType().GetProperty("objID").GetValue(managedObject);
-				return Marshal.GetDelegateForFunctionPointer(fn, delegateType).DynamicInvoke(new object[] { objID }.Concat(args).ToArray());
+				var count = delegateType.GetMethod("Invoke").GetParameters().Length - 1;
+				// A callback gets as many of the arguments as it takes.
+				return Marshal.GetDelegateForFunctionPointer(fn, delegateType).DynamicInvoke(new object[] { objID }.Concat(args.Take(count)).ToArray());
 			}
 			throw new InvalidOperationException(callbackName + " is not registered for " + managedObject.GetType().FullName);
 		}

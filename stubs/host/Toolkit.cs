@@ -79,6 +79,8 @@ namespace MuseHost
 				// A text getter: (object, buffer, size) answers the size and fills the buffer.
 				if (args.Length == 3 && args[1] is IntPtr && args[2] is int)
 					return Native.WriteUtf16(value as string ?? (value != null ? Convert.ToString(value) : ""), (IntPtr)args[1], (int)args[2]);
+				// getX(object, out value)
+				if (args.Length == 2 && value != null) args[1] = value;
 				return value;
 			}
 			MuseExports.Trace("host", string.Format("native {0}.{1} has no stand-in", type.Name, field));

@@ -60,6 +60,18 @@ namespace MuseHost
 				HeldKeys = 0;
 				foreach (var k in a) HeldKeys |= (byte)(1 << Array.IndexOf(kModKeys, k));
 			});
+			Commands.Add("color", "color ID R G B [A]                    choose a swatch's colour (channels 0..1)", a =>
+			{
+				var swatch = Find(a[0]);
+				var channels = a.Skip(1).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+				if (channels.Count == 3) channels.Add(1f);
+				var color = Activator.CreateInstance(FindType("Common.Drawbot.ColorRGBA"));
+				foreach (var f in new[] { "red", "green", "blue", "alpha" }.Select((n, i) => new { n, i }))
+					color.GetType().GetField(f.n).SetValue(color, channels[f.i]);
+				swatch.values["Color"] = color;
+				swatch.values.Remove("ColorNone");
+				Raise(swatch, "HandleChangeCallback", color);
+			});
 			Commands.Add("close", "close                                 close the front window as its close box does", a =>
 			{
 				var w = Front;
