@@ -257,7 +257,7 @@ public class TestMe
 
 	public static bool TestSite()
 	{
-		Site.NewSiteCompleteDelegate callback = (site) => {
+		SiteFacade.NewSiteCompleteDelegate callback = (site) => {
 			try {
 				const string kName = "My Rockin' Site!";
 				if (site == null) {
@@ -773,14 +773,14 @@ public class TestMe
 		// test Native Document Manager
 
 		// test pair 1
-		MuseCore.Site.Site.NewSiteCompleteDelegate newSiteForPair1 = (site) =>
+		MuseCore.Site.SiteFacade.NewSiteCompleteDelegate newSiteForPair1 = (site) =>
 		{
 			// 1. test site for window 1
 			dynamic defaultSiteRenditionFirst = site.defaultSiteRendition;
 			AS.com.adobe.muse.framework.ActiveContext.activePage = defaultSiteRenditionFirst.homePage;
 
 			// 2. test site for siteWindow 2
-			MuseCore.Site.Site.NewSiteCompleteDelegate newSiteForPair2 = (site2) =>
+			MuseCore.Site.SiteFacade.NewSiteCompleteDelegate newSiteForPair2 = (site2) =>
 			{
 				dynamic defaultSiteRenditionTwo = site2.defaultSiteRendition;
 				AS.com.adobe.muse.framework.ActiveContext.activePage = defaultSiteRenditionTwo.homePage;
@@ -850,11 +850,11 @@ public class TestMe
 			};
 
 			//3. create the second site
-			Site.NewDocumentWithUI(newSiteForPair2, "TestSite 002");
+			SiteFacade.NewDocumentWithUI(newSiteForPair2, "TestSite 002");
 		};
 
 		// 4. create the first site
-		Site.NewDocumentWithUI(newSiteForPair1, "TestSite 001");
+		SiteFacade.NewDocumentWithUI(newSiteForPair1, "TestSite 001");
 
 		return true;
 	}

@@ -157,7 +157,7 @@ namespace TestAssembly {
                     System.Diagnostics.Trace.WriteLine("Login Fail!");
                 }
             };
-            BCAPI.BCAPI.instance.SignIn(bcCallback, false);
+            BCAPI.BCAPI.instance.SignIn(bcCallback, MuseInternalPrefs.GetString("BCUSERNAME"), MuseInternalPrefs.GetString("BCPASSWORD"));
         }
 
         public static void BCSignInNamePass(string name, string pass) {
@@ -184,7 +184,7 @@ namespace TestAssembly {
                     System.Diagnostics.Trace.WriteLine("Logout Fail!");
                 }
             };
-            BCAPI.BCAPI.instance.SignOut(bcCallback, null);
+            BCAPI.BCAPI.instance.SignOut(bcCallback);
         }
     }
 }
