@@ -12,26 +12,6 @@ namespace Tests
 	// Dialogs, widgets and alerts of 001_Common as the widget-toolkit stand-in runs them, driven by typed commands.
 	public class ToolkitTests
 	{
-		class FormDialog : Dialog
-		{
-			public FormDialog() : base("Form", new PointF32(300, 200)) { }
-			public TextEdit name;
-			public Checkbox agree;
-			public readonly List<string> heard = new List<string>();
-
-			public override void CreateChildren()
-			{
-				base.CreateChildren();
-				name = new TextEdit { id = "name" };
-				AddChild(name);
-				agree = new Checkbox { id = "agree", label = "Agree" };
-				AddChild(agree);
-				name.changed += (sender, text) => heard.Add("name:" + text);
-				agree.changed += (sender, value) => heard.Add("agree:" + value);
-				new OkCancel(this);
-			}
-		}
-
 		class FormEve : EveDialogController
 		{
 			public FormEve() : base("ToolkitTest") { }
@@ -63,22 +43,46 @@ namespace Tests
 			return run.Result;
 		}
 
-		[Fact]
-		public void CodeBuiltDialogRunsUntilOkAndHearsItsWidgets()
+		// A test callback of 006 run by typed commands while its dialog is open; answers what it traced and printed.
+		static string InvokeWhileTyping(string callback, params string[] lines)
 		{
-			FormDialog dialog = null;
-			var response = RunWhileTyping(() => { dialog = new FormDialog(); return dialog.RunModal(); },
-				"set name Hello there", "check agree", "ok");
-			Assert.Equal(Dialog.Response.kOK, response);
-			Assert.Equal(new[] { "name:Hello there", "agree:True" }, dialog.heard);
-			Assert.Equal("Hello there", Program.Run(() => dialog.name.text));
+			var heard = new System.IO.StringWriter();
+			var listener = new System.Diagnostics.TextWriterTraceListener(heard);
+			System.Diagnostics.Trace.Listeners.Add(listener);
+			try
+			{
+				var run = Task.Run(() => Program.Type("invoke TestAssembly." + callback));
+				foreach (var line in lines) Host.Enqueue(line);
+				Assert.True(run.Wait(TimeSpan.FromSeconds(30)), callback + " did not end");
+				listener.Flush();
+				return heard + run.Result;
+			}
+			finally { System.Diagnostics.Trace.Listeners.Remove(listener); }
 		}
 
 		[Fact]
-		public void CancelButtonOfOkCancelEndsTheDialogWithCancel()
+		public void TestDialogWidgetsReachTheirHandlersAndOkOrCancelEndsIt()
 		{
-			var response = RunWhileTyping(() => new FormDialog().RunModal(), "click IDS__Dialogs__Cancel");
-			Assert.Equal(Dialog.Response.kCancel, response);
+			var output = InvokeWhileTyping("testDialog", "set te Hello there", "check chk", "check r1", "click btn", "show", "ok");
+			Assert.Contains("Text changed to: Hello there", output);
+			Assert.Contains("Checkbox value is now checked", output);
+			Assert.Contains("Selected index is 1", output);
+			// The button disables the others and empties the list.
+			Assert.Contains("TextButton id=btn \"Clicked!\" disabled", output);
+			Assert.Contains("Checkbox id=chk \"Check me\" checked=True disabled", output);
+			Assert.Contains("Got dialog response kOK", output);
+			Assert.Contains("Got dialog response kCancel", InvokeWhileTyping("testDialog", "click IDS__Dialogs__Cancel"));
+		}
+
+		[Fact]
+		public void TestEveDialogHearsItsCellsAndReadsTheResultOnOk()
+		{
+			var output = InvokeWhileTyping("testEveDialog", "set ns_regexEdit a+b", "select ns_language Deutsch", "select ns_layout_Type 1", "ok");
+			Assert.Contains("EveCell.changed callback for kRegexEdit called: a+b", output);
+			Assert.Contains("EveCell.changed callback for kLayoutType called", output);
+			Assert.Contains("layoutType = 1", output);
+			Assert.Contains("siteLanguage = 1 name = Deutsch", output);
+			Assert.Contains("EveTestDialog completed", output);
 		}
 
 		[Fact]
@@ -137,30 +141,22 @@ namespace Tests
 			Assert.Equal("Large@1", heard);
 		}
 
-		class DrawingWindow : DocumentWindow
-		{
-			public DrawingWindow() { drawbotType = typeof(Common.Drawbot.Test.TestDrawbot); }
-			protected override void UpdateTitles() { label = "Drawing"; base.UpdateTitles(); }
-		}
-
 		[Fact]
-		public void WindowOpensAndItsDrawbotDrawingIsRecorded()
+		public void TestWindowOpensAndItsDrawingIsRecorded()
 		{
-			var output = Program.Run(() =>
-			{
-				var window = new DrawingWindow();
-				window.bounds = new RectF32(0, 0, 1400, 800);
-				var shown = new System.IO.StringWriter();
-				var saved = Console.Out;
-				Console.SetOut(shown);
-				try { Commands.Run("show"); } finally { Console.SetOut(saved); }
-				window.Close();
-				return shown.ToString();
-			});
-			Assert.Contains("DocWindow \"Drawing\"", output);
-			Assert.Contains("| Path.moveTo", output);
+			// The image file that the test drawing loads from the user's documents.
+			var ducky = Common.Native.GetPath(Common.Native.PathID.kUserDoc, "Ducky.png", false);
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(ducky));
+			System.IO.File.WriteAllBytes(ducky, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAYAAAD0In+KAAAADklEQVR4nGP4z8AAQv8BD/kD/YURmXYAAAAASUVORK5CYII="));
+			var output = Program.Type("invoke TestAssembly.testWindow", "windows", "show");
+			Program.Run(() => Commands.Run("close"));
+			Assert.Contains("DocWindow \"Test\"", output);
 			Assert.Contains("| Fill.fillPath", output);
 			Assert.Contains("| Font.drawString", output);
+			Assert.Contains("| Clip.pushClip", output);
+			// The spectrum's pixels, white at the top; the image file's, decoded.
+			Assert.Contains("250x100 pixels, first #FFFFFFFF", output);
+			Assert.Contains("2x1 pixels, first #FFFF0000", output);
 		}
 
 		[Fact]

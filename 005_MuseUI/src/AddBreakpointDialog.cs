@@ -38,7 +38,7 @@ namespace MuseUI
 
             if ((pageToTarget == null) && DocumentManager.GetActiveSite() != null)
             {
-                pageToTarget = ActiveContext.instance.activePage;
+                pageToTarget = ActiveContext.activePage;
 
                 if (pageToTarget == null)
                 {
@@ -75,7 +75,7 @@ namespace MuseUI
         {
             targetPage = pageToTarget;
             targetSite = activeSite;
-            userAction = targetSite.BeginUserAction(StrIDS.kBreakPoints, false);
+            userAction = targetSite.BeginUserAction(StrIDS.IDS__Layout__AddBreakpoint, false);
         }
 
         public override void InitCells()
@@ -89,7 +89,7 @@ namespace MuseUI
            
             if (bpInitialPosition == -1)
             {
-                var layoutWidget = ActiveContext.frontPageCanvas.layoutWidget;
+                var layoutWidget = ((dynamic)ActiveContext.frontPageCanvas).layoutWidget;
                 bpInitialPosition = (int)layoutWidget.browserWidth;
                 bpInitialPosition = Math.Min(Math.Max(bpInitialPosition, bpMinPosition), bpMaxPosition);
                 bpPosition = bpInitialPosition;
@@ -154,13 +154,13 @@ namespace MuseUI
                 int recalcBreakpoint = ResponsiveBreakpointFacade.CalculateNearestAddBreakpointLocation(targetPage, bpPosition);
                 if (recalcBreakpoint == -1)
                 {
-                    Alert.Message(LocStrings.Get(StrIDS.kAddBreakpointTooClose), LocStrings.Get(StrIDS.kAddBreakpointTooCloseInstruction), Alert.ResultButtons.kOK, Alert.ResultButtons.kOK, Alert.Icon.information);
+                    Alert.Message(LocStrings.Get(StrIDS.IDS__Dialogs__Site__add_breakpoint_alert_title), LocStrings.Get(StrIDS.IDS__Dialogs__Site__add_breakpoint_invalid_value), Alert.ResultButtons.kOk, Alert.ResultButtons.kOk, Alert.Icon.kNote);
                     return false;
                 }
                 if (recalcBreakpoint != bpPosition)
                 {
                     // Tell the user they can't have a breakpoint there due to too much overlap or proximity. Please choose a different one.
-                    Alert.Message(LocStrings.Get(StrIDS.kAddBreakpointTooClose), LocStrings.Get(StrIDS.kAddBreakpointTooCloseInstruction), Alert.ResultButtons.kOK, Alert.ResultButtons.kOK, Alert.Icon.information);    
+                    Alert.Message(LocStrings.Get(StrIDS.IDS__Dialogs__Site__add_breakpoint_alert_title), LocStrings.Get(StrIDS.IDS__Dialogs__Site__add_breakpoint_invalid_value), Alert.ResultButtons.kOk, Alert.ResultButtons.kOk, Alert.Icon.kNote);    
                     cells[kBPPosition].intValue = bpPosition = recalcBreakpoint;
                     UpdatePropertyModel();
                     Action action = () => focus_cell(kBPPosition);
@@ -178,10 +178,10 @@ namespace MuseUI
                 if (ResponsiveBreakpointFacade.CalculateNearestAddBreakpointLocation(targetPage, bpPosition) != bpPosition)
                     return false; // some other panel probably snuck in and added a bp while the dialog was open
 
-                var widget = ActiveContext.frontPageCanvas.layoutWidget;
+                var widget = ((dynamic)ActiveContext.frontPageCanvas).layoutWidget;
 
                 ResponsiveBreakpoint currentBreakpoint = ResponsiveBreakpointFacade.FindExistingBreakpointForWidth(targetPage, widget.browserWidth, targetPage, true);
-                currentBreakpoint.obj.deactivateBreakpoint(true);
+                currentBreakpoint.DeactivateBreakpoint(true);
 
                 ResponsiveBreakpoint bpForParentHook = ResponsiveBreakpointFacade.FindExistingBreakpointForWidth(targetPage, bpPosition, targetPage, true);
 
@@ -197,7 +197,7 @@ namespace MuseUI
                 
                 if (userAction != null)
                 {
-                    if (userAction.GetState() == UserAction.ActionState.kStarted)
+                    if (userAction.GetState() == UserAction.ActionState.kBegun)
                         userAction.End();
                     userAction = null;
                 }
@@ -215,7 +215,7 @@ namespace MuseUI
             Trace.WriteLine(this.GetType().Name + ".CloseOnCancel");
             if (userAction != null)
             {
-                if (userAction.GetState() == UserAction.ActionState.kStarted)
+                if (userAction.GetState() == UserAction.ActionState.kBegun)
                     userAction.Rollback();
                 userAction = null;
             }

@@ -25,7 +25,7 @@ namespace MuseUI
 			{
 				if (DocumentManager.GetActiveSite() != null)
 				{
-					pageToTarget = ActiveContext.instance.activePage;
+					pageToTarget = ActiveContext.activePage;
 				}
 			}
 			if (pageToTarget == null)
@@ -99,7 +99,7 @@ namespace MuseUI
 		
 		protected override void beginUserAction()
 		{
-			userAction = targetSite.BeginUserAction( StrIDS.kStr_BreakpointDefinitionUndoRedo );
+			userAction = targetSite.BeginUserAction( StrIDS.IDS__SitePlan__Commands__SetBreakpointProperties );
 		}
 		
 		public override void InitCells()
@@ -113,7 +113,7 @@ namespace MuseUI
 
 			if( configuration == ResponsivePropertiesDialog.CONFIGURATION.BreakpointProperties)
 			{
-				String description = LocStrings.Get( StrIDS.kStr_BreakpointDefinition );
+				String description = LocStrings.Get( StrIDS.IDS__Dialogs__Site__breakpoint_properties_dialog );
 				cells[EveDialogController.kDialogTitleCell].stringValue = description;
 			}			
 		}
@@ -182,7 +182,7 @@ namespace MuseUI
 					
 					// Text used in Drop Dialog
 					String breakpoint_color_name = "Color Name";
-					breakpoint_color_name = LocStrings.Get( (StrIDS)((int)StrIDS.kStr_BlueColorName + i) );
+					breakpoint_color_name = LocStrings.Get( (StrIDS)((int)StrIDS.IDS__Dialogs__Breakpoint__breakpoint_colors_purple + i) );
 					
 					// Order of Addition is important
 					choice.AddDictionaryValueForKey( "name",  new any_regular_t( breakpoint_color_name ) );

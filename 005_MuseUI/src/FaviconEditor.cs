@@ -152,13 +152,13 @@ namespace MuseUI
             // either way the dialog reopens.
             if (bitmapData == null)
             {
-                Alert.Error (StrIDS.BCT1076, StrIDS.BCT1075);
+                Alert.Error (StrIDS.IDS__Dialogs__Site__error_loading_favicon_alert, StrIDS.IDS__Dialogs__Site__failed_to_load_favicon_file);
 
                 ChooseFavicon();
             }
             else if (bitmapData.width != bitmapData.height)
             {
-                Alert.Error (StrIDS.BCT1076, StrIDS.BCT1074);
+                Alert.Error (StrIDS.IDS__Dialogs__Site__error_loading_favicon_alert, StrIDS.IDS__Dialogs__Site__favicon_not_square);
 
                 ChooseFavicon();
             }
@@ -179,7 +179,7 @@ namespace MuseUI
             mGIFLoadErrorCallback = null;
 
             // Shows the same message as a null bitmap in GIFLoaded, then reopens the dialog.
-            Alert.Error (StrIDS.BCT1076, StrIDS.BCT1075);
+            Alert.Error (StrIDS.IDS__Dialogs__Site__error_loading_favicon_alert, StrIDS.IDS__Dialogs__Site__failed_to_load_favicon_file);
 
             ChooseFavicon();
         }
@@ -187,14 +187,14 @@ namespace MuseUI
         void ChooseFavicon()
         {
             var dialog = new BrowseDialog ();
-            dialog.title   = LocStrings.Get (StrIDS.BCT1070);
+            dialog.title   = LocStrings.Get (StrIDS.IDS__Dialogs__Site__select_favicon_dialog_title);
             dialog.prefKey = "favicon";
             dialog.filters = new BrowseDialog.BrowseFilterList (new BrowseDialog.BrowseFilter[]
             {
-                new BrowseDialog.BrowseFilter (StrIDS.BCT1176, "gif;jpg;jpeg;png"),
-                new BrowseDialog.BrowseFilter (StrIDS.BCT1177, "gif"),
-                new BrowseDialog.BrowseFilter (StrIDS.BCT1178, "jpg;jpeg"),
-                new BrowseDialog.BrowseFilter (StrIDS.BCT1179, "png")
+                new BrowseDialog.BrowseFilter (StrIDS.IDS__Dialogs__Browse__AllExtensionsLabel, "gif;jpg;jpeg;png"),
+                new BrowseDialog.BrowseFilter (StrIDS.IDS__Dialogs__Browse__GIFExtensionsLabel, "gif"),
+                new BrowseDialog.BrowseFilter (StrIDS.IDS__Dialogs__Browse__JPGExtensionsLabel, "jpg;jpeg"),
+                new BrowseDialog.BrowseFilter (StrIDS.IDS__Dialogs__Browse__PNGExtensionsLabel, "png")
             });
 
             // browseAgain stays true only when a retry is wanted; the loop also ends when the user
@@ -216,7 +216,7 @@ namespace MuseUI
                 {
                     // It's a GIF.
 
-                    var loadManagerClass = Obj.WrapClass("com.adobe.muse.importExport.openImport.classes::MuseLoadManager");
+                    dynamic loadManagerClass = Obj.WrapClass("com.adobe.muse.importExport.openImport.classes::MuseLoadManager");
                
                     var use_bitmapCallback = new Action<dynamic, dynamic> (GIFLoaded);
                     var use_errorCallback  = new Action<dynamic> (GIFLoadError);
@@ -248,12 +248,12 @@ namespace MuseUI
 
                         if (newImage.hasImageData)
                         {
-                            int width  = newImage.width;
-                            int height = newImage.height;
+                            int width  = (int)newImage.width;
+                            int height = (int)newImage.height;
 
                             if (width != height)
                             {
-                                Alert.Error (StrIDS.BCT1076, StrIDS.BCT1074);
+                                Alert.Error (StrIDS.IDS__Dialogs__Site__error_loading_favicon_alert, StrIDS.IDS__Dialogs__Site__favicon_not_square);
 
                                 browseAgain = true;
                                 continue;
@@ -262,12 +262,12 @@ namespace MuseUI
                             // The first call with a null buffer gives the byte count, and the
                             // second fills a buffer of that size; a count of zero or less ends the
                             // loop without storing anything.
-                            int pixelsLength = newImage.GetPixels (PixelLayout.ARGB, null);
+                            int pixelsLength = newImage.GetPixels (PixelLayout.k32ARGB_Straight, null);
 
                             if (pixelsLength > 0)
                             {
                                 var data = new byte[pixelsLength];
-                                newImage.GetPixels (PixelLayout.ARGB, data);
+                                newImage.GetPixels (PixelLayout.k32ARGB_Straight, data);
 
                                 using (var pixels = new AS.flash.utils.ByteArray( data ))
                                 using (var rect   = new AS.flash.geom.Rectangle(0, 0, newImage.width, newImage.height))
@@ -276,7 +276,7 @@ namespace MuseUI
                                     // from its first byte.
                                     pixels.position = 0;
 
-                                    using (var bmd = Obj.Create ("flash.display::BitmapData", newImage.width, newImage.height))
+                                    using (dynamic bmd = Obj.Create ("flash.display::BitmapData", newImage.width, newImage.height))
                                     {
                                         bmd.setPixels(rect.obj, pixels.obj);
                                         targetPage.setFaviconBitmap((Obj)bmd);
@@ -290,7 +290,7 @@ namespace MuseUI
                         }
                         else
                         {
-                            Alert.Error (StrIDS.BCT1076, StrIDS.BCT1075);
+                            Alert.Error (StrIDS.IDS__Dialogs__Site__error_loading_favicon_alert, StrIDS.IDS__Dialogs__Site__failed_to_load_favicon_file);
 
                             browseAgain = true;
                         }

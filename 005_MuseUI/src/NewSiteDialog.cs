@@ -36,7 +36,7 @@ namespace MuseUI
 			
 			AS.Array breakpoints = new AS.Array( defaultsPage.getRegularBreakpoints() );
 			ResponsiveBreakpoint defaultBreakpoint = new ResponsiveBreakpoint( breakpoints[0] );
-			ResponsiveContext rc = ResponsiveContext.CreateContextForPageAtBreakpoint( typeof( ResponsiveContext ), defaultBreakpoint, defaultsPage );
+			ResponsiveContext rc = ResponsiveContext.CreateContextForPageAtBreakpoint( defaultBreakpoint, defaultsPage );
 			NewSiteDialog dlg = new NewSiteDialog( newSite, defaultsPage, rc, CONFIGURATION.NewSite );
 			using( dlg )
 				RunDialog( dlg, newSite );

@@ -6,12 +6,6 @@ namespace MuseUI
 {
     public partial class PagePropertiesDialog : ResponsivePropertiesDialog
     {
-        private bool isMasterPage;
-        private string pageName;
-        private string pageTitle;
-        private string pageFilename;
-        private bool pageTitleSameAsName;
-        private bool pageFilenameSameAsName;
 
         protected void onPageFilenameChanged(string cellValue, string cellName)
         {

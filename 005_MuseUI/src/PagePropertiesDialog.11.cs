@@ -1,15 +1,10 @@
 using AS.com.adobe.muse.pageitem.page;
-using com.adobe.muse.@internal.pageitem.legacy;
 
 namespace MuseUI
 {
 	public partial class PagePropertiesDialog : ResponsivePropertiesDialog
 	{
 
-		private bool isMasterPage;
-		private string pageName;
-		private string pageTitle;
-		private string pageFilename;
 
 
 		public virtual bool  validatePageData()
@@ -24,21 +19,21 @@ namespace MuseUI
 				return true;
 			}
 
-			var valid = PageFacade.Validation.Ok;
+			var valid = PageFacade.Validation.kSuccess;
 
 
 			valid = PageFacade.ValidatePageName(pageName, targetPage);
-			if (valid == PageFacade.Validation.Ok &&
+			if (valid == PageFacade.Validation.kSuccess &&
 				targetPage.metaData.autoPageTitle == false)
 			{
 				valid = PageFacade.ValidatePageTitle(pageTitle);
 			}
 
-			if (valid == PageFacade.Validation.Ok
+			if (valid == PageFacade.Validation.kSuccess
 				&& targetPage.metaData.autoPageFilename == false)
 				valid = PageFacade.ValidatePageFilename(pageFilename, targetPage);
 
-			if (valid != PageFacade.Validation.Ok)
+			if (valid != PageFacade.Validation.kSuccess)
 			{
 				PageFacade.InvalidatePageNameAlert(targetPage, valid);
 				return false;

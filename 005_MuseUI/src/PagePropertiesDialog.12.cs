@@ -130,12 +130,5 @@ namespace MuseUI
 		{
 		}
 
-		private dynamic metaDataObject;
-		private string pageName;
-		private string pageTitle;
-		private string pageFilename;
-		private bool pageIncludedInExport;
-		private dynamic seoSettings;
-		private bool isMasterPage;
 	}
 }

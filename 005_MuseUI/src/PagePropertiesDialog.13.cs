@@ -1,8 +1,6 @@
 namespace MuseUI 
 {
     using System;
-    using System.Windows;
-    using System.Windows.Controls;
     using System.Dynamic;
     using AS.com.adobe.muse.pageitem.responsive;
     

@@ -18,7 +18,7 @@ namespace MuseUI
                     {
                         if (DocumentManager.GetActiveSite() != null)
                         {
-                            pageToTarget = AS.com.adobe.muse.framework.ActiveContext.instance.activePage;
+                            pageToTarget = AS.com.adobe.muse.framework.ActiveContext.activePage;
                             if (pageToTarget == null)
                             {
                                 Trace.WriteLine("PagePropertiesDialog.DoPagePropertiesDialog: page was not passed in, and there is no active page.");
@@ -49,7 +49,7 @@ namespace MuseUI
                         bpToTarget = new AS.com.adobe.muse.pageitem.responsive.ResponsiveBreakpoint(bkpt);
                     }
                     AS.com.adobe.muse.pageitem.responsive.ResponsiveContext contextToTarget = AS.com.adobe.muse.pageitem.responsive.ResponsiveContext.CreateContextForPageAtBreakpoint(bpToTarget, pageToTarget);
-                    ResponsivePropertiesDialog.CONFIGURATION config = pageToTarget.pageIsMasterPage ? CONFIGURATION.CONFIGURATION_MASTER_PAGE : CONFIGURATION.CONFIGURATION_CLONED_PAGE_ITEM;
+                    ResponsivePropertiesDialog.CONFIGURATION config = pageToTarget.pageIsMasterPage ? CONFIGURATION.MasterPageProperties : CONFIGURATION.PageProperties;
                     System.Action runDlg = () =>
                     {
                         using (PagePropertiesDialog dlg = new PagePropertiesDialog(siteToTarget, pageToTarget, contextToTarget, bpToTarget, config))

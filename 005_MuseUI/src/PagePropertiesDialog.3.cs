@@ -9,11 +9,6 @@ namespace MuseUI
 
     public partial class PagePropertiesDialog : ResponsivePropertiesDialog
     {
-        private bool isHomePage;
-        private bool isMasterPage;
-        private object metaDataObject;
-        private bool pageIncludedInExport;
-        private object seoSettings;
 
         public PagePropertiesDialog(MuseCore.Site.Site site, Obj page, ResponsiveContext responsiveContext, ResponsiveBreakpoint breakpointToTarget, ResponsivePropertiesDialog.CONFIGURATION configType) : base(site, page, responsiveContext, configType)
         {
@@ -36,7 +31,7 @@ namespace MuseUI
 
         protected override void beginUserAction()
         {
-            this.userAction = this.targetSite.BeginUserAction(StrIDS.UndoPageProperties, true);
+            this.userAction = this.targetSite.BeginUserAction(StrIDS.IDS__SitePlan__Commands__SetPageProperties, true);
         }
     }
 }

@@ -8,7 +8,6 @@ namespace MuseUI
 {
 	public partial class PagePropertiesDialog : ResponsivePropertiesDialog
 	{
-		private Common.Actionscript.Callback mPagePropertyChangedCallback;
 		
 		protected override void DoDispose()
 		{
@@ -116,7 +115,7 @@ namespace MuseUI
 			|| configuration == CONFIGURATION.MasterPageProperties)
 			{
 				string page = (string)targetPage.title;
-				string title = Common.LocStrings.Get( Common.StrIDS.PagePropsDialogTitle,
+				string title = Common.LocStrings.Get( Common.StrIDS.IDS__Dialogs__Site__page_properties_for_dialog,
 						new Common.LocStrings.Substitution( "page", page));
 				cells[kDialogTitleCell].stringValue = title;
 				

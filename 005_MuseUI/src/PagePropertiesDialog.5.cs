@@ -56,7 +56,7 @@ namespace MuseUI
                 }
 
                 bool mdOverride = false;
-                string MetadataPropertyForcedWarningString = LocStrings.Get(StrIDS.PAGE_METADATA_FORCED_WARNING);
+                string MetadataPropertyForcedWarningString = LocStrings.Get(StrIDS.IDS__Metadata__metadata_prompt_from_master);
                 if (configuration == CONFIGURATION.MasterPageProperties)
                 {
                     string masterTitlePrefix, masterTitleSuffix;

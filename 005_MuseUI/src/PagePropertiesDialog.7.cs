@@ -9,12 +9,6 @@ namespace MuseUI
     /// </summary>
     public partial class PagePropertiesDialog : ResponsivePropertiesDialog
     {
-        private bool isHomePage;
-        private string titlePrefix;
-        private string titleSuffix;
-        private bool pageTitleSameAsName;
-        private bool pageFilenameSameAsName;
-        private bool pageIncludedInExport;
 
         public override void EnableControls()
         {

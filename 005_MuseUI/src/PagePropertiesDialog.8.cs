@@ -19,12 +19,10 @@ namespace MuseUI
 
     public partial class PagePropertiesDialog : ResponsivePropertiesDialog
     {
-        protected Common.UI.any_regular_t breakpointItems = null;
 
         /// <summary>
         /// used to error trap breakpoint actions
         /// </summary>
-        private bool breakpointChoicesInited = false;
 
         protected override void applyProperties()
         {
@@ -57,7 +55,7 @@ namespace MuseUI
             {
                 switch (theAction)
                 {
-                    case ACTION.RESET_BREAKPOINT:
+                    case ACTION.pageprop_reset:
                         using (LayoutWidgetRecenterer objectHolderHolder = new LayoutWidgetRecenterer(affectedLayoutWidget, targetBreakpoint))
                         {
                             onResetPage();
@@ -154,10 +152,10 @@ namespace MuseUI
 
         protected override void updatePageWidthLabels()
         {
-            string label1 = Common.LocStrings.Get(fluidLayout == PagePropertyState.ON ? StrIDS.kWidth_max : StrIDS.kMin_page_width);
+            string label1 = Common.LocStrings.Get(fluidLayout == PagePropertyState.ON ? StrIDS.IDS__Dialogs__Site__max_page_width_label : StrIDS.IDS__Dialogs__Site__min_page_width_label);
             cells[kMinPageWidthLabel].stringValue = label1;
 
-            string label2 = Common.LocStrings.Get(StrIDS.kMax_page_width);
+            string label2 = Common.LocStrings.Get(StrIDS.IDS__Dialogs__Site__page_width_label);
             cells[kMaxPageWidthLabel].stringValue = label2;
         }
 

@@ -6,6 +6,7 @@
 using System;
 using System.Diagnostics;
 
+using Common;
 using Common.UI;
 
 using AS.com.adobe.muse.pageitem.responsive;
@@ -28,18 +29,10 @@ namespace MuseUI
 	{
 		#region PAGE PROERTIES / MASTER PAGE PROPERTIES / DEFAULT PAGE PROPERTIES
 
-		private bool activeLayoutInited = false;
 
-		dynamic metaDataObject;		
 		
 		//--------------------------------------------------------------
-		private string titlePrefix;
-		private string titleSuffix;
 
-		string pageName;
-		string pageTitle;
-		bool pageTitleSameAsName;
-		bool pageFilenameSameAsName;
 
 		protected void onPanelSwitch( PANEL newPanel )
 		{
@@ -91,7 +84,7 @@ namespace MuseUI
 				// are instantiated by the time we set focus.
 				Action deferredFocus = delegate() 
 				{ 
-					focus_cell( cellToFocus, Widget.FocusChangeReason.kFocusChangeReason_Tab );
+					focus_cell( cellToFocus, Widget.FocusChangeReason.ADVANCE );
 				};
 				Task.Factory.StartNew(deferredFocus, System.Threading.Tasks.Task.Factory.CancellationToken, TaskCreationOptions.None, Native.idleScheduler);
 			}
@@ -144,8 +137,8 @@ namespace MuseUI
 
 		protected override void updatePageWidthTips()
 		{
-			string maxWidthToolTip = this.fluidLayout == 1 ? LocStrings.Get(StrIDS.kTooltipPageWidth) : LocStrings.Get(StrIDS.kTooltipPageWidthFixed);
-			string minWidthToolTip = LocStrings.Get(StrIDS.kTooltipPageMinWidth);
+			string maxWidthToolTip = this.fluidLayout == 1 ? LocStrings.Get(StrIDS.IDS__Dialogs__Site__fluid_page_width_tip) : LocStrings.Get(StrIDS.IDS__Dialogs__Site__fixed_page_width_tip);
+			string minWidthToolTip = LocStrings.Get(StrIDS.IDS__Dialogs__Site__min_width_tip);
 			
 			this.set_cell_tip(kPageWidth, maxWidthToolTip);
 			this.set_cell_tip(kMinWidth, minWidthToolTip);		

@@ -12,7 +12,7 @@ namespace MuseUI {
         
         private bool activeLayoutInited;
 
-        private object metaDataObject;
+        private dynamic metaDataObject;
 
         private string titlePrefix;
 
@@ -34,6 +34,6 @@ namespace MuseUI {
 
         private bool pageIncludedInExport;
 
-        private object seoSettings;
+        private dynamic seoSettings;
     }
 }

@@ -26,7 +26,7 @@ namespace MuseUI
                 
                 int n;
                 if (configuration == CONFIGURATION.SiteProperties
-                    || configuration == CONFIGURATION.ResponsiveSiteProperties)
+                    || configuration == CONFIGURATION.NewSite)
                 {
                     languages = LanguageUtils.GetLanguages(true, false, true, null, null, null);
                 }
@@ -76,7 +76,7 @@ namespace MuseUI
         {
             string currentLanguageId = null;
             if (configuration == CONFIGURATION.SiteProperties
-                    || configuration == CONFIGURATION.ResponsiveSiteProperties)
+                    || configuration == CONFIGURATION.NewSite)
             {
                 currentLanguageId = this.targetSite.effectiveLanguage;
             }
@@ -119,7 +119,7 @@ namespace MuseUI
                 + " name: " + languageId);
 
             if (configuration == CONFIGURATION.SiteProperties
-                    || configuration == CONFIGURATION.ResponsiveSiteProperties)
+                    || configuration == CONFIGURATION.NewSite)
             {
                 targetSite.language = languageId;
             }

@@ -26,7 +26,7 @@ namespace MuseUI
                     dynamic ancestor = dynam.getWebFontCharSetAncestor();
                     string ancestorName = ancestor.asClassName == MuseSite_asClassName_K ? "site" : ancestor.title;
                     System.Diagnostics.Trace.WriteLine("   callback: " + title + ", charset: " + charSet + ", ancestor: " + ancestorName);
-                    if (dynam != null && charSet == EnumUtils.StringValue(WebFontCharSet.CharSet.Inherit) && ancestor == charSetOwner)
+                    if (dynam != null && charSet == EnumUtils.StringValue(WebFontCharSet.CharSet.INHERITED) && ancestor == charSetOwner)
                     {
                         System.Diagnostics.Trace.WriteLine("      calling page.invalidatePageExportTime()");
                         dynam.invalidatePageExportTime();

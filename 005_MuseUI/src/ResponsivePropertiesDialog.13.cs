@@ -68,11 +68,11 @@ namespace MuseUI
 			}
 			else
 			{
-				if (langID == EnumUtils.StringValue(LanguageUtils.LANG.DEFAULT_LANG))
+				if (langID == EnumUtils.StringValue(LanguageUtils.LANG.LANG_INHERITED))
 				{
 					langID = (string)((dynamic)targetPage).masterPage.getEffectiveLanguage();
 				}
-				if (langID == EnumUtils.StringValue(LanguageUtils.LANG.AUTO))
+				if (langID == EnumUtils.StringValue(LanguageUtils.LANG.LANG_DOC))
 				{
 					langID = (string)((dynamic)targetPage).museSite.getEffectiveLanguage();
 				}
@@ -80,7 +80,7 @@ namespace MuseUI
 				{
 					return null;
 				}
-				if (selectedCharsetID == EnumUtils.StringValue(WebFontCharSet.CharSet.PAGE_LANG))
+				if (selectedCharsetID == EnumUtils.StringValue(WebFontCharSet.CharSet.INHERITED))
 				{
 					selectedCharsetID = (string)((dynamic)targetPage).masterPage.getEffectiveWebFontCharSet();
 				}
@@ -89,7 +89,7 @@ namespace MuseUI
 					return null;
 				}
 			}
-			return LocStrings.Get(StrIDS.STRID_9F940915E7E431E630D6351357402E66, new LocStrings.Substitution[]{new LocStrings.Substitution("language", LanguageUtils.GetName(langID, null, null))});
+			return LocStrings.Get(StrIDS.IDS__WebFontPrefs__web_font_subset_default_warning, new LocStrings.Substitution[]{new LocStrings.Substitution("language", LanguageUtils.GetName(langID, null, null))});
 		}
 
 		protected void updateScrollbarOptionValues()
@@ -137,7 +137,6 @@ namespace MuseUI
 
 		protected bool hasAltLayouts { get; set; }
 
-		protected int fluidLayout { get; set; }
 
 		protected int siteResolution { get; set; }
 
@@ -226,7 +225,7 @@ namespace MuseUI
 				}
 			}
 
-			private object mLayoutWidget;
+			private dynamic mLayoutWidget;
 
 			private ResponsiveBreakpoint mWhichBP;
 		}

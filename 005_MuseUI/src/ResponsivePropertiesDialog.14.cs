@@ -2,11 +2,9 @@ using System;
 using Common;
 
 using AS;
-using AR = AS.Reflect;
 using AS.com.adobe.muse;
 using AS.flash.display;
 using AS.flash.geom;
-using ComInterop = Common.Interop.ComInterop;
 using Common.UI;
 using System.Runtime.CompilerServices;
 

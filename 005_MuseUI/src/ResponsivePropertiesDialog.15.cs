@@ -5,10 +5,10 @@ namespace MuseUI {
     public abstract partial class ResponsivePropertiesDialog : EveDialogController {
                public enum CONFIGURATION {
             NewSite,
+            BreakpointProperties,
             SiteProperties,
             PageProperties,
-            MasterPageProperties,
-            BreakpointProperties
+            MasterPageProperties
         }
         public enum PageScrollingTypes {
             [Description("auto_scroll")]

@@ -1,18 +1,8 @@
 using Common.UI;
 using Common.Actionscript;
 
-using MuseDocument = AS.com.adobe.muse.model.Document;
-using EditItem = AS.com.adobe.muse.pageitem.EditItem;
-using ActionExecutor = AS.com.adobe.utils.ActionExecutor;
-using ValueActionPair = AS.com.adobe.utils.ValueActionPair;
-using BackgroundProperties = AS.com.adobe.muse.pageitem.BackgroundProperties;
-using OverlayScrollState = AS.com.adobe.muse.pageitem.OverlayScrollState;
-using Category = AS.com.adobe.muse.pageitem.Category;
-using QContainer = BCAPI.QContainer;
-using TabularCell = Common.UI.TabularCell;
 using ResponsiveBreakpoint = AS.com.adobe.muse.pageitem.responsive.ResponsiveBreakpoint;
 using ResponsiveBreakpointFacade = AS.com.adobe.muse.pageitem.responsive.ResponsiveBreakpointFacade;
-using Stretch = AS.com.adobe.muse.pageitem.responsive.Stretch;
 
 namespace MuseUI
 {

@@ -282,8 +282,8 @@ namespace MuseUI
         }
         protected virtual void updatePageWidthTips()
         {
-            String pwHintText = (1 == fluidLayout) ? LocStrings.Get(StrIDS.IDS_BP_DLG_DESIRED_WIDTH) : LocStrings.Get(StrIDS.IDS_BP_DLG_AT_WIDTH);
-            String minWidthHintText = LocStrings.Get(StrIDS.IDS_BP_DLG_MIN_WIDTH);
+            String pwHintText = (1 == fluidLayout) ? LocStrings.Get(StrIDS.IDS__Dialogs__Site__fluid_page_width_tip) : LocStrings.Get(StrIDS.IDS__Dialogs__Site__fixed_page_width_tip);
+            String minWidthHintText = LocStrings.Get(StrIDS.IDS__Dialogs__Site__min_width_tip);
             this.set_cell_tip(ResponsivePropertiesDialog.kPageWidth, pwHintText);
             this.set_cell_tip(ResponsivePropertiesDialog.kMinWidth, minWidthHintText);
         }
@@ -309,7 +309,7 @@ namespace MuseUI
             System.Diagnostics.Trace.WriteLine("ResponsivePropertiesDialog.CloseOnOk:");
             if (this.hasValidated() && this.userAction != null)
             {
-                if (userAction.GetState() == UserAction.ActionState.ACTIVE)
+                if (userAction.GetState() == UserAction.ActionState.kBegun)
                 {
                     userAction.End();
                 }
@@ -326,7 +326,7 @@ namespace MuseUI
 
             if (this.userAction != null)
             {
-                if (userAction.GetState() == UserAction.ActionState.ACTIVE)
+                if (userAction.GetState() == UserAction.ActionState.kBegun)
                 {
                     userAction.Rollback();
                 }

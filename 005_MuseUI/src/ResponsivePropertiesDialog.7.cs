@@ -36,7 +36,7 @@ namespace MuseUI
             {
                 ResponsiveBreakpointFacade.ChangeBreakpointPageWidthForDialog(targetBreakpoint, affectedLayoutWidget, minWidth);
             }
-            else if (configuration == CONFIGURATION.Normal || configuration == CONFIGURATION.SiteProperties)
+            else if (configuration == CONFIGURATION.NewSite || configuration == CONFIGURATION.SiteProperties)
             {
                 ResponsiveBreakpointFacade.SetMinPageSize(targetPage, affectedLayoutWidget, minWidth, true);
             }
@@ -54,16 +54,14 @@ namespace MuseUI
              *  */
             switch (altLayout.device)
             {
-                case MuseCore.Site.SiteRendition.Device.Desktop: // Desktop
-                    return LocStrings.Get(StrIDS.strDetailSDDefaultLayoutName);
-                case MuseCore.Site.SiteRendition.Device.Tablet: // Tablet
-                    return LocStrings.Get(StrIDS.strDetailSDAlternateLayoutName);
-                case MuseCore.Site.SiteRendition.Device.Phone: // Phone
-                    return LocStrings.Get(StrIDS.strDetailSDAlternateLayoutName2);
-                case MuseCore.Site.SiteRendition.Device.Watch: // Watch
-                    return LocStrings.Get(StrIDS.strDetailSDAlternateLayoutName3);
+                case MuseCore.Site.SiteRendition.Device.DESKTOP: // Desktop
+                    return LocStrings.Get(StrIDS.IDS__SiteRenditionTypes__Desktop);
+                case MuseCore.Site.SiteRendition.Device.TABLET: // Tablet
+                    return LocStrings.Get(StrIDS.IDS__SiteRenditionTypes__Tablet);
+                case MuseCore.Site.SiteRendition.Device.PHONE: // Phone
+                    return LocStrings.Get(StrIDS.IDS__SiteRenditionTypes__Phone);
                 default:
-                    return LocStrings.Get(StrIDS.strDetailSDDefaultLayoutName);
+                    return LocStrings.Get(StrIDS.IDS__SiteRenditionTypes__Desktop);
             }
         }
 

@@ -13,7 +13,7 @@ namespace MuseUI
         /// </summary>
         protected virtual void enableMinWidth()
         {
-            if (configuration == CONFIGURATION.PAGE)//from boundary, not source dialog
+            if (configuration == CONFIGURATION.PageProperties)//from boundary, not source dialog
                 if (fluidLayout == 1)
                 {
                     hide_cell(kMinWidth, false);

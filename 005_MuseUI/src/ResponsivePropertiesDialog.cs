@@ -7,7 +7,6 @@ using MuseCore.Site;
 
 using AS.com.adobe.muse.pageitem.responsive;
 
-using MuseTheme = MuseUI.ThemeResources.MuseTheme;
 
 namespace MuseUI
 {
@@ -24,8 +23,8 @@ namespace MuseUI
 
 		public CONFIGURATION	configuration;
 
-		object		mTargetPage;
-		object		mAffectedLayoutWidget;
+		dynamic		mTargetPage;
+		dynamic		mAffectedLayoutWidget;
 
 		protected PicturePopup	horzPaddingPopup;
 		protected int	rightMarginWithSlop;
@@ -121,7 +120,7 @@ namespace MuseUI
 		/// 
 		/// Changing targetPage resets affectedLayoutWidget to null; get_affectedLayoutWidget re-initializes if needed. 
 		/// </summary>
-		protected object targetPage
+		protected dynamic targetPage
 		{
 			get { return mTargetPage; }
 			set
@@ -134,7 +133,7 @@ namespace MuseUI
 		/// <summary>
 		///  The affected responsive layout object from the target page.
 		/// </summary>
-		protected object affectedLayoutWidget
+		protected dynamic affectedLayoutWidget
 		{
 			get
 			{

@@ -19,7 +19,7 @@ namespace MuseUI
             updateRedirect();
 
             SetupTextLinkStyleChoices();
-            linkStyleListBox.get_ListItem(0).SetSelected(true, true);
+            linkStyleListBox[0].SetSelected(true, true);
     
             this.scrollingVertOption = targetPage.scrollingVertOption;
             this.scrollingHorzOption = targetPage.scrollingHorzOption;

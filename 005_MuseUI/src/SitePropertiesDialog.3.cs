@@ -65,50 +65,50 @@ namespace MuseUI
 
             normalSwatch = cells[kHyperLinkStyleNormal_Color].AsWidget<Swatch>();
             normalSwatch.swatchChanged += (sender, color, swatch) => HandleSwatchChanged(kHyperLinkStyleNormal_Color, color, swatch, LinkStyleUtils.STATE.LINK_NORMAL_STATE);
-            normalSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.Query);
+            normalSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.ACTIVATION);
             DisplayColor(normalSwatch, LinkStyleUtils.STATE.LINK_NORMAL_STATE);
 
             hoverSwatch = cells[kHyperLinkStyleHover_Color].AsWidget<Swatch>();
             hoverSwatch.swatchChanged += (sender, color, swatch) => HandleSwatchChanged(kHyperLinkStyleHover_Color, color, swatch, LinkStyleUtils.STATE.LINK_HOVER_STATE);
-            hoverSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.Query);
+            hoverSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.ACTIVATION);
             DisplayColor(hoverSwatch, LinkStyleUtils.STATE.LINK_HOVER_STATE);
 
             visitedSwatch = cells[kHyperLinkStyleVisited_Color].AsWidget<Swatch>();
             visitedSwatch.swatchChanged += (sender, color, swatch) => HandleSwatchChanged(kHyperLinkStyleVisited_Color, color, swatch, LinkStyleUtils.STATE.LINK_VISITED_STATE);
-            visitedSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.Query);
+            visitedSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.ACTIVATION);
             DisplayColor(visitedSwatch, LinkStyleUtils.STATE.LINK_VISITED_STATE);
 
             activeSwatch = cells[kHyperLinkStyleActive_Color].AsWidget<Swatch>();
             activeSwatch.swatchChanged += (sender, color, swatch) => HandleSwatchChanged(kHyperLinkStyleActive_Color, color, swatch, LinkStyleUtils.STATE.LINK_ACTIVE_STATE);
-            activeSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.Query);
+            activeSwatch.popupClosing += sender => linkStyleListBox.GainFocus(Widget.FocusChangeReason.ACTIVATION);
             DisplayColor(activeSwatch, LinkStyleUtils.STATE.LINK_ACTIVE_STATE);
 
             cells[kHyperLinkStyleNormal_Bold].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_NORMAL_STATE, GeneratedTextAttributes.Attr.BOLD); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_NORMAL_STATE, GeneratedTextAttributes.Attr.FONTWEIGHT_TLF); };
             cells[kHyperLinkStyleHover_Bold].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_HOVER_STATE, GeneratedTextAttributes.Attr.BOLD); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_HOVER_STATE, GeneratedTextAttributes.Attr.FONTWEIGHT_TLF); };
             cells[kHyperLinkStyleVisited_Bold].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_VISITED_STATE, GeneratedTextAttributes.Attr.BOLD); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_VISITED_STATE, GeneratedTextAttributes.Attr.FONTWEIGHT_TLF); };
             cells[kHyperLinkStyleActive_Bold].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_ACTIVE_STATE, GeneratedTextAttributes.Attr.BOLD); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_ACTIVE_STATE, GeneratedTextAttributes.Attr.FONTWEIGHT_TLF); };
 
             cells[kHyperLinkStyleNormal_Italic].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_NORMAL_STATE, GeneratedTextAttributes.Attr.ITALIC); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_NORMAL_STATE, GeneratedTextAttributes.Attr.FONTSTYLE_TLF); };
             cells[kHyperLinkStyleHover_Italic].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_HOVER_STATE, GeneratedTextAttributes.Attr.ITALIC); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_HOVER_STATE, GeneratedTextAttributes.Attr.FONTSTYLE_TLF); };
             cells[kHyperLinkStyleVisited_Italic].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_VISITED_STATE, GeneratedTextAttributes.Attr.ITALIC); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_VISITED_STATE, GeneratedTextAttributes.Attr.FONTSTYLE_TLF); };
             cells[kHyperLinkStyleActive_Italic].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_ACTIVE_STATE, GeneratedTextAttributes.Attr.ITALIC); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_ACTIVE_STATE, GeneratedTextAttributes.Attr.FONTSTYLE_TLF); };
 
             cells[kHyperLinkStyleNormal_Underline].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_NORMAL_STATE, GeneratedTextAttributes.Attr.UNDERLINE); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_NORMAL_STATE, GeneratedTextAttributes.Attr.TEXTDECORATION_TLF); };
             cells[kHyperLinkStyleHover_Underline].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_HOVER_STATE, GeneratedTextAttributes.Attr.UNDERLINE); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_HOVER_STATE, GeneratedTextAttributes.Attr.TEXTDECORATION_TLF); };
             cells[kHyperLinkStyleVisited_Underline].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_VISITED_STATE, GeneratedTextAttributes.Attr.UNDERLINE); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_VISITED_STATE, GeneratedTextAttributes.Attr.TEXTDECORATION_TLF); };
             cells[kHyperLinkStyleActive_Underline].changed += delegate(string cellName, any_regular_t cellValue)
-            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_ACTIVE_STATE, GeneratedTextAttributes.Attr.UNDERLINE); };
+            { OnTextLinkStyleTextAttrChange(cellName, cellValue, LinkStyleUtils.STATE.LINK_ACTIVE_STATE, GeneratedTextAttributes.Attr.TEXTDECORATION_TLF); };
 
             cells[kAnchorLinksActiveStateEnabled].changed += delegate (string cellName, any_regular_t cellValue)
             {

@@ -35,7 +35,7 @@ namespace MuseUI
 				if (cells[cellName].AsWidget<Swatch>().SwatchIsNone(swatchUID))
 				{
 					selectedLinkStyle.setLocalProperty(
-						AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR.StringValue(),
+						AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR_TLF.StringValue(),
 						Common.Actionscript.Atom.GetUndefined(),
 						state.StringValue());
 					cells[cellName].nameValue = "none";
@@ -43,7 +43,7 @@ namespace MuseUI
 				else
 				{
 					selectedLinkStyle.setLocalProperty(
-						AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR.StringValue(),
+						AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR_TLF.StringValue(),
 						swatchUID,
 						state.StringValue());
 					cells[cellName].any_value = new any_regular_t(color);
@@ -53,7 +53,7 @@ namespace MuseUI
 			{
 				uint colorUInt = ((uint)color) & 0xffffff;
 				selectedLinkStyle.setLocalProperty(
-					AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR.StringValue(),
+					AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR_TLF.StringValue(),
 					(int)colorUInt,
 					state.StringValue());
 				cells[cellName].any_value = new any_regular_t(color);
@@ -87,9 +87,9 @@ namespace MuseUI
 				Action action = delegate()
 				{
 					if (cellToFocus != null)
-						this.focus_cell(cellToFocus, Widget.FocusChangeReason.TAB_MOVE);
+						this.focus_cell(cellToFocus, Widget.FocusChangeReason.ADVANCE);
 					else if (widgetToFocus != null)
-						widgetToFocus.GainFocus(Widget.FocusChangeReason.TAB_MOVE);
+						widgetToFocus.GainFocus(Widget.FocusChangeReason.ADVANCE);
 				};
 
 				Task.Factory.StartNew(action,
@@ -138,7 +138,7 @@ namespace MuseUI
 		{
 			if (swatch != null)
 			{
-				Atom color = (Atom)selectedLinkStyle.getTextAttr(AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR, null, state);
+				Atom color = (Atom)selectedLinkStyle.getTextAttr(AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.COLOR_TLF, null, state);
 
 				if (color == null) // if the value is null, then there is no text attribute (mixed or none), display 'none' in swatch
 				{
@@ -162,7 +162,7 @@ namespace MuseUI
 					}
 					else
 					{
-						swatch.swatchUID = Obj.Wrap(color).uid;
+						swatch.swatchUID = ((dynamic)Obj.Wrap(color)).uid;
 					}
 				}
 			}
@@ -175,7 +175,7 @@ namespace MuseUI
 
 			if (!string.IsNullOrWhiteSpace(attrStr))
 			{
-				if (attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONT_WEIGHT)
+				if (attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF)
 				{
 					LinkStyleUtils.FontWeight getFontWeight = (LinkStyleUtils.FontWeight)
 						Enum.Parse
@@ -194,7 +194,7 @@ namespace MuseUI
 							break;
 					}
 				}
-				else if (attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONT_POSTURE) // italic
+				else if (attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF) // italic
 				{
 					LinkStyleUtils.FontPosture getFontPosture = (LinkStyleUtils.FontPosture)
 						Enum.Parse
@@ -213,7 +213,7 @@ namespace MuseUI
 							break;
 					}
 				}
-				else if (attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXT_DECORATION)
+				else if (attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF)
 				{
 					LinkStyleUtils.TextDecoration getTextDecoration = (LinkStyleUtils.TextDecoration)
 						Enum.Parse

@@ -24,42 +24,42 @@ namespace MuseUI
             {
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleNormal_Bold, LinkStyleUtils.FontAttribute.bold,
                     LinkStyleUtils.STATE.LINK_NORMAL_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleHover_Bold, LinkStyleUtils.FontAttribute.bold,
                     LinkStyleUtils.STATE.LINK_HOVER_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleVisited_Bold, LinkStyleUtils.FontAttribute.bold,
                     LinkStyleUtils.STATE.LINK_VISITED_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleActive_Bold, LinkStyleUtils.FontAttribute.bold,
                     LinkStyleUtils.STATE.LINK_ACTIVE_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF);
 
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleNormal_Italic, LinkStyleUtils.FontAttribute.italic,
                     LinkStyleUtils.STATE.LINK_NORMAL_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleHover_Italic, LinkStyleUtils.FontAttribute.italic,
                     LinkStyleUtils.STATE.LINK_HOVER_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleVisited_Italic, LinkStyleUtils.FontAttribute.italic,
                     LinkStyleUtils.STATE.LINK_VISITED_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleActive_Italic, LinkStyleUtils.FontAttribute.italic,
                     LinkStyleUtils.STATE.LINK_ACTIVE_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF);
 
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleNormal_Underline, LinkStyleUtils.FontAttribute.underline,
                     LinkStyleUtils.STATE.LINK_NORMAL_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleHover_Underline, LinkStyleUtils.FontAttribute.underline,
                     LinkStyleUtils.STATE.LINK_HOVER_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleVisited_Underline, LinkStyleUtils.FontAttribute.underline,
                     LinkStyleUtils.STATE.LINK_VISITED_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF);
                 updateTextLinkStyleTextAttrCell(kHyperLinkStyleActive_Underline, LinkStyleUtils.FontAttribute.underline,
                     LinkStyleUtils.STATE.LINK_ACTIVE_STATE,
-                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration);
+                    AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF);
             }
         }
 
@@ -92,30 +92,30 @@ namespace MuseUI
 
             if (triState == LinkStyleUtils.TriState.kOff)
             {
-                if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight))
+                if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF))
                 {
                     val = EnumUtils.StringValue(LinkStyleUtils.FontWeight.normal);
                 }
-                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture))
+                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF))
                 {
                     val = EnumUtils.StringValue(LinkStyleUtils.FontPosture.normal);
                 }
-                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration))
+                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF))
                 {
                     val = EnumUtils.StringValue(LinkStyleUtils.TextDecoration.none);
                 }
             }
             else if (triState == LinkStyleUtils.TriState.kOn)
             {
-                if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight))
+                if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF))
                 {
                     val = EnumUtils.StringValue(LinkStyleUtils.FontWeight.bold);
                 }
-                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture))
+                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF))
                 {
                     val = EnumUtils.StringValue(LinkStyleUtils.FontPosture.italic);
                 }
-                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration))
+                else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF))
                 {
                     val = EnumUtils.StringValue(LinkStyleUtils.TextDecoration.underline);
                 }
@@ -124,15 +124,15 @@ namespace MuseUI
             selectedLinkStyle.setLocalProperty(Common.Utils.EnumUtils.StringValue(attribute), val,
                 Common.Utils.EnumUtils.StringValue(state));
             LinkStyleUtils.FontAttribute fontAttrib = LinkStyleUtils.FontAttribute.bold;
-            if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.weight))
+            if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTWEIGHT_TLF))
             {
                 fontAttrib = LinkStyleUtils.FontAttribute.bold;
             }
-            else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.posture))
+            else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.FONTSTYLE_TLF))
             {
                 fontAttrib = LinkStyleUtils.FontAttribute.italic;
             }
-            else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.decoration))
+            else if ((attribute == AS.com.adobe.muse.site.styles.GeneratedTextAttributes.Attr.TEXTDECORATION_TLF))
             {
                 fontAttrib = LinkStyleUtils.FontAttribute.underline;
             }
@@ -159,42 +159,42 @@ namespace MuseUI
                 stateSubs[(int)LinkStyleUtils.STATE.LINK_NORMAL_STATE] =
                     new Common.LocStrings.Substitution("state",
                         Common.LocStrings.Get(
-                            StrIDS.kSiteProp_HyperLinkStyle_TipStr_State_Normal));
+                            StrIDS.IDS__LinkPrefs__normal_label_text));
                 stateSubs[(int)LinkStyleUtils.STATE.LINK_HOVER_STATE] =
                     new Common.LocStrings.Substitution("state",
                         Common.LocStrings.Get(
-                            StrIDS.kSiteProp_HyperLinkStyle_TipStr_State_Hover));
+                            StrIDS.IDS__LinkPrefs__hover_label_text));
                 stateSubs[(int)LinkStyleUtils.STATE.LINK_ACTIVE_STATE] =
                     new Common.LocStrings.Substitution("state",
                         Common.LocStrings.Get(
-                            StrIDS.kSiteProp_HyperLinkStyle_TipStr_State_Active));
+                            StrIDS.IDS__LinkPrefs__active_label_text));
                 stateSubs[(int)LinkStyleUtils.STATE.LINK_VISITED_STATE] =
                     new Common.LocStrings.Substitution("state",
                         Common.LocStrings.Get(
-                            StrIDS.kSiteProp_HyperLinkStyle_TipStr_State_Visited));
+                            StrIDS.IDS__LinkPrefs__visited_label_text));
             }
 
             if (styleTipStrs == null)
             {
                 styleTipStrs = new StrIDS[3, 3];
                 styleTipStrs[(int)LinkStyleUtils.FontAttribute.bold, (int)LinkStyleUtils.TriState.kOn] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Weight_ON;
+                    StrIDS.IDS__LinkPrefs__always_tooltip_bold;
                 styleTipStrs[(int)LinkStyleUtils.FontAttribute.italic, (int)LinkStyleUtils.TriState.kOn] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Posture_ON;
+                    StrIDS.IDS__LinkPrefs__always_tooltip_italic;
                 styleTipStrs[(int)LinkStyleUtils.FontAttribute.underline, (int)LinkStyleUtils.TriState.kOn] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Decoration_ON;
+                    StrIDS.IDS__LinkPrefs__always_tooltip_underline;
                 styleTipStrs[(int)LinkStyleUtils.FontAttribute.bold, (int)LinkStyleUtils.TriState.kOff] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Weight_OFF;
+                    StrIDS.IDS__LinkPrefs__never_tooltip_bold;
                 styleTipStrs[(int)LinkStyleUtils.FontAttribute.italic, (int)LinkStyleUtils.TriState.kOff] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Posture_OFF;
+                    StrIDS.IDS__LinkPrefs__never_tooltip_italic;
                 styleTipStrs[(int)LinkStyleUtils.FontAttribute.underline, (int)LinkStyleUtils.TriState.kOff] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Decoration_OFF;
-                styleTipStrs[(int)LinkStyleUtils.FontAttribute.bold, (int)LinkStyleUtils.TriState.kMixed] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Weight_Mixed;
-                styleTipStrs[(int)LinkStyleUtils.FontAttribute.italic, (int)LinkStyleUtils.TriState.kMixed] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Posture_Mixed;
-                styleTipStrs[(int)LinkStyleUtils.FontAttribute.underline, (int)LinkStyleUtils.TriState.kMixed] =
-                    StrIDS.kSiteProp_HyperLinkStyle_TipStr_Decoration_Mixed;
+                    StrIDS.IDS__LinkPrefs__never_tooltip_underline;
+                styleTipStrs[(int)LinkStyleUtils.FontAttribute.bold, (int)LinkStyleUtils.TriState.kUndefined] =
+                    StrIDS.IDS__LinkPrefs__sometimes_tooltip_bold;
+                styleTipStrs[(int)LinkStyleUtils.FontAttribute.italic, (int)LinkStyleUtils.TriState.kUndefined] =
+                    StrIDS.IDS__LinkPrefs__sometimes_tooltip_italic;
+                styleTipStrs[(int)LinkStyleUtils.FontAttribute.underline, (int)LinkStyleUtils.TriState.kUndefined] =
+                    StrIDS.IDS__LinkPrefs__sometimes_tooltip_underline;
             }
 
             var newTipStr = Common.LocStrings.Get(styleTipStrs[(int)style, newValue],

@@ -25,13 +25,13 @@ namespace MuseUI
 				int index = (int)this.linkStyleListBox.selectedIndices.First();
 				this.linkStyleListBox[0].SetSelected(true, true);
 				this.linkStyleListBox.RemoveItem(this.linkStyleListBox[index]);
-				this.linkStyleListBox.GainFocus(ListBox.FocusChangeReason.Programmatic);
+				this.linkStyleListBox.GainFocus(ListBox.FocusChangeReason.ACTIVATION);
 			}
 		}
 
 		private string CalcNewStyleName(string proposedName)
 		{
-			string baseStyleName = LocStrings.Get(StrIDS.NEW_LINK_STYLE_NAME);
+			string baseStyleName = LocStrings.Get(StrIDS.IDS__Styles__link_style_name);
 			dynamic textLinkStyle = Obj.WrapClass("com.adobe.muse.site.styles::TextLinkStyle");
 
 			if (!string.IsNullOrWhiteSpace(proposedName))
@@ -42,7 +42,7 @@ namespace MuseUI
 				if (existingStyle != null)
 				{
 					// These style names lookup in the localized resource bundle.
-					proposedName = LocStrings.Get(StrIDS.NEW_LINK_STYLE_COPY_NAME,
+					proposedName = LocStrings.Get(StrIDS.IDS__Styles__name_copy,
 						new LocStrings.Substitution("baseStyleName", proposedName));
 				}
 			}
@@ -58,7 +58,7 @@ namespace MuseUI
 			while (linkStyle != null)
 			{
 				// Create a unique, unused name.
-				computedName = LocStrings.Get(StrIDS.NEW_LINK_STYLE_COPY_NAME_N, 
+				computedName = LocStrings.Get(StrIDS.IDS__Styles__name_copy_num, 
 					new LocStrings.Substitution("baseStyleName", baseStyleName), 
 					new LocStrings.Substitution("copyNumber", (++count).ToString()));
 				linkStyle = textLinkStyle.findLinkStyleByName(targetSite.asSite.obj, computedName);

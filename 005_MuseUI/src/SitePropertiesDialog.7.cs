@@ -34,7 +34,7 @@ namespace MuseUI
 				
 				dynamic newStyle = potentialThing.clone();
 				newStyle.name = newName;
-				((AS.Wrapper)targetSite.textLinkStyleList).obj.addItem(newStyle);
+				((dynamic)((AS.Wrapper)targetSite.textLinkStyleList).obj).addItem(newStyle);
 				
 				AppendStyleItem(newStyle, true);
 			}
@@ -111,7 +111,7 @@ namespace MuseUI
             if (subRendition != null)
             {
                 subRendition.redirect = cellValue;
-                mainRendition.GetSiteDefaultsPage().invalidatePageExportTime();
+                ((dynamic)mainRendition.GetSiteDefaultsPage()).invalidatePageExportTime();
             }
         }
 
@@ -131,7 +131,7 @@ namespace MuseUI
                 {
                     redirectFrom = subRendition.redirect;
                     redirectFromAltLayoutLabel = Common.LocStrings.Get(
-                        StrIDS.kSitePageAddPageWithAltLayout,
+                        StrIDS.IDS__Dialogs__Site__redirect_checkbox_label,
                         new LocStrings.Substitution("mainLayout", getAltLayoutLocalizedName(mainRendition)));
                 }
             }

@@ -77,6 +77,8 @@ namespace MuseUI
 
         private class LinkStyleItem : ListBox.Item, SitePropertiesDialog.IHasStyle
         {
+            public LinkStyleItem(dynamic style) : base((string)style.name) { data = style; }
+
             public object style
             {
                 get
@@ -88,6 +90,8 @@ namespace MuseUI
 
         private class EditableLinkStyleItem : ListBox.EditableItem, SitePropertiesDialog.IHasStyle
         {
+            public EditableLinkStyleItem(dynamic style) : base((string)style.name) { data = style; }
+
             public object style
             {
                 get

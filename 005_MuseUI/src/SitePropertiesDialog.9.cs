@@ -1,6 +1,4 @@
-using System.Drawing.Design;
 using System.Xml.XPath;
-using CSForm = System.Windows.Forms.Form;
 
 namespace MuseUI
 {
@@ -18,7 +16,7 @@ namespace MuseUI
 
 		private interface IHasStyle
 		{
-			object style
+			dynamic style
 			{
 				get;
 			}

@@ -128,10 +128,10 @@ namespace MuseUI
 
 		protected override void beginUserAction()
 		{
-			userAction = targetSite.BeginUserAction(StrIDS.kSitePropertiesAction, true);
+			userAction = targetSite.BeginUserAction(StrIDS.IDS__SitePlan__Commands__SetSiteProperties, true);
 		}
 
-		private object selectedLinkStyle
+		private dynamic selectedLinkStyle
 		{
 			get
 			{

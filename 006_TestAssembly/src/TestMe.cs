@@ -271,7 +271,7 @@ public class TestMe
 						throw new Exception("site.name failed");
 					} else {
 						// Exercise some standard APIs
-						UserAction action = site.BeginUserAction((StrIDS)StrIDS.CMD_PAGE_TO_CLIPBOARD, false);
+						UserAction action = site.BeginUserAction((StrIDS)StrIDS.IDS__Menus__Edit__Copy, false);
 						if (action == null) {
 							throw new Exception("site.BeginUserAction failed");
 						} else {

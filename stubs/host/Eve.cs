@@ -130,7 +130,8 @@ namespace MuseHost
 						case "text": w.values["Text"] = (string)p.Value; break;
 						case "cell": w.values["Cell"] = (string)p.Value; break;
 						case "action": w.values["Action"] = (string)p.Value; break;
-						case "items": w.values["Items"] = p.Value.Select(i => (string)i).ToList(); break;
+						// A popup's own items: its cell holds the index of the one chosen.
+						case "items": foreach (var i in p.Value) AddPopupItem(w, (string)i, -1); w.values["IndexCell"] = true; break;
 						default: w.values[char.ToUpperInvariant(p.Key[0]) + p.Key.Substring(1)] = p.Value.ToObject<object>(); break;
 					}
 				}
@@ -144,7 +145,12 @@ namespace MuseHost
 		{
 			if (w.typeName == "Checkbox" || w.typeName == "RadioButton") w.values["Checked"] = v.type == AnyValue.Bool && (bool)v.value;
 			else if (w.typeName == "NumericTextEdit" && v.type == AnyValue.Double) { w.values["Value"] = v.value; w.values["Text"] = ((double)v.value).ToString(CultureInfo.InvariantCulture); }
-			else if (w.typeName.Contains("Popup") || w.typeName == "ComboBox") w.values["Value"] = Plain(v);
+			else if (w.typeName.Contains("Popup") || w.typeName == "ComboBox")
+			{
+				var item = EveItems(w)?.FirstOrDefault(i => i.Value.ToString() == v.ToString()).Key;
+				if (Get<bool>(w, "IndexCell") && v.type == AnyValue.Double && (int)(double)v.value < PopupItems(w).Count) item = PopupItems(w)[(int)(double)v.value].label;
+				w.values["Value"] = item ?? Plain(v);
+			}
 			else w.values["Text"] = Plain(v);
 		}
 
@@ -170,6 +176,18 @@ namespace MuseHost
 			eve.cells[name] = value;
 			foreach (var w in Descendants(Container(dialog)).Where(w => Get<string>(w, "Cell") == name)) ShowCell(w, value);
 			if (eve.monitored.Contains(name)) Raise(dialog, "CellValueChangedCallback", name, NewAny(value.Clone()));
+		}
+
+		// An EVE popup whose items come from a cell (an array of {name, value}): the names shown, the values its cell takes.
+		static List<KeyValuePair<string, AnyValue>> EveItems(NativeObject popup)
+		{
+			var cell = Get<string>(popup, "ItemsCell");
+			var dialog = WindowOf(popup);
+			if (cell == null || dialog == null || Eve(dialog) == null) return null;
+			AnyValue items;
+			if (!Eve(dialog).cells.TryGetValue(cell, out items) || items.type != AnyValue.Array) return new List<KeyValuePair<string, AnyValue>>();
+			return items.items.Where(i => i.type == AnyValue.Dictionary && i.entries.ContainsKey("name"))
+				.Select(i => new KeyValuePair<string, AnyValue>(Plain(i.entries["name"]), i.entries.ContainsKey("value") ? i.entries["value"] : i.entries["name"])).ToList();
 		}
 
 		static void CellChangedByWidget(NativeObject w, object value)

@@ -126,6 +126,16 @@ namespace MuseHost
 				}
 				var word = string.Join(" ", a.Skip(1)).Trim('"');
 				int index;
+				var eveItems = EveItems(popup);
+				if (eveItems != null)
+				{
+					var pick = eveItems.FindIndex(e => e.Key == word);
+					if (pick < 0 && int.TryParse(word, out index) && index >= 0 && index < eveItems.Count) pick = index;
+					if (pick < 0) { Console.WriteLine("no item " + word); return; }
+					popup.values["Value"] = eveItems[pick].Key;
+					ChangeCell(WindowOf(popup), Get<string>(popup, "Cell"), eveItems[pick].Value.Clone());
+					return;
+				}
 				var items = PopupItems(popup);
 				var item = items.FirstOrDefault(i => i.label == word) ?? (int.TryParse(word, out index) && index >= 0 && index < items.Count ? items[index] : null);
 				if (item == null) { Console.WriteLine("no item " + word); return; }
@@ -133,7 +143,7 @@ namespace MuseHost
 				popup.values["Selected"] = item.id;
 				popup.values["Value"] = item.label;
 				Raise(popup, "HandleChangeCallback", item.label);
-				CellChangedByWidget(popup, item.label);
+				CellChangedByWidget(popup, Get<bool>(popup, "IndexCell") ? (object)items.IndexOf(item) : item.label);
 			});
 		}
 	}

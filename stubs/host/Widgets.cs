@@ -21,6 +21,7 @@ namespace MuseHost
 			InstallMenus();
 			InstallLists();
 			InstallBrowse();
+			InstallImages();
 			InstallCommands();
 			// Widgets and containers
 			On("setBoundsCallback", (o, a) =>
@@ -34,6 +35,8 @@ namespace MuseHost
 			On("insertChildBeforeCallback", (o, a) => { Insert(o, a[1], a[2], 0); return null; });
 			On("insertChildAfterCallback", (o, a) => { Insert(o, a[1], a[2], 1); return null; });
 			On("removeChildCallback", (o, a) => { var c = NativeObjects.Find(a[1]); if (c != null) { Container(o).children.Remove(c); c.parent = null; } return null; });
+			On("RadioGroup.addRadioButtonCallback", (o, a) => { AddChild(o, NativeObjects.Find(a[1])); return null; });
+			On("RadioGroup.removeRadioButtonCallback", (o, a) => { var c = NativeObjects.Find(a[1]); if (c != null && o.children.Remove(c)) c.parent = null; return 0; });
 			On("getChildFromIDCallback", (o, a) =>
 			{
 				var child = Descendants(o).FirstOrDefault(c => ID(c) == (string)a[2]);
@@ -259,10 +262,11 @@ namespace MuseHost
 		{
 			var parts = new List<string> { o.typeName };
 			var id = ID(o);
-			if (id != null) parts.Add("id=" + id);
+			// A widget without an id is named by its handle.
+			parts.Add(id != null ? "id=" + id : "#" + o.handle.ToInt64().ToString("x"));
 			var text = Text(o);
 			if (text != null) parts.Add("\"" + text + "\"");
-			foreach (var key in new[] { "Checked", "Marked", "Mixed", "Value", "SelectedIndex", "Cell" })
+			foreach (var key in new[] { "Checked", "Marked", "Mixed", "Selected", "Value", "SelectedIndex", "Cell" })
 			{
 				object v;
 				if (o.values.TryGetValue(key, out v) && !(key == "Value" && v is string)) parts.Add(key.ToLowerInvariant() + "=" + ShowArg(v));

@@ -85,6 +85,8 @@ namespace Common.UI
 		public virtual bool HandleRichTextLinkClicked(any_regular_t urlValue) { return false; }
 		public virtual void Attach() { }
 		public virtual void Detach() { }
+		public virtual void AttachSite(Common.Actionscript.Obj site) { }
+		public virtual void DetachSite(Common.Actionscript.Obj site) { }
 		#endregion
 
 		#region Cells

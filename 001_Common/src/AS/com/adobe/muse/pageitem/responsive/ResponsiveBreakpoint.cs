@@ -170,11 +170,90 @@ namespace AS.com.adobe.muse.pageitem.responsive
 			setSquishyPageWidth,
 			runNormalizerAndBoxModelAfterComposition,
 			performDelayedAttributeCopyForNonHiddenBreakpoint,
+			getLeftMargin,
+			getRightMargin,
+			getTopMargin,
+			getBottomMargin,
+			getNumberColumns,
+			getColumnGap,
+			getMinHeight,
+			getTopPadding,
+			getLeftPadding,
+			getRightPadding,
+			getBottomPadding,
+			getCenterHorizontally,
+			getStickyFooter,
 		};
 
 		public static new Class<ResponsiveBreakpointFacade> GetClass() { return Wrapper.GetClass<ResponsiveBreakpointFacade>(); }
 
 		// STATICS
+		// The page's layout value at the breakpoint of the given responsive context.
+		public static int getLeftMargin( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getLeftMargin, pagePageItem, context );
+		}
+
+		public static int getRightMargin( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getRightMargin, pagePageItem, context );
+		}
+
+		public static int getTopMargin( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getTopMargin, pagePageItem, context );
+		}
+
+		public static int getBottomMargin( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getBottomMargin, pagePageItem, context );
+		}
+
+		public static int getNumberColumns( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getNumberColumns, pagePageItem, context );
+		}
+
+		public static int getColumnGap( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getColumnGap, pagePageItem, context );
+		}
+
+		public static int getMinHeight( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getMinHeight, pagePageItem, context );
+		}
+
+		public static int getTopPadding( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getTopPadding, pagePageItem, context );
+		}
+
+		public static int getLeftPadding( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getLeftPadding, pagePageItem, context );
+		}
+
+		public static int getRightPadding( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getRightPadding, pagePageItem, context );
+		}
+
+		public static int getBottomPadding( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getBottomPadding, pagePageItem, context );
+		}
+
+		public static int getCenterHorizontally( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getCenterHorizontally, pagePageItem, context );
+		}
+
+		public static int getStickyFooter( Obj pagePageItem, Atom context )
+		{
+			return (int) GetClass().obj.CallMethod( Method.getStickyFooter, pagePageItem, context );
+		}
+
 		public static ResponsiveBreakpoint FindExistingBreakpointForWidth( Obj pagePageItem, int browserWidth, Obj forPagePageItem, bool skipHidden = false )
 		{
 			return new ResponsiveBreakpoint( GetClass().obj.CallMethod( Method.findExistingBreakpointForWidth, pagePageItem, browserWidth, forPagePageItem, skipHidden ) );

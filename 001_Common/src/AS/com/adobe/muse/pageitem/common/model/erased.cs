@@ -301,9 +301,13 @@ namespace AS.com.adobe.pash.ape
 		public global::AS.com.adobe.pash.ape.APEKeychain keychain {
 			get { return new global::AS.com.adobe.pash.ape.APEKeychain(obj.GetProperty(Property.keychain)); }
 		}
+		public dynamic documentManager {
+			get { return global::Common.Actionscript.Obj.Wrap(obj.GetProperty(Property.documentManager)); }
+		}
 		private enum Property
 		{
 			keychain,
+			documentManager,
 		}
 	}
 	public class APEKeychain : global::AS.Wrapper
