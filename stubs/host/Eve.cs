@@ -174,7 +174,7 @@ namespace MuseHost
 		{
 			var eve = Eve(dialog);
 			eve.cells[name] = value;
-			foreach (var w in Descendants(Container(dialog)).Where(w => Get<string>(w, "Cell") == name)) ShowCell(w, value);
+			ShowCellWidgets(dialog, name);
 			if (eve.monitored.Contains(name)) Raise(dialog, "CellValueChangedCallback", name, NewAny(value.Clone()));
 		}
 
@@ -188,6 +188,14 @@ namespace MuseHost
 			if (!Eve(dialog).cells.TryGetValue(cell, out items) || items.type != AnyValue.Array) return new List<KeyValuePair<string, AnyValue>>();
 			return items.items.Where(i => i.type == AnyValue.Dictionary && i.entries.ContainsKey("name"))
 				.Select(i => new KeyValuePair<string, AnyValue>(Plain(i.entries["name"]), i.entries.ContainsKey("value") ? i.entries["value"] : i.entries["name"])).ToList();
+		}
+
+		// The widgets that show a cell, or list their items from it, show its new value.
+		static void ShowCellWidgets(NativeObject dialog, string name)
+		{
+			var cells = Eve(dialog).cells;
+			foreach (var w in Descendants(Container(dialog)).Where(w => Get<string>(w, "Cell") == name || Get<string>(w, "ItemsCell") == name))
+				if (cells.ContainsKey(Get<string>(w, "Cell") ?? "")) ShowCell(w, cells[Get<string>(w, "Cell")]);
 		}
 
 		static void CellChangedByWidget(NativeObject w, object value)
@@ -241,9 +249,8 @@ namespace MuseHost
 			On("EveController.getCellValueCallback", (o, a) => NewAny(CellValue(Eve(o), (string)a[1])));
 			On("EveController.setCellValueCallback", (o, a) =>
 			{
-				var v = AnyOf(a[2]).Clone();
-				Eve(o).cells[(string)a[1]] = v;
-				foreach (var w in Descendants(Container(o)).Where(w => Get<string>(w, "Cell") == (string)a[1])) ShowCell(w, v);
+				Eve(o).cells[(string)a[1]] = AnyOf(a[2]).Clone();
+				ShowCellWidgets(o, (string)a[1]);
 				return null;
 			});
 			On("EveController.monitorCellValueCallback", (o, a) => { Eve(o).monitored.Add((string)a[1]); return null; });

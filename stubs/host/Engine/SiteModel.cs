@@ -88,7 +88,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.pageitem.page::PagePageItem")]
-	public class PagePageItem : ModelObject
+	public partial class PagePageItem : ModelObject
 	{
 		public string title { get; set; }
 		public string name { get { return title; } set { title = value; } }
@@ -218,7 +218,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.site.model::MuseSite")]
-	public class MuseSite : ModelObject
+	public partial class MuseSite : ModelObject
 	{
 		internal int nextUID;
 		public MuseSite(string name = null) : this(name, true) { }
