@@ -241,7 +241,10 @@ namespace Tests
 			});
 			Assert.Equal("0 <p>published</p>", direct);
 			Program.WaitFor(() => monitor.heard.Contains("empty"));
-			Assert.Equal(new[] { "started page.html", "started missing.html", "progress 16/16", "complete <p>published</p>", "error missing.html 404", "empty" }, monitor.heard);
+			// The two downloads run side by side: each in its own order, the queue's end last.
+			Assert.Equal(new[] { "started page.html", "progress 16/16", "complete <p>published</p>" }, monitor.heard.Where(h => !h.Contains("missing") && h != "empty"));
+			Assert.Equal(new[] { "started missing.html", "error missing.html 404" }, monitor.heard.Where(h => h.Contains("missing")));
+			Assert.Equal("empty", monitor.heard.Last());
 		}
 	}
 }

@@ -136,18 +136,18 @@ namespace MuseHost
 					}
 				}
 				var bound = Get<string>(w, "Cell");
-				if (bound != null && eve.cells.ContainsKey(bound)) ShowCell(w, eve.cells[bound]);
+				if (bound != null && eve.cells.ContainsKey(bound)) ShowCell(w, eve.cells[bound], dialog);
 			}
 		}
 
 		// A widget bound to a cell shows its value.
-		static void ShowCell(NativeObject w, AnyValue v)
+		static void ShowCell(NativeObject w, AnyValue v, NativeObject dialog = null)
 		{
 			if (w.typeName == "Checkbox" || w.typeName == "RadioButton") w.values["Checked"] = v.type == AnyValue.Bool && (bool)v.value;
 			else if (w.typeName == "NumericTextEdit" && v.type == AnyValue.Double) { w.values["Value"] = v.value; w.values["Text"] = ((double)v.value).ToString(CultureInfo.InvariantCulture); }
 			else if (w.typeName.Contains("Popup") || w.typeName == "ComboBox")
 			{
-				var item = EveItems(w)?.FirstOrDefault(i => i.Value.ToString() == v.ToString()).Key;
+				var item = EveItems(w, dialog)?.FirstOrDefault(i => i.Value.ToString() == v.ToString()).Key;
 				if (Get<bool>(w, "IndexCell") && v.type == AnyValue.Double && (int)(double)v.value < PopupItems(w).Count) item = PopupItems(w)[(int)(double)v.value].label;
 				w.values["Value"] = item ?? Plain(v);
 			}
@@ -179,10 +179,10 @@ namespace MuseHost
 		}
 
 		// An EVE popup whose items come from a cell (an array of {name, value}): the names shown, the values its cell takes.
-		static List<KeyValuePair<string, AnyValue>> EveItems(NativeObject popup)
+		static List<KeyValuePair<string, AnyValue>> EveItems(NativeObject popup, NativeObject dialog = null)
 		{
 			var cell = Get<string>(popup, "ItemsCell");
-			var dialog = WindowOf(popup);
+			dialog = dialog ?? WindowOf(popup);
 			if (cell == null || dialog == null || Eve(dialog) == null) return null;
 			AnyValue items;
 			if (!Eve(dialog).cells.TryGetValue(cell, out items) || items.type != AnyValue.Array) return new List<KeyValuePair<string, AnyValue>>();
@@ -195,7 +195,7 @@ namespace MuseHost
 		{
 			var cells = Eve(dialog).cells;
 			foreach (var w in Descendants(Container(dialog)).Where(w => Get<string>(w, "Cell") == name || Get<string>(w, "ItemsCell") == name))
-				if (cells.ContainsKey(Get<string>(w, "Cell") ?? "")) ShowCell(w, cells[Get<string>(w, "Cell")]);
+				if (cells.ContainsKey(Get<string>(w, "Cell") ?? "")) ShowCell(w, cells[Get<string>(w, "Cell")], dialog);
 		}
 
 		static void CellChangedByWidget(NativeObject w, object value)

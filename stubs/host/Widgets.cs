@@ -98,16 +98,20 @@ namespace MuseHost
 
 			// Alerts: printed, answered by command.
 			Native.Export("DotNetAlert", new AlertHandler((title, message, buttons, defaultButton, icon) =>
-			{
-				var alert = Create("Alert");
-				alert.values["Title"] = System.Runtime.InteropServices.Marshal.PtrToStringUni(title);
-				alert.values["Text"] = System.Runtime.InteropServices.Marshal.PtrToStringUni(message);
-				alert.values["Buttons"] = buttons;
-				Open(alert);
-				Console.WriteLine("  {0}: {1} [{2}] (answer BUTTON; default {3})", Get<string>(alert, "Title"), Get<string>(alert, "Text"), AlertButtonNames(buttons), AlertButtonNames(defaultButton));
-				RunModal(() => Get<bool>(alert, "Closed"));
-				return Get<int>(alert, "Answer", defaultButton);
-			}));
+				ShowAlert(System.Runtime.InteropServices.Marshal.PtrToStringUni(title), System.Runtime.InteropServices.Marshal.PtrToStringUni(message), buttons, defaultButton)));
+		}
+
+		// An alert runs until it is answered; it answers the button chosen.
+		public static int ShowAlert(string title, string text, int buttons, int defaultButton)
+		{
+			var alert = Create("Alert");
+			alert.values["Title"] = title;
+			alert.values["Text"] = text;
+			alert.values["Buttons"] = buttons;
+			Open(alert);
+			Console.WriteLine("  {0}: {1} [{2}] (answer BUTTON; default {3})", title, text, AlertButtonNames(buttons), AlertButtonNames(defaultButton));
+			RunModal(() => Get<bool>(alert, "Closed"));
+			return Get<int>(alert, "Answer", defaultButton);
 		}
 
 		[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -266,7 +270,7 @@ namespace MuseHost
 			parts.Add(id != null ? "id=" + id : "#" + o.handle.ToInt64().ToString("x"));
 			var text = Text(o);
 			if (text != null) parts.Add("\"" + text + "\"");
-			foreach (var key in new[] { "Checked", "Marked", "Mixed", "Selected", "Value", "SelectedIndex", "Cell" })
+			foreach (var key in new[] { "Checked", "Marked", "Mixed", "Selected", "Value", "Color", "SelectedIndex", "Cell" })
 			{
 				object v;
 				if (o.values.TryGetValue(key, out v) && !(key == "Value" && v is string)) parts.Add(key.ToLowerInvariant() + "=" + ShowArg(v));

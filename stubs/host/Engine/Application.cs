@@ -66,6 +66,15 @@ namespace MuseHost.Engine
 	public class AppHost : ASObject
 	{
 		public APEKeychain keychain { get; } = new APEKeychain();
+		public HostDocumentManager documentManager { get; } = new HostDocumentManager();
+	}
+
+	// The page canvases (design views) the host has open: none, as no design view is drawn here.
+	[ScriptClass("com.adobe.pash.ape::DocumentManager")]
+	public class HostDocumentManager : ASObject
+	{
+		public ArrayCollection canvases { get; } = new ArrayCollection();
+		public object canvas(int index) { return canvases.getItemAt(index); }
 	}
 
 	// The credentials the user chose to remember: the host's "Keychain" preference store.

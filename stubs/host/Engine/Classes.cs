@@ -308,7 +308,7 @@ namespace MuseHost.Engine
 		public int getItemIndex(object item) { return source.indexOf(item); }
 		public bool contains(object item) { return getItemIndex(item) >= 0; }
 		public void addItem(object item) { addItemAt(item, length); }
-		public void addItemAt(object item, int index)
+		public virtual void addItemAt(object item, int index)
 		{
 			if (index < 0 || index > length) throw new ScriptException(new ErrorObject("RangeError", "index " + index + " out of bounds"));
 			source.items.Insert(index, item);

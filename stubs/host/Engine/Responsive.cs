@@ -228,7 +228,7 @@ namespace MuseHost.Engine
 		public void setStickyFooter(int value, ResponsiveContext context) { SetAt("stickyFooter", value, context); }
 
 		ResponsiveBreakpoint Default { get { return breakpoints.First(b => b.isDefault); } }
-		public int minPageWidth { get { return Default.minPageWidth; } }
-		public int maxPageWidth { get { return Default.pageWidth; } }
+		public int minPageWidth { get { return ResponsiveBreakpointFacade.getDisplayValueForBreakpointMinPageWidth(Default); } }
+		public int maxPageWidth { get { return Default.pageWidth; } set { Runtime.SetProperty(Default, "pageWidth", value); } }
 	}
 }

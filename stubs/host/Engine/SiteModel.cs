@@ -41,7 +41,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.framework.undo::UndoManager")]
-	public class UndoManager : ASObject
+	public partial class UndoManager : ASObject
 	{
 		readonly List<UserAction> mOpen = new List<UserAction>();
 		readonly List<UserAction> mDone = new List<UserAction>();
@@ -68,7 +68,11 @@ namespace MuseHost.Engine
 			if (rollback)
 			{
 				inUndoRedo = true;
-				try { foreach (var c in Enumerable.Reverse(action.changes)) Runtime.SetProperty(c.Item1, c.Item2, c.Item3); }
+				try
+				{
+					foreach (var c in Enumerable.Reverse(action.changes))
+						if (c.Item2 == null) ((Action)c.Item3)(); else Runtime.SetProperty(c.Item1, c.Item2, c.Item3);
+				}
 				finally { inUndoRedo = false; }
 			}
 			else if (mOpen.Count > 0) mOpen[mOpen.Count - 1].changes.AddRange(action.changes);
@@ -97,14 +101,14 @@ namespace MuseHost.Engine
 		public SiteNode siteNode { get; internal set; }
 		public SiteRendition parentSiteRendition { get; internal set; }
 		public string exportPolicy { get; set; } = "default";
-		public PlainObject metaData { get; private set; } = new PlainObject();
+		public ModelObject metaData { get; set; }
 		// The page's file name: its own, else its title made fit for a file name.
 		public string finalFileName
 		{
 			get
 			{
 				object own;
-				if (metaData.dynamicProperties.TryGetValue("pageFilename", out own) && own is string && ((string)own).Length > 0) return (string)own;
+				if (metaData != null && metaData.dynamicProperties.TryGetValue("pageFilename", out own) && own is string && ((string)own).Length > 0) return (string)own;
 				return System.Text.RegularExpressions.Regex.Replace((title ?? "").ToLowerInvariant(), @"\s", "-");
 			}
 		}
@@ -137,6 +141,7 @@ namespace MuseHost.Engine
 		internal PagePageItem NewPage(string title, bool master, SiteNode parent)
 		{
 			var page = new PagePageItem { title = title, pageIsMasterPage = master, parentSiteRendition = this, site = site, uid = "u" + (++site.nextUID) };
+			if (!master) page.metaData = page.getDefaultMetaDataObject();
 			site.persistContext.Add(page);
 			if (master) masterPages.addItem(page);
 			else
@@ -254,7 +259,6 @@ namespace MuseHost.Engine
 		public string siteGuid { get; private set; } = System.Guid.NewGuid().ToString();
 		public ArrayObject paragraphStyleList { get; private set; } = new ArrayObject();
 		public ArrayObject characterStyleList { get; private set; } = new ArrayObject();
-		public ArrayObject textLinkStyleList { get; private set; } = new ArrayObject();
 		public ArrayObject graphicStyleList { get; private set; } = new ArrayObject();
 		public string ftpServer { get; set; } = "";
 		public string ftpUsername { get; set; } = "";

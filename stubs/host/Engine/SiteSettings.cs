@@ -166,6 +166,44 @@ namespace MuseHost.Engine
 		}
 	}
 
+	public partial class PagePageItem
+	{
+		// A page shows its master's icon unless it has its own.
+		public BitmapDataObject faviconBitmap { get; set; }
+		public void setFaviconBitmap(BitmapDataObject bitmap) { Runtime.SetProperty(this, "faviconBitmap", bitmap); }
+		public bool hasFaviconBitmap(bool includeInherited = true) { return Favicon(includeInherited) != null; }
+		public void getFaviconBitmapASync(FunctionObject onLoaded) { var bitmap = Favicon(true); Later.Run(() => onLoaded.Call(null, new object[] { bitmap })); }
+		BitmapDataObject Favicon(bool includeInherited)
+		{
+			return faviconBitmap ?? (includeInherited && masterPage != null && masterPage != this ? masterPage.Favicon(true) : null);
+		}
+	}
+
+	// Decodes image bytes (GIF, PNG, JPEG) to a BitmapData for its caller, later, as the engine's loader does.
+	[ScriptClass("com.adobe.muse.importExport.openImport.classes::MuseLoadManager")]
+	public class MuseLoadManager : ASObject
+	{
+		public static MuseLoadManager instance { get; } = new MuseLoadManager();
+		public void addLoadBytesRequest(ByteArrayObject bytes, object context, FunctionObject onLoaded, FunctionObject onError)
+		{
+			Later.Run(() =>
+			{
+				BitmapDataObject bitmap = null;
+				try
+				{
+					using (var image = new System.Drawing.Bitmap(new System.IO.MemoryStream(bytes.data.ToArray())))
+					{
+						bitmap = new BitmapDataObject(image.Width, image.Height);
+						for (int y = 0; y < image.Height; y++)
+							for (int x = 0; x < image.Width; x++) bitmap.setPixel32(x, y, (uint)image.GetPixel(x, y).ToArgb());
+					}
+				}
+				catch (ArgumentException) { onError.Call(null, new object[] { context }); return; }
+				onLoaded.Call(null, new object[] { bitmap, context });
+			});
+		}
+	}
+
 	public partial class MuseSite
 	{
 		public string webFontCharSet { get; set; } = WebFontCharSet.Default;
