@@ -198,8 +198,11 @@ namespace MuseHost
 				var delegateType = type.GetNestedType(callbackName.Replace("Callback", "Delegate"), BindingFlags.Public | BindingFlags.NonPublic);
 				var objID = (long)managedObject.GetType().GetProperty("objID").GetValue(managedObject);
 				var count = delegateType.GetMethod("Invoke").GetParameters().Length - 1;
-				// A callback gets as many of the arguments as it takes.
-				return Marshal.GetDelegateForFunctionPointer(fn, delegateType).DynamicInvoke(new object[] { objID }.Concat(args.Take(count)).ToArray());
+				// A callback gets as many of the arguments as it takes; what it writes to ref and out ones comes back in args.
+				var call = new object[] { objID }.Concat(args.Take(count)).ToArray();
+				var result = Marshal.GetDelegateForFunctionPointer(fn, delegateType).DynamicInvoke(call);
+				Array.Copy(call, 1, args, 0, call.Length - 1);
+				return result;
 			}
 			throw new InvalidOperationException(callbackName + " is not registered for " + managedObject.GetType().FullName);
 		}

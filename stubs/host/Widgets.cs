@@ -23,6 +23,8 @@ namespace MuseHost
 			InstallBrowse();
 			InstallImages();
 			InstallCommands();
+			InstallDragDrop();
+			InstallScrollViews();
 			// Widgets and containers
 			On("setBoundsCallback", (o, a) =>
 			{

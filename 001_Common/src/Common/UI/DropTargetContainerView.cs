@@ -145,13 +145,17 @@ public class DropTargetContainerView : ContainerView {
 	/// Ask if the target wants drag events.
 	/// </summary>
 	/// <param name="objID">ProxiedObject that represents a subclass of DropTargetContainerView that wants this call.</param>
-    private delegate void DoWantsDragDropEventsDelegate(long objID);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    private delegate bool DoWantsDragDropEventsDelegate(long objID);
 
     /// <summary>
     /// Register your, um, Entered method.
     /// </summary>
     /// <param name="objID">ProxiedObject that represents a subclass of DropTargetContainerView that represents the to-be-imprinted item.</param>
-    private delegate void DoHandleDragEnterDelegate(
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    private delegate bool DoHandleDragEnterDelegate(
         long objID, 
 		ref PointF32 inPt, 
         long inRecDataID, 
@@ -161,7 +165,9 @@ public class DropTargetContainerView : ContainerView {
     /// Register your, um, Over method.
     /// </summary>
     /// <param name="objID">ProxiedObject that represents a subclass of DropTargetContainerView that represents the to-be-imprinted item.</param>
-    private delegate void DoHandleDragOverDelegate(
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    private delegate bool DoHandleDragOverDelegate(
         long objID,
 		ref PointF32 inPt, 
         long inRecDataID, 
@@ -179,7 +185,9 @@ public class DropTargetContainerView : ContainerView {
     /// Register your, um, Drop method.
     /// </summary>
     /// <param name="objID">ProxiedObject that represents a subclass of DropTargetContainerView that represents the to-be-imprinted item.</param>
-    private delegate void DoHandleDropDelegate(
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    private delegate bool DoHandleDropDelegate(
         long            objID,
 		ref PointF32    inPt, 
         long            inRecDataID,
@@ -194,24 +202,24 @@ public class DropTargetContainerView : ContainerView {
 		return (ReceiveData)ProxyManager.GetProxiedObject(inRecDataID);
 	}
 
-	private static void DoWantsDragDropEventsCallback(long objID) {
-		FromID(objID).DoWantsDragDropEvents();
+	private static bool DoWantsDragDropEventsCallback(long objID) {
+		return FromID(objID).DoWantsDragDropEvents();
 	}
 
-	private static void DoHandleDragEnterCallback(long objID, ref PointF32 inPt, long inRecDataID, out DropAction outDropEffect) {
-		FromID(objID).DoHandleDragEnter(inPt, RecDataFromID(inRecDataID), out outDropEffect);
+	private static bool DoHandleDragEnterCallback(long objID, ref PointF32 inPt, long inRecDataID, out DropAction outDropEffect) {
+		return FromID(objID).DoHandleDragEnter(inPt, RecDataFromID(inRecDataID), out outDropEffect);
 	}
 
-	private static void DoHandleDragOverCallback(long objID, ref PointF32 inPt, long inRecDataID, out DropAction outDropEffect) {
-		FromID(objID).DoHandleDragOver(inPt, RecDataFromID(inRecDataID), out outDropEffect);
+	private static bool DoHandleDragOverCallback(long objID, ref PointF32 inPt, long inRecDataID, out DropAction outDropEffect) {
+		return FromID(objID).DoHandleDragOver(inPt, RecDataFromID(inRecDataID), out outDropEffect);
 	}
 
 	private static void DoHandleDragLeaveCallback(long objID, long inRecDataID) {
 		FromID(objID).DoHandleDragLeave(RecDataFromID(inRecDataID));
 	}
 
-	private static void DoHandleDropCallback(long objID, ref PointF32 inPt, long inRecDataID, out DropAction outDropEffect) {
-		FromID(objID).DoHandleDrop(inPt, RecDataFromID(inRecDataID), out outDropEffect);
+	private static bool DoHandleDropCallback(long objID, ref PointF32 inPt, long inRecDataID, out DropAction outDropEffect) {
+		return FromID(objID).DoHandleDrop(inPt, RecDataFromID(inRecDataID), out outDropEffect);
 	}
 	#endregion
 

@@ -51,6 +51,7 @@ namespace Common.UI
   {
     public SendData(IntPtr nativeObj) : base(nativeObj)
     {
+      RegisterCallbacks();
     }
 
     public bool AddBytes(DataTypes.TransferType dataType, byte[] bytes)
