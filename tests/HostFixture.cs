@@ -84,6 +84,31 @@ namespace Tests
 			});
 		}
 
+		// A command that opens something modal (now or once the engine gets to it), then the lines typed while it
+		// is open; answers what was traced and printed until every line is used and no window is left open.
+		public static string TypeWhileModal(string start, params string[] lines)
+		{
+			var heard = new StringWriter();
+			var listener = new System.Diagnostics.TextWriterTraceListener(heard);
+			var saved = Console.Out;
+			System.Diagnostics.Trace.Listeners.Add(listener);
+			Console.SetOut(heard);
+			try
+			{
+				var run = System.Threading.Tasks.Task.Run(() => Type(start));
+				foreach (var line in lines) Host.Enqueue(line);
+				if (!run.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException(start + " did not end");
+				WaitFor(() => Host.Pending == 0 && Toolkit.Front == null);
+				listener.Flush();
+				return run.Result + heard;
+			}
+			finally
+			{
+				Console.SetOut(saved);
+				System.Diagnostics.Trace.Listeners.Remove(listener);
+			}
+		}
+
 		// Waits (off the main thread) until the pump has made condition true.
 		public static void WaitFor(Func<bool> condition, int seconds = 20)
 		{

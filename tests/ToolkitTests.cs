@@ -43,22 +43,7 @@ namespace Tests
 			return run.Result;
 		}
 
-		// A test callback of 006 run by typed commands while its dialog is open; answers what it traced and printed.
-		static string InvokeWhileTyping(string callback, params string[] lines)
-		{
-			var heard = new System.IO.StringWriter();
-			var listener = new System.Diagnostics.TextWriterTraceListener(heard);
-			System.Diagnostics.Trace.Listeners.Add(listener);
-			try
-			{
-				var run = Task.Run(() => Program.Type("invoke TestAssembly." + callback));
-				foreach (var line in lines) Host.Enqueue(line);
-				Assert.True(run.Wait(TimeSpan.FromSeconds(30)), callback + " did not end");
-				listener.Flush();
-				return heard + run.Result;
-			}
-			finally { System.Diagnostics.Trace.Listeners.Remove(listener); }
-		}
+		static string InvokeWhileTyping(string callback, params string[] lines) { return Program.TypeWhileModal("invoke TestAssembly." + callback, lines); }
 
 		[Fact]
 		public void TestDialogWidgetsReachTheirHandlersAndOkOrCancelEndsIt()

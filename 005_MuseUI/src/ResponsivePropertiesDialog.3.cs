@@ -91,7 +91,7 @@ namespace MuseUI {
 				AddAdamCell(kSiteLanguageItems, this, null);
 			}
 
-			if (configuration > CONFIGURATION.BreakpointProperties)	{
+			if (configuration >= CONFIGURATION.BreakpointProperties)	{
 				AddAdamCell(kAltLayoutType, this, this);
 				AddAdamCell(kHasAltLayouts, this, null);
 				if (configuration == CONFIGURATION.SiteProperties) {

@@ -128,5 +128,6 @@ namespace MuseHost
 
 		// Commands from somewhere other than stdin (tests).
 		public static void Enqueue(string line) { sInput.Add(line); }
+		public static int Pending { get { return sInput.Count; } }
 	}
 }

@@ -22,6 +22,7 @@ namespace MuseHost
 			InstallLists();
 			InstallBrowse();
 			InstallImages();
+			InstallDocuments();
 			InstallCommands();
 			InstallDragDrop();
 			InstallScrollViews();

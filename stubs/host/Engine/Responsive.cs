@@ -190,7 +190,33 @@ namespace MuseHost.Engine
 
 		// Page items are laid out by the renderer, which is absent: nothing to lay out in the model.
 		public static void runNormalizerAndBoxModelAfterComposition(object layoutWidget, ResponsiveBreakpoint captureThisBP) { }
-		public static void performDelayedAttributeCopyForNonHiddenBreakpoint(ResponsiveBreakpoint bp) { }
+		public static void performDelayedAttributeCopyForNonHiddenBreakpoint(ResponsiveBreakpoint bp, bool copy = true, object fromPage = null, object toBreakpoint = null, object toPage = null) { }
+	}
+
+	// A page's design view as the model sees it: its layout shown at a browser width (the drawing is the absent renderer's).
+	[ScriptClass("com.adobe.muse.site.ui::MusePageCanvas")]
+	public class MusePageCanvas : ASObject
+	{
+		static readonly Dictionary<PagePageItem, MusePageCanvas> sCanvases = new Dictionary<PagePageItem, MusePageCanvas>();
+		internal static MusePageCanvas For(PagePageItem page)
+		{
+			MusePageCanvas canvas;
+			if (page == null) return null;
+			if (!sCanvases.TryGetValue(page, out canvas)) sCanvases[page] = canvas = new MusePageCanvas { layoutWidget = new LayoutWidget { layoutPage = page, browserWidth = page.mostRecentBreakpointWidth } };
+			return canvas;
+		}
+		public LayoutWidget layoutWidget { get; private set; }
+		public PagePageItem layoutPage { get { return layoutWidget.layoutPage; } }
+	}
+
+	[ScriptClass("com.adobe.muse.pageitem.responsive::ResponsiveLayoutWidget")]
+	public class LayoutWidget : ASObject
+	{
+		public PagePageItem layoutPage { get; internal set; }
+		public int browserWidth { get; set; }
+		// Page items keep their place across a layout change: the renderer's work, absent here.
+		public void prepareForRecenter() { }
+		public void recenter(object breakpoint = null) { }
 	}
 
 	public partial class PagePageItem

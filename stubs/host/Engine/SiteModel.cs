@@ -317,6 +317,7 @@ namespace MuseHost.Engine
 		// The site's window is the managed site map window (MuseUI), opened the way the engine opens it.
 		public static void openUIForSite(MuseSite site)
 		{
+			ActiveContext.instance.frontDoc = site;
 			object window;
 			if (!Bridge.TryCallMethod("MuseUI.Canvas.SiteWindow+Shim, MuseUI", "New", new object[] { site }, out window))
 				MuseExports.Trace("engine", "open UI for site " + site.name + ": the site window is not in the build");
@@ -390,7 +391,9 @@ namespace MuseHost.Engine
 		public object activePage { get; set; }
 		public object frontDoc { get; set; }
 		public object frontCanvas { get; set; }
-		public object frontPageCanvas { get; set; }
+		object mFrontPageCanvas;
+		// The active page is shown in its design view.
+		public object frontPageCanvas { get { return mFrontPageCanvas ?? MusePageCanvas.For(activePage as PagePageItem); } set { mFrontPageCanvas = value; } }
 		public int currentMode { get; set; }
 	}
 }
