@@ -129,6 +129,12 @@ namespace Tests
 			Assert.Equal("=> 4294901760", Program.Type("callfn p.faviconBitmap getPixel32 0 0").Trim());
 			Program.TypeWhileModal(SiteProperties, "wait 100", "click siteprop_resetFavIcon", "ok");
 			Assert.Equal("null", Get("p.faviconBitmap"));
+
+			// A GIF goes through the engine's loader.
+			var gif = System.IO.Path.GetTempFileName() + ".gif";
+			using (var bitmap = new System.Drawing.Bitmap(3, 3)) bitmap.Save(gif, System.Drawing.Imaging.ImageFormat.Gif);
+			Program.TypeWhileModal("call \"MuseUI.PagePropertiesDialog, MuseUI\" DoPagePropertiesDialog m null null false", "click pageprop_chooseFavIcon", "browse " + gif, "wait 100", "ok");
+			Assert.Equal("3", Get("m.faviconBitmap.width"));
 		}
 	}
 }
