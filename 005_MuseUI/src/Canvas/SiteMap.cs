@@ -219,14 +219,14 @@ namespace MuseUI.Canvas
 		{
 			set
 			{
-				mScrollView.leftBinding = Common.UI.Widget.LayoutBindingEdge.kTopLeft;
+				mScrollView.leftBinding = Common.UI.Widget.LayoutBindingEdge.kNear;
 				mScrollView.topBinding = value == EdgeBinding.kBottom ?
-					Common.UI.Widget.LayoutBindingEdge.kBottomRight :
-					Common.UI.Widget.LayoutBindingEdge.kTopLeft;
+					Common.UI.Widget.LayoutBindingEdge.kFar :
+					Common.UI.Widget.LayoutBindingEdge.kNear;
 				mScrollView.rightBinding = value == EdgeBinding.kLeft ?
-					Common.UI.Widget.LayoutBindingEdge.kTopLeft :
-					Common.UI.Widget.LayoutBindingEdge.kBottomRight;
-				mScrollView.bottomBinding = Common.UI.Widget.LayoutBindingEdge.kBottomRight;
+					Common.UI.Widget.LayoutBindingEdge.kNear :
+					Common.UI.Widget.LayoutBindingEdge.kFar;
+				mScrollView.bottomBinding = Common.UI.Widget.LayoutBindingEdge.kFar;
 			}
 		}
 
@@ -411,7 +411,7 @@ namespace MuseUI.Canvas
 
 		public void CreatePage()
 		{
-			Common.StrIDS txid = isMastersMap ? Common.StrIDS.kCommand_AddMasterPage : Common.StrIDS.kCommand_AddNormalPage;
+			Common.StrIDS txid = isMastersMap ? Common.StrIDS.IDS__SitePlan__Commands__NewMasterPage : Common.StrIDS.IDS__SitePlan__Commands__NewPage;
 			using(site.BeginUserAction(txid, false))
 			{
 				string deviceStr = siteRenditionDevice.ToString();
@@ -457,16 +457,16 @@ namespace MuseUI.Canvas
 			SiteMap map = new SiteMap();
 	
 			map.mScrollView = new ScrollView();
-			map.mScrollView.SetCustomContents(map);
+			map.mScrollView.SetCustomContents(map, (ScrollView.Flags)0);
 			map.mScrollView.bounds = bounds;
-			map.mScrollView.leftBinding = Common.UI.Widget.LayoutBindingEdge.kTopLeft;
+			map.mScrollView.leftBinding = Common.UI.Widget.LayoutBindingEdge.kNear;
 			map.mScrollView.topBinding = binding == EdgeBinding.kBottom ?
-				Common.UI.Widget.LayoutBindingEdge.kBottomRight :
-				Common.UI.Widget.LayoutBindingEdge.kTopLeft;
+				Common.UI.Widget.LayoutBindingEdge.kFar :
+				Common.UI.Widget.LayoutBindingEdge.kNear;
 			map.mScrollView.rightBinding = binding == EdgeBinding.kLeft ?
-				Common.UI.Widget.LayoutBindingEdge.kTopLeft :
-				Common.UI.Widget.LayoutBindingEdge.kBottomRight;
-			map.mScrollView.bottomBinding = Common.UI.Widget.LayoutBindingEdge.kBottomRight;
+				Common.UI.Widget.LayoutBindingEdge.kNear :
+				Common.UI.Widget.LayoutBindingEdge.kFar;
+			map.mScrollView.bottomBinding = Common.UI.Widget.LayoutBindingEdge.kFar;
 			map.mScrollView.visible = true;
 			parent.AddChild(map.mScrollView);
 
@@ -512,7 +512,7 @@ namespace MuseUI.Canvas
 			if (mPanning)
 			{
 				mPanning = false;
-				UpdateCursor(Widget.CursorID.kPoint);
+				UpdateCursor(Widget.CursorID.kDefault);
 				mPanStart.SetZero();
 			}
 			return didHit;
@@ -530,7 +530,7 @@ namespace MuseUI.Canvas
 				mPanStart = endGlobal;
 				return didHit;
 			}
-			UpdateCursor(Widget.CursorID.kPoint);
+			UpdateCursor(Widget.CursorID.kDefault);
 			return didHit;
 		}
 		
@@ -550,7 +550,7 @@ namespace MuseUI.Canvas
 			}
 			else
 			{
-				cursorID = Widget.CursorID.kUnknown;
+				cursorID = Widget.CursorID.kDefault;
 			}
 		}
 		

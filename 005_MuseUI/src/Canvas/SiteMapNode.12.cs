@@ -2,7 +2,7 @@ using System;
 
 using Common.Actionscript;
 using Common.UI;
-using Common.UI.DataTypes;
+using static Common.UI.DataTypes;
 
 namespace MuseUI.Canvas
 {
@@ -17,7 +17,7 @@ namespace MuseUI.Canvas
                     return DropAction.kCopy;
                 }
                 else if (activeDragGesture.HasFlag(PageGesture.kApply)) {
-                    return DropAction.kApply;
+                    return DropAction.kLink;
                 }
                 else {
                     return DropAction.kNone;
@@ -25,11 +25,11 @@ namespace MuseUI.Canvas
             }
         }
 
-        private object GetReceivedPage(ReceiveData data) {
+        private dynamic GetReceivedPage(ReceiveData data) {
             object page = null;
             byte[] valueBits;
-            if (data.DataAvailable(TransferType.kReference) &&
-                data.GetAsBytes(TransferType.kReference, out valueBits)) {
+            if (data.DataAvailable(TransferType.Muse_PagePageItem) &&
+                data.GetAsBytes(TransferType.Muse_PagePageItem, out valueBits)) {
                 page = Obj.Wrap(
                     new Atom(new IntPtr(BitConverter.ToInt64(valueBits, 0))));
             }

@@ -3,7 +3,6 @@ using Common.Actionscript;
 using Common.UI;
 using BCAPI;
 
-using AS3 = MuseCore.Flascc;
 
 namespace MuseUI.Canvas
 {

@@ -7,7 +7,7 @@ namespace MuseUI.Canvas
     {
         void UpdateMasterBadge()
         {
-            mMasterLabel.text = "[" + (masterTitle == kNoneMasterName ? LocStrings.Get(StrIDS.kNoMasters) : masterTitle) + "]";
+            mMasterLabel.text = "[" + (masterTitle == kNoneMasterName ? LocStrings.Get(StrIDS.IDS__SitePlan__NoMaster) : masterTitle) + "]";
  
         }
 

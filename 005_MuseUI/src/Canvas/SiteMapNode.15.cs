@@ -27,9 +27,9 @@ namespace MuseUI.Canvas
 					if( !mPagePageItem.deleted && text != mPagePageItem.title )
 					{
 						PageFacade.Validation validation = PageFacade.ValidatePageName( text, mPagePageItem );
-						if( PageFacade.Validation.OK == validation )
+						if( PageFacade.Validation.kSuccess == validation )
 						{
-							using( MuseCore.Site.Site.Wrap( (Obj)mPagePageItem.museSite ).BeginUserAction( StrIDS.CMD_RENAME_PAGE, false ) )
+							using( MuseCore.Site.Site.Wrap( (Obj)mPagePageItem.museSite ).BeginUserAction( StrIDS.IDS__SitePlan__Commands__RenamePage, false ) )
 							{
 								mPagePageItem.title = text;
 							}
@@ -85,11 +85,11 @@ namespace MuseUI.Canvas
 			mDeletePageButton.drawbotType = typeof( DeleteButtonVisual );
 			mDiscloseHierarchyButton.marked = !collapsed;
 
-			mAddPageBeforeButton.toolTipID = StrIDS.TOOLTIP_ADDPAGEAFTER;
-			mAddPageAfterButton.toolTipID = StrIDS.TOOLTIP_ADDPAGEAFTER;
-			mAddChildPageButton.toolTipID = StrIDS.TOOLTIP_ADDCHILDPAGEAFTER;
-			mDeletePageButton.toolTipID = StrIDS.TOOLTIP_DELETEPAGE;
-			mDiscloseHierarchyButton.toolTipID = ( collapsed ) ? ( StrIDS.TOOLTIP_SHOWCHILDREN ) : ( StrIDS.TOOLTIP_HIDECHILDREN );
+			mAddPageBeforeButton.toolTipID = StrIDS.IDS__SitePlan__Tooltips__AddPageTooltip;
+			mAddPageAfterButton.toolTipID = StrIDS.IDS__SitePlan__Tooltips__AddPageTooltip;
+			mAddChildPageButton.toolTipID = StrIDS.IDS__SitePlan__Tooltips__AddChildPageTooltip;
+			mDeletePageButton.toolTipID = StrIDS.IDS__SitePlan__Tooltips__DeletePageTooltip;
+			mDiscloseHierarchyButton.toolTipID = ( collapsed ) ? ( StrIDS.IDS__SitePlan__Tooltips__ExpandPageTooltip ) : ( StrIDS.IDS__SitePlan__Tooltips__CollapsePageTooltip );
 
 			mPageThumbnailChangedCallback = new Callback( new PageThumbnailChangedCallbackDelegate( PageThumbnailChanged ) );
 			mPagePageItem.addEventListener( EventListener.pageItemPageThumbnailStale, mPageThumbnailChangedCallback );
@@ -101,7 +101,7 @@ namespace MuseUI.Canvas
 			{
 				mChildPageNodes = new AS.Array( mPageNode.subPages );
 				mChildPageNodesCollectionChangedCallback = new Callback( new ChildPageNodesCollectionChangedCallbackDelegate( ChildPageNodesCollectionChanged ) );
-				mChildPageNodes.addEventListener( EventListener.collectionChange, mChildPageNodesCollectionChangedCallback );
+				((dynamic)mChildPageNodes).addEventListener( EventListener.collectionChange, mChildPageNodesCollectionChangedCallback );
 
 				mChildMapNodes = new List<SiteMapNode>();
 				foreach( Atom so in mChildPageNodes )
@@ -114,28 +114,28 @@ namespace MuseUI.Canvas
 
 			mAddPageBeforeButton.clickedWithModifiers += ( sender, modKeys ) =>
 				{
-					CreateSiblingPage( modKeys.HasFlag( ButtonBase.ModKey.SHIFT ), true );
+					CreateSiblingPage( modKeys.HasFlag( ModKey.Keys.SHIFT ), true );
 				};
 			mAddPageAfterButton.clickedWithModifiers += ( sender, modKeys ) =>
 				{
-					CreateSiblingPage( modKeys.HasFlag( ButtonBase.ModKey.SHIFT ), false );
+					CreateSiblingPage( modKeys.HasFlag( ModKey.Keys.SHIFT ), false );
 				};
 			mAddChildPageButton.clickedWithModifiers += ( sender, modKeys ) =>
 				{ 
-					CreateChildPage( modKeys.HasFlag( ButtonBase.ModKey.SHIFT ) ); 
+					CreateChildPage( modKeys.HasFlag( ModKey.Keys.SHIFT ) ); 
 				};
 			mDeletePageButton.clickedWithModifiers += ( sender, modKeys ) =>
 				{
-					DeletePage( modKeys.HasFlag( ButtonBase.ModKey.SHIFT ) );
+					DeletePage( modKeys.HasFlag( ModKey.Keys.SHIFT ) );
 				};
 			mDiscloseHierarchyButton.clicked += ( sender ) => { collapsed = !sender.marked; };
 
-			mAddPageBeforeButton.cursorID = Widget.CursorID.StandardMouse;
-			mAddPageAfterButton.cursorID = Widget.CursorID.StandardMouse;
-			mAddChildPageButton.cursorID = Widget.CursorID.StandardMouse;
-			mDeletePageButton.cursorID = Widget.CursorID.StandardMouse;
-			mDiscloseHierarchyButton.cursorID = Widget.CursorID.StandardMouse;
-			mPageNameEdit.cursorID = Widget.CursorID.TextIBeam;
+			mAddPageBeforeButton.cursorID = Widget.CursorID.kDefault;
+			mAddPageAfterButton.cursorID = Widget.CursorID.kDefault;
+			mAddChildPageButton.cursorID = Widget.CursorID.kDefault;
+			mDeletePageButton.cursorID = Widget.CursorID.kDefault;
+			mDiscloseHierarchyButton.cursorID = Widget.CursorID.kDefault;
+			mPageNameEdit.cursorID = Widget.CursorID.kIBeam;
 
 			if( forceThumbnailGeneration )
 				GetThumbnailBitmap();

@@ -1,10 +1,6 @@
 using Common;
 using Common.Actionscript;
 using Common.UI;
-using Color = System.Windows.Media.Color;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
 using MuseCore;
 using MuseCore.Site;
 
@@ -18,8 +14,8 @@ namespace MuseUI.Canvas
         private void CreateSiblingPage(bool duplicate, bool before)
         {
             var site = Site.Wrap((Obj)(mPagePageItem as dynamic).museSite);
-            var actionName = duplicate ? StrIDS.SITE_MAP_DUPLICATE : StrIDS.SITE_MAP_NEW_PAGE;
-            if (isMaster) actionName = duplicate ? StrIDS.SITE_MAP_DUPLICATE_MASTER_PAGE : StrIDS.SITE_MAP_NEW_MASTER_PAGE;
+            var actionName = duplicate ? StrIDS.IDS__SitePlan__Commands__DuplicatePage : StrIDS.IDS__SitePlan__Commands__NewPage;
+            if (isMaster) actionName = duplicate ? StrIDS.IDS__SitePlan__Commands__DuplicatePageAsMaster : StrIDS.IDS__SitePlan__Commands__NewMasterPage;
             using (site.BeginUserAction(actionName, false))
             {
                 var parentNode = isMaster ? null : (mPageNode as dynamic).parentNode;
@@ -35,7 +31,7 @@ namespace MuseUI.Canvas
         private void CreateChildPage(bool duplicate)
         {
             var site = Site.Wrap((Obj)(mPagePageItem as dynamic).museSite);
-            using (site.BeginUserAction(StrIDS.SITE_MAP_NEW_CHILD_PAGE, false))
+            using (site.BeginUserAction(StrIDS.IDS__SitePlan__Commands__NewChildPage, false))
             {
                 collapsed = false;
                 var newPage = (site.asSite as dynamic).createNewPage((mPagePageItem as dynamic).parentSiteRendition, "", false, mPagePageItem, -1, duplicate);

@@ -11,13 +11,13 @@ namespace MuseUI.Canvas
 	{
 		private void CollapsePage(bool value)
 		{
-			using (Site.Wrap((Obj)mPagePageItem.museSite).BeginUserAction(value ? StrIDS.COLLAPSE_PAGE : StrIDS.EXPAND_PAGE, false))
+			using (Site.Wrap((Obj)mPagePageItem.museSite).BeginUserAction(value ? StrIDS.IDS__SitePlan__Commands__CollapsePage : StrIDS.IDS__SitePlan__Commands__ExpandPage, false))
 			{
 				mPageNode.collapsed = value;
 			}
 			mCollapsed = value;
 			
-			mDiscloseHierarchyButton.toolTipID = mCollapsed ? StrIDS.DISCLOSE_PAGE : StrIDS.UNDISCLOSE_PAGE;
+			mDiscloseHierarchyButton.toolTipID = mCollapsed ? StrIDS.IDS__SitePlan__Tooltips__ExpandPageTooltip : StrIDS.IDS__SitePlan__Tooltips__CollapsePageTooltip;
 			
 			InvalidateTreeSize();
 			UpdateUI();
@@ -40,7 +40,7 @@ namespace MuseUI.Canvas
 			{
 				// The page contains stuff, show a confirm dialog
 				string pgName = mPagePageItem.title;
-				deleteConfirmed = Common.UI.Alert.Message(Common.LocStrings.Get(StrIDS.DELETE_PAGE_TITLE), Common.LocStrings.Get(StrIDS.DELETE_PAGE_MESSAGE, new Common.LocStrings.Substitution("title", pgName)), Common.UI.Alert.ResultButtons.OK_CANCEL, Common.UI.Alert.ResultButtons.OK, Common.UI.Alert.Icon.WARNING) == Common.UI.Alert.ResultButtons.OK;
+				deleteConfirmed = Common.UI.Alert.Message(Common.LocStrings.Get(StrIDS.IDS__SitePlan__DeletePageAlert), Common.LocStrings.Get(StrIDS.IDS__SitePlan__DeletePageAlertMessage, new Common.LocStrings.Substitution("title", pgName)), Common.UI.Alert.ResultButtons.kOkCancel, Common.UI.Alert.ResultButtons.kOk, Common.UI.Alert.Icon.kWarn) == Common.UI.Alert.ResultButtons.kOk;
 			}
 
 			if (deleteConfirmed)

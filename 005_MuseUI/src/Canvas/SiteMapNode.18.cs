@@ -123,7 +123,7 @@ namespace MuseUI.Canvas {
 		#region Context Menu(s)
 
 		private void ToggleExport() {
-			using (((MuseCore.Site.Site)MuseCore.Site.Site.Wrap(mPagePageItem.museSite)).BeginUserAction(StrIDS.sCTX_SITEMAPVIEW_TOGGLE_EXPORT_STATUS)) {
+			using (((MuseCore.Site.Site)MuseCore.Site.Site.Wrap(mPagePageItem.museSite)).BeginUserAction(StrIDS.IDS__SitePlan__Commands__SetPageProperties)) {
 				ExportPolicy exportPolicy = ExportPolicy.never;
 				if (Enum.TryParse<ExportPolicy>(mPagePageItem.exportPolicy, out exportPolicy)) {
 					if (exportPolicy == ExportPolicy.always) {
@@ -136,7 +136,7 @@ namespace MuseUI.Canvas {
 		}
 		
 		private void ChangeNavigationType(PageNavigationType newType) {
-			using (((MuseCore.Site.Site)MuseCore.Site.Site.Wrap(mPagePageItem.museSite)).BeginUserAction(StrIDS.sCTX_SITEMAPVIEW_TOGGLE_EXPORT_STATUS)) {
+			using (((MuseCore.Site.Site)MuseCore.Site.Site.Wrap(mPagePageItem.museSite)).BeginUserAction(StrIDS.IDS__SitePlan__Commands__SetPageProperties)) {
 				mPagePageItem.navigationOption = newType.ToString();
 			}
 		}

@@ -96,10 +96,10 @@ namespace MuseUI.Canvas
 		protected void SetDragFeedback()
 		{
 			var feedback =
-				activeDragGesture.HasFlag( SiteMapNode.PageGesture.kCopy ) ? Common.UI.Widget.CursorID.kCopy :
-				activeDragGesture.HasFlag( SiteMapNode.PageGesture.kMove ) ? Common.UI.Widget.CursorID.kMove :
-				activeDragGesture.HasFlag( SiteMapNode.PageGesture.kApply ) ? Common.UI.Widget.CursorID.kApply :
-				Common.UI.Widget.CursorID.kInvalid;
+				activeDragGesture.HasFlag( SiteMapNode.PageGesture.kCopy ) ? Common.UI.Widget.CursorID.kPointerCopy :
+				activeDragGesture.HasFlag( SiteMapNode.PageGesture.kMove ) ? Common.UI.Widget.CursorID.kPointerMove :
+				activeDragGesture.HasFlag( SiteMapNode.PageGesture.kApply ) ? Common.UI.Widget.CursorID.kPointerSelect :
+				Common.UI.Widget.CursorID.kNoDrop;
 			SetDragCursor( feedback );
 		}
 		protected void ClearDragFeedback()

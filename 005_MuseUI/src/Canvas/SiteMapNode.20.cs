@@ -157,8 +157,8 @@ namespace MuseUI.Canvas
 					this.mMouseOverThumb = value;
 					if (value)
 					{
-						this.toolTipID = (this.exportPage ? (this.isMaster ? StrIDS.kMasterPageThumbViaPanelTooltip : StrIDS.kPageThumbViaPanelTooltip) : StrIDS.kUnexportedPageThumbTooltip);
-						base.cursorID = Widget.CursorID.kHandOpen;
+						this.toolTipID = (this.exportPage ? (this.isMaster ? StrIDS.IDS__SitePlan__Tooltips__DragMasterTooltip : StrIDS.IDS__SitePlan__Tooltips__DragPageTooltip) : StrIDS.IDS__SitePlan__Tooltips__DoNotExportTooltip);
+						base.cursorID = Widget.CursorID.kHand;
 						return;
 					}
 					base.ClearCursor();
@@ -202,7 +202,7 @@ namespace MuseUI.Canvas
 				appliedMasters.Reverse();
 				if (appliedMasters.Any<string>())
 				{
-					tip = LocStrings.Get(StrIDS.kMasterMappingPageThumbToolTip);
+					tip = LocStrings.Get(StrIDS.IDS__SitePlan__Tooltips__AppliedMasters);
 					int level = 0;
 					foreach (string masterTitle in appliedMasters)
 					{
@@ -213,7 +213,7 @@ namespace MuseUI.Canvas
 						}
 						if (level == 0 && appliedMasters.Count > 1)
 						{
-							tip += LocStrings.Get(StrIDS.kDirectMasterMappingPagethumbToolTip, new LocStrings.Substitution("master", masterTitle));
+							tip += LocStrings.Get(StrIDS.IDS__SitePlan__Tooltips__BasedOnMaster, new LocStrings.Substitution("master", masterTitle));
 						}
 						else
 						{

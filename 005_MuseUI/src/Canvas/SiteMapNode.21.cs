@@ -39,7 +39,7 @@ namespace MuseUI.Canvas
 		{
 			get
 			{
-				return viewMode == SiteMap.ViewMode.kTree
+				return viewMode == SiteMap.ViewMode.kMap
 						? singleNodeHeight + childNodeHeight
 						: Math.Max(singleNodeHeight, childNodeHeight);
 			}
@@ -77,7 +77,7 @@ namespace MuseUI.Canvas
 				if (!showChildPages)
 					return new PointF32();
 
-				return viewMode == SiteMap.ViewMode.kTree
+				return viewMode == SiteMap.ViewMode.kMap
 						? new PointF32(numLeaves * singleNodeWidth,
 							(treeDepth - 1) * singleNodeHeight)
 						: new PointF32((treeDepth - 1) * singleNodeWidth,
@@ -99,7 +99,7 @@ namespace MuseUI.Canvas
 		{
 			get
 			{
-				return viewMode != SiteMap.ViewMode.kTree
+				return viewMode != SiteMap.ViewMode.kMap
 						? new RectF32 (singleNodeWidth, 0, width - singleNodeWidth, height)
 						: new RectF32 (0, singleNodeHeight, width, height - singleNodeHeight);
 			}
@@ -121,7 +121,7 @@ namespace MuseUI.Canvas
 
 		private void UpdateLayout()
 		{
-			if (viewMode == SiteMap.ViewMode.kTree)
+			if (viewMode == SiteMap.ViewMode.kMap)
 			{
 				currentNodeLayout.bounds = new RectF32((width - singleNodeWidth) / 2, 0,
 						singleNodeWidth, singleNodeHeight);

@@ -19,9 +19,9 @@ namespace MuseUI.Canvas
             if (!mPagePageItem.deleted && text != mPagePageItem.title)
             {
                 PageFacade.Validation validation;
-                if ((validation = PageFacade.ValidatePageName(text, mPagePageItem)) == PageFacade.Validation.Ok)
+                if ((validation = PageFacade.ValidatePageName(text, mPagePageItem)) == PageFacade.Validation.kSuccess)
                 {
-                    using (MuseCore.Site.Site.Wrap((Obj)mPagePageItem.museSite).BeginUserAction(StrIDS.kStringStructure, false))
+                    using (MuseCore.Site.Site.Wrap((Obj)mPagePageItem.museSite).BeginUserAction(StrIDS.IDS__SitePlan__Commands__RenamePage, false))
                         mPagePageItem.title = text;
                 }
                 else
@@ -56,24 +56,24 @@ namespace MuseUI.Canvas
             return false;
         }
 
-        private void ox(ButtonBase sender, ButtonBase.ModKey modKeys)
+        private void ox(ButtonBase sender, ModKey.Keys modKeys)
         {
-            CreateSiblingPage(modKeys.HasFlag(ButtonBase.ModKey.Alt), true);
+            CreateSiblingPage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT), true);
         }
 
-        private void oy(ButtonBase sender, ButtonBase.ModKey modKeys)
+        private void oy(ButtonBase sender, ModKey.Keys modKeys)
         {
-            CreateSiblingPage(modKeys.HasFlag(ButtonBase.ModKey.Alt), false);
+            CreateSiblingPage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT), false);
         }
 
-        private void oz(ButtonBase sender, ButtonBase.ModKey modKeys)
+        private void oz(ButtonBase sender, ModKey.Keys modKeys)
         {
-            CreateChildPage(modKeys.HasFlag(ButtonBase.ModKey.Alt));
+            CreateChildPage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT));
         }
 
-        private void pa(ButtonBase sender, ButtonBase.ModKey modKeys)
+        private void pa(ButtonBase sender, ModKey.Keys modKeys)
         {
-            DeletePage(modKeys.HasFlag(ButtonBase.ModKey.Alt));
+            DeletePage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT));
         }
 
         private void pb(ButtonBase sender)
@@ -83,7 +83,7 @@ namespace MuseUI.Canvas
 
         private void pc(SiteMapNode n, float w, float h)
         {
-            WidgetContainer.LayoutChildren();
+            LayoutChildren();
             desiredSizeChanged(this, desiredWidth, desiredHeight);
         }
 
@@ -117,12 +117,12 @@ namespace MuseUI.Canvas
 
             public void Start(Action completeCallback)
             {
-                AS.com.adobe.muse.framework.ActiveContext.instance.activePage = mNode.mPagePageItem;
+                AS.com.adobe.muse.framework.ActiveContext.activePage = mNode.mPagePageItem;
                 completeCallback();
                 if ((object)mNode.mSuspendToolTips != null)
                 {
                     mNode.mSuspendToolTips.Dispose();
-                    mNode.mSuspendToolTips = (IDisposable)null;
+                    mNode.mSuspendToolTips = null;
                 }
             }
 

@@ -104,7 +104,7 @@ namespace MuseUI.Canvas
                                 {
                                     using (Atom pixelsAtom = bitmap.GetProperty(BitmapProperty.bitmapData))
                                     using (Obj bitmapData = Obj.Wrap(pixelsAtom))
-                                    using (Obj rect = (Obj)(Wrapper)new Rectangle(0f, 0f, (float)bitmapSize.x, (float)bitmapSize.y))
+                                    using (Obj rect = (Obj)(Wrapper)new AS.flash.geom.Rectangle(0f, 0f, (float)bitmapSize.x, (float)bitmapSize.y))
                                     using (Atom bitmapPixels = bitmapData.CallMethod(BitmapMethod.getPixels, rect))
                                     using (ByteArray pixels = new ByteArray(bitmapPixels))
                                         {
@@ -115,9 +115,9 @@ namespace MuseUI.Canvas
                                             if (mNode.mThumbnailImage != null) mNode.mThumbnailImage.Dispose();
 
                                         // if you get sharpening issues here, try RGB instead of ARGB
-                                        mNode.mThumbnailImage = new Image((int)bitmapSize.x, (int)bitmapSize.y, PixelLayout.ARGB, bytes);
-                                            mNode.mThumbnailImage.antiAliasPolicy = Image.AntiAliasPolicy.Medium;
-                                            mNode.mThumbnailImage.interpolationPolicy = Image.InterpolationPolicy.Medium;
+                                        mNode.mThumbnailImage = new Image((int)bitmapSize.x, (int)bitmapSize.y, PixelLayout.k32ARGB_Straight, bytes);
+                                            mNode.mThumbnailImage.antiAliasPolicy = Image.AntiAliasPolicy.kMed;
+                                            mNode.mThumbnailImage.interpolationPolicy = Image.InterpolationPolicy.kMed;
 
                                         mNode.Invalidate();
                                     }

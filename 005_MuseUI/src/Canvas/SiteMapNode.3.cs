@@ -18,7 +18,7 @@ namespace MuseUI.Canvas
 
 			var curDrag = GetReceivedPage (inRecData);
 			if (curDrag != null) {
-				activeDragGesture = DetermineDrop (this, inPt, ModKey.AreModKeysDown (ModKey.Keys.kCopyModifier), curDrag);
+				activeDragGesture = DetermineDrop (inPt, ModKey.AreModKeysDown (ModKey.Keys.OPTION_ALT), curDrag);
 				outDropEffect = activeDropAction;
 				SetDragFeedback ();
 				isHandled = true;
@@ -41,7 +41,7 @@ namespace MuseUI.Canvas
 
 			var curDrag = GetReceivedPage (inRecData);
 			if (curDrag != null) {
-				activeDragGesture = DetermineDrop (this, inPt, ModKey.AreModKeysDown (ModKey.Keys.kCopyModifier), curDrag);
+				activeDragGesture = DetermineDrop (inPt, ModKey.AreModKeysDown (ModKey.Keys.OPTION_ALT), curDrag);
 				outDropEffect = activeDropAction;
 				SetDragFeedback ();
 				isHandled = true;

@@ -14,12 +14,12 @@ namespace MuseUI.Canvas
 		protected override bool HandleDrop(Common.Geometry.PointF32 inPt, Common.UI.ReceiveData inRecData, out Common.UI.DropAction outDropEffect)
 		{
 			bool consumeEvents = false;
-			outDropEffect = Common.UI.DropAction.Current;
+			outDropEffect = Common.UI.DropAction.kNone;
 			var receivedPage = GetReceivedPage(inRecData);
 			if (receivedPage != null)
 			{
 				{
-					activeDragGesture = (PageGesture)this.DetermineDrop(inPt, Common.UI.ModKey.AreModKeysDown(Common.UI.ModKey.Keys.Alt), receivedPage);
+					activeDragGesture = (PageGesture)this.DetermineDrop(inPt, Common.UI.ModKey.AreModKeysDown(Common.UI.ModKey.Keys.OPTION_ALT), receivedPage);
 					outDropEffect = activeDropAction;
 					if (activeDragGesture.HasFlag(PageGesture.kApply))
 					{

@@ -18,7 +18,7 @@ namespace MuseUI.Canvas
 			mParentMap = parentMap;
 
 			mThumbSizeChangedListener = delegate(int newSize) { UpdateUI(); };
-			mShowMasterBadgeChangedListener = delegate(bool show) { UpdateUI();  ((WidgetContainer)this).LayoutChildren(); };
+			mShowMasterBadgeChangedListener = delegate(bool show) { UpdateUI();  LayoutChildren(); };
 			mShowThumbnailsChangedListener = delegate(bool show) { Invalidate();  };
 			mParentMap.thumbSizeChanged += mThumbSizeChangedListener;
 			mParentMap.showMasterBadgesChanged += mShowMasterBadgeChangedListener;

@@ -4,7 +4,6 @@ using Common.Geometry;
 using MuseCore;
 using MuseCore.Site;
 using Common.Actionscript;
-using AST = org.as3.MetaData.AST;
 using AS.com.adobe.muse.pageitem.page;
 using AS.com.adobe.muse;
 

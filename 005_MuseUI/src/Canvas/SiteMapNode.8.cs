@@ -1,9 +1,6 @@
 using System;
 
 using Obj = Common.Actionscript.Obj;
-using Arr = Common.Actionscript.Arr;
-using float2 = Common.UI.float2;
-using ObjVec = Common.Actionscript.ObjVec;
 
 namespace MuseUI.Canvas
 {

@@ -21,7 +21,7 @@ namespace MuseUI.Canvas
                 {
                     var theSite = MuseCore.Site.Site.Wrap((Common.Actionscript.Obj)(mPagePageItem as dynamic).museSite);
                     bool otherPageIsMasterPage = otherPage.pageIsMasterPage;
-                    StrIDS strID = otherPageIsMasterPage ? StrIDS.k_StrIDmoveMasterPageToChild : StrIDS.k_StrIDmovePageToChild;
+                    StrIDS strID = otherPageIsMasterPage ? StrIDS.IDS__SitePlan__Commands__SetMasterPage : StrIDS.IDS__SitePlan__Commands__RearrangePage;
 
                     using (theSite.BeginUserAction(strID, false))
                     {

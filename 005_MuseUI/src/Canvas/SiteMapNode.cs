@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Actionscript;
 using Common.Drawbot;
-using UIImage = Common.UI.Image;
 using UIStaticText = Common.UI.StaticText;
 using UIHotTextEdit = Common.UI.HotTextEdit;
 using UIDisclosureButton = Common.UI.DisclosureButton;
@@ -175,10 +174,10 @@ namespace MuseUI.Canvas
                     if (mCurrentNodeLayout == null || mCurrentNodeLayout.GetType() != typeof(ListNodeLayout))
                     {
                         currentNodeLayout = new ListNodeLayout(this, isMaster);
-                        mMasterLabel.alignment = UIStaticText.Alignment.LEFT;
-                        mPageNameEdit.alignment = UIHotTextEdit.Alignment.LEFT;
+                        mMasterLabel.alignment = UIStaticText.Alignment.kLeft;
+                        mPageNameEdit.alignment = UIHotTextEdit.Alignment.kLeft;
                         mCurrentChildNodeLayout = new WidgetContainer.BoundedColumnLayout();
-                        mDiscloseHierarchyButton.visualStyle = UIDisclosureButton.VisualStyle.BOXED;
+                        mDiscloseHierarchyButton.visualStyle = UIDisclosureButton.VisualStyle.kTriangle;
                         currentUpdated = true;
                     }
                 }
@@ -187,10 +186,10 @@ namespace MuseUI.Canvas
                     if (mCurrentNodeLayout == null || mCurrentNodeLayout.GetType() != typeof(MapNodeLayout))
                     {
                         currentNodeLayout = new MapNodeLayout(this, isMaster);
-                        mMasterLabel.alignment = UIStaticText.Alignment.CENTER;
-                        mPageNameEdit.alignment = UIHotTextEdit.Alignment.CENTER;
+                        mMasterLabel.alignment = UIStaticText.Alignment.kCenter;
+                        mPageNameEdit.alignment = UIHotTextEdit.Alignment.kCenter;
                         mCurrentChildNodeLayout = new WidgetContainer.BoundedRowLayout();
-                        mDiscloseHierarchyButton.visualStyle = UIDisclosureButton.VisualStyle.NONE;
+                        mDiscloseHierarchyButton.visualStyle = UIDisclosureButton.VisualStyle.kChevron;
                         currentUpdated = true;
                     }
                 }

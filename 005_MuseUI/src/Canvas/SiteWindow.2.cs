@@ -15,8 +15,8 @@ namespace MuseUI.Canvas
                 bool unconvertedChanges = mSite.asSite.db.isConverted;
 
                 string star = unsavedChanges ? "*" : "";
-                string unsavedChangesWarning = unmigratedChanges ? LocStrings.Get(StrIDS.kRecoveredChangesFlag) : "";
-                unsavedChangesWarning += unconvertedChanges ?  LocStrings.Get(StrIDS.kConvertedChangesFlag) : "";
+                string unsavedChangesWarning = unmigratedChanges ? LocStrings.Get(StrIDS.IDS__SitePlan__RecoveredSuffix) : "";
+                unsavedChangesWarning += unconvertedChanges ?  LocStrings.Get(StrIDS.IDS__SitePlan__ConvertedSuffix) : "";
 
                 label = star + mSite.name + unsavedChangesWarning;
                 extendedLabel = label;

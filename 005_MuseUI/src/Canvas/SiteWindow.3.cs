@@ -136,7 +136,7 @@ namespace MuseUI.Canvas
 
             set
             {
-                SiteRendition siteRendition = SiteRendition.FindByDeviceAndScreenWidth(mSite.asSite, value.ToString());
+                AS.com.adobe.muse.site.model.SiteRendition siteRendition = AS.com.adobe.muse.site.model.SiteRendition.FindByDeviceAndScreenWidth(mSite.asSite, value.ToString());
 
                 if (siteRendition != null)
                 {

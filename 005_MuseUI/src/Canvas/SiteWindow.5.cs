@@ -76,7 +76,7 @@ namespace MuseUI.Canvas
         /**
 		 * @param forRendition A site rendition to use
 		 */
-		void PopulatePages (SiteRendition forRendition = null)
+		void PopulatePages (AS.com.adobe.muse.site.model.SiteRendition forRendition = null)
         {
             SiteMap.Device device;
 

@@ -6,8 +6,6 @@ using Common;
 using AS.com.adobe.muse.framework;
 using Common.UI;
 using MuseCore;
-using MuseDialogResult = Common.UI.MuseDialogResult;
-using MuseDialogButton = Common.UI.MuseDialogButton;
 using Version = System.Version;
 using MuseCore.Framework.Queue;
 
@@ -19,7 +17,7 @@ namespace MuseUI.Canvas
 
         #region Event Handlers
 
-		private void SiteRenditionDeleted(int deletedIndex, Device deletedDevice, Site forSite)
+		private void SiteRenditionDeleted(int deletedIndex, SiteMap.Device deletedDevice, Site forSite)
 		{
 			if (forSite.Equals(mSite) && deletedDevice == siteRenditionDevice)
 			{
@@ -44,7 +42,7 @@ namespace MuseUI.Canvas
 		{
 			if (size != mSite.asSite.planViewThumbSize && size >= 2 && size <= 25)
 			{
-				using (mSite.BeginUserAction(StrIDS.kIDS_ThumbnailsChangeSize, false))
+				using (mSite.BeginUserAction(StrIDS.IDS__SitePlan__Commands__ChangeThumbnailSize, false))
 				{
 					mSite.asSite.planViewThumbSize = size;
 					MuseCore.ApplicationProperties.sitemapThumbnailSize = size;
@@ -60,7 +58,7 @@ namespace MuseUI.Canvas
 				{
 					SiteMapNode.CancelThumbnailGeneration(mSite);
 				}
-				using (mSite.BeginUserAction(StrIDS.kIDS_ShowHideThumbnails, false))
+				using (mSite.BeginUserAction(StrIDS.IDS__SitePlan__Commands__ToggleShowThumbnails, false))
 				{
 					mSite.asSite.planViewThumbnailEnabled = show;
 					MuseCore.ApplicationProperties.sitemapThumbnailEnabled = show;
@@ -80,7 +78,7 @@ namespace MuseUI.Canvas
 		{
 			if (show != mSite.asSite.planViewMasterBadgeEnabled)
 			{
-				using (mSite.BeginUserAction(StrIDS.kIDS_ShowHideMasters, false))
+				using (mSite.BeginUserAction(StrIDS.IDS__SitePlan__Commands__ToggleShowMasterBadges, false))
 				{
 					mSite.asSite.planViewMasterBadgeEnabled = show;
 					MuseCore.ApplicationProperties.sitemapMasterBadgeEnabled = show;

@@ -45,7 +45,7 @@ namespace MuseUI.Canvas {
     {
       if (vertical != mSite.asSite.planViewVertical)
       {
-        using (mSite.BeginUserAction(StrIDS.kLayoutMenu, false))
+        using (mSite.BeginUserAction(StrIDS.IDS__SitePlan__Commands__ToggleVerticalLayout, false))
         {
           mSite.asSite.planViewVertical = vertical;
           ApplicationProperties.sitemapLayoutVertical = vertical;
@@ -56,7 +56,7 @@ namespace MuseUI.Canvas {
     private void UpdateViewMode()
     {
       bool vertical = (bool) mSite.asSite.planViewVertical;
-      mPagesMap.viewMode = mMasterMap.viewMode = vertical ? SiteMap.ViewMode.kVertical : SiteMap.ViewMode.kHorizontal;
+      mPagesMap.viewMode = mMasterMap.viewMode = vertical ? SiteMap.ViewMode.kList : SiteMap.ViewMode.kMap;
       if (vertical)
       {
         mPagesMap.scrollerBounds = bounds.Inset(mMasterMap.desiredWidth + mMasterMap.scrollBarSize, 0, 0, 0);

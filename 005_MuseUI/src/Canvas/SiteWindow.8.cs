@@ -7,8 +7,6 @@ using Common.Drawbot;
 using Common.UI;
 using AS.com.adobe.muse.site.model;
 using BCAPI;
-using ActionscriptBinding = Common.Actionscript.Binding;
-using ActionScriptEvent = Common.Actionscript.Event;
 using Binder = Microsoft.CSharp.RuntimeBinder.Binder;
 using Direction = System.ComponentModel.ListSortDirection;
 namespace MuseUI.Canvas

@@ -23,17 +23,12 @@ public partial class SiteWindow : Common.UI.DocumentWindow {
 
 	private bool mClosing;
 	private bool mClosed;
-	protected override Obj site => obj;
 
 	private Callback mPropertyChangedCallback;
 	private Callback mDBPropertyChangedCallback;
 	private Callback mSaveAsCompleteCallback;
 	private Callback mSiteRenditionDeletedCallback;
 	private Callback mSiteClosedCallback;
-
-	protected static WillSetSiteCallbackDelegate willSetSiteCallback;
-	protected static DidSetSiteCallbackDelegate  didSetSiteCallback;
-	private static SetShimCanvasCallbackDelegate setShimCanvasCallback;
 
 	protected virtual Shim CreateShim() {
 		return mShim = new Shim(this);
@@ -59,9 +54,6 @@ public partial class SiteWindow : Common.UI.DocumentWindow {
 
 	public override bool isSiteMap => true;
 	public override bool isDesignView => false;
-
-	private int thumbSize {get; set;}
-	private bool vertical {get; set;}
 
 	public bool showThumbnails {
 		get => mMasterMap.showThumbnails;
@@ -120,8 +112,8 @@ public partial class SiteWindow : Common.UI.DocumentWindow {
 
 			if(mSite.asSite.db.saveNeeded) {
 				var save = false;
-				didClose = Alert.ConfirmSave(ref save, LocStrings.Get(StrIDS.REVERT_PAGE_UNSAVED_CHANGES),
-						LocStrings.Get(StrIDS.CLOSE_SITE, new LocStrings.Substitution("SiteName", mSite.name)));
+				didClose = Alert.ConfirmSave(ref save, LocStrings.Get(StrIDS.IDS__Site__UnsavedChanges),
+						LocStrings.Get(StrIDS.IDS__Site__SaveSiteChanges, new LocStrings.Substitution("SiteName", mSite.name)));
 
 				result = didClose;
 
@@ -154,7 +146,7 @@ public partial class SiteWindow : Common.UI.DocumentWindow {
 
 	protected override void Activated() {
 		// Give SiteMap default focus on activation
-		mPagesMap.GainFocus(Widget.FocusChangeReason.kFocusChangeReasonActivation);
+		mPagesMap.GainFocus(Widget.FocusChangeReason.ACTIVATION);
 
 		base.Activated();
 	}
@@ -174,8 +166,8 @@ public partial class SiteWindow : Common.UI.DocumentWindow {
 
 		mPagesMap = SiteMap.Create(this, SiteMap.EdgeBinding.kTop, pagesMapBounds, true);
 		mMasterMap = SiteMap.Create(this, SiteMap.EdgeBinding.kBottom, masterMapBounds, false);
-		mMasterMap.label = StrIDS.SITEMAP_MASTERS;
-		mMasterMap.labelTip = StrIDS.SITEMAP_MASTERS_TIP;
+		mMasterMap.label = StrIDS.IDS__SitePlan__MastersCaption;
+		mMasterMap.labelTip = StrIDS.IDS__SitePlan__Tooltips__MasterSectionTooltip;
 
 		mMasterMap.desiredSizeChanged += delegate(SiteMap map, float desiredWidth, float desiredHeight) {
 			if(vertical) {

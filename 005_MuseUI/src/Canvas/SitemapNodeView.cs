@@ -3,7 +3,7 @@ using Common;
 using Common.Actionscript;
 using Common.Geometry;
 using Common.UI;
-using Common.UI.DataTypes;
+using static Common.UI.DataTypes;
 using Microsoft.CSharp.RuntimeBinder;
 using MuseCore;
 using MuseCore.Framework.Queue;
@@ -66,7 +66,7 @@ namespace MuseUI.Canvas
 
             if (exclusionRegion.Contains(mousePt) &&
                 !toolbarBounds.Contains(mousePt) && 
-                button == Widget.MouseButton.Left &&
+                button == Widget.MouseButton.kLeft &&
                 clickCount == 2)
             {
                 if (mSuspendToolTips == null)
@@ -89,11 +89,11 @@ namespace MuseUI.Canvas
 
             if (exclusionRegion.Contains(mousePt))
             {
-                if (button == Widget.MouseButton.Right && clickCount == 1)
+                if (button == Widget.MouseButton.kRight && clickCount == 1)
                 {                                        
                     ShowContextMenu(mousePt);
                 }
-                else if (button == Widget.MouseButton.Left && clickCount == 1)
+                else if (button == Widget.MouseButton.kLeft && clickCount == 1)
                 {
                     mMouseDownPt = mousePt;
                     mMouseDown = true;
@@ -121,13 +121,13 @@ namespace MuseUI.Canvas
 
                 using (SendData data = base.BeginDrag())
                 {
-                    data.AddBytes(TransferType.ePageSNMHost,
+                    data.AddBytes(TransferType.Muse_PagePageItem,
                         BitConverter.GetBytes((long)(mPagePageItem.atom.atom)));
 
                     data.SetDragImageVisual(typeof(DragVisual), bounds.size,
                         bounds.topLeft - mousePt, this);
 
-                    data.DoDragAndDrop(DropAction.eSNM);
+                    data.DoDragAndDrop(DropAction.kMove | DropAction.kCopy | DropAction.kLink);
                     
                     mDragging = false;
                     mMouseDown = false;

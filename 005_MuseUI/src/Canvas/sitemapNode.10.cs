@@ -14,8 +14,8 @@ namespace MuseUI.Canvas
 			var site = Site.Wrap((Obj)mPagePageItem.museSite);
 			bool isMaster = otherPage.pageIsMasterPage;
 			StrIDS undoDescr = (duplicate && isMaster != this.isMaster) ?
-			                   StrIDS.DuplicatePageAsSiblingToDescription :
-			                   StrIDS.MovePageAsSiblingToDescription;
+			                   StrIDS.IDS__SitePlan__Commands__DuplicatePage :
+			                   StrIDS.IDS__SitePlan__Commands__RearrangePage;
 			using(site.BeginUserAction(undoDescr, false)) {
 				if(isMaster && !this.isMaster) {
 					// create a new site page that uses the dropped master page
@@ -24,10 +24,10 @@ namespace MuseUI.Canvas
 					var otherMasterSiteRendition = site.asSite.createNewPage(mPagePageItem.parentSiteRendition, "", false, mPageNode.parentNode.page, siblingIndex, false, false);
 					otherMasterSiteRendition.masterPage = otherPage;
 
-					FindAndRenamePage(this, otherMasterSiteRendition, siblingNodes);
+					FindAndRenamePage(otherMasterSiteRendition, siblingNodes);
 				} else {
 					if(duplicate) {
-						otherPage = DuplicatePage(this, otherPage);
+						otherPage = DuplicatePage(otherPage);
 					}
 					if(isMaster) {
 						// reorder the master pages
@@ -59,7 +59,7 @@ namespace MuseUI.Canvas
 						}
 					}
 					if(duplicate) {
-						FindAndRenamePage(this, otherPage, siblingNodes);
+						FindAndRenamePage(otherPage, siblingNodes);
 					}
 				}
 			}

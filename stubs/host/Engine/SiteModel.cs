@@ -45,6 +45,7 @@ namespace MuseHost.Engine
 	{
 		readonly List<UserAction> mOpen = new List<UserAction>();
 		readonly List<UserAction> mDone = new List<UserAction>();
+		internal MuseSite owner;
 		public bool inUserAction { get { return mOpen.Count > 0; } }
 		public bool inUndoRedo { get; private set; }
 		public int undoCount { get { return mDone.Count; } }
@@ -76,7 +77,12 @@ namespace MuseHost.Engine
 				finally { inUndoRedo = false; }
 			}
 			else if (mOpen.Count > 0) mOpen[mOpen.Count - 1].changes.AddRange(action.changes);
-			else mDone.Add(action);
+			else
+			{
+				mDone.Add(action);
+				// The site has changes to save.
+				if (owner != null) Runtime.SetProperty(owner.db, "saveNeeded", true);
+			}
 		}
 	}
 
@@ -117,7 +123,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.site.model::SiteNode")]
-	public class SiteNode : ModelObject
+	public partial class SiteNode : ModelObject
 	{
 		public PagePageItem page { get; internal set; }
 		public SiteNode parentNode { get; internal set; }
@@ -127,7 +133,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.site.model::SiteRendition")]
-	public class SiteRendition : ModelObject
+	public partial class SiteRendition : ModelObject
 	{
 		public string device { get; set; } = "desktop";
 		public int screenWidth { get; set; } = 960;
@@ -140,13 +146,14 @@ namespace MuseHost.Engine
 
 		internal PagePageItem NewPage(string title, bool master, SiteNode parent)
 		{
+			siteMap.site = site;
 			var page = new PagePageItem { title = title, pageIsMasterPage = master, parentSiteRendition = this, site = site, uid = "u" + (++site.nextUID) };
 			if (!master) page.metaData = page.getDefaultMetaDataObject();
 			site.persistContext.Add(page);
 			if (master) masterPages.addItem(page);
 			else
 			{
-				var node = new SiteNode { page = page, site = site, parentNode = parent.page != null ? parent : null, uid = "u" + (++site.nextUID) };
+				var node = new SiteNode { page = page, site = site, parentNode = parent, uid = "u" + (++site.nextUID) };
 				page.siteNode = node;
 				site.persistContext.Add(node);
 				parent.subPages.addItem(node);
@@ -179,7 +186,7 @@ namespace MuseHost.Engine
 
 	// The site's objects by uid, as its links name them (page:, anchor:, upload:).
 	[ScriptClass("com.adobe.muse.framework.objectModel::PersistContext")]
-	public class PersistContext : ASObject
+	public partial class PersistContext : ASObject
 	{
 		readonly Dictionary<string, ASObject> mObjects = new Dictionary<string, ASObject>();
 		public void Add(ASObject o) { mObjects[Runtime.ToStringValue(Runtime.GetProperty(o, "uid"))] = o; }
@@ -232,8 +239,8 @@ namespace MuseHost.Engine
 		internal MuseSite(string name, bool withDefaultPages)
 		{
 			site = this;
-			persistContext = new PersistContext();
-			undoMgr = new UndoManager();
+			persistContext = new PersistContext { Site = this };
+			undoMgr = new UndoManager { owner = this };
 			db = new DataBase();
 			this.name = string.IsNullOrEmpty(name) ? "Untitled Site" : name;
 			if (!withDefaultPages) return;

@@ -425,6 +425,19 @@ namespace Common.Drawbot
 			kDisclosureTriangleNormalEnabled,
 			kDisclosureTrianglePressedEnabled,
 			linkBlue,
+			kThumbnailBorder,
+			kColorSite,
+			kSelection,
+			kSiteMapThumbnailBackground,
+			LinkButtonBorderGrey,
+			LinkButtonBackgroundGradientDarkerBottom,
+			LinkButtonBackgroundGradientLighterBottom,
+			LinkButtonBackgroundGradientBottom,
+			LinkButtonBackgroundGradientDarkerTop,
+			LinkButtonBackgroundGradientLighterTop,
+			LinkButtonBackgroundGradientTop,
+			LinkButtonStroke,
+			LinkButtonSymbol,
 			/// <summary>
 			/// Its value equals the number of members above it. It is still a member, though, so
 			/// Enum.GetValues returns it along with the real colors.

@@ -1,0 +1,149 @@
+/*
+ * Part of the stand-in for the absent script engine: what the site map window (the site plan) asks of the
+ * model: the plan view settings a site keeps, new, duplicated and deleted pages, moves in the site map,
+ * masters applied, page thumbnails. Plain C# classes doing the real work on their input; changes go through
+ * the script properties and collections so that listeners hear them, and a finished user action marks the
+ * site as needing a save.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace MuseHost.Engine
+{
+	public partial class MuseSite
+	{
+		public bool planViewMasterBadgeEnabled { get; set; } = true;
+		public bool planViewThumbnailEnabled { get; set; } = true;
+		public int planViewThumbSize { get; set; } = 10;
+		public bool planViewVertical { get; set; }
+
+		// A new page: a master at the end of the masters, or a page at index under parentPage (the top level if null),
+		// using its parent's master. Duplicating copies the page beside (or, for a child, above) the new one.
+		public PagePageItem createNewPage(SiteRendition rendition, string name = "", bool isMaster = false, PagePageItem parentPage = null,
+			int index = -1, bool duplicate = false, bool after = false)
+		{
+			var list = isMaster ? rendition.masterPages : (parentPage != null ? parentPage.siteNode : rendition.siteMap).subPages;
+			if (index < 0 || index > list.length) index = list.length;
+			PagePageItem source = null;
+			if (duplicate)
+			{
+				var at = after ? index - 1 : index;
+				source = parentPage != null && !isMaster && list.length == 0 || at < 0 || at >= list.length ? parentPage : ItemPage(list.getItemAt(at));
+			}
+			var title = !string.IsNullOrEmpty(name) ? name : source != null ? source.title + " copy" : isMaster ? NextMasterTitle(rendition) : "Untitled";
+			var page = rendition.NewPage(title, isMaster, isMaster ? null : parentPage != null ? parentPage.siteNode : rendition.siteMap, index);
+			if (source != null) page.CopyFrom(source);
+			else if (!isMaster) page.masterPage = parentPage != null ? parentPage.masterPage : rendition.masterPages.length > 0 ? (PagePageItem)rendition.masterPages.getItemAt(0) : null;
+			return page;
+		}
+
+		static PagePageItem ItemPage(object item) { return item as PagePageItem ?? ((SiteNode)item).page; }
+
+		static string NextMasterTitle(SiteRendition rendition)
+		{
+			var titles = rendition.masterPages.source.items.Cast<PagePageItem>().Select(m => m.title).ToList();
+			for (var letter = 'A'; ; letter++) if (!titles.Contains(letter + "-Master")) return letter + "-Master";
+		}
+
+		// A deleted page leaves the site map with its subtree; pages based on a deleted master lose it.
+		public void deletePage(PagePageItem page)
+		{
+			var rendition = page.parentSiteRendition;
+			if (page.pageIsMasterPage)
+			{
+				rendition.masterPages.removeItemAt(rendition.masterPages.getItemIndex(page));
+				foreach (var p in rendition.pages.source.items.Concat(rendition.masterPages.source.items).Cast<PagePageItem>().Where(p => p.masterPage == page).ToList())
+					Runtime.SetProperty(p, "masterPage", null);
+			}
+			else
+			{
+				var parent = page.siteNode.parentNode;
+				parent.subPages.removeItemAt(parent.subPages.getItemIndex(page.siteNode));
+				foreach (var gone in Subtree(page.siteNode)) rendition.pages.removeItemAt(rendition.pages.getItemIndex(gone.page));
+			}
+			Runtime.SetProperty(page, "deleted", true);
+		}
+
+		static IEnumerable<SiteNode> Subtree(SiteNode node)
+		{
+			yield return node;
+			foreach (SiteNode child in node.subPages.source.items.ToList()) foreach (var n in Subtree(child)) yield return n;
+		}
+	}
+
+	public partial class SiteRendition
+	{
+		internal PagePageItem NewPage(string title, bool master, SiteNode parent, int index)
+		{
+			var page = NewPage(title, master, parent);
+			var list = master ? masterPages : parent.subPages;
+			var item = master ? (object)page : page.siteNode;
+			if (index >= 0 && index < list.length - 1)
+			{
+				list.removeItemAt(list.length - 1);
+				list.addItemAt(item, index);
+			}
+			return page;
+		}
+	}
+
+	public partial class SiteNode
+	{
+		public void moveSubPageTo(int from, int to)
+		{
+			var node = subPages.removeItemAt(from);
+			subPages.addItemAt(node, Math.Min(to, subPages.length));
+		}
+	}
+
+	public partial class PagePageItem
+	{
+		public bool deleted { get; set; }
+		// Page items are drawn and edited in the design view, absent here; a page is empty unless told otherwise.
+		public bool allLayersEmpty { get; set; } = true;
+		public PersistContext persistContext { get { return site.persistContext; } }
+		public bool canDuplicatePage() { return !deleted; }
+
+		public PagePageItem clone()
+		{
+			var copy = new PagePageItem { title = title, pageIsMasterPage = pageIsMasterPage, parentSiteRendition = parentSiteRendition, site = site, uid = "u" + (++site.nextUID) };
+			site.persistContext.Add(copy);
+			copy.CopyFrom(this);
+			return copy;
+		}
+
+		internal void CopyFrom(PagePageItem from)
+		{
+			masterPage = from.masterPage == from ? null : from.masterPage;
+			exportPolicy = from.exportPolicy;
+			navigationOption = from.navigationOption;
+			if (from.metaData != null) { metaData = getDefaultMetaDataObject(); foreach (var p in from.metaData.dynamicProperties) metaData.dynamicProperties[p.Key] = p.Value; }
+			mBreakpoints = from.breakpoints.Select(b => b.CopyFor(this, b.maxBrowserWidth)).ToList();
+		}
+
+		// A page's thumbnail: the page's paper, as the renderer (absent) would start it, with its master's badge colour at the top.
+		public void getUpdatedThumbnail(int width, int height, FunctionObject onUpdated)
+		{
+			var bitmap = new BitmapDataObject(Math.Max(1, width), Math.Max(1, height), true, 0xFFFFFFFF);
+			for (int x = 0; x < bitmap.width; x++) bitmap.setPixel32(x, 0, masterPage != null ? 0xFF808080 : 0xFFC0C0C0);
+			var holder = new PlainObject();
+			holder.dynamicProperties["bitmapData"] = bitmap;
+			Later.Run(() => onUpdated.Call(null, new object[] { holder }));
+		}
+	}
+
+	public partial class PersistContext
+	{
+		// A new persistent object of a model class, known to the site by its uid.
+		public ASObject newPersist(ClassObject type)
+		{
+			var made = (ASObject)type.Construct(new object[0]);
+			var model = made as ModelObject;
+			if (model is SiteNode) { ((SiteNode)model).uid = "u" + (++Site.nextUID); model.site = Site; }
+			Add(made);
+			return made;
+		}
+		internal MuseSite Site;
+	}
+}
