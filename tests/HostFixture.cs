@@ -85,7 +85,7 @@ namespace Tests
 		}
 
 		// A command that opens something modal (now or once the engine gets to it), then the lines typed while it
-		// is open; answers what was traced and printed until every line is used and no window is left open.
+		// is open; answers what was traced and printed until every line is used and only document windows are left open.
 		public static string TypeWhileModal(string start, params string[] lines)
 		{
 			var heard = new StringWriter();
@@ -98,7 +98,7 @@ namespace Tests
 				var run = System.Threading.Tasks.Task.Run(() => Type(start));
 				foreach (var line in lines) Host.Enqueue(line);
 				if (!run.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException(start + " did not end");
-				WaitFor(() => Host.Pending == 0 && Toolkit.Front == null);
+				WaitFor(() => Host.Pending == 0 && (Toolkit.Front == null || Toolkit.Front.typeName.EndsWith("Window")));
 				listener.Flush();
 				return run.Result + heard;
 			}
