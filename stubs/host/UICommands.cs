@@ -72,6 +72,24 @@ namespace MuseHost
 				swatch.values.Remove("ColorNone");
 				Raise(swatch, "HandleChangeCallback", color);
 			});
+			Commands.Add("mouse", "mouse ID move|down|up|exit [X Y] [right] [double]  the mouse over a widget (X Y inside it, else its middle)", a =>
+			{
+				var w = Find(a[0]);
+				var words = a.Skip(2).ToList();
+				var numbers = words.Where(x => x.All(char.IsDigit)).Select(int.Parse).ToList();
+				var bounds = Get<object>(w, "Bounds");
+				Func<string, int> half = f => bounds != null ? (int)((float)bounds.GetType().GetField(f).GetValue(bounds) / 2) : 0;
+				int x = numbers.Count > 1 ? numbers[0] : half("w"), y = numbers.Count > 1 ? numbers[1] : half("h");
+				var button = Enum.Parse(FindType("Common.UI.Widget+MouseButton"), words.Contains("right") ? "kRight" : "kLeft");
+				var clicks = words.Contains("double") ? 2 : 1;
+				switch (a[1])
+				{
+					case "move": Raise(w, "MouseMovedCallback", x, y); break;
+					case "down": Raise(w, "MouseDownCallback", x, y, button, clicks); break;
+					case "up": Raise(w, "MouseUpCallback", x, y, button, clicks); break;
+					case "exit": Raise(w, "MouseExitCallback"); break;
+				}
+			});
 			Commands.Add("close", "close                                 close the front window as its close box does", a =>
 			{
 				var w = Front;

@@ -38,6 +38,8 @@ namespace MuseHost
 			On("insertChildBeforeCallback", (o, a) => { Insert(o, a[1], a[2], 0); return null; });
 			On("insertChildAfterCallback", (o, a) => { Insert(o, a[1], a[2], 1); return null; });
 			On("removeChildCallback", (o, a) => { var c = NativeObjects.Find(a[1]); if (c != null) { Container(o).children.Remove(c); c.parent = null; } return null; });
+			// An inline edit (a HotTextEdit) is being edited until the person types into it.
+			On("HotTextEdit.beginEditCallback", (o, a) => { o.values["Editing"] = true; return null; });
 			On("RadioGroup.addRadioButtonCallback", (o, a) => { AddChild(o, NativeObjects.Find(a[1])); return null; });
 			On("RadioGroup.removeRadioButtonCallback", (o, a) => { var c = NativeObjects.Find(a[1]); if (c != null && o.children.Remove(c)) c.parent = null; return 0; });
 			On("getChildFromIDCallback", (o, a) =>
@@ -221,6 +223,7 @@ namespace MuseHost
 		// A person types text (or a number) into an edit, or chooses a value of a popup.
 		public static void SetValue(NativeObject w, string text)
 		{
+			w.values.Remove("Editing");
 			switch (w.typeName)
 			{
 				case "Checkbox":
@@ -273,7 +276,7 @@ namespace MuseHost
 			parts.Add(id != null ? "id=" + id : "#" + o.handle.ToInt64().ToString("x"));
 			var text = Text(o);
 			if (text != null) parts.Add("\"" + text + "\"");
-			foreach (var key in new[] { "Checked", "Marked", "Mixed", "Selected", "Value", "Color", "SelectedIndex", "Cell" })
+			foreach (var key in new[] { "Checked", "Marked", "Mixed", "Selected", "Value", "Color", "SelectedIndex", "Cell", "ToolTip", "Editing" })
 			{
 				object v;
 				if (o.values.TryGetValue(key, out v) && !(key == "Value" && v is string)) parts.Add(key.ToLowerInvariant() + "=" + ShowArg(v));

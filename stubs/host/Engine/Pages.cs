@@ -55,7 +55,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.pageitem.page::PageFacade")]
-	public class PageFacade : ASObject
+	public partial class PageFacade : ASObject
 	{
 		public const int kSuccess = 0, kEmptyPageNameError = 1, kEmptyPageTitleError = 2, kEmptyPageFileNameError = 3, kIllegalFileNameCharsError = 4,
 			kDuplicateMasterNameError = 5, kDuplicatePageFileNameError = 6;

@@ -246,7 +246,10 @@ namespace MuseHost.Engine
 			if (!withDefaultPages) return;
 			var desktop = new SiteRendition { site = this };
 			siteRenditions.push(desktop);
+			// "None" is the master of pages (and masters) that have none.
+			var none = desktop.NewPage("None", true, null);
 			var master = desktop.NewPage("A-Master", true, null);
+			master.masterPage = none;
 			desktop.homePage = desktop.NewPage("Home", false, desktop.siteMap);
 			desktop.homePage.masterPage = master;
 		}

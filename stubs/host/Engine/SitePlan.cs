@@ -34,7 +34,12 @@ namespace MuseHost.Engine
 			var title = !string.IsNullOrEmpty(name) ? name : source != null ? source.title + " copy" : isMaster ? NextMasterTitle(rendition) : "Untitled";
 			var page = rendition.NewPage(title, isMaster, isMaster ? null : parentPage != null ? parentPage.siteNode : rendition.siteMap, index);
 			if (source != null) page.CopyFrom(source);
-			else if (!isMaster) page.masterPage = parentPage != null ? parentPage.masterPage : rendition.masterPages.length > 0 ? (PagePageItem)rendition.masterPages.getItemAt(0) : null;
+			else
+			{
+				var masters = rendition.masterPages.source.items.Cast<PagePageItem>().ToList();
+				Runtime.SetProperty(page, "masterPage", !isMaster && parentPage != null ? parentPage.masterPage : isMaster ? masters.FirstOrDefault(m => m.title == "None")
+					: masters.FirstOrDefault(m => m.title != "None" && m != page) ?? masters.FirstOrDefault());
+			}
 			return page;
 		}
 
@@ -115,7 +120,7 @@ namespace MuseHost.Engine
 
 		internal void CopyFrom(PagePageItem from)
 		{
-			masterPage = from.masterPage == from ? null : from.masterPage;
+			Runtime.SetProperty(this, "masterPage", from.masterPage == from ? null : from.masterPage);
 			exportPolicy = from.exportPolicy;
 			navigationOption = from.navigationOption;
 			if (from.metaData != null) { metaData = getDefaultMetaDataObject(); foreach (var p in from.metaData.dynamicProperties) metaData.dynamicProperties[p.Key] = p.Value; }
@@ -145,5 +150,41 @@ namespace MuseHost.Engine
 			return made;
 		}
 		internal MuseSite Site;
+	}
+}
+
+namespace MuseHost.Engine
+{
+	public partial class PageFacade
+	{
+		// A master can be applied to a page, or to a master that it is not based on.
+		public static bool canApplyMasterToPage(PagePageItem page, PagePageItem master)
+		{
+			return master == null || (master.pageIsMasterPage && master != page && !master.DependsOn(page));
+		}
+
+		public static void applyMasterToPage(PagePageItem page, PagePageItem master, object layoutWidget)
+		{
+			if (canApplyMasterToPage(page, master)) Runtime.SetProperty(page, "masterPage", master);
+		}
+
+		// The masters a page is based on, nearest first.
+		public static ArrayObject getAppliedMasters(PagePageItem pagePageItem)
+		{
+			var masters = new List<object>();
+			for (var m = pagePageItem.masterPage; m != null && !masters.Contains(m); m = m.masterPage) masters.Add(m);
+			return new ArrayObject(masters.ToArray());
+		}
+
+		public static bool canGoToMyMaster(PagePageItem pagePageItem) { return pagePageItem.masterPage != null; }
+		public static void goToMyMaster(PagePageItem pagePageItem) { Runtime.SetProperty(ActiveContext.instance, "activePage", pagePageItem.masterPage); }
+
+		// The engine opens the page's properties in the managed dialog.
+		public static void openPageProperties(PagePageItem pagePageItem)
+		{
+			Later.Run(() => Bridge.CallMethod("MuseUI.PagePropertiesDialog, MuseUI", "DoPagePropertiesDialog", pagePageItem, null, null, false));
+		}
+
+		public static void resetPagePropertiesAsync(PagePageItem pagePageItem, object layoutWidget) { Later.Run(() => resetPagePropertiesSync(pagePageItem, layoutWidget)); }
 	}
 }
