@@ -117,6 +117,7 @@ namespace MuseHost
 					{
 						while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
 						Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
+						MuseExports.Trace("host", e.ToString());
 					}
 				}
 				else

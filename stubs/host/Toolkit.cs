@@ -118,7 +118,10 @@ namespace MuseHost
 		public static object Raise(NativeObject o, string callback, params object[] args)
 		{
 			var managed = Managed(o);
-			return managed != null ? Bridge.CallManaged(managed, callback, args) : null;
+			if (managed != null) return Bridge.CallManaged(managed, callback, args);
+			// A widget of the host's own (no managed wrapper) may answer the callback itself.
+			object own;
+			return o.values.TryGetValue(callback, out own) && own is Func<object[], object> ? ((Func<object[], object>)own)(args) : null;
 		}
 
 		public static Type FindType(string fullName)

@@ -23,6 +23,7 @@ namespace MuseHost
 			InstallBrowse();
 			InstallImages();
 			InstallDocuments();
+			InstallSitePlanToolbar();
 			InstallCommands();
 			InstallDragDrop();
 			InstallScrollViews();

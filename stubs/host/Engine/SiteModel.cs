@@ -135,7 +135,7 @@ namespace MuseHost.Engine
 	[ScriptClass("com.adobe.muse.site.model::SiteRendition")]
 	public partial class SiteRendition : ModelObject
 	{
-		public string device { get; set; } = "desktop";
+		public string device { get; set; } = "DESKTOP";
 		public int screenWidth { get; set; } = 960;
 		public PagePageItem homePage { get; set; }
 		public ArrayCollection pages { get; private set; } = new ArrayCollection();
@@ -180,7 +180,8 @@ namespace MuseHost.Engine
 
 		public static SiteRendition findByDeviceAndScreenWidth(MuseSite site, string device, int screenWidth = -1)
 		{
-			return site.siteRenditions.items.Cast<SiteRendition>().FirstOrDefault(r => r.device == device && (screenWidth < 0 || r.screenWidth == screenWidth));
+			// The default rendition when none matches.
+			return site.siteRenditions.items.Cast<SiteRendition>().FirstOrDefault(r => r.device == device && (screenWidth < 0 || r.screenWidth == screenWidth)) ?? site.defaultSiteRendition;
 		}
 	}
 
@@ -214,7 +215,7 @@ namespace MuseHost.Engine
 	{
 		public static string getBracketedDeviceString(string device)
 		{
-			return string.IsNullOrEmpty(device) ? "" : "[" + char.ToUpperInvariant(device[0]) + device.Substring(1) + "]";
+			return string.IsNullOrEmpty(device) ? "" : "[" + char.ToUpperInvariant(device[0]) + device.Substring(1).ToLowerInvariant() + "]";
 		}
 	}
 
