@@ -50,6 +50,21 @@ namespace MuseHost
 			});
 			On("DotNetImageFile.drawCallback", (o, a) => { Record("  " + Get<int>(o, "Width") + "x" + Get<int>(o, "Height") + " pixels, first " + Pixel(Get<byte[]>(o, "Pixels"), 0)); return null; });
 
+			// Pixels handed over by the caller (a page thumbnail): kept as BGRA.
+			On("DotNetImageData.setImageDataCallback", (o, a) =>
+			{
+				var data = (byte[])a[5];
+				var bgra = new byte[data.Length];
+				var argb = Convert.ToInt32(a[4]) == k32ARGB_Straight;
+				for (int i = 0; i + 3 < data.Length; i += 4)
+					if (argb) { bgra[i] = data[i + 3]; bgra[i + 1] = data[i + 2]; bgra[i + 2] = data[i + 1]; bgra[i + 3] = data[i]; }
+					else Array.Copy(data, i, bgra, i, 4);
+				o.values["Width"] = a[1];
+				o.values["Height"] = a[2];
+				o.values["Pixels"] = bgra;
+				return null;
+			});
+			On("DotNetImageData.drawCallback", (o, a) => { Record("  " + Get<int>(o, "Width") + "x" + Get<int>(o, "Height") + " pixels, first " + Pixel(Get<byte[]>(o, "Pixels"), 0)); return null; });
 			On("DotNetImage.setImageTypeCallback", (o, a) =>
 			{
 				o.values["Provider"] = (long)Bridge.Callback("Muse", "createProxiedManagedObject").DynamicInvoke((string)a[1], (string)a[2]);

@@ -35,6 +35,12 @@ namespace MuseHost
 				if (old == null || Size(old) != Size(a[1])) Raise(o, "SizeChangedCallback");
 				return null;
 			});
+			// The part of a widget that can be seen: all of it, in its own coordinates (nothing overlaps here).
+			On("getApertureCallback", (o, a) =>
+			{
+				var bounds = Get<object>(o, "Bounds") ?? Activator.CreateInstance(FindType("Common.Geometry.RectF32"));
+				return Activator.CreateInstance(bounds.GetType(), 0f, 0f, bounds.GetType().GetField("w").GetValue(bounds), bounds.GetType().GetField("h").GetValue(bounds));
+			});
 			On("addChildCallback", (o, a) => { AddChild(Container(o), NativeObjects.Find(a[1])); return null; });
 			On("insertChildBeforeCallback", (o, a) => { Insert(o, a[1], a[2], 0); return null; });
 			On("insertChildAfterCallback", (o, a) => { Insert(o, a[1], a[2], 1); return null; });
