@@ -51,7 +51,7 @@ namespace Tests
 				var r = site.defaultSiteRendition;
 				r.NewPage("About", false, r.homePage.siteNode).masterPage = r.homePage.masterPage;
 				SiteFacade.saveWithUI(site);
-				return SiteFacade.openDocumentWithURL((string)site.file);
+				return SiteFacade.openDocumentWithURL(site.file.nativePath);
 			});
 			var home = opened.defaultSiteRendition.homePage;
 			var child = (SiteNode)home.siteNode.subPages.getItemAt(0);

@@ -18,10 +18,11 @@ namespace MuseUI.Canvas
 				{
 					dynamic subNode = relationship.HasFlag(PageGesture.kChild) ? mPageNode : mPageNode.parentNode;
 
-					dynamic pageToAddTo = pagePageItem.siteNode; 
+					// The page may not go under itself: walk up from where it would go.
+					dynamic pageToAddTo = subNode;
 					while (can && pageToAddTo != null)
 					{
-						if (pageToAddTo.uid == subNode.uid) 
+						if (pageToAddTo.uid == pagePageItem.siteNode.uid)
 							can = false;
 						else
 							pageToAddTo = pageToAddTo.parentNode;

@@ -266,7 +266,7 @@ namespace MuseHost.Engine
 		MuseQueue mTaskQueue;
 		public MuseQueue taskQueue { get { return mTaskQueue ?? (mTaskQueue = new MuseQueue()); } }
 		public DataBase db { get; private set; }
-		public object file { get; internal set; }
+		public FileObject file { get; internal set; }
 		public string siteGuid { get; private set; } = System.Guid.NewGuid().ToString();
 		public ArrayObject paragraphStyleList { get; private set; } = new ArrayObject();
 		public ArrayObject characterStyleList { get; private set; } = new ArrayObject();
@@ -298,7 +298,16 @@ namespace MuseHost.Engine
 		public bool isClosing { get; internal set; }
 		public bool isClosed { get; internal set; }
 		public bool saveNeeded { get; set; }
+		public bool isRecovered { get; internal set; }
+		public bool isConverted { get; internal set; }
 		public bool hasPendingProcesses() { return false; }
+	}
+
+	// A site's file, as the engine's file object names it.
+	[ScriptClass("flash.filesystem::File")]
+	public class FileObject : ASObject
+	{
+		public string nativePath { get; set; }
 	}
 
 	[ScriptClass("com.adobe.muse.site::SiteFacade")]
@@ -339,7 +348,7 @@ namespace MuseHost.Engine
 		// Saving writes the site's model to its file (a new site gets one under the user's documents).
 		public static bool saveWithUI(MuseSite site)
 		{
-			var path = site.file as string ?? Path.Combine(MuseExports.PathFor(6), site.name + ".muse");  // kUserDoc
+			var path = site.file != null ? site.file.nativePath : Path.Combine(MuseExports.PathFor(6), site.name + ".muse");  // kUserDoc
 			var renditions = new JArray(site.siteRenditions.items.Cast<SiteRendition>().Select(r => new JObject
 			{
 				{ "device", r.device }, { "screenWidth", r.screenWidth },
@@ -347,7 +356,7 @@ namespace MuseHost.Engine
 				{ "pages", SaveNodes(r.siteMap) },
 			}));
 			File.WriteAllText(path, new JObject { { "name", site.name }, { "language", site.language }, { "renditions", renditions } }.ToString());
-			site.file = path;
+			Runtime.SetProperty(site, "file", new FileObject { nativePath = path });
 			site.db.saveNeeded = false;
 			return true;
 		}
@@ -364,7 +373,7 @@ namespace MuseHost.Engine
 		public static MuseSite openDocumentWithURL(string url)
 		{
 			var json = JObject.Parse(File.ReadAllText(url));
-			var site = new MuseSite((string)json["name"], false) { language = (string)json["language"], file = url };
+			var site = new MuseSite((string)json["name"], false) { language = (string)json["language"], file = new FileObject { nativePath = url } };
 			foreach (JObject r in json["renditions"])
 			{
 				var rendition = new SiteRendition { site = site, device = (string)r["device"], screenWidth = (int)r["screenWidth"] };
