@@ -106,7 +106,7 @@ namespace MuseHost.Engine
 		public PagePageItem masterPage { get; set; }
 		public SiteNode siteNode { get; internal set; }
 		public SiteRendition parentSiteRendition { get; internal set; }
-		public string exportPolicy { get; set; } = "default";
+		public string exportPolicy { get; set; } = "always";
 		public ModelObject metaData { get; set; }
 		// The page's file name: its own, else its title made fit for a file name.
 		public string finalFileName

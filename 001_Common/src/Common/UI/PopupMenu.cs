@@ -126,7 +126,7 @@ namespace Common.UI
 			mItems.Remove(item);
 			if (mSubmenus.ContainsKey(item.itemID))
 			{
-				mSubmenus[item.itemID].Dispose();
+				mSubmenus[item.itemID]?.Dispose();
 				mSubmenus.Remove(item.itemID);
 			}
 			removeItemCallback(nativeObjPtr, item.itemID);
@@ -143,7 +143,7 @@ namespace Common.UI
 		{
 			foreach (KeyValuePair<uint, PopupMenu> kvp in mSubmenus)
 			{
-				kvp.Value.Dispose();
+				kvp.Value?.Dispose();
 			}
 			mSubmenus.Clear();
 			base.DoDispose ();
