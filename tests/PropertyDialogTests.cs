@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using MuseHost;
 using Xunit;
 
 namespace Tests
@@ -30,6 +31,9 @@ namespace Tests
 			Assert.Equal("de_DE", site.language);
 			Assert.Equal(1200, site.defaultSiteRendition.homePage.maxPageWidth);
 			Assert.Equal(12, site.defaultSiteRendition.homePage.breakpoints[0].numberColumns);
+			// OK opened the site's window.
+			Assert.Equal("SiteWindow", Program.Run(() => Toolkit.Front.typeName));
+			Program.Run(() => Toolkit.CloseWindow(Toolkit.Front));
 			Program.TypeWhileModal("invoke TestAssembly.testRPropDialog 0", "wait 300", "cancel");
 			Assert.True(Program.Run(() => MuseHost.Engine.SiteFacade.Sites.Last()).isClosed);
 		}

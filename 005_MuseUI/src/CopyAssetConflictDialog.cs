@@ -47,7 +47,7 @@ namespace MuseUI
             AddAdamCell(kCheckBox, this, this);
             cells[kCheckBox].boolValue = false;
             AddAdamCell(kInfoText, this, this);
-            string addString = Common.LocStrings.Get(StrIDS.CAinfo);
+            string addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetConflictDialog__info);
             string infoText = string.Format(addString, filename);
             cells[kInfoText].stringValue = infoText;
             AddAdamCell(kTooltip, this, this);

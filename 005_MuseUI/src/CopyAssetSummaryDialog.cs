@@ -50,19 +50,19 @@ namespace MuseUI
 
             if (numCollected == 1 && numSelected == 1)
             {
-                addString = Common.LocStrings.Get(StrIDS.CAsingleCollectedAndSelected);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__collectedSingleSelectedSingle);
             }
             else if (numCollected == 1)
             {
-                addString = Common.LocStrings.Get(StrIDS.CAsingleCollected);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__collectedSingleSelectedMultiple);
             }
             else if (numSelected == 1)
             {
-                addString = Common.LocStrings.Get(StrIDS.CAsingleSelected);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__collectedNoneSelectedSingle);
             }
             else
             {
-                addString = Common.LocStrings.Get(StrIDS.CAmultipleCollectedAndSelected);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__collectedMultipleSelectedMultiple);
             }
 
             string summaryText = string.Format(addString, numCollected.ToString(), numSelected.ToString());
@@ -78,11 +78,11 @@ namespace MuseUI
             }
             else if (numNotFound == 1)
             {
-                addString = Common.LocStrings.Get(StrIDS.NotFoundText);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__notFoundSingle);
             }
             else
             {
-                addString = Common.LocStrings.Get(StrIDS.NotFoundText2);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__notFoundMultiple);
             }
             summaryText = string.Format(addString, numNotFound.ToString());
             cells[kNotFoundText].stringValue = summaryText;
@@ -96,11 +96,11 @@ namespace MuseUI
             }
             else if (numSkipped == 1)
             {
-                addString = Common.LocStrings.Get(StrIDS.SkippedText);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__skippedSingle);
             }
             else
             {
-                addString = Common.LocStrings.Get(StrIDS.SkippedText2);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__skippedMultiple);
             }
             summaryText = string.Format(addString, numSkipped.ToString());
             cells[kSkippedText].stringValue = summaryText;
@@ -114,10 +114,10 @@ namespace MuseUI
             }
             else if (numErrors == 1)
             {
-                addString = Common.LocStrings.Get(StrIDS.ErrorsText); 
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__errorsSingle); 
             } else
             {
-                addString = Common.LocStrings.Get(StrIDS.ErrorsText2);
+                addString = Common.LocStrings.Get(StrIDS.IDS__CollectAssetSummaryDialog__errorsMultiple);
             }
                  
             summaryText = string.Format(addString, numErrors.ToString());

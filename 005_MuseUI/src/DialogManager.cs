@@ -8,7 +8,6 @@ using Common.UI;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using MuseUI;
 
 using AS.com.adobe.muse.site.model;
 
@@ -281,7 +280,7 @@ using AS.com.adobe.muse.site.model;
         unsafe public override void CreationComplete()
         {
             Trace.WriteLine(("GoToPageDialog::CreationComplete:%s"));
-            mPageCombo.GainFocus(Common.UI.Widget.FocusChangeReason.kScripted);
+            mPageCombo.GainFocus(Common.UI.Widget.FocusChangeReason.ACTIVATION);
         }
 
         unsafe public override bool CloseOnOk()
@@ -298,7 +297,7 @@ using AS.com.adobe.muse.site.model;
             AS.com.adobe.muse.framework.ActiveContext.activePage = frontDoc.persistContext.instantiate(selectedPageUID);
 
             // Switch to Layout Mode
-            AS.com.adobe.muse.framework.ActiveContext.currentMode = AS.com.adobe.muse.framework.ActiveContext.ModeType.MODE_LAYOUT;
+            AS.com.adobe.muse.framework.ActiveContext.currentMode = AS.com.adobe.muse.framework.ActiveContext.ModeType.design;
             return true;
         }
 

@@ -193,6 +193,8 @@ namespace MuseHost
 		{
 			if (typeof(Delegate).IsAssignableFrom(type) && (word == "fn" || word.StartsWith("fn:"))) return PrintingDelegate(type, word.Length > 3 ? word.Substring(3) : "fn");
 			if (type == typeof(string)) return Unquote(word);
+			// #HANDLE: the managed object paired with that native one (a window or widget that `show` or `windows` lists).
+			if (word.StartsWith("#") && !type.IsValueType) return Toolkit.Managed(Toolkit.Find(word));
 			if (type.IsEnum) return Enum.Parse(type, word);
 			if (type == typeof(IntPtr)) return Runtime.ToAtom(ParseValue(word));
 			if (type == typeof(bool)) return bool.Parse(word);
@@ -251,10 +253,22 @@ namespace MuseHost
 			var type = Type.GetType(Unquote(a[0]), true);
 			var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 			var args = a.Skip(2).ToList();
-			var prop = type.GetProperty(a[1], flags);
-			if (prop != null && args.Count == 0) { Console.WriteLine("=> " + Show(prop.GetValue(null))); return; }
-			var method = type.GetMethods(flags).FirstOrDefault(m => m.Name == a[1] && m.GetParameters().Length == args.Count)
-				?? type.GetMethods(flags).First(m => m.Name == a[1] && m.GetParameters().Length > 0 && m.GetParameters().Last().GetCustomAttribute<ParamArrayAttribute>() != null);
+			// MEMBER.MEMBER...: each but the last is read (a property, or a method without arguments) from the value before.
+			var path = a[1].Split('.');
+			object target = null;
+			foreach (var name in path.Take(path.Length - 1))
+			{
+				var step = type.GetProperty(name, flags);
+				target = step != null ? step.GetValue(target) : type.GetMethod(name, flags, null, Type.EmptyTypes, null).Invoke(target, null);
+				if (target == null) { Console.WriteLine("=> null"); return; }
+				type = target.GetType();
+				flags = BindingFlags.Instance | BindingFlags.Public;
+			}
+			var member = path.Last();
+			var prop = type.GetProperty(member, flags);
+			if (prop != null && args.Count == 0) { Console.WriteLine("=> " + Show(prop.GetValue(target))); return; }
+			var method = type.GetMethods(flags).FirstOrDefault(m => m.Name == member && m.GetParameters().Length == args.Count)
+				?? type.GetMethods(flags).First(m => m.Name == member && m.GetParameters().Length > 0 && m.GetParameters().Last().GetCustomAttribute<ParamArrayAttribute>() != null);
 			var ps = method.GetParameters();
 			var values = new object[ps.Length];
 			for (int i = 0; i < ps.Length; i++)
@@ -270,7 +284,7 @@ namespace MuseHost
 				}
 				values[i] = Convert(args[i], ps[i].ParameterType);
 			}
-			var result = method.Invoke(null, values);
+			var result = method.Invoke(target, values);
 			if (method.ReturnType != typeof(void)) Console.WriteLine("=> " + Show(result));
 		}
 
@@ -289,6 +303,11 @@ namespace MuseHost
 			if (value is string) return "\"" + value + "\"";
 			if (value is IntPtr) return string.Format("0x{0:x}", ((IntPtr)value).ToInt64());
 			if (value is bool) return (bool)value ? "true" : "false";
+			// A managed object paired with a native one: as `windows` and `show` list it.
+			var objID = value.GetType().GetProperty("objID");
+			NativeObject native = null;
+			if (objID != null && objID.PropertyType == typeof(long)) lock (NativeObjects.All) native = NativeObjects.All.Values.FirstOrDefault(o => o.objID == (long)objID.GetValue(value));
+			if (native != null) return Toolkit.Describe(native);
 			if (value is System.Collections.IEnumerable) return "[" + string.Join(", ", ((System.Collections.IEnumerable)value).Cast<object>().Select(Show)) + "]";
 			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 		}

@@ -21,7 +21,7 @@ namespace MuseHost
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate void NoArgsHandler();
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int ToolHandler(IntPtr buffer, int size);
 
-		static List<NativeObject> Documents { get { return Enumerable.Reverse(Windows).Where(w => w.typeName == "DocWindow" && !Get<bool>(w, "Closed")).ToList(); } }
+		static List<NativeObject> Documents { get { return Enumerable.Reverse(Windows).Where(w => (w.typeName == "DocWindow" || w.typeName == "SiteWindow") && !Get<bool>(w, "Closed")).ToList(); } }
 
 		static void InstallDocuments()
 		{
@@ -36,8 +36,10 @@ namespace MuseHost
 			{
 				var w = NativeObjects.Find(doc);
 				if (!Documents.Contains(w)) return;
+				// In front of the other documents; modal windows stay in front of it.
 				Windows.Remove(w);
-				Windows.Add(w);
+				var modal = Windows.FindIndex(o => !kModeless.Contains(o.typeName));
+				Windows.Insert(modal < 0 ? Windows.Count : modal, w);
 				Raise(w, "ActivatedCallback");
 			}));
 			Native.Export("MuseUpdateDocumentTitles", new NoArgsHandler(() => { foreach (var w in Documents) Raise(w, "UpdateTitlesCallback"); }));

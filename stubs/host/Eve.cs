@@ -226,6 +226,9 @@ namespace MuseHost
 		static void EveButton(NativeObject dialog, NativeObject button)
 		{
 			var action = Get<string>(button, "Action");
+			// Every button's action reaches the controller; OK and Cancel then close the dialog.
+			if (action == "ok" || action == "cancel") EveAction(dialog, action, null);
+			if (Get<bool>(dialog, "Closed")) return;
 			if (action == "ok") EveOk(dialog);
 			else if (action == "cancel") EveCancel(dialog);
 			else if (action != null) EveAction(dialog, action, button.values.ContainsKey("ActionValue") ? AnyValue.Parse(Convert.ToString(button.values["ActionValue"])) : null);

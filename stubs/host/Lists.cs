@@ -140,6 +140,8 @@ namespace MuseHost
 				var item = items.FirstOrDefault(i => i.label == word) ?? (int.TryParse(word, out index) && index >= 0 && index < items.Count ? items[index] : null);
 				if (item == null) { Console.WriteLine("no item " + word); return; }
 				if (!item.enabled) { Console.WriteLine(word + " is disabled"); return; }
+				// An empty item is drawn as a separator: it cannot be chosen.
+				if (item.label == "") { Console.WriteLine("a separator cannot be chosen"); return; }
 				popup.values["Selected"] = item.id;
 				popup.values["Value"] = item.label;
 				Raise(popup, "HandleChangeCallback", item.label);

@@ -15,7 +15,7 @@ namespace MuseHost
 		{
 			Commands.Add("windows", "windows                               the open windows and dialogs, front last", a =>
 			{
-				foreach (var w in Windows) Console.WriteLine("{0} \"{1}\" #{2:x}", w.typeName, Title(w), w.handle.ToInt64());
+				foreach (var w in Windows) Console.WriteLine("{0} \"{1}\" #{2:x}{3}", w.typeName, Title(w), w.handle.ToInt64(), Get<bool>(w, "Visible", true) ? "" : " hidden");
 			});
 			Commands.Add("show", "show [ID]                             the front window's widgets (ids, types, values, cells, drawing)", a =>
 			{

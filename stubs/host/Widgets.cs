@@ -24,6 +24,7 @@ namespace MuseHost
 			InstallImages();
 			InstallDocuments();
 			InstallSitePlanToolbar();
+			InstallModals();
 			InstallCommands();
 			InstallDragDrop();
 			InstallScrollViews();
@@ -290,6 +291,8 @@ namespace MuseHost
 			}
 			if (!Get<bool>(o, "Visible", true)) parts.Add("hidden");
 			if (!Get<bool>(o, "Enabled", true)) parts.Add("disabled");
+			var items = Get<List<ListItem>>(o, "PopupItems");
+			if (items != null) parts.Add("items=[" + string.Join(", ", items.Select(i => "\"" + i.label + "\"" + (i.icon != null ? " " + i.icon : ""))) + "]");
 			return string.Join(" ", parts);
 		}
 

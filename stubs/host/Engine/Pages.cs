@@ -52,6 +52,8 @@ namespace MuseHost.Engine
 		// Spaces become dashes; what a file name cannot hold goes.
 		public static string cleanupFileName(string input) { return Regex.Replace(Regex.Replace((input ?? "").Trim(), @"\s+", "-"), @"[^A-Za-z0-9._-]", ""); }
 		public static string cleanupDirectoryName(string input) { return cleanupFileName(input); }
+		// An id starts with a letter, then letters, digits and - _ : . (spaces become dashes).
+		public static string cleanupHtmlId(string input) { return Regex.Replace(Regex.Replace(Regex.Replace((input ?? "").Trim(), @"\s+", "-"), @"[^A-Za-z0-9_:.-]", ""), "^[^A-Za-z]+", ""); }
 	}
 
 	[ScriptClass("com.adobe.muse.pageitem.page::PageFacade")]

@@ -191,11 +191,11 @@ namespace MuseHost.Engine
 	{
 		readonly Dictionary<string, ASObject> mObjects = new Dictionary<string, ASObject>();
 		public void Add(ASObject o) { mObjects[Runtime.ToStringValue(Runtime.GetProperty(o, "uid"))] = o; }
-		public object instantiate(string uid) { ASObject o; return mObjects.TryGetValue(uid, out o) ? o : null; }
+		public object instantiate(string uid) { ASObject o; return uid != null && mObjects.TryGetValue(uid, out o) ? o : null; }
 	}
 
 	[ScriptClass("com.adobe.muse.pageitem.anchor::AnchorPageItem")]
-	public class AnchorPageItem : ModelObject
+	public partial class AnchorPageItem : ModelObject
 	{
 		public string name { get; set; }
 		public string uid { get; internal set; }
