@@ -52,6 +52,8 @@ namespace MuseHost
 				if (alert == null || alert.typeName != "Alert") { Console.WriteLine("no alert is showing"); return; }
 				var bit = kAlertBits[Array.IndexOf(kAlertButtons, a[0])];
 				if ((Get<int>(alert, "Buttons") & bit) == 0) { Console.WriteLine("the alert has no " + a[0] + " button"); return; }
+				// With save labels, yes is Save and no is Don't Save.
+				if ((Get<int>(alert, "Buttons") & 0x10) != 0 && (bit == 0x04 || bit == 0x08)) bit |= 0x10;
 				alert.values["Answer"] = bit;
 				Close(alert);
 			});

@@ -289,6 +289,7 @@ namespace MuseHost.Engine
 			isClosed = true;
 			db.isClosed = true;
 			dispatchEvent(new EventObject("MuseSite.siteClosed"));
+			db.dispatchEvent(new EventObject("DataBaseEvent::CLOSE_COMPLETE"));
 		}
 	}
 
@@ -346,7 +347,7 @@ namespace MuseHost.Engine
 		public static bool canCloseFromNative(MuseSite site) { return !site.db.hasPendingProcesses(); }
 
 		// Saving writes the site's model to its file (a new site gets one under the user's documents).
-		public static bool saveWithUI(MuseSite site)
+		public static bool saveWithUI(MuseSite site, FunctionObject onComplete = null, FunctionObject onCancel = null)
 		{
 			var path = site.file != null ? site.file.nativePath : Path.Combine(MuseExports.PathFor(6), site.name + ".muse");  // kUserDoc
 			var renditions = new JArray(site.siteRenditions.items.Cast<SiteRendition>().Select(r => new JObject
@@ -357,7 +358,8 @@ namespace MuseHost.Engine
 			}));
 			File.WriteAllText(path, new JObject { { "name", site.name }, { "language", site.language }, { "renditions", renditions } }.ToString());
 			Runtime.SetProperty(site, "file", new FileObject { nativePath = path });
-			site.db.saveNeeded = false;
+			Runtime.SetProperty(site.db, "saveNeeded", false);
+			if (onComplete != null) Later.Run(() => onComplete.Call(null, new object[0]));
 			return true;
 		}
 
@@ -405,7 +407,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.framework::ActiveContext")]
-	public class ActiveContext : EventDispatcher
+	public partial class ActiveContext : EventDispatcher
 	{
 		public static ActiveContext instance { get; } = new ActiveContext();
 		public object activePage { get; set; }

@@ -188,3 +188,44 @@ namespace MuseHost.Engine
 		public static void resetPagePropertiesAsync(PagePageItem pagePageItem, object layoutWidget) { Later.Run(() => resetPagePropertiesSync(pagePageItem, layoutWidget)); }
 	}
 }
+
+namespace MuseHost.Engine
+{
+	// A layout (rendition) deleted: where it was and what it was.
+	[ScriptClass("com.adobe.muse.site.model::SiteRenditionEvent")]
+	public class SiteRenditionEvent : EventObject
+	{
+		public SiteRenditionEvent(string type, int oldIndex, SiteRendition oldValue) : base(type) { this.oldIndex = oldIndex; this.oldValue = oldValue; }
+		public int oldIndex { get; private set; }
+		public SiteRendition oldValue { get; private set; }
+	}
+
+	public partial class MuseSite
+	{
+		// The engine's layouts panel deletes a rendition (not the last one); the site tells its listeners.
+		public void deleteSiteRendition(int index)
+		{
+			if (siteRenditions.items.Count < 2) return;
+			var rendition = (SiteRendition)siteRenditions.items[index];
+			siteRenditions.items.RemoveAt(index);
+			dispatchEvent(new SiteRenditionEvent("MuseSite.deleteSiteRendition", index, rendition));
+		}
+	}
+
+	public partial class ActiveContext
+	{
+		SiteRendition mActiveSiteRendition;
+		// The rendition shown: the front site window shows its pages.
+		public SiteRendition activeSiteRendition
+		{
+			get { return mActiveSiteRendition; }
+			set
+			{
+				mActiveSiteRendition = value;
+				var window = Toolkit.Front;
+				if (value != null && window != null && window.typeName == "SiteWindow")
+					Toolkit.Raise(window, "SetSiteRenditionCallback", Array.IndexOf(new[] { "NONE", "DESKTOP", "TABLET", "PHONE" }, value.device));
+			}
+		}
+	}
+}
