@@ -77,7 +77,7 @@ namespace Tests
 			{
 				var output = new StringWriter();
 				var saved = Console.Out;
-				Console.SetOut(output);
+				Console.SetOut(new MainThreadWriter(output, saved));
 				try { foreach (var line in lines) Commands.Run(line); }
 				finally { Console.SetOut(saved); }
 				return output.ToString();
@@ -92,7 +92,7 @@ namespace Tests
 			var listener = new System.Diagnostics.TextWriterTraceListener(heard);
 			var saved = Console.Out;
 			System.Diagnostics.Trace.Listeners.Add(listener);
-			Console.SetOut(heard);
+			Console.SetOut(new MainThreadWriter(heard, saved));
 			try
 			{
 				var run = System.Threading.Tasks.Task.Run(() => Type(start));
@@ -107,6 +107,18 @@ namespace Tests
 				Console.SetOut(saved);
 				System.Diagnostics.Trace.Listeners.Remove(listener);
 			}
+		}
+
+		// What the program's main thread prints goes to one writer, what others print (the test runner) to the other.
+		class MainThreadWriter : TextWriter
+		{
+			public MainThreadWriter(TextWriter main, TextWriter others) { mMain = main; mOthers = others; }
+			readonly TextWriter mMain, mOthers;
+			TextWriter Target { get { return Thread.CurrentThread == mainThread ? mMain : mOthers; } }
+			public override System.Text.Encoding Encoding { get { return mOthers.Encoding; } }
+			public override void Write(char value) { Target.Write(value); }
+			public override void Write(string value) { Target.Write(value); }
+			public override void WriteLine(string value) { Target.WriteLine(value); }
 		}
 
 		// Waits (off the main thread) until the pump has made condition true.

@@ -11,11 +11,12 @@ namespace MuseUI.Canvas
 	{
 		private void CollapsePage(bool value)
 		{
+			// Set first, so that the node's own change coming back from the model does not queue another step.
+			mCollapsed = value;
 			using (Site.Wrap((Obj)mPagePageItem.museSite).BeginUserAction(value ? StrIDS.IDS__SitePlan__Commands__CollapsePage : StrIDS.IDS__SitePlan__Commands__ExpandPage, false))
 			{
 				mPageNode.collapsed = value;
 			}
-			mCollapsed = value;
 			
 			mDiscloseHierarchyButton.toolTipID = mCollapsed ? StrIDS.IDS__SitePlan__Tooltips__ExpandPageTooltip : StrIDS.IDS__SitePlan__Tooltips__CollapsePageTooltip;
 			

@@ -129,7 +129,8 @@ namespace MuseHost.Engine
 		public SiteNode parentNode { get; internal set; }
 		public string uid { get; internal set; }
 		public bool collapsed { get; set; }
-		public ArrayCollection subPages { get; private set; } = new ArrayCollection();
+		public ArrayCollection subPages { get; private set; }
+		public SiteNode() { subPages = new SubPageList { owner = this }; }
 	}
 
 	[ScriptClass("com.adobe.muse.site.model::SiteRendition")]
@@ -144,19 +145,19 @@ namespace MuseHost.Engine
 		public MuseSite museSite { get { return site; } }
 		public PagePageItem getSiteDefaultsPage() { return homePage; }
 
-		internal PagePageItem NewPage(string title, bool master, SiteNode parent)
+		internal PagePageItem NewPage(string title, bool master, SiteNode parent, int index = -1)
 		{
 			siteMap.site = site;
 			var page = new PagePageItem { title = title, pageIsMasterPage = master, parentSiteRendition = this, site = site, uid = "u" + (++site.nextUID) };
 			if (!master) page.metaData = page.getDefaultMetaDataObject();
 			site.persistContext.Add(page);
-			if (master) masterPages.addItem(page);
+			if (master) masterPages.addItemAt(page, index < 0 || index > masterPages.length ? masterPages.length : index);
 			else
 			{
 				var node = new SiteNode { page = page, site = site, parentNode = parent, uid = "u" + (++site.nextUID) };
 				page.siteNode = node;
 				site.persistContext.Add(node);
-				parent.subPages.addItem(node);
+				parent.subPages.addItemAt(node, index < 0 || index > parent.subPages.length ? parent.subPages.length : index);
 				pages.addItem(page);
 			}
 			return page;

@@ -77,19 +77,15 @@ namespace MuseHost.Engine
 		}
 	}
 
-	public partial class SiteRendition
+	// A node's children: a node added to them has this node as its parent.
+	public class SubPageList : ArrayCollection
 	{
-		internal PagePageItem NewPage(string title, bool master, SiteNode parent, int index)
+		internal SiteNode owner;
+		public override void addItemAt(object item, int index)
 		{
-			var page = NewPage(title, master, parent);
-			var list = master ? masterPages : parent.subPages;
-			var item = master ? (object)page : page.siteNode;
-			if (index >= 0 && index < list.length - 1)
-			{
-				list.removeItemAt(list.length - 1);
-				list.addItemAt(item, index);
-			}
-			return page;
+			var node = item as SiteNode;
+			if (node != null) node.parentNode = owner;
+			base.addItemAt(item, index);
 		}
 	}
 
@@ -131,7 +127,7 @@ namespace MuseHost.Engine
 		public void getUpdatedThumbnail(int width, int height, FunctionObject onUpdated)
 		{
 			var bitmap = new BitmapDataObject(Math.Max(1, width), Math.Max(1, height), true, 0xFFFFFFFF);
-			for (int x = 0; x < bitmap.width; x++) bitmap.setPixel32(x, 0, masterPage != null ? 0xFF808080 : 0xFFC0C0C0);
+			for (int x = 0; x < bitmap.width; x++) bitmap.setPixel32(x, 0, masterPage != null && masterPage.title != "None" ? 0xFF808080 : 0xFFC0C0C0);
 			var holder = new PlainObject();
 			holder.dynamicProperties["bitmapData"] = bitmap;
 			Later.Run(() => onUpdated.Call(null, new object[] { holder }));
@@ -226,6 +222,19 @@ namespace MuseHost.Engine
 				if (value != null && window != null && window.typeName == "SiteWindow")
 					Toolkit.Raise(window, "SetSiteRenditionCallback", Array.IndexOf(new[] { "NONE", "DESKTOP", "TABLET", "PHONE" }, value.device));
 			}
+		}
+	}
+}
+
+namespace MuseHost.Engine
+{
+	public partial class PagePageItem
+	{
+		// Another master changes how the page looks: its thumbnail is stale.
+		internal override void PropertyChanged(string key, object oldValue, object newValue)
+		{
+			base.PropertyChanged(key, oldValue, newValue);
+			if (key == "masterPage" && oldValue != newValue) dispatchEvent(new EventObject("PageItem.PageThumbnailStale"));
 		}
 	}
 }
