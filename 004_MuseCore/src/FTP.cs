@@ -14,7 +14,7 @@ namespace MuseCore
 		public string curlErrorMessage { get; private set; }
 		public bool isOK { get { return curlErrorCode == CURLErrorCode.CURLE_OK; } }
 
-		public FTPResult() : this(FTPServerCode.Unknown, CURLErrorCode.CURLE_OBSOLETE) { }
+		public FTPResult() : this(FTPServerCode.Unset, CURLErrorCode.CURLE_OBSOLETE) { }
 
 		// default errorMsg and data
 		public FTPResult(FTPServerCode ftpCode, CURLErrorCode curlCode) : this(ftpCode, curlCode, null, null) { }
@@ -150,7 +150,9 @@ namespace MuseCore
 
 			lock (lockObject)
 			{
-				return mProxy[0].proxy.Login(mUser, mPass);
+				FTPResult result = mProxy[0].proxy.Login(mUser, mPass);
+				isLoggedIn = result.isOK;
+				return result;
 			}
 		}
 
@@ -158,7 +160,7 @@ namespace MuseCore
 		{
 			lock (lockObject)
 			{
-				return new FTPResult();
+				return mProxy[0].proxy.UploadData(remotePath, data, isText);
 			}
 		}
 
@@ -184,7 +186,7 @@ namespace MuseCore
 		{
 			lock (lockObject)
 			{
-				return new FTPResult();
+				return mProxy[0].proxy.RemoveFile(remotePath);
 			}
 		}
 
@@ -210,7 +212,7 @@ namespace MuseCore
 		{
 			lock (lockObject)
 			{
-				return new FTPResult();
+				return mProxy[0].proxy.MakeDirectory(remotePath);
 			}
 		}
 
@@ -218,7 +220,7 @@ namespace MuseCore
 		{
 			lock (lockObject)
 			{
-				return new FTPResult();
+				return mProxy[0].proxy.RemoveDirectory(remotePath);
 			}
 		}
 
@@ -252,7 +254,8 @@ namespace MuseCore
 					}
 				}
 
-				return new FTPResult(FTPServerCode.Command_OK, CURLErrorCode.CURLE_OK);
+				isLoggedIn = false;
+				return new FTPResult(FTPServerCode.CommandOK, CURLErrorCode.CURLE_OK);
 			}
 		}
 	}

@@ -227,12 +227,12 @@ namespace MuseCore
             if (mCurlInited && !loggedIn)
             {
                 mCurlCode = (int)CURLErrorCode.CURLE_LOGIN_DENIED;
-                mResponseCode = (int)FTPServerCode.Not_Loggedin;
+                mResponseCode = (int)FTPServerCode.NotLoggedIn;
             }
             else
             {
                 mCurlCode = (int)CURLErrorCode.CURLE_OBSOLETE;
-                mResponseCode = (int)FTPServerCode.Unknown;
+                mResponseCode = (int)FTPServerCode.Unset;
             }
 		}
 

@@ -28,6 +28,7 @@ namespace MuseHost
 			InstallCommands();
 			InstallDragDrop();
 			InstallScrollViews();
+			InstallFtp();
 			// Widgets and containers
 			On("setBoundsCallback", (o, a) =>
 			{
