@@ -65,10 +65,10 @@ namespace MuseUI
                 LocalizableString combinedMessage = LocalizeUtils.Substitute("Import::combine_2_link_warnings", linkMessage, combinedWarningBtnLabel.text);
                 Alert.ResultButtons result = Alert.Message(new LocalizableString("SitePublish::link_problems", true).text,
                                                             combinedMessage.text,
-                                                            Alert.ResultButtons.Ok | Alert.ResultButtons.Cancel,
-                                                            Alert.ResultButtons.Ok,
-                                                            missingCount > 0 ? Alert.Icon.Stop : Alert.Icon.Caution);
-                if (result == Alert.ResultButtons.Cancel) proceedWithBrokenLinks = false;
+                                                            Alert.ResultButtons.kOk | Alert.ResultButtons.kCancel,
+                                                            Alert.ResultButtons.kOk,
+                                                            missingCount > 0 ? Alert.Icon.kStop : Alert.Icon.kWarn);
+                if (result == Alert.ResultButtons.kCancel) proceedWithBrokenLinks = false;
             }
 
 			return proceedWithBrokenLinks;
@@ -84,9 +84,9 @@ namespace MuseUI
                 LocalizableString message = LocalizeUtils.Substitute(numNotifications == 1 ? "Preflight::export_with_one_message" :
                     "Preflight::export_with_notifications_message", numNotifications);
                 Alert.ResultButtons result = Alert.Message(title, message.text,
-                    Alert.ResultButtons.Ok | Alert.ResultButtons.Cancel, Alert.ResultButtons.Ok, Alert.Icon.Question);
+                    Alert.ResultButtons.kOk | Alert.ResultButtons.kCancel, Alert.ResultButtons.kOk, Alert.Icon.kNote);
 
-                if (result == Alert.ResultButtons.Cancel)
+                if (result == Alert.ResultButtons.kCancel)
                 {
                     ok2Continue = false;
                 }

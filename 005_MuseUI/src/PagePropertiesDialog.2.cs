@@ -6,7 +6,6 @@ namespace MuseUI
 {
     using System.Diagnostics;
     using MuseCore.Site;
-    using MuseUI;
     using Common.Actionscript;
 
             public partial class PagePropertiesDialog : ResponsivePropertiesDialog 

@@ -7,7 +7,6 @@ namespace MuseUI
     using Microsoft.CSharp.RuntimeBinder;
     using MuseCore;
     using MuseCore.Site;
-    using MuseUI;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
 

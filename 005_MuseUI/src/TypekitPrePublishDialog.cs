@@ -52,13 +52,13 @@ namespace MuseUI
             Trace.WriteLine("TypekitPrePublishDialog::ConnectControls");
 
             // Text styling, string formatting
-            string infoText = LocStrings.Get(Common.StrIDS.strTypekitSignInInformation);
-            string learnMoreText = LocStrings.Get(Common.StrIDS.strTypekitLearnMore);
+            string infoText = LocStrings.Get(Common.StrIDS.IDS__Dialogs__TypekitPrePublish__message);
+            string learnMoreText = LocStrings.Get(Common.StrIDS.IDS__Dialogs__TypekitPrePublish__learnMoreText);
             float regularTextSize = 0;
 
             // On other platforms the stored size is scaled to 75%, so a 16 point size becomes 12,
             // to offset the larger size the RTF conversion produces.
-            if (Native.platform == Native.Platform.kPlatformWin)
+            if (Native.platform == Native.Platform.kWindows)
             {
                 regularTextSize = mLearnMoreText.fontSize;
             }
@@ -79,7 +79,7 @@ namespace MuseUI
             // The link is named kLearnMoreText, the same value HandleAction compares against.
             // ResetStyles drops the link color before the trailing text is added.
             sb.Append(parts[0])
-                 .AppendColor(ColorRGBA.GetThemeColor(ColorRGBA.ThemeColor.kDialogLink))
+                 .AppendColor(ColorRGBA.GetThemeColor(ColorRGBA.ThemeColor.linkBlue))
                  .AppendLink(kLearnMoreText)
                  .Append(learnMoreText)
                  .ResetStyles();

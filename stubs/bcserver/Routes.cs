@@ -101,6 +101,8 @@ namespace BcServer
                 string name = (string)r.Obj()["subdomain"];
                 if (string.IsNullOrEmpty(name))
                     throw new ApiError(400, 0, "subdomain missing");
+                if (H.sites.Any(x => x.name == name))
+                    throw new ApiError(400, 120010, "subdomain taken");
                 Site site = H.NewSite(t.user, name, 1);
                 return Reply.Json(SiteJson(site), 201, SelfUri(site));
             }

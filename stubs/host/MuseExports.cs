@@ -1,7 +1,8 @@
 /*
  * Part of the stand-in for the absent native host: the program's own exports ("Muse.exe") that the
  * parts' start needs: the player handle, trace and log, system paths, platform, and the localised string
- * table. The native string table is absent: a string answers its StrIDS member's name and substitutions.
+ * table. The native string table is absent: a string answers its StrIDS member's name (or the text set for it in the
+ * preference store Strings) and substitutions.
  */
 using System;
 using System.Collections.Generic;
@@ -67,6 +68,8 @@ namespace MuseHost
 		{
 			var type = Type.GetType("Common.StrIDS, Common");
 			var name = (type != null ? Enum.GetName(type, id) : null) ?? "IDS#" + id;
+			// A text given for the string in the preference store Strings stands in for the table's.
+			name = Prefs.Get("Strings", name) as string ?? name;
 			return sSubstitutions.Count == 0 ? name : name + " [" + string.Join(", ", sSubstitutions.Select(s => s.Key + "=" + s.Value)) + "]";
 		}
 

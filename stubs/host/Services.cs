@@ -182,7 +182,11 @@ namespace MuseHost
 		}
 
 		// Sends the request; answers a curl-style code (0 when the server answered, whatever its status).
-		static int Send(RestRequest r)
+		// The exchange runs on a pool thread, as the native one runs apart from the script engine: made on the main thread
+		// (a request started from the idle queue), Mono's client would now and then wait for work it posts back to that thread.
+		static int Send(RestRequest r) { return System.Threading.Tasks.Task.Run(() => SendNow(r)).Result; }
+
+		static int SendNow(RestRequest r)
 		{
 			try
 			{

@@ -112,19 +112,19 @@ namespace MuseUI.Canvas {
 				{
 					if (!sCallbacksRegistered)
 					{
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsShowingThumbnailsDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetShowThumbnailsDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsShowingMasterBadgesDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetShowMasterBadgesDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.GetThumbnailSizeDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetThumbnailSizeDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsVerticalDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetVerticalDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.IsGeneratingThumbnailsDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.PreviewThumbnailSizeDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.SetSiteRenditionDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.CreateNewPageDelegate));
-						ProxiedObject.SetManagedCallback(typeof(MuseUI.Canvas.SiteWindow.CreateNewMasterPageDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.IsShowingThumbnailsDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.SetShowThumbnailsDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.IsShowingMasterBadgesDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.SetShowMasterBadgesDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.GetThumbnailSizeDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.SetThumbnailSizeDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.IsVerticalDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.SetVerticalDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.IsGeneratingThumbnailsDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.PreviewThumbnailSizeDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.SetSiteRenditionDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.CreateNewPageDelegate));
+						ProxiedObject.SetManagedCallback(typeof(SiteWindow.CreateNewMasterPageDelegate));
 						sCallbacksRegistered = true;
 					}
 				}

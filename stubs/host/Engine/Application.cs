@@ -101,7 +101,7 @@ namespace MuseHost.Engine
 
 	// The string table is absent: a key translates to itself.
 	[ScriptClass("com.adobe.common.utils::LocalizeUtils")]
-	public class LocalizeUtils : ASObject
+	public partial class LocalizeUtils : ASObject
 	{
 		public static string translate(string key) { return key; }
 		public static string getLanguageCode() { return "en"; }

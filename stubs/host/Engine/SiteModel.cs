@@ -275,7 +275,7 @@ namespace MuseHost.Engine
 		public string ftpServer { get; set; } = "";
 		public string ftpUsername { get; set; } = "";
 		public string ftpPassword { get; set; } = "";
-		public int preflightNoticeListLength { get { return 0; } }
+		public int preflightNoticeListLength { get; set; }
 		public bool iceEnabled { get; set; }
 		public bool unsavedAfterPublishOrFTP { get; set; }
 		public bool inStarterFileFirstPublishHoneymoon { get; set; }

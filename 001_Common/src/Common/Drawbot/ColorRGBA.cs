@@ -438,6 +438,8 @@ namespace Common.Drawbot
 			LinkButtonBackgroundGradientTop,
 			LinkButtonStroke,
 			LinkButtonSymbol,
+			kDialogTextLightGray,
+			kDialogTextGray,
 			/// <summary>
 			/// Its value equals the number of members above it. It is still a member, though, so
 			/// Enum.GetValues returns it along with the real colors.
