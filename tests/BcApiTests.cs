@@ -218,5 +218,29 @@ namespace Tests
 				"set uc_UserNameEdit " + typed, "set uc_PasswordEdit wrong", "ok", "wait 500", "set uc_PasswordEdit secret", "ok"));
 			Assert.Equal(typed, Value("Username"));
 		}
+
+		// MuseUI's goToBCManagementConsole for the front site's service site: one-time tokens for the account and the
+		// site, then the management URL to the desktop's handler; a site the service does not answer for alerts.
+		[Fact]
+		public void ManagementConsoleFetchesOneTimeTokensOrAlertsForASiteThatCannotBeManaged()
+		{
+			var user = NewAccount();
+			SignIn(user);
+			Program.Type("invoke MuseCore.newDocument fn:console false \"Console\"", "wait 200");
+			Func<string, bool, string> manage = (id, alert) =>
+			{
+				Program.Run(() => { var prefs = new PlainObject(); prefs.dynamicProperties["bcSiteID"] = id; prefs.dynamicProperties["remoteDir"] = ""; prefs.dynamicProperties["useJSRedirect"] = false; ((MuseSite)Commands.Globals["console"]).exportPreferences = prefs; return 0; });
+				var log = alert ? Program.TypeWhileModal("invoke MuseUI.goToBCManagementConsole console", "wait 500", "answer ok")
+					: Program.Type("invoke MuseUI.goToBCManagementConsole console", "wait 500", "log 30");
+				return log;
+			};
+			var site = BcServerHost.AddSite(user, "console" + user);
+			var output = manage(site, false);
+			Assert.Contains("/admin/tokens/onetime", output);
+			Assert.Contains("/sites/" + site + "/tokens/onetime", output);
+			Assert.DoesNotContain("CommonUI::manage_site_error", output);
+			// The client asks for live sites only, so a deleted one is not found.
+			Assert.Contains("CommonUI::manage_site_error_title: CommonUI::manage_site_error_message", manage(BcServerHost.AddSite(user, "gone" + user, 8), true));
+		}
 	}
 }
