@@ -439,8 +439,9 @@ namespace MuseHost
 					md5 = string.Concat(e.FingerPrint.Select(b => b.ToString("x2")));
 					e.CanTrust = false;
 				};
-				// A server that never sends an SSH identification is given up on.
-				try { Task.Run(() => client.Connect()).Wait(info.Timeout); }
+				// A server that never sends an SSH identification is given up on (a thread of its own, so that a busy pool
+				// does not eat the wait).
+				try { Task.Factory.StartNew(() => client.Connect(), TaskCreationOptions.LongRunning).Wait(info.Timeout); }
 				catch (AggregateException) { }
 			}
 			return md5;
@@ -482,8 +483,8 @@ namespace MuseHost
 			var d = new Detection();
 			lock (sDetections) sDetections[url] = d;
 			var schemes = new[] { "ftp", "sftp", "ftps", "ftpes" };
-			var checks = schemes.Select((scheme, i) => Task.Run(() =>
-				d.found[i] = (scheme == "sftp" ? HostKeyMD5(s.host, port(scheme)) != null : Answers(s.host, port(scheme), scheme)) ? 1 : 0)).ToArray();
+			var checks = schemes.Select((scheme, i) => Task.Factory.StartNew(() =>
+				d.found[i] = (scheme == "sftp" ? HostKeyMD5(s.host, port(scheme)) != null : Answers(s.host, port(scheme), scheme)) ? 1 : 0, TaskCreationOptions.LongRunning)).ToArray();
 			Task.WhenAll(checks).ContinueWith(t => d.inProgress = false);
 			return true;
 		}
