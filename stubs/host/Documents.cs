@@ -1,6 +1,7 @@
 /*
  * Part of the stand-in for the absent native host: its document manager ("Muse.exe" exports). The documents
- * are the document windows the host has open, front first; the active site and mode are the engine's.
+ * are the document windows the host has open, front first; the active site and mode are the engine's (a site
+ * window brought to front makes its site the engine's front site).
  */
 using System;
 using System.Collections.Generic;
@@ -41,7 +42,10 @@ namespace MuseHost
 				var modal = Windows.FindIndex(o => !kModeless.Contains(o.typeName));
 				Windows.Insert(modal < 0 ? Windows.Count : modal, w);
 				Raise(w, "ActivatedCallback");
+				object site;
+				if (w.values.TryGetValue("Site", out site)) Engine.ActiveContext.instance.frontDoc = site;
 			}));
+			On("SiteWindow.willSetSiteCallback", (o, a) => o.values["Site"] = Engine.Runtime.FromAtom((IntPtr)a[1]));
 			Native.Export("MuseUpdateDocumentTitles", new NoArgsHandler(() => { foreach (var w in Documents) Raise(w, "UpdateTitlesCallback"); }));
 			// No site: 0.
 			Native.Export("MuseGetActiveSite", new AtomHandler(() =>

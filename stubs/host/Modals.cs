@@ -13,7 +13,7 @@ namespace MuseHost
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate void ModalsHandler();
 
 		// Windows that do not run modally: documents and palettes.
-		static readonly string[] kModeless = { "DocWindow", "Palette", "EvePaletteController" };
+		static readonly string[] kModeless = { "DocWindow", "SiteWindow", "Palette", "EvePaletteController" };
 
 		static void InstallModals()
 		{

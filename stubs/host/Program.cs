@@ -89,6 +89,10 @@ namespace MuseHost
 
 		public static void Stop()
 		{
+			// The test assembly is unloaded first: its shutdown entry is called as its start entry was.
+			var tests = Bridge.Parts.FirstOrDefault(a => a.GetName().Name == "TestAssembly");
+			var testMe = tests != null ? tests.GetType("TestAssembly.TestMe", false) : null;
+			if (testMe != null) testMe.GetMethod("TestShutdown").Invoke(null, new object[] { "TestAssembly" });
 			var program = Bridge.Parts.FirstOrDefault(a => a.GetName().Name == "Muse");
 			if (program != null)
 				program.GetType("Muse.Program").GetMethod("Term", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { "" });
