@@ -108,7 +108,7 @@ namespace MuseUI {
 
         public string message {
             get {
-                return (this.mMessage ?? (this.mMessage = (mErrorItem as IIBEBaseMergeObj).message));
+                return (this.mMessage ?? (this.mMessage = mErrorItem.message));
             }
         }
     }

@@ -290,7 +290,7 @@ namespace MuseUI
                             // with GoToPageItem, and then B and C are added with a normal
                             // selection.
                             if (first)
-                                SelectionUtils.SelectPageItem(((AS.Wrapper)item).obj, SelectionUtils.SelectionTypes.SELECTION_TYPES_NORMAL);
+                                SelectionUtils.SelectPageItem(((AS.Wrapper)item).obj, SelectionUtils.SelectionTypes.kAddToSelection);
                             else
                                 SelectionUtils.GoToPageItem(((AS.Wrapper)item).obj);
                             first = true;

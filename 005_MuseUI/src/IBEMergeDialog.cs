@@ -70,7 +70,7 @@ namespace MuseUI
 		protected static Dictionary<Type, ConstructorInfo> sListItemConstructors = new Dictionary<Type, ConstructorInfo>();
 		
 		public IBEMergeDialog(Action onMergeAll, Action onOpen, Action onClose, int errorCount)
-			: base(LocStrings.Get(StrIDS.kMergeDialogTitle), new PointF32(400, 600), new PointF32(300, 300), new PointF32(2000, 2000))
+			: base(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__title), new PointF32(400, 600), new PointF32(300, 300), new PointF32(2000, 2000))
 		{
 			this.mOnMergeAll = onMergeAll;
 			this.mOnOpen = onOpen;
@@ -99,13 +99,13 @@ namespace MuseUI
 				drawbotType = typeof(IBEMergeDialog.ErrorContainerVisual)
 			};
 			base.AddChild(this.mErrorContainer);
-			this.mErrorContainer.rightBinding = Widget.LayoutBindingEdge.PARENT;
+			this.mErrorContainer.rightBinding = Widget.LayoutBindingEdge.kFar;
 			this.mErrorCount = new StaticText
 			{
 				bounds = new RectF32(new PointF32(14f, default(float)), new PointF32(rectF32.width - 14f, 35f)),
 				visible = true,
 				bold = true,
-				text = LocStrings.Get(StrIDS.kPagesWithErrorsText, new LocStrings.Substitution[]
+				text = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__errors_found, new LocStrings.Substitution[]
 				{
 					new LocStrings.Substitution("numErrors", int.MaxValue.ToString("N0"))
 				})
@@ -120,7 +120,7 @@ namespace MuseUI
 				showFocusRectangle = false
 			};
 			base.AddChild(this.mChangesList);
-			this.mChangesList.rightBinding = (this.mChangesList.bottomBinding = Widget.LayoutBindingEdge.PARENT);
+			this.mChangesList.rightBinding = (this.mChangesList.bottomBinding = Widget.LayoutBindingEdge.kFar);
 			this.mChangesList.changed += delegate(ListBox sender)
 			{
 				if (sender.numItems == 0UL && !this.showErrors)
@@ -134,8 +134,8 @@ namespace MuseUI
 				layout = new WidgetContainer.BoundedRowLayout()
 			};
 			base.AddChild(this.mStatusContainer);
-			this.mStatusContainer.topBinding = (this.mStatusContainer.bottomBinding = Widget.LayoutBindingEdge.PARENT);
-			this.mStatusContainer.hCenterBinding = Widget.LayoutBindingEdge.OWNER_HCENTER;
+			this.mStatusContainer.topBinding = (this.mStatusContainer.bottomBinding = Widget.LayoutBindingEdge.kFar);
+			this.mStatusContainer.hCenterBinding = Widget.LayoutBindingEdge.kCenter;
 			Func<bool, IBEMergeDialog.StatusIcon> addStatusIcon = delegate(bool accept)
 			{
 				IBEMergeDialog.StatusIcon statusIcon = new IBEMergeDialog.StatusIcon(accept);
@@ -156,28 +156,28 @@ namespace MuseUI
 				staticText.visible = true;
 				return staticText;
 			};
-			addStatusIcon(false).toolTipID = StrIDS.kChangesStatusRejectedTooltip;
+			addStatusIcon(false).toolTipID = StrIDS.IDS__Dialogs__Merge__reject_count_tooltip;
 			this.mRejectedChangesDisplay = addStatusCount();
-			this.mRejectedChangesDisplay.toolTipID = StrIDS.kChangesStatusRejectedTooltip;
-			addStatusIcon(true).toolTipID = StrIDS.kChangesStatusApprovedTooltip;
+			this.mRejectedChangesDisplay.toolTipID = StrIDS.IDS__Dialogs__Merge__reject_count_tooltip;
+			addStatusIcon(true).toolTipID = StrIDS.IDS__Dialogs__Merge__accept_count_tooltip;
 			this.mAcceptedChangesDisplay = addStatusCount();
-			this.mAcceptedChangesDisplay.toolTipID = StrIDS.kChangesStatusApprovedTooltip;
+			this.mAcceptedChangesDisplay.toolTipID = StrIDS.IDS__Dialogs__Merge__accept_count_tooltip;
 			this.mStatusContainer.visible = true;
 			this.mCancelButton = new TextButton
 			{
 				bounds = new RectF32(rectF32.left + 7f, rectF32.height - 7f - 21f, 95f, 21f),
 				visible = true,
-				text = LocStrings.Get(StrIDS.kDialogCancelLabel)
+				text = LocStrings.Get(StrIDS.IDS__Dialogs__Cancel)
 			};
 			base.cancelButton = this.mCancelButton;
 			base.AddChild(this.mCancelButton);
-			this.mCancelButton.leftBinding = (this.mCancelButton.rightBinding = Widget.LayoutBindingEdge.NONE);
-			this.mCancelButton.topBinding = (this.mCancelButton.bottomBinding = Widget.LayoutBindingEdge.PARENT);
+			this.mCancelButton.leftBinding = (this.mCancelButton.rightBinding = Widget.LayoutBindingEdge.kNear);
+			this.mCancelButton.topBinding = (this.mCancelButton.bottomBinding = Widget.LayoutBindingEdge.kFar);
 			this.mMergeAllButton = new TextButton
 			{
 				bounds = new RectF32(rectF32.right - 95f - 7f, rectF32.height - 7f - 21f, 95f, 21f),
 				visible = true,
-				text = LocStrings.Get(StrIDS.kAcceptAllButtonLabel)
+				text = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__merge_all_button)
 			};
 			base.okButton = this.mMergeAllButton;
 			this.mMergeAllButton.clicked += delegate(ButtonBase sender)
@@ -185,7 +185,7 @@ namespace MuseUI
 				this.DoMergeAll();
 			};
 			base.AddChild(this.mMergeAllButton);
-			this.mMergeAllButton.leftBinding = (this.mMergeAllButton.rightBinding = (this.mMergeAllButton.topBinding = (this.mMergeAllButton.bottomBinding = Widget.LayoutBindingEdge.PARENT)));
+			this.mMergeAllButton.leftBinding = (this.mMergeAllButton.rightBinding = (this.mMergeAllButton.topBinding = (this.mMergeAllButton.bottomBinding = Widget.LayoutBindingEdge.kFar)));
 		}
 		
 		public bool showErrors
@@ -207,7 +207,7 @@ namespace MuseUI
 					this.mChangesList.bounds = new RectF32(default(PointF32), new PointF32(this.bounds.width, this.mStatusContainer.bounds.top - 7f));
 				}
 				this.mMergeAllButton.visible = !value;
-				this.mCancelButton.text = LocStrings.Get(value ? StrIDS.kOkayButtonLabel : StrIDS.kDialogCancelLabel);
+				this.mCancelButton.text = LocStrings.Get(value ? StrIDS.IDS__Dialogs__OK : StrIDS.IDS__Dialogs__Cancel);
 			}
 		}
 		
@@ -216,8 +216,8 @@ namespace MuseUI
 			this.AddNewListItem(pageInfo);
 			if (this.mChangesList.numItems == 1UL)
 			{
-				Task.Factory.StartNew(new Action(delegate { this.mChangesList.get_ListItem(0).SetSelected(true, true);
-					IBEMergeDialog.ChangesListItemBase cilb = this.mChangesList.get_ListItem(0) as ChangesListItemBase;
+				Task.Factory.StartNew(new Action(delegate { this.mChangesList[0].SetSelected(true, true);
+					IBEMergeDialog.ChangesListItemBase cilb = this.mChangesList[0] as ChangesListItemBase;
 					if (cilb != null) {
 						cilb.PreviewFirstChange();
 					}
@@ -253,7 +253,7 @@ namespace MuseUI
 			set
 			{
 				this.mNumErrors = value;
-				this.mErrorCount.text = LocStrings.Get(StrIDS.kPagesWithErrorsText, new LocStrings.Substitution[]
+				this.mErrorCount.text = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__errors_found, new LocStrings.Substitution[]
 				{
 					new LocStrings.Substitution("numErrors", this.mNumErrors.ToString("N0"))
 				});
@@ -553,7 +553,7 @@ namespace MuseUI
 									path.MoveTo(rect.bottomLeft);
 									path.LineTo(rect.topRight);
 								}
-								graphic2.stroke = new Stroke(ColorRGBA.GetThemeColor(ColorRGBA.ThemeColor.ResponsiveUiGlyphs), 2f);
+								graphic2.stroke = new Stroke(ColorRGBA.GetThemeColor(ColorRGBA.ThemeColor.kStaticTextNormalText), 2f);
 								graphic2.path = path;
 								graphic.AddChild(graphic2);
 								graphic.Draw(base.drawbot);
@@ -563,14 +563,14 @@ namespace MuseUI
 						
 						private ColorRGBA.ThemeColor GetColorForState(bool down, bool mouseOver)
 						{
-                            ColorRGBA.ThemeColor themeColor = ColorRGBA.ThemeColor.PanelColor;
+                            ColorRGBA.ThemeColor themeColor = ColorRGBA.ThemeColor.kAppBackground;
 							if (down && mouseOver)
 							{
-                                themeColor = ColorRGBA.ThemeColor.ResponsiveBackgroundColorActive;
+                                themeColor = ColorRGBA.ThemeColor.kSelection;
 							}
 							else if (mouseOver)
 							{
-                                themeColor = ColorRGBA.ThemeColor.ResponsiveBackgroundColorHover;
+                                themeColor = ColorRGBA.ThemeColor.kListBoxContentHighlighted;
 							}
 							return themeColor;
 						}
@@ -639,10 +639,10 @@ namespace MuseUI
 							visible = true
 						};
 						parentItem.AddChild(this.acceptButton);
-						this.acceptButton.toolTipID = (parentItem is IBEMergeDialog.PageListItem) ? StrIDS.kChangesAcceptPageTooltip : StrIDS.kChangesAcceptChangeTooltip;
+						this.acceptButton.toolTipID = (parentItem is IBEMergeDialog.PageListItem) ? StrIDS.IDS__Dialogs__Merge__accept_page_tooltip : StrIDS.IDS__Dialogs__Merge__accept_tooltip;
 						this.acceptButton.ShowBorders(false);
-						this.acceptButton.cursorID = Widget.CursorID.STANDARD_HAND;
-						this.acceptButton.leftBinding = (this.acceptButton.rightBinding = Widget.LayoutBindingEdge.PARENT);
+						this.acceptButton.cursorID = Widget.CursorID.kHand;
+						this.acceptButton.leftBinding = (this.acceptButton.rightBinding = Widget.LayoutBindingEdge.kFar);
 						this.acceptButton.clicked += delegate(ButtonBase sender)
 						{
 							parentItem.Accept();
@@ -654,10 +654,10 @@ namespace MuseUI
 						visible = true
 					};
 					parentItem.AddChild(this.rejectButton);
-					this.rejectButton.toolTipID = (parentItem is IBEMergeDialog.PageListItem) ? StrIDS.kChangesRejectPageTooltip : StrIDS.kChangesRejectChangeTooltip;
+					this.rejectButton.toolTipID = (parentItem is IBEMergeDialog.PageListItem) ? StrIDS.IDS__Dialogs__Merge__reject_page_tooltip : StrIDS.IDS__Dialogs__Merge__reject_tooltip;
 					this.rejectButton.ShowBorders(false);
-					this.rejectButton.cursorID = Widget.CursorID.STANDARD_HAND;
-					this.rejectButton.leftBinding = (this.rejectButton.rightBinding = Widget.LayoutBindingEdge.PARENT);
+					this.rejectButton.cursorID = Widget.CursorID.kHand;
+					this.rejectButton.leftBinding = (this.rejectButton.rightBinding = Widget.LayoutBindingEdge.kFar);
 					this.rejectButton.clicked += delegate(ButtonBase sender)
 					{
 						parentItem.Reject();
@@ -760,7 +760,7 @@ namespace MuseUI
 			
 			protected virtual void CreateChildren()
 			{
-                ColorRGBA color = (ColorRGBA)((this.parentItem != null) ? ColorRGBA.ThemeColor.ResponsiveUiBackgroundsShading : ColorRGBA.ThemeColor.DraggingSelectionFill);
+                ColorRGBA color = (ColorRGBA)((this.parentItem != null) ? ColorRGBA.ThemeColor.kMultiColumnTreeBackground : ColorRGBA.ThemeColor.kListBoxDragBorderHighlightFill);
 				color.alpha = 0.1f;
 				this.mBackground = new IBEMergeDialog.MergeListItemBase.Background(color)
 				{
@@ -1025,7 +1025,7 @@ namespace MuseUI
 						selectedItem.selected = true;
 						Task.Factory.StartNew(delegate {
 							if (!selectedItem.removed && !selectedItem.HasFocus(false)) {
-								selectedItem.GainFocus(Widget.FocusChangeReason.FRAMEWORK);
+								selectedItem.GainFocus(Widget.FocusChangeReason.ACTIVATION);
 							}
 						}, CancellationToken.None, TaskCreationOptions.None, Native.idleScheduler);
 					}
@@ -1048,7 +1048,7 @@ namespace MuseUI
 				base.CreateChildren();
 				this.mDisclosureButton = new DisclosureButton
 				{
-					visualStyle = DisclosureButton.VisualStyle.Mini,
+					visualStyle = DisclosureButton.VisualStyle.kTriangle,
 					marked = false,
 					enabled = false,
 					bounds = new RectF32(10f, 10f, 10f, 10f),
@@ -1209,7 +1209,7 @@ namespace MuseUI
 							{
 								for (int i = 0; i < this.mBreakpoints.numItems; i++)
 								{
-									if ((int)this.mBreakpoints.get_PopupItem(i).data == breakpoint)
+									if ((int)this.mBreakpoints[i].data == breakpoint)
 									{
 										this.mBreakpoints.selectedIndex = (long)i;
 										break;
@@ -1297,8 +1297,8 @@ namespace MuseUI
 				{
 					text = this.mInfo.description,
 					linkText = this.mInfo.linkText,
-                    textColor = (ColorRGBA)ColorRGBA.ThemeColor.TextColor,
-                    linkColor = (ColorRGBA)ColorRGBA.ThemeColor.PrimaryColor,
+                    textColor = (ColorRGBA)ColorRGBA.ThemeColor.kTextRegular,
+                    linkColor = (ColorRGBA)ColorRGBA.ThemeColor.linkBlue,
 					fontSize = 11f,
 					visible = true,
 					bounds = new RectF32(0f, 0f, 10000f, 10000f),
@@ -1329,7 +1329,7 @@ namespace MuseUI
 					};
 					foreach (IBreakpointMergeInfo current in this.mInfo.breakpoints)
 					{
-						string text = LocStrings.GetUnitString((double)current.width, 0, LocStrings.NumberEditUnit.UNITLESS);
+						string text = LocStrings.GetUnitString((double)current.width, 0, LocStrings.NumberEditUnit.NoUnit);
 						this.mBreakpoints.AppendColor(text, current.color).data = current.width;
 					}
 					this.mBreakpoints.selectedIndex = 0L;
@@ -1495,7 +1495,7 @@ namespace MuseUI
 				this.mViewOriginalLabel = new StaticText
 				{
 					visible = true,
-					text = LocStrings.Get(StrIDS.kViewOriginalLabel),
+					text = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__view_original),
 					fontSize = 11f
 				};
 				this.mViewOriginalLabel.bounds = new RectF32(this.mViewOriginal.bounds.right + 4f, this.mViewOriginal.bounds.top, width - 15f - 4f, 15f);
@@ -1505,7 +1505,7 @@ namespace MuseUI
 					this.HandleToggleViewOriginal();
 					return true;
 				};
-				this.mViewOriginalLabel.rightBinding = (this.mViewOriginalLabel.bottomBinding = Widget.LayoutBindingEdge.PARENT);
+				this.mViewOriginalLabel.rightBinding = (this.mViewOriginalLabel.bottomBinding = Widget.LayoutBindingEdge.kFar);
 				viewOriginalContainer.AddChild(this.mViewOriginalLabel);
 			}
 
@@ -1608,7 +1608,7 @@ namespace MuseUI
 				{
 					var label = new StaticText();
 					label.visible = true;
-					label.text = LocStrings.Get(StrIDS.kRollOverPageLabelLabel);
+					label.text = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__synchronized_text_page_popup_label);
 					label.fontSize = 11f;
 					label.bounds = new RectF32(0f, 0f, 10000f, 10000f);
 					this.mLabel = label;
@@ -1640,7 +1640,7 @@ namespace MuseUI
 				{
 					for (int i = 0; i < this.mPopup.numItems; i++)
 					{
-						if ((string)this.mPopup.get_PopupItem(i).data == uid)
+						if ((string)this.mPopup[i].data == uid)
 						{
 							this.mPopup.selectedIndex = (long)i;
 							break;
@@ -1737,7 +1737,7 @@ namespace MuseUI
 					{
 						if (!base.removed && !base.HasFocus(false))
 						{
-							base.GainFocus(Widget.FocusChangeReason.FRAMEWORK);
+							base.GainFocus(Widget.FocusChangeReason.ACTIVATION);
 						}
 					}, CancellationToken.None, TaskCreationOptions.None, Native.idleScheduler);
 				});
@@ -1750,8 +1750,8 @@ namespace MuseUI
 					visible = true,
 					text = changeInfo.description,
 					linkText = changeInfo.linkText,
-                    textColor = (ColorRGBA)ColorRGBA.ThemeColor.TextColor,
-                    linkColor = (ColorRGBA)ColorRGBA.ThemeColor.PrimaryColor,
+                    textColor = (ColorRGBA)ColorRGBA.ThemeColor.kTextRegular,
+                    linkColor = (ColorRGBA)ColorRGBA.ThemeColor.linkBlue,
 					fontSize = 11f,
 					bounds = new RectF32(0f, 0f, 10000f, 10000f)
 				};

@@ -70,7 +70,7 @@ namespace MuseUI
 		{
 			if (!mSilent || !suppressWhenSilent)
 			{
-				ShowAlert(StrIDS._UIStrings_8037, errorMsg, Icon.Error);
+				ShowAlert(StrIDS.IDS__Dialogs__Merge__error_alert_title, errorMsg, Icon.kStop);
 			}
 		}
 
@@ -78,19 +78,19 @@ namespace MuseUI
 		{
 			if (!mSilent)
 			{
-				if (alertIconType == Icon.Search)
+				if (alertIconType == Icon.kCreativeCloudSync)
 				{
-					Alert.Message(LocStrings.Get(title), LocStrings.Get(msg), ResultButtons.OK, ResultButtons.OK, Icon.Search);
+					Alert.Message(LocStrings.Get(title), LocStrings.Get(msg), ResultButtons.kOk, ResultButtons.kOk, Icon.kCreativeCloudSync);
 				}
-				else if (alertIconType == Icon.Error)
+				else if (alertIconType == Icon.kStop)
 				{
 					Alert.Error(title, msg);
 				}
-				else if (alertIconType == Icon.Warning)
+				else if (alertIconType == Icon.kWarn)
 				{
 					Alert.Warn(title, msg);
 				}
-				else if (alertIconType == Icon.Help)
+				else if (alertIconType == Icon.kNote)
 				{
 					Alert.Note(title, msg);
 				}
@@ -101,10 +101,10 @@ namespace MuseUI
 		{
 			if (!mSilent)
 			{
-				return Alert.Message(LocStrings.Get(StrIDS._UIStrings_8035), LocStrings.Get(StrIDS._UIStrings_8036), ResultButtons.CancelTryAgain, ResultButtons.TryAgain, Icon.Warning);
+				return Alert.Message(LocStrings.Get(StrIDS.IDS__Dialogs__IBEConnectionError__title), LocStrings.Get(StrIDS.IDS__Dialogs__IBEConnectionError__message), ResultButtons.kRetryCancel, ResultButtons.kRetry, Icon.kWarn);
 			}
 			
-			return ResultButtons.Cancel;
+			return ResultButtons.kCancel;
 		}
 		
 		public void ShowLoginDialog(Site site, Action<IBEMergeUIResponse> onComplete)
@@ -189,11 +189,11 @@ namespace MuseUI
 			}
 				
 
-			if (result == (Dialog.Response)(-1) || result == Dialog.Response.Cancel)
+			if (result == (Dialog.Response)(-1) || result == Dialog.Response.kCancel)
 			{
-				return IBEMergeUIResponse.Cancel;
+				return IBEMergeUIResponse.CancelMerge;
 			}
-			else if (result == Dialog.Response.Default && mergeAll)
+			else if (result == Dialog.Response.kOK && mergeAll)
 			{
 				return IBEMergeUIResponse.MergeAll;
 			}
@@ -260,12 +260,12 @@ namespace MuseUI
 
 		public void HidePalettes()
 		{
-			if (!palettesWereHidden && ActiveContext.currentMode == ActiveContext.ModeType.EDIT)
+			if (!palettesWereHidden && ActiveContext.currentMode == ActiveContext.ModeType.design)
 			{
 				OWLPaletteState paletteState = OWL.GetPaletteState();
-				if (paletteState == OWLPaletteState.Visible || paletteState == OWLPaletteState.RightVisible)
+				if (paletteState == OWLPaletteState.kAllShownState || paletteState == OWLPaletteState.kPalettesShownState)
 				{
-					OWL.AdjustUIVisibility(OWLAdjustUIVisibilityOptions.HideOWLPalettes);
+					OWL.AdjustUIVisibility(OWLAdjustUIVisibilityOptions.kPalettesOnly);
 					palettesWereHidden = true;
 				}
 			}
@@ -273,9 +273,9 @@ namespace MuseUI
 
 		public void RestorePalettes()
 		{
-			if (palettesWereHidden && ActiveContext.currentMode == ActiveContext.ModeType.EDIT)
+			if (palettesWereHidden && ActiveContext.currentMode == ActiveContext.ModeType.design)
 			{
-				OWL.AdjustUIVisibility(OWLAdjustUIVisibilityOptions.HideOWLPalettes);
+				OWL.AdjustUIVisibility(OWLAdjustUIVisibilityOptions.kPalettesOnly);
 			}
 		}
 
@@ -292,7 +292,7 @@ namespace MuseUI
 		public IBEMergeController.IBEMergeResultStatus ShowMergeProgressCompleteDialog(MergeSessionInfo info,
 			Action onShowErrorsCancel)
 		{
-			IBEMergeController.IBEMergeResultStatus result = IBEMergeController.IBEMergeResultStatus.Undefined;
+			IBEMergeController.IBEMergeResultStatus result = IBEMergeController.IBEMergeResultStatus.Unset;
 			Trace.WriteLine("Opening MergeComplete dialog", kLogCategory);
 			Action<IBEMergeController.IBEMergeResultStatus> onComplete =
 				dialogResult => result = dialogResult;
@@ -396,8 +396,8 @@ namespace MuseUI
 			MuseSiteExportPreferences preferences = MuseSiteExportPreferences.FromDoc(muse3site.asSite);
 
 			IMergeHost host = new BCMergeHost(muse3site, BCAPI.BCAPI.instance, IMSManager.instance, BCAPISiteManager.instance, MuseApp.instance.host.keychain);
-			MergeSessionInfo info = new MergeSessionInfo(muse3site, reason, host, preferences, folder, bcSiteID, ApplicationProperties.rememberAlternateBCCreds, adobeID, onComplete);
-			bool usePublishLayouts = (reason == IBEMergeController.IBEMergeReason.PUBLISH);
+			MergeSessionInfo info = new MergeSessionInfo(muse3site, reason, host, preferences, folder, bcSiteID, MuseCore.ApplicationProperties.rememberAlternateBCCreds, adobeID, onComplete);
+			bool usePublishLayouts = (reason == IBEMergeController.IBEMergeReason.Publish);
 
 			IIBEMergeUIController controller = new IBEMergeUIController(silent, usePublishLayouts);
 			IBEMergeController mergeController = new IBEMergeController(controller, info);
@@ -414,19 +414,19 @@ namespace MuseUI
 			switch (reason)
 			{
 				case "explicit":
-					return MuseCore.merge.IBEMergeController.IBEMergeReason.EXPLICIT;
+					return MuseCore.merge.IBEMergeController.IBEMergeReason.Explicit;
 					
 				case "open":
-					return MuseCore.merge.IBEMergeController.IBEMergeReason.OPEN;
+					return MuseCore.merge.IBEMergeController.IBEMergeReason.Open;
 					
 				case "ftp":
 					return MuseCore.merge.IBEMergeController.IBEMergeReason.FTP;
 					
 				case "publish":
-					return MuseCore.merge.IBEMergeController.IBEMergeReason.PUBLISH;
+					return MuseCore.merge.IBEMergeController.IBEMergeReason.Publish;
 					
 				default:
-					return MuseCore.merge.IBEMergeController.IBEMergeReason.EXPLICIT; // 'explicit' is safest default
+					return MuseCore.merge.IBEMergeController.IBEMergeReason.Explicit; // 'explicit' is safest default
 			}
 		}
 
@@ -434,16 +434,16 @@ namespace MuseUI
 		{
 			switch (reason)
 			{
-				case MuseCore.merge.IBEMergeController.IBEMergeReason.EXPLICIT:
+				case MuseCore.merge.IBEMergeController.IBEMergeReason.Explicit:
 					return "explicit";
 					
-				case MuseCore.merge.IBEMergeController.IBEMergeReason.OPEN:
+				case MuseCore.merge.IBEMergeController.IBEMergeReason.Open:
 					return "open";
 					
 				case MuseCore.merge.IBEMergeController.IBEMergeReason.FTP:
 					return "ftp";
 					
-				case MuseCore.merge.IBEMergeController.IBEMergeReason.PUBLISH:
+				case MuseCore.merge.IBEMergeController.IBEMergeReason.Publish:
 					return "publish";
 					
 				default:
@@ -458,7 +458,7 @@ namespace MuseUI
 		{
 			switch (status)
 			{
-				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.CanceledByUser:
+				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.Canceled:
 					return "canceled";
 					
 				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.Done:
@@ -470,7 +470,7 @@ namespace MuseUI
 				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.FatalError:
 					return "fatalError";
 					
-				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.IgnoredChanges:
+				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.Ignored:
 					return "ignored";
 					
 				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.NoChanges:
@@ -482,7 +482,7 @@ namespace MuseUI
 				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.NoSyncHistory:
 					return "noSyncHistory";
 					
-				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.ResumableErrors:
+				case MuseCore.merge.IBEMergeController.IBEMergeResultStatus.ResumableError:
 					return "resumableError";
 					
 				default:

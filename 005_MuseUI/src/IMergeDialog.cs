@@ -12,16 +12,7 @@ using AS.com.adobe.muse.pageitem.text.ICE;
 namespace MuseUI
 {
 	#region Dialog
-	public static class IBEMergeDialog
-	{
-		public delegate void ChangeAcceptedHandler();
-		public delegate void ChangeRejectedHandler();
-		public delegate void SelectedHandler();
-		public delegate void ViewOriginalHandler(bool viewOriginal);
-		public delegate void LinkClickedHandler();
-		public delegate void ViewBreakpointHandler(int breakpointWidth);
-		public delegate void ErrorDismissedHandler();
-	}
+	// The handler types are IBEMergeDialog's own (IBEMergeDialog.cs).
 
 	// List interface
 	public abstract class MergeChangeListBase
@@ -112,7 +103,7 @@ namespace MuseUI
 		RTFStaticTextArea mDiffView;
 		
 		public IBEMergeDiffDialog()
-			: base(LocStrings.Get(StrIDS.kDiffDialogTitle), new PointF32(600, 300), new PointF32(300, 300), new PointF32(2000, 2000))
+			: base(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__diff_title), new PointF32(600, 300), new PointF32(300, 300), new PointF32(2000, 2000))
 		{
 
 		}
@@ -132,9 +123,9 @@ namespace MuseUI
 
 			AddChild(mDiffView);
 
-			mDiffView.rightBinding = mDiffView.bottomBinding = Widget.LayoutBindingEdge.kLayoutBindingEdgeMax;
+			mDiffView.rightBinding = mDiffView.bottomBinding = Widget.LayoutBindingEdge.kFar;
 
-			var okCancel = new OkCancel(this, true, false, StrIDS.kOK, StrIDS.kCancel);
+			var okCancel = new OkCancel(this, true, false, StrIDS.IDS__Dialogs__OK, StrIDS.IDS__Dialogs__Cancel);
 		}
 
 		static readonly ColorRGBA[] kInsertColors = new ColorRGBA[]
@@ -156,7 +147,7 @@ namespace MuseUI
 		{
 			string originalText = original.text.Replace('\uE001', ' ');
 
-			var sequence = StringMappingUtil.getEditSequence(original, current, true).ToArray().Select(op =>
+			var sequence = StringMappingUtil.getEditSequence(original, current, true).ToArray<dynamic>().Select(op =>
 				new
 				{
 					index = op.index,
@@ -165,7 +156,7 @@ namespace MuseUI
 					str = op.str
 				}).OrderBy(op => op.index);
 
-			RTFStringBuilder rtfBuilder = new RTFStringBuilder("", Native.platform == Native.Platform.MacOSX ? 13 : 11, ColorRGBA.Compose(ColorRGBA.ThemeColor.TextStyleBackground, ColorRGBA.ThemeColor.TextStyleForeground));
+			RTFStringBuilder rtfBuilder = new RTFStringBuilder("", Native.platform == Native.Platform.kMac ? 13 : 11, ColorRGBA.Compose(ColorRGBA.ThemeColor.kTextEditNormalBackground, ColorRGBA.ThemeColor.kTextEditNormalText));
 
 			var newlineRegex = new Regex("([\n\r\u2028])");
   

@@ -19,7 +19,7 @@ namespace MuseCore.merge
 {
     public class BCMergeHost : IMergeHost
     {
-        protected MuseCore.Site.Site mMuseSite;
+        protected Site.Site mMuseSite;
         protected string mBCSiteID;
         protected string mRemoteDir;
         protected bool mTargetChanged;
@@ -34,7 +34,7 @@ namespace MuseCore.merge
         /**
 	     * Constructor.
 	     */
-        public BCMergeHost(MuseCore.Site.Site museSite, BCAPI.BCAPI bcapi,
+        public BCMergeHost(Site.Site museSite, BCAPI.BCAPI bcapi,
             IMSManager ims, BCAPISiteManager siteMgr, APEKeychain keychain)
         {
             mMuseSite = museSite;
@@ -98,7 +98,7 @@ namespace MuseCore.merge
                     {
                         IBEMergeResult result;
                         var bcapiresult = asyncResult.Result;
-                        if (bcapiresult.status == Status.OK)
+                        if (bcapiresult.status == Status.STATUS_OK)
                         {
                             result = new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK, bcapiresult.status, bcapiresult.subStatus);
                         }
@@ -106,7 +106,7 @@ namespace MuseCore.merge
                         {
                             result = new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.InvalidLogin, bcapiresult.status, bcapiresult.subStatus);
                         }
-                        else if (bcapiresult.status == BCAPI.BCAPI.Status.Unavailable)
+                        else if (bcapiresult.status == BCAPI.BCAPI.Status.STATUS_NO_RESPONSE)
                         {
                             result = new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.ConnectionError);
                         }
@@ -126,11 +126,11 @@ namespace MuseCore.merge
                     {
                         IBEMergeResult result;
                         var bcapiresult = asyncResult.Result;
-                        if (bcapiresult.status == Status.OK)
+                        if (bcapiresult.status == Status.STATUS_OK)
                         {
                             result = new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK, bcapiresult.status, bcapiresult.subStatus);
                         }
-                        else if (bcapiresult.status == BCAPI.BCAPI.Status.Unavailable)
+                        else if (bcapiresult.status == BCAPI.BCAPI.Status.STATUS_NO_RESPONSE)
                         {
                             result = new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.ConnectionError);
                         }
@@ -154,25 +154,25 @@ namespace MuseCore.merge
 
             mIMS.GetIMSToken(delegate(IMS_STATUS imsStatus, string token, string id)
             {
-                if (imsStatus == IMS_STATUS.OK)
+                if (imsStatus == IMS_STATUS.IMS_SUCCESS)
                 {
                     bcapiresult = mBCAPI.SignInIMSToken(token, id);
                 }
-                else if (imsStatus == IMS_STATUS.NOT_ENTITLED)
+                else if (imsStatus == IMS_STATUS.IMS_ERROR_SUBS_NO_SUB)
                 {
-                    bcapiresult = new BCAPIStatus(Status.Unauthorized, (Status)90005);
+                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, (Status)90005);
                 }
-                else if (imsStatus == IMS_STATUS.PROFILE_NOT_FOUND)
+                else if (imsStatus == IMS_STATUS.IMS_ERROR_USER_DATA_NOT_PRESENT)
                 {
-                    bcapiresult = new BCAPIStatus(Status.Unauthorized, Status.Unavailable);
+                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, Status.STATUS_NO_RESPONSE);
                 }
-                else if (imsStatus == IMS_STATUS.IMS_USER_IS_ANON)
+                else if (imsStatus == IMS_STATUS.MUSE_IMS_NOACCT)
                 {
-                    bcapiresult = new BCAPIStatus(Status.Unavailable, Status.Unavailable);
+                    bcapiresult = new BCAPIStatus(Status.STATUS_NO_RESPONSE, Status.STATUS_NO_RESPONSE);
                 }
                 else
                 {
-                    bcapiresult = new BCAPIStatus(Status.Unauthorized, (Status)101005);
+                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, (Status)101005);
                 }
             }, true, false);
 
@@ -189,7 +189,7 @@ namespace MuseCore.merge
 
             mBCAPI.SignInToSite(delegate(Status status)
             {
-                if (status == Status.OK)
+                if (status == Status.STATUS_OK)
                 {
                     onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK));
                 }
@@ -197,7 +197,7 @@ namespace MuseCore.merge
                 {
                     onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.InvalidLogin, status));
                 }
-                else if (status == BCAPI.BCAPI.Status.Unavailable)
+                else if (status == BCAPI.BCAPI.Status.STATUS_NO_RESPONSE)
                 {
                     onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.ConnectionError));
                 }
@@ -215,7 +215,7 @@ namespace MuseCore.merge
 
             mBCAPI.GetFile(mBCSiteID, fileName, (Status status, Status substatus, byte[] bytes) =>
             {
-                if (status == BCAPI.BCAPI.Status.OK)
+                if (status == BCAPI.BCAPI.Status.STATUS_OK)
                 {
                     string responseContent = null;
                     if (bytes != null)
@@ -245,8 +245,8 @@ namespace MuseCore.merge
                         onComplete(new IBEMergeResult(code), manifestXML);
                     }
                 }
-                else if (status == BCAPI.BCAPI.Status.NotFound ||
-                    (status == BCAPI.BCAPI.Status.BadRequest && 
+                else if (status == BCAPI.BCAPI.Status.STATUS_NOT_FOUND ||
+                    (status == BCAPI.BCAPI.Status.STATUS_BAD_REQUEST && 
                         ((int)substatus == 104019 || 
                         (int)substatus == 104001 ||
                         (int)substatus == 104002 ||
@@ -256,7 +256,7 @@ namespace MuseCore.merge
                     // A missing manifest is treated like an empty one
                     onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK, status, substatus), (XDocument)null);
                 }
-                else if (status == BCAPI.BCAPI.Status.Unavailable)
+                else if (status == BCAPI.BCAPI.Status.STATUS_NO_RESPONSE)
                 {
                     onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.ConnectionError), (XDocument)null);
                 }
@@ -273,7 +273,7 @@ namespace MuseCore.merge
                 (IBEMergeResult result, string fileContent) =>
                 {
                     if (result.code == IBEMergeResult.IBEMergeStatusCode.Failure &&
-                        result.specificCode == (int)Status.NotFound)
+                        result.specificCode == (int)Status.STATUS_NOT_FOUND)
                     {
                         // Missing log file, that's OK
                         onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK), string.Empty);
@@ -290,12 +290,12 @@ namespace MuseCore.merge
             mBCAPI.GetFile(mBCSiteID, pageID,
                 (Status status, Status substatus, byte[] bytes) =>
                 {
-                    if (status == BCAPI.BCAPI.Status.OK)
+                    if (status == BCAPI.BCAPI.Status.STATUS_OK)
                     {
                         onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK),
                                     System.Text.Encoding.UTF8.GetString(bytes));
                     }
-                    else if (status == BCAPI.BCAPI.Status.Unavailable)
+                    else if (status == BCAPI.BCAPI.Status.STATUS_NO_RESPONSE)
                     {
                         onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.ConnectionError), null);
                     }

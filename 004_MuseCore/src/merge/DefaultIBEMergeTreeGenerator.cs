@@ -1,4 +1,5 @@
 using System;
+using ResultButtons = Common.UI.Alert.ResultButtons;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

@@ -95,7 +95,7 @@ namespace MuseCore.merge
 
             this.mCloseFTP = true;
 
-            mFTP.SetServer(mServer, (mFTPMode == "EPSV") ? FTP.FTPMode.EPSV_ONLY : FTP.FTPMode.PASSIVE);
+            mFTP.SetServer(mServer, (mFTPMode == "EPSV") ? FTP.FTPMode.EPSV : FTP.FTPMode.PASV);
 
             // Background task
             Task.Factory.StartNew(() => mFTP.Login(mUserName, mPassword), System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default)

@@ -14,7 +14,7 @@ namespace MuseCore.merge
 
         /// <summary>Constructor for the content collection</summary>
         public IBEMergeContentCollection()
-            : base(LocStrings.Get(StrIDS.msgContentCollectionTitle))
+            : base(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__unknown_collection))
         { }
 
 

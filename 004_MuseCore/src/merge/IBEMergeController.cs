@@ -68,6 +68,8 @@ namespace MuseCore.merge
             MergeAll,
             ReviewChanges,
             Continue,
+            RetryInFullMode,
+            RetryInHeadlessMode,
         }
 
         protected IIBEMergeUIController mUIController;
@@ -210,7 +212,7 @@ namespace MuseCore.merge
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.ConnectionError:
                         LogHelper("Connection error during login");
-                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.Cancel);
+                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.kCancel);
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.InvalidLogin:
                         LogHelper("Invalid Username or password");
@@ -241,7 +243,7 @@ namespace MuseCore.merge
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.ConnectionError:
                         LogHelper("Connection error during site login");
-                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.Cancel);
+                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.kCancel);
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.CannotParse:
                         break;
@@ -251,7 +253,7 @@ namespace MuseCore.merge
                         mStatus = IBEMergeStatus.Log;
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.InvalidLogin:
-                        mUIController.ShowError(StrIDS.IBE_GENERIC_INVALID_LOGIN, true);
+                        mUIController.ShowError(StrIDS.IDS__Dialogs__Merge__error_login, true);
                         mResult = IBEMergeResultStatus.FatalError;
                         mStatus = IBEMergeStatus.Log;
                         break;
@@ -277,6 +279,12 @@ namespace MuseCore.merge
             if (result == IBEMergeUIResponse.CancelMerge)
             {
                 mResult = IBEMergeResultStatus.Canceled;
+                mStatus = IBEMergeStatus.Log;
+            }
+            else if (result == IBEMergeUIResponse.RetryInFullMode)
+            {
+                // no new credentials (silent, or the login was given up): end; the engine may run it again with UI
+                mResult = IBEMergeResultStatus.ResumableError;
                 mStatus = IBEMergeStatus.Log;
             }
             else
@@ -340,7 +348,7 @@ namespace MuseCore.merge
                         break;
                     case (IBEMergeResult.IBEMergeStatusCode.ConnectionError):
                         LogHelper("Connection error getting manifest");
-                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.Cancel);
+                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.kCancel);
                         break;
                     case (IBEMergeResult.IBEMergeStatusCode.CannotParse):
                         LogHelper("Couldn't parse retrieved manifest");
@@ -420,7 +428,7 @@ namespace MuseCore.merge
 
                             if (mInfo.reason == IBEMergeReason.Explicit)
                             {
-                                mUIController.ShowAlert(StrIDS.NO_MERGE_NECESSARY, StrIDS.NO_MERGE_NECESSARY_EXPLANATION, Alert.Icon.Notice);
+                                mUIController.ShowAlert(StrIDS.NO_MERGE_NECESSARY, StrIDS.NO_MERGE_NECESSARY_EXPLANATION, Alert.Icon.kNote);
                             }
                             break;
                         }
@@ -432,7 +440,7 @@ namespace MuseCore.merge
                         break;
                     case (IBEMergeResult.IBEMergeStatusCode.ConnectionError):
                         LogHelper("Connection error getting ibe log");
-                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.Cancel);
+                        mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.kCancel);
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.Failure:
                         LogHelper("Getting modified files resulted in error code " + result.specificCode);
@@ -543,7 +551,7 @@ namespace MuseCore.merge
                     LogHelper("Publish now selected");
                     mResult = IBEMergeResultStatus.Ignored;
                     mStatus = IBEMergeStatus.Log;
-                    mUA = mInfo.site.BeginUserAction(StrIDS.MERGE_PUBLISH_NOW, false);
+                    mUA = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__update_ibe_timestamp, false);
                     mInfo.host.SetMergeSyncTimestamp(mInfo.lastSyncTime);
                     mUA.End();
                     break;
@@ -642,7 +650,7 @@ namespace MuseCore.merge
 
             if (mPreviewUA == null && mGenerator != null)
             {
-                mPreviewUA = mInfo.site.BeginUserAction(StrIDS.MERGE_PREVIEW, true);
+                mPreviewUA = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__preview_ibe_change, true);
                 mPreviewObj = mergeObj;
 
                 if (mergeObj is IIBEMergeFile)
@@ -699,7 +707,7 @@ namespace MuseCore.merge
             {
                 CancelPreview();
 
-                using (UserAction action = mInfo.site.BeginUserAction(StrIDS.MERGE_APPLY, true))
+                using (UserAction action = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__apply_ibe_change, true))
                 {
                     if (mergeObj is IIBEMergeFile)
                     {
@@ -725,7 +733,7 @@ namespace MuseCore.merge
 
             if (mGenerator != null)
             {
-                using (UserAction action = mInfo.site.BeginUserAction(StrIDS.MERGE_KEEP_LOCAL, true))
+                using (UserAction action = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__reject_ibe_change, true))
                 {
                     if (mergeObj is IIBEMergeFile)
                     {
@@ -760,7 +768,7 @@ namespace MuseCore.merge
         public void Review()
         {
             LogHelper("Reviewing merge changes");
-            mUA = mInfo.site.BeginUserAction(StrIDS.MERGE_UNKNOWN_OUTCOME, true);
+            mUA = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__merge_ibe_change, true);
             OnRaiseIBEMergeEvent(new IBEMergeEventArgs(IBEMergeStatus.DoReview));
 
             IBEMergeUIResponse result = mUIController.RunMergeDialog(mInfo.dataProvider, () => CancelPreview());
@@ -815,7 +823,7 @@ namespace MuseCore.merge
 
             if (mUA == null)
             {
-                mUA = mInfo.site.BeginUserAction(StrIDS.MERGE_UNKNOWN_OUTCOME, true);
+                mUA = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__merge_ibe_change, true);
             }
             OnRaiseIBEMergeEvent(new IBEMergeEventArgs(IBEMergeStatus.DoMergeAll));
 

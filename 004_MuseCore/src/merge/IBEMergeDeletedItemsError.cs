@@ -33,22 +33,22 @@ namespace MuseCore.merge
 			{
 				if (count == 1)
 				{
-					msg = LocStrings.Get(StrIDS.kBCShowModeConflictErrorSingularPageDeleted);
+					msg = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__missing_item);
 				}
 				else if (count > 1)
 				{
-					msg = LocStrings.Get(StrIDS.kBCShowModeConflictErrorPluralPagesDeleted, new LocStrings.Substitution("count", count.ToString()));
+					msg = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__missing_items, new LocStrings.Substitution("count", count.ToString()));
 				}
 			}
 			else if (parentPage is IBEMergeContentCollection)
 			{
 				if (count == 1)
 				{
-					msg = LocStrings.Get(StrIDS.kBCShowModeConflictErrorSingularListItemDeleted);
+					msg = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__missing_content_collection_field);
 				}
 				else if (count > 1)
 				{
-					msg = LocStrings.Get(StrIDS.kBCShowModeConflictErrorPluralListItemsDeleted, new LocStrings.Substitution("count", count.ToString()));
+					msg = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__missing_content_collection_fields, new LocStrings.Substitution("count", count.ToString()));
 				}
 			}
 			return msg;
@@ -187,8 +187,8 @@ namespace MuseCore.merge
 		/// </summary>
 		public bool hasErrors { get { return false; } }
 
-		private static readonly string kLink = LocStrings.Get(StrIDS.kBCMergeTextLink);
-		private static readonly string kLabel = LocStrings.Get(StrIDS.kBCMergeTextLabelParams, new LocStrings.Substitution("link", kLink));
+		private static readonly string kLink = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__text_changed_link);
+		private static readonly string kLabel = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__text_changed, new LocStrings.Substitution("link", kLink));
 
 		/// <summary>
 		/// Returns if operation should show in UI
@@ -259,28 +259,28 @@ namespace MuseCore.merge
 				{
 					if (!string.IsNullOrEmpty(oldUrl))
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeHyperlinkOriginalValue, new LocStrings.Substitution("originalValue", oldDisplayUrl)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original, new LocStrings.Substitution("originalValue", oldDisplayUrl)));
 					}
 					if (!String.IsNullOrEmpty(url))
 					{
 
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeHyperlinkNewValue, new LocStrings.Substitution("newValue", displayUrl)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new, new LocStrings.Substitution("newValue", displayUrl)));
 					}
 				}
 				if (targetChanged)
 				{
 					if (String.IsNullOrEmpty(target))
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeNewBrowser));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_current_tab));
 					}
 					else
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeNewWindow));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new_tab));
 					}
 				}
 				if (toolTipChanged)
 				{
-					s.AppendLine(LocStrings.Get(StrIDS.kBCMergeTooltipLabelParams, new LocStrings.Substitution("value", tooltip)));
+					s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_tooltip, new LocStrings.Substitution("value", tooltip)));
 				}
 				return s.ToString().TrimEnd();
 			}
@@ -359,7 +359,7 @@ namespace MuseCore.merge
 			bool didToolTipChange, string aTooltip,
 			bool didTargetChange, string aTarget)
 		{
-			label = Common.LocStrings.Get(Common.StrIDS.kBCMergeHyperlinkLabel);
+			label = Common.LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__block_link_changed);
 			mSite = site;
 			urlChanged = didUrlChange;
 			this.oldUrl = oldUrl;
@@ -418,7 +418,7 @@ namespace MuseCore.merge
 		public bool hasErrors { get { return false; } }
 		public bool showInDialog { get { return true; } }
 
-		private static readonly string kLabel = LocStrings.Get(StrIDS.kBCMergeImageLabel);
+		private static readonly string kLabel = LocStrings.Get(StrIDS.IDS__Dialogs__Merge__image_changed);
 
 		/// <summary>
 		/// Constructor
@@ -496,8 +496,8 @@ namespace MuseCore.merge
 			get
 			{
 				System.Text.StringBuilder s = new System.Text.StringBuilder();
-				s.AppendLine(LocStrings.Get(Common.StrIDS.kBCMergeOriginalValue, new LocStrings.Substitution("originalValue", oldAltText)));
-				s.Append(LocStrings.Get(StrIDS.kBCMergeNewValue, new LocStrings.Substitution("newValue", altText)));
+				s.AppendLine(LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__change_details_original, new LocStrings.Substitution("originalValue", oldAltText)));
+				s.Append(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__change_details_new, new LocStrings.Substitution("newValue", altText)));
 				return s.ToString();
 			}
 		}
@@ -525,7 +525,7 @@ namespace MuseCore.merge
 		{
 			altText = newAltText;
 			this.oldAltText = oldAltText;
-			label = Common.LocStrings.Get(Common.StrIDS.kBCMergeImageAltTextLabelParams);
+			label = Common.LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__alt_text_changed);
 		}
 	}
 
@@ -557,8 +557,8 @@ namespace MuseCore.merge
 			get
 			{
 				System.Text.StringBuilder s = new System.Text.StringBuilder();
-				s.AppendLine(LocStrings.Get(Common.StrIDS.kBCMergeOriginalValue, new LocStrings.Substitution("originalValue", oldTooltip)));
-				s.Append(LocStrings.Get(StrIDS.kBCMergeNewValue, new LocStrings.Substitution("newValue", tooltip)));
+				s.AppendLine(LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__change_details_original, new LocStrings.Substitution("originalValue", oldTooltip)));
+				s.Append(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__change_details_new, new LocStrings.Substitution("newValue", tooltip)));
 				return s.ToString();
 			}
 		}
@@ -586,7 +586,7 @@ namespace MuseCore.merge
 		{
 			tooltip = newTooltip;
 			this.oldTooltip = oldTooltip;
-			label = Common.LocStrings.Get(Common.StrIDS.kBCMergeTooltipLabelParams, new LocStrings.Substitution("value", tooltip));
+			label = Common.LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__link_details_tooltip, new LocStrings.Substitution("value", tooltip));
 		}
 	}
 
@@ -641,13 +641,13 @@ namespace MuseCore.merge
 			if (removed)
 			{
 				linkURL = string.Empty;
-				label = Common.LocStrings.Get(Common.StrIDS.kBCMergeTextLinkLabelParams, new LocStrings.Substitution("rootText", root));
-				s.AppendLine(LocStrings.Get(StrIDS.kBCMergeHyperlinkOriginalValue, new LocStrings.Substitution("originalValue", oldURL)));
+				label = Common.LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__link_removed, new LocStrings.Substitution("rootText", root));
+				s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original, new LocStrings.Substitution("originalValue", oldURL)));
 				if (!String.IsNullOrEmpty(oldTip))
 				{
-					s.AppendLine(LocStrings.Get(StrIDS.kBCMergeTooltipOriginalValue, new LocStrings.Substitution("originalValue", oldTip)));
+					s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original_tip, new LocStrings.Substitution("originalValue", oldTip)));
 				}
-				s.AppendLine(LocStrings.Get(StrIDS.kBCMergeWindowOriginalValue, new LocStrings.Substitution("originalValue", (string.IsNullOrEmpty(oldTarget) ? StrIDS.kBCMergeNewBrowser : StrIDS.kBCMergeNewWindow))));
+				s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original_target, new LocStrings.Substitution("originalValue", (string.IsNullOrEmpty(oldTarget) ? StrIDS.IDS__Dialogs__Merge__link_details_current_tab : StrIDS.IDS__Dialogs__Merge__link_details_new_tab))));
 			}
 			else
 			{
@@ -655,31 +655,31 @@ namespace MuseCore.merge
 				linkURL = urlToFollow;
 				if (string.IsNullOrEmpty(oldURL))
 				{
-					label = Common.LocStrings.Get(Common.StrIDS.kBCMergeTextHyperlinkLabelParams, new LocStrings.Substitution("rootText", root));
-					s.AppendLine(LocStrings.Get(StrIDS.kBCMergeHyperlinkNewValue, new LocStrings.Substitution("newValue", url)));
+					label = Common.LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__link_added, new LocStrings.Substitution("rootText", root));
+					s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new, new LocStrings.Substitution("newValue", url)));
 					if (!String.IsNullOrEmpty(tip))
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeTooltipNewValue, new LocStrings.Substitution("newValue", tip)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new_tip, new LocStrings.Substitution("newValue", tip)));
 					}
-					s.AppendLine(LocStrings.Get(StrIDS.kBCMergeWindowNewValue, new LocStrings.Substitution("newValue", (string.IsNullOrEmpty(target) ? StrIDS.kBCMergeNewBrowser : StrIDS.kBCMergeNewWindow))));
+					s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new_target, new LocStrings.Substitution("newValue", (string.IsNullOrEmpty(target) ? StrIDS.IDS__Dialogs__Merge__link_details_current_tab : StrIDS.IDS__Dialogs__Merge__link_details_new_tab))));
 				}
 				else
 				{
-					label = Common.LocStrings.Get(Common.StrIDS.kBCMergeTextHyperlinkChangedLabelParams, new LocStrings.Substitution("rootText", root));
+					label = Common.LocStrings.Get(Common.StrIDS.IDS__Dialogs__Merge__link_changed, new LocStrings.Substitution("rootText", root));
 					if (oldURL != url)
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeHyperlinkOriginalValue, new LocStrings.Substitution("originalValue", oldURL)));
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeHyperlinkNewValue, new LocStrings.Substitution("newValue", url)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original, new LocStrings.Substitution("originalValue", oldURL)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new, new LocStrings.Substitution("newValue", url)));
 					}
 					if (oldTip != tip)
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeTooltipOriginalValue, new LocStrings.Substitution("originalValue", oldTip)));
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeTooltipNewValue, new LocStrings.Substitution("newValue", tip)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original_tip, new LocStrings.Substitution("originalValue", oldTip)));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new_tip, new LocStrings.Substitution("newValue", tip)));
 					}
 					if (oldTarget != target)
 					{
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeWindowOriginalValue, new LocStrings.Substitution("originalValue", (string.IsNullOrEmpty(oldTarget) ? StrIDS.kBCMergeNewBrowser : StrIDS.kBCMergeNewWindow))));
-						s.AppendLine(LocStrings.Get(StrIDS.kBCMergeWindowNewValue, new LocStrings.Substitution("newValue", (string.IsNullOrEmpty(target) ? StrIDS.kBCMergeNewBrowser : StrIDS.kBCMergeNewWindow))));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_original_target, new LocStrings.Substitution("originalValue", (string.IsNullOrEmpty(oldTarget) ? StrIDS.IDS__Dialogs__Merge__link_details_current_tab : StrIDS.IDS__Dialogs__Merge__link_details_new_tab))));
+						s.AppendLine(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__link_details_new_target, new LocStrings.Substitution("newValue", (string.IsNullOrEmpty(target) ? StrIDS.IDS__Dialogs__Merge__link_details_current_tab : StrIDS.IDS__Dialogs__Merge__link_details_new_tab))));
 					}
 				}
 			}

@@ -17,7 +17,7 @@ namespace MuseCore.merge
     public abstract class IBEMergeItemBase : IIBEMergeItem
     {
         /// <summary>List of changes for the item</summary>
-        protected IList<IIBEMergeOperation> mOps;
+        protected List<IIBEMergeOperation> mOps;
 
 
         /// <summary>Constructor for merge item</summary>
@@ -347,7 +347,7 @@ namespace MuseCore.merge
             get
             {
                 return taggedItemUIDs.Select(uid => (IPersist)new IPersist(
-                    ((IPersist)this.ccf).museSite.persistContext.instantiate(uid)))
+                    ((dynamic)((IPersist)this.ccf).museSite).persistContext.instantiate(uid)))
                     .Where(persist => persist.isPageItem);
             }
         }
@@ -417,7 +417,7 @@ namespace MuseCore.merge
                 }
                 else
                 {
-                    return LocStrings.Get(StrIDS.sentInvalidCommandErrorMessageLabel);
+                    return LocStrings.Get(StrIDS.IDS__Dialogs__Merge__unexpected_markup);
                 }
             }
             private set

@@ -14,7 +14,7 @@ namespace MuseCore.merge
     {
         /// <summary>Constructor for the page item</summary>
         public IBEMergePage()
-            :base(LocStrings.Get(StrIDS.msgPage))
+            :base(LocStrings.Get(StrIDS.IDS__Dialogs__Merge__unknown_page))
         {}
 
         /// <summary>Page this item represents</summary>

@@ -71,7 +71,7 @@ namespace MuseCore.merge
         private IList<string> mPagesToLoad;
 
         // Parsed files
-        private IList<IIBEMergeFile> mParsedFiles;
+        private List<IIBEMergeFile> mParsedFiles;
 
         // generated callback for when next page finished parsing
         private Action mCompleteFn;
@@ -147,7 +147,7 @@ namespace MuseCore.merge
             mForcePublishPages = new HashSet<string>();
             mImageMonitor = new IBEImageProgressMonitor(OnImageDownloadComplete, OnImageDownloadFailed);
             mImgDict = new Dictionary<string, IList<ImageDownloadInfo>>();
-            mImgDictLock = new Object();
+            mImgDictLock = new object();
 
             mPageItemFlags = ParseFlags(PageItem.getSupportedIBEMergeOperations());
             mTextFrameFlags = ParseFlags(TextFrame.getSupportedIBEMergeOperations());
@@ -226,7 +226,7 @@ namespace MuseCore.merge
                     mInfo.host.LoadPageContent(filename, (IBEMergeResult result, String pageContent) => {
                         if (result.code == IBEMergeResult.IBEMergeStatusCode.ConnectionError)
                         {
-                            mInfo.canceled = (mShowConnectionErrorAlert() == ResultButtons.Cancel);
+                            mInfo.canceled = (mShowConnectionErrorAlert() == ResultButtons.kCancel);
                         }
                         else
                         {
@@ -248,7 +248,7 @@ namespace MuseCore.merge
                                 }
                                 if (pageXML == null)
                                 {
-                                    mParsedFiles.Add(new IBEMergeFileError(StrIDS.MERGE_NODES_NO_PROCESS));
+                                    mParsedFiles.Add(new IBEMergeFileError(StrIDS.IDS__Dialogs__Merge__error_unparsable));
                                 }
                                 else
                                 {
@@ -352,7 +352,7 @@ namespace MuseCore.merge
 
                     }
                 }
-                mParsedFiles.RemoveAll(parsedFilesErrors);
+                mParsedFiles.RemoveAll(parsedFilesErrors.Contains);
                 mInfo.dataProvider = mParsedFiles;
             }
             mCompleteFn();
@@ -396,7 +396,7 @@ namespace MuseCore.merge
             }
             else if ((enabledFeatures & ParseFlags(persist.supportedIBEMergeOperations)) != enabledFeatures)
             {
-                item = new IBEMergeErrorItem(StrIDS.MERGE_STYLING_CHANGED, file);
+                item = new IBEMergeErrorItem(StrIDS.IDS__Dialogs__Merge__text_style_changed, file);
                 mProcessedUIDs.Add(uid);
             }
             else if (persist.IsInstanceOf(PageItem.GetASClass()))
@@ -424,7 +424,7 @@ namespace MuseCore.merge
                     ResponsiveBreakpoint[] breakpoints = ICEUtils.getShownBreakpointsForPI(pi);
                     if (breakpoints.Length == 0)
                     {
-                        item.AddOp(new IBEWarningOperation(StrIDS.MERGE_NO_VISIBLE_BREAKPOINTS));
+                        item.AddOp(new IBEWarningOperation(StrIDS.IDS__Dialogs__Merge__warning_hidden));
                     }
                     ((IBEMergePageItem)item).breakpoints = breakpoints;
                 }
@@ -645,12 +645,12 @@ namespace MuseCore.merge
             ICEUtils.HrefStatus hrefStatus = href_url == null ? default(ICEUtils.HrefStatus) : ICEUtils.ValidateHrefForMerge(mInfo.site.asSite, href_url);
 
             // If data-href is different from what Muse thinks it is pointing to, then it was likely pasted into a browser so we shouldn't try to use it as an indication of whether there is a change
-            if (hrefStatus == ICEUtils.HrefStatus.NO_PAGE_ITEM_LINK)
+            if (hrefStatus == ICEUtils.HrefStatus.kInvalidLinkAnchor)
             {
                 // If we are intentionally don't want to link anymore, make this happen
                 href_url = "";
             }
-            else if (String.IsNullOrEmpty(href_url) || hrefStatus == ICEUtils.HrefStatus.UNKNOWN_ASSET)
+            else if (String.IsNullOrEmpty(href_url) || hrefStatus == ICEUtils.HrefStatus.kInvalidAsset)
             {
                 // If we don't have a data-href, then fetch the regular href and, for backwards-compatibility, unescape it
                 href_url = (String)h.Attribute("href");
@@ -660,7 +660,7 @@ namespace MuseCore.merge
                 }
             }
 
-            var oldHref = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.LINK_HREF, SpecialResponsiveContext.kUnused, null);
+            var oldHref = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKURL, SpecialResponsiveContext.kUnused, null);
             var originalHref = oldHref;
 
             if (String.IsNullOrWhiteSpace(oldHref) && String.IsNullOrWhiteSpace(href_url))
@@ -680,9 +680,9 @@ namespace MuseCore.merge
                 oldHrefForURLFilter = mInfo.host.GetURLForBrowsing(oldHrefForURLFilter);
             }
 
-            var old_title = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.LINK_TITLE, SpecialResponsiveContext.kUnused, null);
+            var old_title = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.CODEGEN_TITLE, SpecialResponsiveContext.kUnused, null);
 
-            href_url = hrefStatus == ICEUtils.HrefStatus.NO_PAGE_ITEM_LINK ? "" : (String)GetLinkAttribute(itemXML, h, "title");
+            href_url = hrefStatus == ICEUtils.HrefStatus.kInvalidLinkAnchor ? "" : (String)GetLinkAttribute(itemXML, h, "title");
             var title = href_url ?? String.Empty;
 
             if (old_title != title)
@@ -691,14 +691,14 @@ namespace MuseCore.merge
                 tooltipChanged = true;
             }
 
-            var old_target = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.LINK_TARGET, SpecialResponsiveContext.kUnused, null);
+            var old_target = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKTARGET, SpecialResponsiveContext.kUnused, null);
 
             if (String.IsNullOrEmpty(old_target))
             {
                 old_target = null;
             } 
             
-            href_url = hrefStatus != ICEUtils.HrefStatus.NO_PAGE_ITEM_LINK && (String)GetLinkAttribute(itemXML, h, "target") == "_blank" ? "target_blank" : null; 
+            href_url = hrefStatus != ICEUtils.HrefStatus.kInvalidLinkAnchor && (String)GetLinkAttribute(itemXML, h, "target") == "_blank" ? "target_blank" : null; 
 
             if (old_target != href_url)
             {
@@ -865,7 +865,7 @@ namespace MuseCore.merge
             } // end if SRC is different, not always in IBE edit scenario
 
             alt = (String)imageItemXML.Attribute("alt") ?? "";
-            oldAltText = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.IMG_ALT, SpecialResponsiveContext.kUnused, null) ?? "";
+            oldAltText = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.CODEGEN_ALT, SpecialResponsiveContext.kUnused, null) ?? "";
             if (alt != oldAltText)
             {
                 item.AddOp(new IBEAltTextOperation(oldAltText, alt));
@@ -874,7 +874,7 @@ namespace MuseCore.merge
             if (includeTooltipOp)
             {
                 String tooltip = (String)imageItemXML.Attribute("title") ?? "";
-                String oldTooltip = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.LINK_TITLE, SpecialResponsiveContext.kUnused, null) ?? "";
+                String oldTooltip = (String)pi.GetGraphicAttr(GeneratedGraphicAttributes.Attr.CODEGEN_TITLE, SpecialResponsiveContext.kUnused, null) ?? "";
                 if (oldTooltip != tooltip)
                 {
                     item.AddOp(new IBETooltipOperation(oldTooltip, tooltip));
@@ -940,7 +940,7 @@ namespace MuseCore.merge
                         mImgDict.Remove(url);
                         foreach (var aDownloadInfo in items)
                         {
-                            aDownloadInfo.item.AddAndRemoveAllOps(new IBEErrorOperation(StrIDS.MERGE_DOWNLOAD_FAIL), anItem =>
+                            aDownloadInfo.item.AddAndRemoveAllOps(new IBEErrorOperation(StrIDS.IDS__Dialogs__Merge__error_could_not_download), anItem =>
                             {
                                 return anItem is IBEImagePlaceholderOperation;
                             });
@@ -972,7 +972,7 @@ namespace MuseCore.merge
         {
             if (code == 10001)
             {
-                mInfo.canceled = (mShowConnectionErrorAlert() == ResultButtons.Cancel);
+                mInfo.canceled = (mShowConnectionErrorAlert() == ResultButtons.kCancel);
 
                 // it retries once
                 if (!mInfo.canceled)
@@ -1004,7 +1004,7 @@ namespace MuseCore.merge
                 foreach (var aDownloadInfo in items)
                 {
 
-                    aDownloadInfo.item.AddAndRemoveAllOps(new IBEErrorOperation(StrIDS.MERGE_IMG_NOT_FOUND), anItem =>
+                    aDownloadInfo.item.AddAndRemoveAllOps(new IBEErrorOperation(StrIDS.IDS__Dialogs__Merge__error_corrupt_image_file), anItem =>
                     {
                         return anItem is IBEImagePlaceholderOperation;
                     });
@@ -1273,7 +1273,7 @@ namespace MuseCore.merge
             var needsEndUserAction = userAction == null;
             if (needsEndUserAction) 
             {
-                userAction = mInfo.site.BeginUserAction(StrIDS.MERGE_IN_PROGRESS, true);
+                userAction = mInfo.site.BeginUserAction(StrIDS.IDS__Dialogs__Merge__commit_ibe_change, true);
             }
 
             foreach (IIBEMergeOperation op in item.ops)
@@ -1306,12 +1306,12 @@ namespace MuseCore.merge
                     else if (op is IBETooltipOperation)
                     {
                         PageItem pi = ((IBEMergePageItem)item).pi;
-                        PageItemUtils.SetTitle(pi, ((IBETooltipOperation)op).tooltip);
+                        global::MuseCore.utils.PageItemUtils.SetTitle(pi, ((IBETooltipOperation)op).tooltip);
                     }
                     else if (op is IBEAltTextOperation)
                     {
                         PageItem pi = ((IBEMergePageItem)item).pi;
-                        PageItemUtils.SetAltText(pi, ((IBEAltTextOperation)op).altText);
+                        global::MuseCore.utils.PageItemUtils.SetAltText(pi, ((IBEAltTextOperation)op).altText);
                     }
                     else if (op is IBELinkOperation)
                     {
@@ -1331,8 +1331,8 @@ namespace MuseCore.merge
                             {
                                 url = aLinkOp.url;
                             }
-                            pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.LINK_HREF, url, SpecialResponsiveContext.kUnused, "*");
-                            pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.AN_HYPERLINK_TARGET, HyperlinkUtils.NeedsSwingAnimation(mInfo.site, pi.parentPage, url) ? "anim_swing" : null, SpecialResponsiveContext.kUnused, null);
+                            pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKURL, url, SpecialResponsiveContext.kUnused, "*");
+                            pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKANIMATION, HyperlinkUtils.NeedsSwingAnimation(mInfo.site, pi.parentPage, url) ? "anim_swing" : null, SpecialResponsiveContext.kUnused, null);
                         }
                     }
                 }

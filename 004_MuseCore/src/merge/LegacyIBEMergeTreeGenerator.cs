@@ -1,4 +1,5 @@
 using System;
+using ResultButtons = Common.UI.Alert.ResultButtons;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using AS.com.adobe.muse.pageitem.common.model;

@@ -1,7 +1,6 @@
 using System;
 using Common.UI;
 using Common;
-using DialogManager;
 using System.Diagnostics;
 using MuseCore.merge;
 
@@ -39,15 +38,15 @@ namespace MuseUI.dialog
         {
             string message = (
                 mFileCount == 1 ? 
-                    LocStrings.Get(StrIDS.IBEFoundChangesSingle) : 
-                    LocStrings.Get(StrIDS.IBEFoundChangesMultiple, new LocStrings.Substitution("count", mFileCount.ToString()))
+                    LocStrings.Get(StrIDS.IDS__Dialogs__FoundIBEChanges__PageEdited) : 
+                    LocStrings.Get(StrIDS.IDS__Dialogs__FoundIBEChanges__PagesEdited, new LocStrings.Substitution("count", mFileCount.ToString()))
             );
 
             cells["message"].stringValue = message;
 
             string middleButtonText = LocStrings.Get(
                 mUsePublishLayout ?
-                    StrIDS.MergeChangesDiscardAndPublish :
+                    StrIDS.IDS__Dialogs__FoundIBEChanges__PublishButton :
                     StrIDS.MergeChangesDiscardAndContinue
             );
 
@@ -61,14 +60,14 @@ namespace MuseUI.dialog
 
         public override bool CloseOnOk()
         {
-            mSetResponse.Invoke(IBEMergeController.IBEMergeUIResponse.MERGE_ALL);
+            mSetResponse.Invoke(IBEMergeController.IBEMergeUIResponse.MergeAll);
             Trace.WriteLine("Closing Found Changes Dialog on OK", kLogCategory);
             return true;
         }
 
         public override bool CloseOnCancel()
         {
-            mSetResponse.Invoke(IBEMergeController.IBEMergeUIResponse.CANCEL);
+            mSetResponse.Invoke(IBEMergeController.IBEMergeUIResponse.CancelMerge);
             Trace.WriteLine("Closing Found Changes Dialog on Cancel", kLogCategory);
             return true;
         }
@@ -79,8 +78,8 @@ namespace MuseUI.dialog
             {
                 mSetResponse.Invoke(
                     mUsePublishLayout ?
-                        IBEMergeController.IBEMergeUIResponse.DISCARD_AND_PUBLISH :
-                        IBEMergeController.IBEMergeUIResponse.DISCARD_AND_CONTINUE
+                        IBEMergeController.IBEMergeUIResponse.Continue :
+                        IBEMergeController.IBEMergeUIResponse.Continue
                 );
 
                 DoClose();

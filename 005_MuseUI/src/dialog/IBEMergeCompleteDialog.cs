@@ -4,7 +4,6 @@ using System.Linq;
 using Common;
 using Common.UI;
 using Common.Drawbot;
-using DialogManager;
 using System.Diagnostics;
 using MuseCore.merge;
 
@@ -72,12 +71,12 @@ namespace MuseUI.dialog
             if (mUsePublishLayout)
             {
                 cells["show_middle_button"].boolValue = true;
-                cells["ok_button_label"].stringValue = LocStrings.Get(StrIDS.DoneAndPublish);
+                cells["ok_button_label"].stringValue = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__publish_now);
             }
             else
             {
                 cells["show_middle_button"].boolValue = false;
-                cells["ok_button_label"].stringValue = LocStrings.Get(StrIDS.DoneAndContinue);
+                cells["ok_button_label"].stringValue = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__done);
             }
 
             // Some weirdness with UI - clicking on the link causes the dialog to close, which implies that this request
@@ -88,8 +87,8 @@ namespace MuseUI.dialog
             mRejectedMsg = new LinkText();
             mRejectedMsg.visible = true;
             mRejectedMsg.text = "This gets programmatically replaced"; // Actual text gets set with diaply update call below
-            mRejectedMsg.textColor = (ColorRGBA)ColorRGBA.ThemeColor.TEXT_HIGHLIGHTED_GRAY_NORMAL;
-            mRejectedMsg.linkColor = (ColorRGBA)ColorRGBA.ThemeColor.LINK_ENABLED;
+            mRejectedMsg.textColor = (ColorRGBA)ColorRGBA.ThemeColor.kDialogTextGray;
+            mRejectedMsg.linkColor = (ColorRGBA)ColorRGBA.ThemeColor.linkBlue;
             mRejectedMsg.bounds = new Common.Geometry.RectF32(0, 0, 356, 22);
             mRejectedMsg.fontSize = 11.0f;
 
@@ -132,7 +131,7 @@ namespace MuseUI.dialog
             Trace.WriteLine("Closing Merge Complete Dialog on OK", kLogCategory);
             OnClose();
 
-            mOnComplete.Invoke(IBEMergeController.IBEMergeResultStatus.COMPLETE_SUCCESS);
+            mOnComplete.Invoke(IBEMergeController.IBEMergeResultStatus.Done);
             return true;
         }
 
@@ -141,7 +140,7 @@ namespace MuseUI.dialog
             Trace.WriteLine("Closing Merge Complete Dialog on Cancel", kLogCategory);
             OnClose();
 
-            mOnComplete.Invoke(IBEMergeController.IBEMergeResultStatus.COMPLETE_CANCEL);
+            mOnComplete.Invoke(IBEMergeController.IBEMergeResultStatus.Canceled);
             return true;
         }
 
@@ -149,7 +148,7 @@ namespace MuseUI.dialog
         {
             if (actionName == "DoneStop")
             {
-                mOnComplete.Invoke(IBEMergeController.IBEMergeResultStatus.COMPLETE_STOP);
+                mOnComplete.Invoke(IBEMergeController.IBEMergeResultStatus.DoneStop);
                 OnClose();
                 DoClose();
 
@@ -175,7 +174,7 @@ namespace MuseUI.dialog
 
         public void MergeEventHandler(object o, MergeSessionInfo.MergeProgressEventArgs args)
         {
-            if (args.Status == MergeSessionInfo.MergeProgressStatus.COMPLETE)
+            if (args.Status == MergeSessionInfo.MergeProgressStatus.Complete)
             {
                 mCurrentProgress = 100;
                 mOKButton.enabled = true;
@@ -201,7 +200,7 @@ namespace MuseUI.dialog
             mProgressBar.value = (uint) mCurrentProgress;
             mProgressBar.Invalidate();
 
-            mAcceptedMsg.text = LocStrings.Get(StrIDS.IBEAssetsAcceptedCount, new LocStrings.Substitution("count", mAcceptedCount.ToString()));
+            mAcceptedMsg.text = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__changes_accepted, new LocStrings.Substitution("count", mAcceptedCount.ToString()));
 
             mErrorCount = 0;
             if (mCurrentProgress == 100 && mInfo.UsedMergeAll)
@@ -222,21 +221,21 @@ namespace MuseUI.dialog
             if (mErrorCount > 0)
             {
                 mRejectedIcon.resourceName = "SP_Alert_S_N";
-                string seeDetails = LocStrings.Get(StrIDS.ErrorDetailsTitleLink);
+                string seeDetails = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__errors_found_link_text);
                 if (mErrorCount == 1)
                 {
-                    mRejectedMsg.text = LocStrings.Get(StrIDS.IBEAssetsRejectedErrorSingle, new LocStrings.Substitution("seeDetails", seeDetails));
+                    mRejectedMsg.text = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__error_found, new LocStrings.Substitution("seeDetails", seeDetails));
                 }
                 else
                 {
-                    mRejectedMsg.text = LocStrings.Get(StrIDS.IBEAssetsRejectedErrorCount, new LocStrings.Substitution("count", mErrorCount.ToString()), new LocStrings.Substitution("seeDetails", seeDetails));
+                    mRejectedMsg.text = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__errors_found, new LocStrings.Substitution("count", mErrorCount.ToString()), new LocStrings.Substitution("seeDetails", seeDetails));
                 }
                 mRejectedMsg.linkText = seeDetails;
                 mRejectedMsg.linkClicked += OnLinkClicked;
             }
             else
             {
-                mRejectedMsg.text = LocStrings.Get(StrIDS.IBEAssetsRejectedCount, new LocStrings.Substitution("count", mRejectedCount.ToString()));
+                mRejectedMsg.text = LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeComplete__changes_rejected, new LocStrings.Substitution("count", mRejectedCount.ToString()));
             }
             mRejectedMsg.Invalidate();
         }

@@ -2,7 +2,6 @@ using System;
 
 using Common;
 using Common.UI;
-using DialogManager;
 using System.Diagnostics;
 using MuseCore.merge;
 
@@ -75,7 +74,7 @@ namespace MuseUI.dialog
 
         public void MergeEventHandler(object o, MergeSessionInfo.MergeProgressEventArgs args)
         {
-            if (args.Status == MergeSessionInfo.MergeProgressStatus.PARSING_COMPLETE)
+            if (args.Status == MergeSessionInfo.MergeProgressStatus.ParsingComplete)
             {
                 OnClose();
                 DoClose();
@@ -94,8 +93,8 @@ namespace MuseUI.dialog
 
             mStatusMsg.text =
                 string.IsNullOrWhiteSpace(mCurrentFileName) ?
-                    LocStrings.Get(StrIDS.IBEMergeRegMessage) :
-                        LocStrings.Get(StrIDS.IBEMergeRegMessageWithFile, new LocStrings.Substitution("fileName", mCurrentFileName));
+                    LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeProgress__parsing_files) :
+                        LocStrings.Get(StrIDS.IDS__Dialogs__IBEMergeProgress__parsing_file, new LocStrings.Substitution("fileName", mCurrentFileName));
         }
     }
 }
