@@ -25,6 +25,7 @@ namespace MuseHost
 			InstallDocuments();
 			InstallSitePlanToolbar();
 			InstallModals();
+			InstallMerge();
 			InstallCommands();
 			InstallDragDrop();
 			InstallScrollViews();

@@ -143,7 +143,7 @@ namespace MuseHost.Engine
 		internal static List<KeyValuePair<string, string>> Export(MuseSite site, bool useJSRedirect)
 		{
 			var files = new List<KeyValuePair<string, string>>();
-			var manifest = new XElement("manifest", new XAttribute("build", "1.0"));
+			var manifest = new XElement("manifest", new XAttribute("build", "2018.1.0"), new XAttribute("iceEnabledOptions", "text,image,link"));
 			foreach (SiteRendition rendition in site.siteRenditions.items)
 			{
 				var folder = rendition == site.defaultSiteRendition ? "" : rendition.device.ToLowerInvariant();
@@ -168,7 +168,7 @@ namespace MuseHost.Engine
 			var script = !redirect ? "" : string.Concat(site.siteRenditions.items.Cast<SiteRendition>().Where(r => r.device == "PHONE" || r.device == "TABLET").Select(r =>
 				string.Format("<script>if (matchMedia('(max-width: {0}px)').matches) location.replace('{1}/{2}');</script>\n", r.screenWidth, r.device.ToLowerInvariant(), name)));
 			return "<!DOCTYPE html>\n<html lang=\"" + site.language + "\">\n<head>\n<meta charset=\"utf-8\"/>\n<title>" + WebUtility.HtmlEncode(page.title) + "</title>\n" + script +
-				"</head>\n<body>\n<div id=\"page\" data-muse-uid=\"" + page.uid + "\"></div>\n</body>\n</html>\n";
+				"</head>\n<body>\n<div id=\"page\" data-muse-uid=\"" + page.uid + "\"></div>\n" + string.Concat(page.items.items.Cast<PageItem>().Select(i => i.HTML() + "\n")) + "</body>\n</html>\n";
 		}
 	}
 }

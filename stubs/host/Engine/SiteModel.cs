@@ -243,7 +243,7 @@ namespace MuseHost.Engine
 			site = this;
 			persistContext = new PersistContext { Site = this };
 			undoMgr = new UndoManager { owner = this };
-			db = new DataBase();
+			db = new DataBase { site = this };
 			this.name = string.IsNullOrEmpty(name) ? "Untitled Site" : name;
 			if (!withDefaultPages) return;
 			var desktop = new SiteRendition { site = this };
@@ -288,7 +288,7 @@ namespace MuseHost.Engine
 			if (isClosed) return;
 			db.isClosing = true;
 			isClosed = true;
-			db.isClosed = true;
+			db.closed = true;
 			dispatchEvent(new EventObject("MuseSite.siteClosed"));
 			db.dispatchEvent(new EventObject("DataBaseEvent::CLOSE_COMPLETE"));
 		}
@@ -298,7 +298,8 @@ namespace MuseHost.Engine
 	public partial class DataBase
 	{
 		public bool isClosing { get; internal set; }
-		public bool isClosed { get; internal set; }
+		internal bool closed;
+		public bool isClosed() { return closed; }
 		public bool saveNeeded { get; set; }
 		public bool isRecovered { get; internal set; }
 		public bool isConverted { get; internal set; }

@@ -74,7 +74,7 @@ namespace MuseHost.Engine
 	}
 
 	[ScriptClass("com.adobe.muse.site.styles::StyleUtils")]
-	public class StyleUtils : ASObject
+	public partial class StyleUtils : ASObject
 	{
 		// Each style named by a key of replacements is deleted; what used it would use its replacement (text is not modelled).
 		public static void replaceAndDeleteStyles(MuseSite site, ASObject replacements)
