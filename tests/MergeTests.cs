@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using MuseHost;
@@ -155,9 +156,24 @@ namespace Tests
 			MuseSite site;
 			var n = NewSite(out site);
 			var style = "<div data-muse-uid=\"" + Uid(n, "img") + "\" data-muse-type=\"txt_frame\"><p>Not a text</p></div>";
-			Edit(n, TextEdit(n) + "<div data-muse-uid=\"u9999\" data-muse-type=\"txt_frame\"><p>Deleted</p></div>" + style.Replace("Not a text", "x"), 1000);
-			var output = Merge(n, "ok", "wait 1500", "show", "ok");
-			Assert.Contains("IDS__Dialogs__IBEMergeComplete__errors_found [count=2", output);
+			Program.Type("new " + n + "_img2 com.adobe.muse.pageitem.image::ImageFrame " + n + "_home \"images/logo.png\"");
+			var missing = ImageEdit(n, "images/missing.png").Replace(Uid(n, "img"), Uid(n, "img2"));
+			Edit(n, TextEdit(n) + "<div data-muse-uid=\"u9999\" data-muse-type=\"txt_frame\"><p>Deleted</p></div>" + style.Replace("Not a text", "x") + missing, 1000);
+			Program.Run(() => { Prefs.Set("Strings", "IDS__Dialogs__IBEMergeComplete__errors_found", "Errors"); Prefs.Set("Strings", "IDS__Dialogs__IBEMergeComplete__errors_found_link_text", "Details"); });
+			var merge = System.Threading.Tasks.Task.Run(() => Merge(n, "ok", "wait 1500"));
+			// The completion dialog's link (drawn as "Errors [count=3, seeDetails=Details]") opens the error list.
+			NativeObject link = null;
+			for (var until = DateTime.UtcNow.AddSeconds(20); link == null && DateTime.UtcNow < until; Thread.Sleep(100))
+				try { link = Toolkit.Descendants(Toolkit.Front).FirstOrDefault(w => w.typeName == "OwnerDrawView" && w.parent != null && Toolkit.ID(w.parent) == "rejectedMessageView"); }
+				catch (Exception) { }
+			Assert.NotNull(link);
+			foreach (var line in new[] { "mouse #" + link.handle.ToInt64().ToString("x") + " down 170 5", "wait 500", "show", "ok", "ok" }) Host.Enqueue(line);
+			var output = merge.Result;
+			Assert.Contains("[opened DialogController \"IDS__Dialogs__Merge__title\"]", output);
+			Assert.Contains("\"IDS__Dialogs__Merge__errors_found [numErrors=3]\"", output);
+			Assert.Contains("\"IDS__Dialogs__Merge__text_style_changed\"", output);
+			Assert.Contains("\"IDS__Dialogs__Merge__missing_item\"", output);
+			Assert.Contains("\"ImageFrame " + Uid(n, "img2") + "\"", output);
 			Assert.Contains("done called with (\"done\")", output);
 			Assert.Equal("\"Welcome to our new shop\"", Get(n + "_tf.text"));
 			Assert.Equal("\"images/logo.png\"", Get(n + "_img.src"));
@@ -171,6 +187,34 @@ namespace Tests
 			Edit(n, "<div ice:muse_uid=\"" + Uid(n, "tf") + "\" ice:editable=\"text\"><p>Welcome back</p></div>", 1000, "2014.3.1");
 			Assert.Contains("done called with (\"done\")", Merge(n, "ok", "wait 1500", "ok"));
 			Assert.Equal("\"Welcome back\"", Get(n + "_tf.text"));
+		}
+
+		// The hosting-service merge: the same edits read from the site's storage through the REST client (signed in
+		// to the service and to the site first), applied, and the timestamp stored for the service site.
+		[Fact]
+		public void BcMergeReadsTheSiteStorageThroughTheClientAndAppliesTheEdits()
+		{
+			MuseSite site;
+			var n = NewSite(out site);
+			var user = "merge" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			BcServer.BcServerHost.AddAccount(user, "secret");
+			var id = BcServer.BcServerHost.AddSite(user, n);
+			Program.Type("call \"BCAPI.BCAPIASShim, BCAPI\" SignIn fn:signedin \"" + user + "\" \"secret\"", "wait 500");
+			var start = "call \"MuseUI.IBEMergeUIController, MuseUI\" StartBCMergeFromAS " + n + " \"\" \"" + id + "\" fn:done false \"explicit\"";
+			Assert.Contains("done called with (\"noChanges\")", Modal(start));
+			Edit(n, TextEdit(n), 1000);
+			foreach (var file in new[] { "muse_manifest.xml", "index.html", "ibe_log.xml" })
+			{
+				var content = File.ReadAllText(Path.Combine(mServers.ftp.root, n, file));
+				object[] answer = null;
+				var done = new FunctionObject("up", (self, a) => { answer = a; return Undefined.Value; });
+				Program.Run(() => { object r; return Bridge.TryCallMethod("BCAPI.BCAPIASShim, BCAPI", "UploadTextFile", new object[] { id, "/" + file, content, 30, 1, done }, out r); });
+				Program.WaitFor(() => answer != null);
+			}
+			var output = Modal(start, "ok", "wait 1500", "ok");
+			Assert.Contains("done called with (\"done\")", output);
+			Assert.Equal("\"Welcome to our new shop\"", Get(n + "_tf.text"));
+			Assert.Equal(1000.0, Program.Run(() => ICESyncInfo.getICESyncTimestamp(site, id, "")));
 		}
 	}
 }

@@ -57,6 +57,10 @@ namespace MuseHost
 				var child = Descendants(o).FirstOrDefault(c => ID(c) == (string)a[2]);
 				return child != null ? Wrap(child, (string)a[1]) : 0L;
 			});
+			// Text is measured as the absent renderer would roughly lay it out: half the font size a character, one
+			// line of 1.25 times the size.
+			On("DotNetFont.getStringWidthCallback", (o, a) => (float)(((string)a[1] ?? "").Length * Convert.ToSingle(Get<object>(o, "Size") ?? 12f) / 2));
+			On("DotNetFont.getStringHeightCallback", (o, a) => Convert.ToSingle(Get<object>(o, "Size") ?? 12f) * 1.25f);
 			On("initializeDotNetDrawingCallback", (o, a) =>
 			{
 				var drawbotID = (long)Bridge.Callback("Muse", "createProxiedManagedObject").DynamicInvoke((string)a[1], (string)a[2]);

@@ -139,6 +139,24 @@ namespace MuseHost.Engine
 	{
 		public static void setAltText(PageItem pi, string altText) { pi.setGraphicAttr("codegen_Alt", altText, null); }
 		public static void setCodeGenTitle(PageItem pi, string title) { pi.setGraphicAttr("codegen_Title", title, null); }
+		// Items sit on the page itself (no groups here): nothing is added to their own position.
+		public static double getXOffset(PageItem pi, object rc) { return 0; }
+		public static double getYOffset(PageItem pi, object rc) { return 0; }
+	}
+
+	// A page item chosen in the merge's lists: its page becomes the active page and the item the selection.
+	[ScriptClass("com.adobe.muse.pageitem.common.selection::SelectionUtils")]
+	public class SelectionUtils : ASObject
+	{
+		internal static readonly List<PageItem> selection = new List<PageItem>();
+		// how: 0 adds to the selection, else it replaces it.
+		public static void selectPageItem(PageItem pageItem, int how) { if (how != 0) selection.Clear(); selection.Add(pageItem); }
+		public static bool goToPageItem(PageItem pageItem)
+		{
+			Runtime.SetProperty(ActiveContext.instance, "activePage", pageItem.parentPage);
+			selectPageItem(pageItem, 1);
+			return true;
+		}
 	}
 
 	[ScriptClass("com.adobe.muse.site::SiteResolutionType")]
