@@ -216,5 +216,20 @@ namespace Tests
 			Assert.Equal("\"Welcome to our new shop\"", Get(n + "_tf.text"));
 			Assert.Equal(1000.0, Program.Run(() => ICESyncInfo.getICESyncTimestamp(site, id, "")));
 		}
+
+		// A page logged as edited with nothing in it to apply: merging all still completes, so that the completion
+		// dialog can be closed, and the outcome is reported once.
+		[Fact]
+		public void MergingAllWithNothingToApplyCompletesOnce()
+		{
+			MuseSite site;
+			var n = NewSite(out site);
+			Edit(n, "", 1000);
+			var output = Merge(n, "ok", "wait 1500", "show", "ok");
+			Assert.Contains("ProgressBar id=progressBar value=100", output);
+			Assert.Contains("TextButton id=okButton \"IDS__Dialogs__IBEMergeComplete__done\"\n", output.Replace("\r", ""));
+			Assert.Single(output.Split('\n'), line => line.StartsWith("done called with"));
+			Assert.Equal("\"Welcome to our shop\"", Get(n + "_tf.text"));
+		}
 	}
 }

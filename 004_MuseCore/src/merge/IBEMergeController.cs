@@ -614,7 +614,8 @@ namespace MuseCore.merge
 
                     mInfo.UpdateMergeProgressStatus(MergeSessionInfo.MergeProgressStatus.ParsingComplete);
 
-                    if (mInfo.dataProvider.Count == 0)
+                    // With the completion dialog up, an empty merge still runs to completion so that the dialog can close.
+                    if (mInfo.dataProvider.Count == 0 && !(mMergeType == IBEMergeUIResponse.MergeAll && mUIController.RunningModal))
                     {
                         mResult = IBEMergeResultStatus.NoChanges;
                         mStatus = IBEMergeStatus.Log;
