@@ -159,15 +159,14 @@ namespace Tests
 			Program.Type("new " + n + "_img2 com.adobe.muse.pageitem.image::ImageFrame " + n + "_home \"images/logo.png\"");
 			var missing = ImageEdit(n, "images/missing.png").Replace(Uid(n, "img"), Uid(n, "img2"));
 			Edit(n, TextEdit(n) + "<div data-muse-uid=\"u9999\" data-muse-type=\"txt_frame\"><p>Deleted</p></div>" + style.Replace("Not a text", "x") + missing, 1000);
-			Program.Run(() => { Prefs.Set("Strings", "IDS__Dialogs__IBEMergeComplete__errors_found", "Errors"); Prefs.Set("Strings", "IDS__Dialogs__IBEMergeComplete__errors_found_link_text", "Details"); });
 			var merge = System.Threading.Tasks.Task.Run(() => Merge(n, "ok", "wait 1500"));
-			// The completion dialog's link (drawn as "Errors [count=3, seeDetails=Details]") opens the error list.
+			// The completion dialog's link (drawn as "3 edits could not be applied. See details", the host's own texts) opens the error list.
 			NativeObject link = null;
 			for (var until = DateTime.UtcNow.AddSeconds(20); link == null && DateTime.UtcNow < until; Thread.Sleep(100))
 				try { link = Toolkit.Descendants(Toolkit.Front).FirstOrDefault(w => w.typeName == "OwnerDrawView" && w.parent != null && Toolkit.ID(w.parent) == "rejectedMessageView"); }
 				catch (Exception) { }
 			Assert.NotNull(link);
-			foreach (var line in new[] { "mouse #" + link.handle.ToInt64().ToString("x") + " down 170 5", "wait 500", "show", "ok", "ok" }) Host.Enqueue(line);
+			foreach (var line in new[] { "mouse #" + link.handle.ToInt64().ToString("x") + " down 200 5", "wait 500", "show", "ok", "ok" }) Host.Enqueue(line);
 			var output = merge.Result;
 			Assert.Contains("[opened DialogController \"IDS__Dialogs__Merge__title\"]", output);
 			Assert.Contains("\"IDS__Dialogs__Merge__errors_found [numErrors=3]\"", output);

@@ -68,12 +68,18 @@ namespace Tests
 		public void PagePropertiesRefuseAnEmptyNameThenKeepTheMetadata()
 		{
 			NewSite();
+			// A page besides the home page, whose file name and export can be changed.
+			Program.Type("callfn site createNewPage site.defaultSiteRendition \"Team\"", "let p site.defaultSiteRendition.siteMap.subPages.1.page");
 			var output = Program.TypeWhileModal(PageProperties, "set pageprop_pageName  ", "ok", "answer ok",
-				"set pageprop_pageName About us", "set pageprop_metadataDescription All about us", "check pageprop_filenameSameAsName false",
+				"set pageprop_pageName About us", "set pageprop_pageTitle Too early", "check pageprop_titleSameAsName false", "set pageprop_pageTitle Who we are",
+				"set pageprop_metadataDescription All about us", "check pageprop_filenameSameAsName false",
 				"set pageprop_pageFilename about us!", "select pageprop_navMenuOptions 0", "check pageprop_exportPage false", "set prop_numColumns 8", "ok");
 			Assert.Contains("kEmptyPageNameError", output);
 			Assert.Contains("the dialog stays open", output);
+			// The title edit is enabled once "same as page name" is unchecked.
+			Assert.Contains("pageprop_pageTitle \"About us\" cell=\"pageprop_pageTitle\" disabled is disabled", output);
 			Assert.Equal("\"About us\"", Get("p.title"));
+			Assert.Equal("\"Who we are\"", Get("p.metaData.pageTitle"));
 			Assert.Equal("\"All about us\"", Get("p.metaData.description"));
 			Assert.Equal("\"about-us\"", Get("p.metaData.pageFilename"));
 			Assert.Equal("\"excludePageTree\"", Get("p.navigationOption"));

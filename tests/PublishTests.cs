@@ -128,7 +128,6 @@ namespace Tests
 			try
 			{
 				SignIn(NewAccount());
-				Program.Run(() => { Prefs.Set("Strings", "IDS__Dialogs__TypekitPrePublish__message", "Web fonts: {0}."); return 0; });
 				var site = NewSite("PubChecks");
 				Program.Type("new photo com.adobe.muse.site.links::PlacedFile PubChecks \"/no/such/photo.png\"", "put PubChecks.preflightNoticeListLength 2",
 					"callfn PubChecks.fontUIDs push \"typekit:proxima-nova\"", "callfn PubChecks.fontUIDs push \"typekit:unused\"",

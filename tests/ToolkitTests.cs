@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Common;
 using Common.Geometry;
@@ -48,8 +49,28 @@ namespace Tests
 		[Fact]
 		public void TestDialogWidgetsReachTheirHandlersAndOkOrCancelEndsIt()
 		{
-			var output = InvokeWhileTyping("testDialog", "set te Hello there", "check chk", "check r1", "click btn", "show", "ok");
+			var run = Task.Run(() => InvokeWhileTyping("testDialog"));
+			// Once the dialog is up: its swatch with a chooser host, and its list box, heard through the list's own event.
+			NativeObject chooserSwatch = null;
+			var checks = new List<string>();
+			for (var until = DateTime.UtcNow.AddSeconds(20); chooserSwatch == null && DateTime.UtcNow < until; System.Threading.Thread.Sleep(100))
+				try { chooserSwatch = Toolkit.Descendants(Toolkit.Front).FirstOrDefault(w => w.typeName == "Swatch" && Equals(Toolkit.Get<string>(w, "ToolTip"), "Doesn't match")); }
+				catch (Exception) { }
+			var list = (ListBox)Toolkit.Managed(Toolkit.Descendants(Toolkit.Front).First(w => w.typeName == "ListBox"));
+			list.checkStateUserChanged += (box, item, isChecked, isMixed) => checks.Add(item.text + "=" + isChecked);
+			var swatch = "#" + chooserSwatch.handle.ToInt64().ToString("x");
+			foreach (var line in new[] { "click " + swatch, "color " + swatch + " 0 0.5 1", "check Paul true", "set te Hello there", "check chk", "check r1", "click btn",
+				"set te Again", "show", "ok" }) Host.Enqueue(line);
+			var output = run.Result;
+			// The chooser host is asked for the selection's colour, then takes the colour chosen; the swatch's own change is not raised.
+			Assert.Contains("GetRGBColorFromSelection called for \nUpdatePopupSwatchColor called for  ColorRGBA #FF0000FF", output);
+			Assert.Contains("CommitColor called for  Common.Actionscript.Obj ColorRGBA #0080FFFF\nUpdatePopupSwatchColor called for  ColorRGBA #0080FFFF\n"
+				+ "UpdateColorToolTip called for  ColorRGBA #0080FFFF\nSwatchPropertyChange called for \n", output);
+			Assert.DoesNotContain("This shouldn't happen", output);
+			Assert.Equal(new[] { "Paul=True" }, checks);
 			Assert.Contains("Text changed to: Hello there", output);
+			// A disabled edit takes no typing.
+			Assert.Contains("TextEdit id=te \"Hello there\" disabled is disabled", output);
 			Assert.Contains("Checkbox value is now checked", output);
 			Assert.Contains("Selected index is 1", output);
 			// The button disables the others and empties the list.
@@ -136,6 +157,8 @@ namespace Tests
 			var output = Program.Type("invoke TestAssembly.testWindow", "windows", "show");
 			Program.Run(() => Commands.Run("close"));
 			Assert.Contains("DocWindow \"Test\"", output);
+			// The window's background is drawn over its whole frame.
+			Assert.Contains("| Path.lineTo({x=800 y=600})", output);
 			Assert.Contains("| Fill.fillPath", output);
 			Assert.Contains("| Font.drawString", output);
 			Assert.Contains("| Clip.pushClip", output);

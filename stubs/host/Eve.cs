@@ -176,6 +176,9 @@ namespace MuseHost
 			eve.cells[name] = value;
 			ShowCellWidgets(dialog, name);
 			if (eve.monitored.Contains(name)) Raise(dialog, "CellValueChangedCallback", name, NewAny(value.Clone()));
+			// The controls follow each change a person makes: the controller enables them anew. (It updates their values
+			// itself where a change needs it: an update here would put back values that the dialog keeps until OK.)
+			if (!Get<bool>(dialog, "Closed")) Raise(dialog, "EnableControlsCallback");
 		}
 
 		// An EVE popup whose items come from a cell (an array of {name, value}): the names shown, the values its cell takes.
@@ -240,6 +243,9 @@ namespace MuseHost
 			{
 				LoadLayout(o, (string)a[1]);
 				foreach (var hook in new[] { "InitCellsCallback", "InitControlsCallback", "ConnectControlsCallback", "CreationCompleteCallback" }) Raise(o, hook);
+				// Once built, the controller updates and enables its controls.
+				Raise(o, "UpdateControlsCallback");
+				Raise(o, "EnableControlsCallback");
 				return null;
 			});
 			On("EveDialogController.runModalCallback", (o, a) => { Open(o); RunModal(() => Get<bool>(o, "Closed")); return null; });

@@ -2,7 +2,7 @@
  * Part of the stand-in for the absent native host: the program's own exports ("Muse.exe") that the
  * parts' start needs: the player handle, trace and log, system paths, platform, and the localised string
  * table. The native string table is absent: a string answers its StrIDS member's name (or the text set for it in the
- * preference store Strings) and substitutions.
+ * preference store Strings, whose defaults strings.json gives) and substitutions.
  */
 using System;
 using System.Collections.Generic;
@@ -68,10 +68,16 @@ namespace MuseHost
 		{
 			var type = Type.GetType("Common.StrIDS, Common");
 			var name = (type != null ? Enum.GetName(type, id) : null) ?? "IDS#" + id;
-			// A text given for the string in the preference store Strings stands in for the table's.
-			name = Prefs.Get("Strings", name) as string ?? name;
-			return sSubstitutions.Count == 0 ? name : name + " [" + string.Join(", ", sSubstitutions.Select(s => s.Key + "=" + s.Value)) + "]";
+			// A text given for the string in the preference store Strings (or among its defaults) stands in for the table's;
+			// a substitution goes in at its {name}, the others are shown after the text.
+			var text = Prefs.Get("Strings", name) as string ?? (string)sStringDefaults.Value[name] ?? name;
+			var rest = sSubstitutions.Where(s => !text.Contains("{" + s.Key + "}")).ToList();
+			foreach (var s in sSubstitutions) text = text.Replace("{" + s.Key + "}", s.Value);
+			return rest.Count == 0 ? text : text + " [" + string.Join(", ", rest.Select(s => s.Key + "=" + s.Value)) + "]";
 		}
+
+		static readonly Lazy<Newtonsoft.Json.Linq.JObject> sStringDefaults = new Lazy<Newtonsoft.Json.Linq.JObject>(() =>
+			Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(MuseExports).Assembly.Location), "strings.json"))));
 
 		static readonly string[] kUnits = { "", "pt", "in", "mm", "cm", "p", "%", "°", "Q", "", "px", "H", "s" };
 

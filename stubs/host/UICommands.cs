@@ -32,7 +32,7 @@ namespace MuseHost
 				if (front != null && Eve(front) != null && Eve(front).cells.ContainsKey(a[0]) && !Descendants(Container(front)).Any(w => ID(w) == a[0] || Get<string>(w, "Cell") == a[0]))
 					ChangeCell(front, a[0], AnyValue.Parse(value, Eve(front).cells[a[0]]));
 				else
-					SetValue(Find(a[0]), value);
+					SetValue(Usable(Find(a[0])), value);
 			});
 			Commands.Add("click", "click ID [shift|alt|ctrl|cmd...]      click a button (with modifier keys)", a =>
 			{
@@ -41,7 +41,7 @@ namespace MuseHost
 				Click(Find(a[0]), keys);
 			});
 			Commands.Add("check", "check ID [true|false]                 check or uncheck a checkbox or radio button", a =>
-				SetChecked(Find(a[0]), a.Count < 2 || bool.Parse(a[1])));
+				SetChecked(Usable(Find(a[0])), a.Count < 2 || bool.Parse(a[1])));
 			Commands.Add("action", "action NAME [VALUE]                   run a named action of the front dialog", a =>
 				EveAction(Front, a[0], a.Count > 1 ? AnyValue.Parse(string.Join(" ", a.Skip(1)).Trim('"')) : null));
 			Commands.Add("ok", "ok                                    OK (Enter) in the front dialog", a => Confirm(true));
@@ -72,7 +72,21 @@ namespace MuseHost
 					color.GetType().GetField(f.n).SetValue(color, channels[f.i]);
 				swatch.values["Color"] = color;
 				swatch.values.Remove("ColorNone");
-				Raise(swatch, "HandleChangeCallback", color);
+				var host = NativeObjects.Find(Get<object>(swatch, "SwatchChooserHost"));
+				if (host == null) Raise(swatch, "HandleChangeCallback", color);
+				else
+				{
+					// A swatch with a chooser host hands the colour to the host, as the toolkit's chooser does: committed
+					// to the front site, then shown in the chooser and the tool tip (colours cross packed as ARGB).
+					Func<int, uint> channel = i => (uint)Math.Round(channels[i] * 255) & 0xFF;
+					var argb = channel(3) << 24 | channel(0) << 16 | channel(1) << 8 | channel(2);
+					Raise(host, "IsEditableCallback");
+					Raise(host, "CommitColorCallback", Engine.Runtime.ToAtom(Engine.ActiveContext.instance.frontDoc), argb);
+					Raise(host, "UpdatePopupSwatchColorCallback", argb);
+					Raise(host, "UpdateColorToolTipCallback", argb);
+					Raise(host, "SwatchPropertyChangedCallback");
+				}
+				CloseChooser(swatch);
 			});
 			Commands.Add("mouse", "mouse ID move|down|up|exit [X Y] [right] [double]  the mouse over a widget (X Y inside it, else its middle)", a =>
 			{

@@ -72,6 +72,22 @@ namespace MuseHost
 				return null;
 			});
 
+			// A swatch's colour chooser: open until a colour is chosen (`color`) or the code closes it.
+			On("Swatch.openPopupCallback", (o, a) =>
+			{
+				o.values["ChooserOpen"] = true;
+				Console.WriteLine("[colour chooser of {0} open] (color ID R G B)", Describe(o));
+				// A chooser host tells the chooser the colour of what is selected.
+				var host = NativeObjects.Find(Get<object>(o, "SwatchChooserHost"));
+				if (host != null)
+				{
+					Raise(host, "IsEditableCallback");
+					Raise(host, "UpdatePopupSwatchColorCallback", Raise(host, "GetRGBColorFromSelectionCallback"));
+				}
+				return null;
+			});
+			On("Swatch.closePopupCallback", (o, a) => { CloseChooser(o); return null; });
+
 			// Code-built dialogs: the children live in the dialog's root.
 			On("Dialog.initDialogCallback", (o, a) =>
 			{
@@ -95,6 +111,8 @@ namespace MuseHost
 			// Windows
 			On("Window.initializeWindowCallback", (o, a) =>
 			{
+				// A new window has the toolkit's default frame until the code sets one.
+				if (!o.values.ContainsKey("Bounds")) o.values["Bounds"] = Activator.CreateInstance(FindType("Common.Geometry.RectF32"), 0f, 0f, 800f, 600f);
 				Raise(o, "CreateChildrenCallback");
 				if (o.typeName == "DocWindow") Raise(o, "UpdateTitlesCallback");
 				Open(o);
@@ -188,6 +206,13 @@ namespace MuseHost
 			return t.GetField("w").GetValue(rect) + "x" + t.GetField("h").GetValue(rect);
 		}
 
+		static void CloseChooser(NativeObject swatch)
+		{
+			if (!swatch.values.Remove("ChooserOpen")) return;
+			Raise(swatch, "HandlePopupClosingCallback");
+			Console.WriteLine("[colour chooser closed]");
+		}
+
 		public static void EndDialog(NativeObject dialog, int response)
 		{
 			Raise(dialog, "BeforeEndModalCallback");
@@ -203,9 +228,16 @@ namespace MuseHost
 		}
 
 		#region Input
-		public static void Click(NativeObject w, byte modKeys = 0)
+		// A person can use a widget only while it is enabled.
+		static NativeObject Usable(NativeObject w)
 		{
 			if (!Get<bool>(w, "Enabled", true)) throw new InvalidOperationException(Describe(w) + " is disabled");
+			return w;
+		}
+
+		public static void Click(NativeObject w, byte modKeys = 0)
+		{
+			Usable(w);
 			var window = WindowOf(w);
 			switch (w.typeName)
 			{
@@ -226,8 +258,11 @@ namespace MuseHost
 
 		public static void SetChecked(NativeObject w, bool isChecked)
 		{
+			if (w.typeName == "ListBoxItem" && !Get<bool>(w.parent, "UseCheckboxes")) throw new InvalidOperationException(Describe(w) + " has no check box");
 			w.values["Checked"] = isChecked;
 			w.values.Remove("Mixed");
+			// A list item's check box tells the item itself.
+			if (w.typeName == "ListBoxItem") { Raise(w, "HandleCheckStateChangedCallback", isChecked, false); return; }
 			if (w.typeName == "RadioButton" && w.parent != null && isChecked)
 				foreach (var sibling in w.parent.children.Where(s => s != w && s.typeName == "RadioButton")) sibling.values["Checked"] = false;
 			Raise(w, "HandleChangeCallback", isChecked);
