@@ -93,6 +93,9 @@ namespace Tests
 			Assert.Equal("4", Get("site.undoMgr.undoCount"));
 			Assert.Equal(20, Program.Run(() => MuseCore.ApplicationProperties.sitemapThumbnailSize));
 			Assert.True(Program.Run(() => MuseCore.ApplicationProperties.sitemapLayoutVertical));
+			// Zoomed, the size field shows the size the window now has.
+			Program.Type("click planZoomIn", "wait 200");
+			Assert.Contains("\"21\" value=21", Program.Type("show planThumbSize"));
 			Program.Type("check planVertical false", "check planMasterBadges true", "check planThumbnails true", "wait 100");
 		}
 
@@ -136,8 +139,8 @@ namespace Tests
 			Assert.Contains("\"Start\"", Program.Type("show " + edit));
 		}
 
-		// A page's node dragged onto another's: pressed, moved (the drag runs until it is dropped), dropped.
-		static string Drag(string from, string to, string action)
+		// A page's node dragged onto another's (at a point of it, else its middle): pressed, moved (the drag runs until it is dropped), dropped.
+		static string Drag(string from, string to, string action, string point = "")
 		{
 			// Pressed on the thumbnail, just above the page's name.
 			var at = Program.Run(() =>
@@ -147,7 +150,7 @@ namespace Tests
 				return new[] { (int)(f("l") + f("w") / 2), (int)f("t") - 10 };
 			});
 			Program.Type("mouse " + Node(from) + " down " + at[0] + " " + at[1]);
-			var output = Program.TypeWhileModal("mouse " + Node(from) + " move " + (at[0] + 5) + " " + (at[1] + 5), "drag " + Node(to) + " " + action);
+			var output = Program.TypeWhileModal("mouse " + Node(from) + " move " + (at[0] + 5) + " " + (at[1] + 5), "drag " + Node(to) + " " + point + action);
 			Program.Type("wait 300");
 			return output;
 		}
@@ -167,6 +170,16 @@ namespace Tests
 			// The copy's title comes from the string table (its name, with the original's title).
 			Assert.StartsWith("Home[Contact,IDS__SitePlan__DuplicateTitle [original=About", Tree());
 			Assert.EndsWith("],About", Tree());
+			// Left of a sibling's thumbnail is before it, right of it after it: one undo step each; a copy is put there too.
+			var undo = int.Parse(Get("site.undoMgr.undoCount"));
+			Drag("About", "Home", "move", "5 70 ");
+			Assert.Equal("About,Home[Contact,IDS__SitePlan__DuplicateTitle [original=About, number=]]", Tree());
+			Assert.Equal(undo + 1, int.Parse(Get("site.undoMgr.undoCount")));
+			Program.Type("keys alt");
+			Drag("Contact", "IDS__SitePlan__DuplicateTitle [original=About, number=]", "copy", "190 70 ");
+			Program.Type("keys");
+			Assert.Equal("About,Home[Contact,IDS__SitePlan__DuplicateTitle [original=About, number=],IDS__SitePlan__DuplicateTitle [original=Contact, number=]]", Tree());
+			Assert.Equal(undo + 2, int.Parse(Get("site.undoMgr.undoCount")));
 			Program.Type("click planNewMaster", "wait 200");
 			Drag("B-Master", "About", "link");
 			Assert.Equal("B-Master", Program.Run(() => ((MuseHost.Engine.SiteRendition)Commands.Globals["r"]).pages.source.items.Cast<MuseHost.Engine.PagePageItem>().First(p => p.title == "About").masterPage.title));
@@ -181,6 +194,10 @@ namespace Tests
 			Assert.Equal("1", Get("site.undoMgr.undoCount"));
 			Program.Type("mouse " + Node("Home") + " down double", "mouse " + Node("Home") + " up double", "wait 200");
 			Assert.Equal("\"Home\"", Get("com.adobe.muse.framework::ActiveContext.instance.activePage.title"));
+			// Set in the model (as an undo does), the window follows and adds no undo step.
+			Program.Type("put home.siteNode.collapsed false", "wait 200");
+			Assert.Contains("IDS__SitePlan__Tooltips__CollapsePageTooltip", Program.Type("show " + Button("Home", "CollapsePageTooltip")));
+			Assert.Equal("1", Get("site.undoMgr.undoCount"));
 		}
 
 		[Fact]
@@ -207,6 +224,15 @@ namespace Tests
 			Program.Type("wait 200");
 			Assert.EndsWith("Plan.muse\"", Get("site.file.nativePath"));
 			Assert.Equal("true", Get("site.isClosed"));
+			// Opened from its file, the site has nothing to save until a page is deleted by its node's button (the engine's
+			// own deletePage); closing asks, and the window closes once.
+			Program.Type("callfn com.adobe.muse.site::SiteFacade openDocumentWithURL site.file.nativePath", "wait 300");
+			Assert.Contains("SiteWindow \"Plan\"", Program.Type("windows"));
+			Program.Type("click " + Button("About", "DeletePageTooltip"), "wait 200");
+			Assert.Contains("SiteWindow \"*Plan\"", Program.Type("windows"));
+			var closing = Program.TypeWhileModal("close", "answer no");
+			Assert.Contains("IDS__Site__UnsavedChanges", closing);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(closing, @"\[closed SiteWindow"));
 			// A site the engine closes closes its window.
 			Program.Type("invoke MuseCore.newDocument fn:other true \"Other\"", "wait 300", "callfn com.adobe.muse.site::SiteFacade closeFromNative other");
 			Assert.DoesNotContain("Other", Program.Type("windows"));
@@ -218,6 +244,7 @@ namespace Tests
 			Assert.Equal("Small", Tree());
 			Program.Type("let two com.adobe.muse.framework::ActiveContext.instance.frontDoc", "callfn two deleteSiteRendition 1", "wait 200");
 			Assert.Equal("Home", Tree());
+			Assert.Contains("\"DESKTOP\" selected=2 tooltip=\"IDS__Sitemap__DesktopButton\" items=[\"DESKTOP\"]", Program.Type("show planDevice"));
 		}
 	}
 }

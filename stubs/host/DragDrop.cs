@@ -72,16 +72,22 @@ namespace MuseHost
 		}
 
 		// Drops on the drop target that holds the widget, if it wants drops: enter, over (answering an action), then
-		// drop, or leave when the action answered is not one asked for; the drop's answer is the result.
-		static int Drop(NativeObject send, NativeObject widget, int asked)
+		// drop, or leave when the action answered is not one asked for; the drop's answer is the result. The drop is at
+		// a point inside the widget (X Y), else at the target's middle.
+		static int Drop(NativeObject send, NativeObject widget, int asked, float[] at)
 		{
 			var target = widget;
-			while (target != null && target.typeName != "DropTargetContainerView") target = target.parent;
+			// The point in the target's own coordinates.
+			for (; target != null && target.typeName != "DropTargetContainerView"; target = target.parent)
+			{
+				var bounds = Get<object>(target, "Bounds");
+				if (at != null && bounds != null) at = new[] { at[0] + Rect(bounds)[0], at[1] + Rect(bounds)[1] };
+			}
 			if (target == null || !Equals(Raise(target, "DoWantsDragDropEventsCallback"), true)) { Console.WriteLine("  " + Describe(widget) + " takes no drops"); return 0; }
 			var received = Create("ReceiveData");
 			received.values["Send"] = send;
-			var size = Viewable(target);
-			var args = new object[] { Activator.CreateInstance(FindType("Common.Geometry.PointF32"), size[2] / 2, size[3] / 2), Wrap(received, "Common.UI.ReceiveData"),
+			if (at == null) at = new[] { Viewable(target)[2] / 2, Viewable(target)[3] / 2 };
+			var args = new object[] { Activator.CreateInstance(FindType("Common.Geometry.PointF32"), at[0], at[1]), Wrap(received, "Common.UI.ReceiveData"),
 				Enum.ToObject(FindType("Common.UI.DropAction"), 0) };
 			try
 			{
@@ -121,7 +127,7 @@ namespace MuseHost
 			{
 				o.values["Allowed"] = Convert.ToInt32(a[1]);
 				sDragging = o;
-				Console.WriteLine("[dragging {0} from {1}] (drag TARGET [copy|move|link] or drag cancel)", DragTypes(o).Count > 0 ? string.Join(", ", DragTypes(o)) : "nothing", Describe(Get<NativeObject>(o, "Source")));
+				Console.WriteLine("[dragging {0} from {1}] (drag TARGET [X Y] [copy|move|link] or drag cancel)", DragTypes(o).Count > 0 ? string.Join(", ", DragTypes(o)) : "nothing", Describe(Get<NativeObject>(o, "Source")));
 				RunModal(() => sDragging != o);
 				return Get<int>(o, "Result");
 			});
@@ -152,15 +158,22 @@ namespace MuseHost
 			On("ReceiveData.getModKeysCallback", (o, a) => HeldKeys);
 			On("ReceiveData.getRecentModKeysCallback", (o, a) => HeldKeys);
 
-			Commands.Add("drag", "drag TARGET [copy|move|link]|cancel   drop what is being dragged on a widget (id or #handle), or cancel the drag", a =>
+			Commands.Add("drag", "drag TARGET [X Y] [copy|move|link]|cancel   drop what is being dragged on a widget (id or #handle; X Y inside it, else its middle), or cancel the drag", a =>
 			{
 				var send = sDragging;
 				if (send == null) { Console.WriteLine("nothing is being dragged"); return; }
 				int allowed = Get<int>(send, "Allowed"), asked = allowed;
-				if (a[0] != "cancel" && a.Count > 1 && (!kDropActions.TryGetValue(a[1], out asked) || (asked & allowed) == 0)) { Console.WriteLine("the drag allows no " + a[1]); return; }
+				Func<string, bool> isNumber = x => float.TryParse(x, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _);
+				var numbers = a.Skip(1).Where(isNumber).Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				var action = a.Skip(1).FirstOrDefault(x => !isNumber(x));
+				if (a[0] != "cancel" && (numbers.Length != 0 && numbers.Length != 2 || action != null && (!kDropActions.TryGetValue(action, out asked) || (asked & allowed) == 0)))
+				{
+					Console.WriteLine(numbers.Length == 1 ? "a point is X Y" : "the drag allows no " + action);
+					return;
+				}
 				var widget = a[0] == "cancel" ? null : Find(a[0]);
 				if (a[0] != "cancel" && widget == null) { Console.WriteLine("no widget " + a[0]); return; }
-				var result = widget == null ? 0 : Drop(send, widget, asked);
+				var result = widget == null ? 0 : Drop(send, widget, asked, numbers.Length == 2 ? numbers : null);
 				send.values["Result"] = result;
 				sDragging = null;
 				Console.WriteLine("[drag ended: {0}]", Enum.ToObject(FindType("Common.UI.DropAction"), result));

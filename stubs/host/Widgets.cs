@@ -195,8 +195,10 @@ namespace MuseHost
 			Close(dialog);
 		}
 
+		// A window that is closed already (its own code closed it) is not closed again.
 		public static void CloseWindow(NativeObject window)
 		{
+			if (Get<bool>(window, "Closed")) return;
 			Raise(window, "WillCloseCallback");
 			Close(window);
 			Raise(window, "DidCloseCallback");

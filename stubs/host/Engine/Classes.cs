@@ -314,7 +314,7 @@ namespace MuseHost.Engine
 			source.items.Insert(index, item);
 			Changed("add", index, item);
 		}
-		public object removeItemAt(int index)
+		public virtual object removeItemAt(int index)
 		{
 			var item = getItemAt(index);
 			source.items.RemoveAt(index);

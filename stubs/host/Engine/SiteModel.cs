@@ -1,7 +1,7 @@
 /*
  * Part of the stand-in for the absent script engine: the site model that the managed parts call. A site
  * has renditions (a desktop one to start with) whose site map holds page nodes; the undo manager records
- * the property changes made inside a user action so that a rollback undoes them. Plain C# classes doing
+ * the changes made inside a user action so that a rollback undoes them. Plain C# classes doing
  * the real work on their input; members the parts do not call are left out.
  */
 using System;
@@ -57,10 +57,13 @@ namespace MuseHost.Engine
 			return action;
 		}
 
-		// A change made while an action is open belongs to the innermost one.
+		// A change made while an action is open belongs to the innermost one; one made outside any (the engine's own
+		// operation) is no undo step, but the site has changes to save.
 		internal void Record(ASObject target, string key, object oldValue)
 		{
-			if (mOpen.Count > 0 && !inUndoRedo) mOpen[mOpen.Count - 1].changes.Add(Tuple.Create(target, key, oldValue));
+			if (inUndoRedo) return;
+			if (mOpen.Count > 0) mOpen[mOpen.Count - 1].changes.Add(Tuple.Create(target, key, oldValue));
+			else if (owner != null) Runtime.SetProperty(owner.db, "saveNeeded", true);
 		}
 
 		internal void Finish(UserAction action, bool rollback)
@@ -77,7 +80,8 @@ namespace MuseHost.Engine
 				finally { inUndoRedo = false; }
 			}
 			else if (mOpen.Count > 0) mOpen[mOpen.Count - 1].changes.AddRange(action.changes);
-			else
+			// An action that changed nothing is no undo step.
+			else if (action.changes.Count > 0)
 			{
 				mDone.Add(action);
 				// The site has changes to save.
@@ -86,13 +90,13 @@ namespace MuseHost.Engine
 		}
 	}
 
-	// A model object of a site: its property changes go to the site's undo manager.
+	// A model object of a site: its property changes go to the site's undo manager (a value set again is no change).
 	public class ModelObject : EventDispatcher
 	{
 		internal MuseSite site;
 		internal override void PropertyChanged(string key, object oldValue, object newValue)
 		{
-			if (site != null) site.undoMgr.Record(this, key, oldValue);
+			if (site != null && !ArrayObject.StrictEquals(oldValue, newValue)) site.undoMgr.Record(this, key, oldValue);
 			base.PropertyChanged(key, oldValue, newValue);
 		}
 	}
@@ -130,7 +134,7 @@ namespace MuseHost.Engine
 		public string uid { get; internal set; }
 		public bool collapsed { get; set; }
 		public ArrayCollection subPages { get; private set; }
-		public SiteNode() { subPages = new SubPageList { owner = this }; }
+		public SiteNode() { subPages = new SubPageList { holder = this }; }
 	}
 
 	[ScriptClass("com.adobe.muse.site.model::SiteRendition")]
@@ -139,8 +143,9 @@ namespace MuseHost.Engine
 		public string device { get; set; } = "DESKTOP";
 		public int screenWidth { get; set; } = 960;
 		public PagePageItem homePage { get; set; }
-		public ArrayCollection pages { get; private set; } = new ArrayCollection();
-		public ArrayCollection masterPages { get; private set; } = new ArrayCollection();
+		public SiteRendition() { pages = new ModelList { holder = this }; masterPages = new ModelList { holder = this }; }
+		public ArrayCollection pages { get; private set; }
+		public ArrayCollection masterPages { get; private set; }
 		public SiteNode siteMap { get; private set; } = new SiteNode();
 		public MuseSite museSite { get { return site; } }
 		public PagePageItem getSiteDefaultsPage() { return homePage; }
@@ -254,10 +259,13 @@ namespace MuseHost.Engine
 			master.masterPage = none;
 			desktop.homePage = desktop.NewPage("Home", false, desktop.siteMap);
 			desktop.homePage.masterPage = master;
+			// A new site has nothing to save yet.
+			db.saveNeeded = false;
 		}
 		public string name { get; set; }
 		public string language { get; set; } = "en_US";
 		public bool isClosed { get; private set; }
+		internal string windowShim;
 		public ArrayObject siteRenditions { get; private set; } = new ArrayObject();
 		public SiteRendition defaultSiteRendition { get { return (SiteRendition)siteRenditions.items[0]; } }
 		public ArrayObject supportedResolutions { get; private set; } = new ArrayObject(new SiteResolution(0, "Standard", 1, "src"), new SiteResolution(1, "HiDPI (2x)", 2, "data-hidpi-src"));
@@ -337,13 +345,15 @@ namespace MuseHost.Engine
 			});
 		}
 
-		// The site's window is the managed site map window (MuseUI), opened the way the engine opens it.
+		// The site's window is the managed site map window (MuseUI), opened the way the engine opens it; the engine
+		// keeps its shim to ask it what it shows.
 		public static void openUIForSite(MuseSite site)
 		{
 			ActiveContext.instance.frontDoc = site;
 			object window;
 			if (!Bridge.TryCallMethod("MuseUI.Canvas.SiteWindow+Shim, MuseUI", "New", new object[] { site }, out window))
 				MuseExports.Trace("engine", "open UI for site " + site.name + ": the site window is not in the build");
+			else site.windowShim = window as string;
 		}
 
 		public static bool canCloseFromNative(MuseSite site) { return !site.db.hasPendingProcesses(); }
@@ -386,6 +396,8 @@ namespace MuseHost.Engine
 				OpenNodes(rendition, rendition.siteMap, (JArray)r["pages"], masters);
 				rendition.homePage = rendition.pages.length > 0 ? (PagePageItem)rendition.pages.getItemAt(0) : null;
 			}
+			// As saved: nothing to save.
+			site.db.saveNeeded = false;
 			Sites.Add(site);
 			openUIForSite(site);
 			return site;

@@ -2,8 +2,8 @@
  * Part of the stand-in for the absent script engine: what the site map window (the site plan) asks of the
  * model: the plan view settings a site keeps, new, duplicated and deleted pages, moves in the site map,
  * masters applied, page thumbnails. Plain C# classes doing the real work on their input; changes go through
- * the script properties and collections so that listeners hear them, and a finished user action marks the
- * site as needing a save.
+ * the script properties and collections so that listeners hear them; a user action that changed the site, or
+ * a change the engine makes outside any, marks the site as needing a save.
  */
 using System;
 using System.Collections.Generic;
@@ -77,14 +77,32 @@ namespace MuseHost.Engine
 		}
 	}
 
-	// A node's children: a node added to them has this node as its parent.
-	public class SubPageList : ArrayCollection
+	// A list of the site's model (its pages, its masters, a node's children): what is added or removed is a change of
+	// the site, put back by a rollback.
+	public class ModelList : ArrayCollection
 	{
-		internal SiteNode owner;
+		internal ModelObject holder;
+		public override void addItemAt(object item, int index)
+		{
+			base.addItemAt(item, index);
+			Record(() => removeItemAt(getItemIndex(item)));
+		}
+		public override object removeItemAt(int index)
+		{
+			var item = base.removeItemAt(index);
+			Record(() => addItemAt(item, index));
+			return item;
+		}
+		void Record(Action undo) { if (holder.site != null) holder.site.undoMgr.Record(null, null, undo); }
+	}
+
+	// A node's children: a node added to them has this node as its parent.
+	public class SubPageList : ModelList
+	{
 		public override void addItemAt(object item, int index)
 		{
 			var node = item as SiteNode;
-			if (node != null) node.parentNode = owner;
+			if (node != null) node.parentNode = (SiteNode)holder;
 			base.addItemAt(item, index);
 		}
 	}
@@ -220,7 +238,10 @@ namespace MuseHost.Engine
 				mActiveSiteRendition = value;
 				var window = Toolkit.Front;
 				if (value != null && window != null && window.typeName == "SiteWindow")
+				{
 					Toolkit.Raise(window, "SetSiteRenditionCallback", Array.IndexOf(new[] { "NONE", "DESKTOP", "TABLET", "PHONE" }, value.device));
+					Toolkit.FollowSitePlan(window);
+				}
 			}
 		}
 	}
