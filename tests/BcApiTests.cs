@@ -183,7 +183,7 @@ namespace Tests
 		{
 			const string Props = "MuseCore.ApplicationProperties, MuseCore";
 			var remembered = NewAccount();
-			Program.Run(() => { object r; return Bridge.TryCallMethod(Props, "SetBool", new object[] { "rememberAlternateBCCreds", true }, out r); });
+			SetPref("siteProperties", "rememberAlternateBCCreds", "true"); // as --pref sets it
 			SetPref("Keychain", "username", remembered);
 			SetPref("Keychain", "password", "secret");
 			Assert.Equal(new object[] { 200, 0 }, SignInAsTheEngineDoes());

@@ -76,6 +76,10 @@ namespace Tests
 				// A flushed preference is in the store's file, where the next start reads it.
 				var file = Path.Combine(MuseExports.RunDirectory, "prefs", "siteProperties.json");
 				Assert.Contains("\"showCopyPasteTipCount\": 7", File.ReadAllText(file));
+				// Read back as the next start has them (a long from the file) and as --pref sets them (text).
+				Program.Run(() => { Prefs.Set("siteProperties", "showCopyPasteTipCount", 9L); Prefs.Set("siteProperties", "showRulers", "false"); return 0; });
+				Assert.Equal(new object[] { 9, false }, Program.Run(() => new[] { "showCopyPasteTipCount", "showRulers" }.Select(k => { object v; Bridge.TryCallMethod(Props, "Get", new object[] { k }, out v); return v; }).ToArray()));
+				Program.Run(() => Bridge.TryCallMethod(Props, "SetBool", new object[] { "showRulers", true }, out value));
 			}
 			finally { ActiveContext.instance.removeEventListener("propertyChange", listener); }
 		}

@@ -70,12 +70,18 @@ namespace MuseHost
 			On("PreferenceProxy.getStringCallback", (o, a) =>
 			{
 				var value = Prefs.Get(o.constructorData, (string)a[1]);
-				return Native.WriteUtf16(value != null ? (string)value : (string)a[2] ?? "", (IntPtr)a[3], (int)a[4]);
+				return Native.WriteUtf16(value != null ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : (string)a[2] ?? "", (IntPtr)a[3], (int)a[4]);
 			});
 			On("PreferenceProxy.setStringCallback", (o, a) => { Prefs.Set(o.constructorData, (string)a[1], a[2]); return null; });
 			foreach (var kind in new[] { "Bool", "Int", "Number" })
 			{
-				On("PreferenceProxy.get" + kind + "Callback", (o, a) => Prefs.Get(o.constructorData, (string)a[1]) ?? a[2]);
+				// A stored value comes back as the JSON file keeps it (a long after a reload, text when set by --pref):
+				// it is answered in the getter's own type, that of its default value.
+				On("PreferenceProxy.get" + kind + "Callback", (o, a) =>
+				{
+					var value = Prefs.Get(o.constructorData, (string)a[1]);
+					return value != null ? Convert.ChangeType(value, a[2].GetType(), System.Globalization.CultureInfo.InvariantCulture) : a[2];
+				});
 				On("PreferenceProxy.set" + kind + "Callback", (o, a) => { Prefs.Set(o.constructorData, (string)a[1], a[2]); return null; });
 			}
 			On("HTTPSessionObj.getContentLengthCallback", (o, a) =>
