@@ -103,6 +103,14 @@ namespace Tests
 			Assert.Equal("=> 6", At("getNumberColumns"));
 			Program.Type("new narrow com.adobe.muse.pageitem.responsive::ResponsiveContext 600");
 			Assert.Equal("=> 16", Program.Type("callfn com.adobe.muse.pageitem.responsive::ResponsiveBreakpointFacade getNumberColumns p narrow").Trim());
+
+			// The breakpoints are listed narrowest first; the fixed one at 600, no longer the narrowest, takes values too.
+			Program.TypeWhileModal("call \"MuseUI.AddBreakpointDialog, MuseUI\" DoAddBreakpointDialog p null -1 false false", "select prop_fluidLayout 1", "set prop_maxWidth 400", "ok");
+			Program.TypeWhileModal("call \"MuseUI.BreakpointPropertiesDialog, MuseUI\" DoBreakpointPropertiesDialog p null null false", "select pageprop_breakpointIndex 1", "set prop_numColumns 6", "ok");
+			Program.TypeWhileModal("call \"MuseUI.BreakpointPropertiesDialog, MuseUI\" DoBreakpointPropertiesDialog p null null false", "select pageprop_breakpointIndex 0", "set prop_numColumns 4", "ok");
+			Program.Type("new narrowest com.adobe.muse.pageitem.responsive::ResponsiveContext 400");
+			Assert.Equal("=> 6\n=> 4", Program.Type("callfn com.adobe.muse.pageitem.responsive::ResponsiveBreakpointFacade getNumberColumns p narrow",
+				"callfn com.adobe.muse.pageitem.responsive::ResponsiveBreakpointFacade getNumberColumns p narrowest").Trim());
 		}
 
 		[Fact]

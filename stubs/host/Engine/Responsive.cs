@@ -169,14 +169,17 @@ namespace MuseHost.Engine
 			return desiredBPLocation;
 		}
 
-		// The new breakpoint starts with the layout of the one that served its width, in the next colour.
+		// The new breakpoint starts with the layout of the one that served its width, in the next colour; its min page
+		// width is the page's (that of its narrowest breakpoint), no wider than its own page width.
 		public static ResponsiveBreakpoint addBreakpointToPage(PagePageItem pgToCreateBPOn, int bpLocation, bool squishyPage, PagePageItem pgCausingBPCreation = null,
 			string bpType = "regular", bool createBPANodesForPI = true)
 		{
 			var from = findExistingBreakpointForWidth(pgToCreateBPOn, bpLocation, pgToCreateBPOn);
+			var pageMin = pgToCreateBPOn.minPageWidth;
 			var bp = from.CopyFor(pgToCreateBPOn, bpLocation);
 			bp.squishyPageWidth = squishyPage;
 			bp.pageWidth = Math.Min(from.pageWidth, bpLocation);
+			bp.minPageWidth = Math.Min(pageMin, bp.pageWidth);
 			bp.colorIndex = pgToCreateBPOn.breakpoints.Count % 8;
 			pgToCreateBPOn.AddBreakpoint(bp);
 			return bp;
@@ -185,8 +188,13 @@ namespace MuseHost.Engine
 		public static void changeBreakpointPageWidthForDialog(ResponsiveBreakpoint bp, object layoutWidget, int newLocation) { Runtime.SetProperty(bp, "pageWidth", newLocation); }
 		public static int getDisplayValueForBreakpointLocation(ResponsiveBreakpoint bp) { return bp.isDefault ? bp.pageWidth : bp.maxBrowserWidth; }
 		public static int getDisplayValueForBreakpointPageWidth(ResponsiveBreakpoint bp) { return bp.pageWidth; }
-		// A fixed-width page is as wide as its width at least.
-		public static int getDisplayValueForBreakpointMinPageWidth(ResponsiveBreakpoint bp) { return bp.squishyPageWidth ? bp.minPageWidth : bp.pageWidth; }
+		// A breakpoint reaches down to just above the next narrower one; the narrowest holds the page's min width (a lone
+		// fixed one is as wide as its page width: the dialogs set that width through it).
+		public static int getDisplayValueForBreakpointMinPageWidth(ResponsiveBreakpoint bp)
+		{
+			if (bp.minBrowserWidthInt > 0) return bp.minBrowserWidthInt;
+			return bp.squishyPageWidth || bp.page.breakpoints.Count > 1 ? bp.minPageWidth : bp.pageWidth;
+		}
 
 		// Page items are laid out by the renderer, which is absent: nothing to lay out in the model.
 		public static void runNormalizerAndBoxModelAfterComposition(object layoutWidget, ResponsiveBreakpoint captureThisBP) { }
@@ -239,8 +247,8 @@ namespace MuseHost.Engine
 		}
 		internal void AddBreakpoint(ResponsiveBreakpoint bp) { breakpoints.Add(bp); }
 
-		// The default breakpoint first, then the narrower ones from the widest.
-		public ArrayObject getRegularBreakpoints() { return new ArrayObject(breakpoints.OrderByDescending(b => b.maxBrowserWidth).Cast<object>().ToArray()); }
+		// From the narrowest to the default one, which reaches to the widest browser (the dialogs read index 0 as the narrowest).
+		public ArrayObject getRegularBreakpoints() { return new ArrayObject(breakpoints.OrderBy(b => b.maxBrowserWidth).Cast<object>().ToArray()); }
 
 		void SetAt(string key, object value, ResponsiveContext context) { Runtime.SetProperty(ResponsiveBreakpointFacade.findExistingBreakpointForWidth(this, context.browserWidth, this), key, value); }
 		public void setLeftMargin(int value, ResponsiveContext context) { SetAt("leftMargin", value, context); }
@@ -254,7 +262,7 @@ namespace MuseHost.Engine
 		public void setStickyFooter(int value, ResponsiveContext context) { SetAt("stickyFooter", value, context); }
 
 		ResponsiveBreakpoint Default { get { return breakpoints.First(b => b.isDefault); } }
-		public int minPageWidth { get { return ResponsiveBreakpointFacade.getDisplayValueForBreakpointMinPageWidth(Default); } }
+		public int minPageWidth { get { return ResponsiveBreakpointFacade.getDisplayValueForBreakpointMinPageWidth(breakpoints.OrderBy(b => b.maxBrowserWidth).First()); } }
 		public int maxPageWidth { get { return Default.pageWidth; } set { Runtime.SetProperty(Default, "pageWidth", value); } }
 	}
 }
