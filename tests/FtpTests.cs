@@ -46,6 +46,7 @@ namespace Tests
 			var id = Program.Type(Helper + "GetNewFTPHelper").Trim().Substring(3);
 			var url = "\"ftp://" + mServers.ftp + "\"";
 			var output = Program.Type(
+				Helper + "Login " + id + " " + url + " \"\" \"\" \"PASV\" null fn:login",
 				Helper + "Login " + id + " " + url + " \"sam\" \"wrong\" \"PASV\" null fn:login",
 				Helper + "Login " + id + " " + url + " \"sam\" \"secret\" \"PASV\" null fn:login",
 				Helper + "ChangeDirectory " + id + " \"site/en\" true null fn:cd",
@@ -66,6 +67,7 @@ namespace Tests
 				Helper + "GetCurrentWorkingDirectory " + id + " null fn:cwd",
 				Helper + "Close " + id,
 				Helper + "IsOpen " + id);
+			Assert.Contains("login called with (91017, \"501 Syntax error: command needs an argument.\")", output);
 			Assert.Contains("login called with (91017, \"530 Authentication failed.\")", output);
 			Assert.Contains("login called with (200, \"230 Login successful.\")", output);
 			Assert.Contains("cd called with (200, \"250 \"/site/en\" is the current directory.\")", output);
@@ -91,8 +93,13 @@ namespace Tests
 		{
 			Directory.CreateDirectory(Path.Combine(mServers.root, "merge"));
 			File.WriteAllText(Path.Combine(mServers.root, "merge", "ibe_log.xml"), "<log/>");
+			var nobody = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			nobody.Start();
+			nobody.Stop();
 			var output = Program.Type(
 				"create ftp \"MuseCore.FTP, MuseCore\" 1",
+				"method ftp SetServer \"" + nobody.LocalEndpoint + "\" EPSV",
+				"method ftp Login \"sam\" \"secret\"",
 				"method ftp SetServer \"" + mServers.ftp + "\" EPSV",
 				"method ftp Login \"sam\" \"wrong\"",
 				"method ftp Login \"sam\" \"secret\"",
@@ -111,6 +118,7 @@ namespace Tests
 			var results = output.Split('\n').Where(l => l.StartsWith("=> ") || System.Text.RegularExpressions.Regex.IsMatch(l, "^   \\w+ = ")).Select(l => l.Trim()).ToArray();
 			Assert.Equal(new[]
 			{
+				"=> FTPResult { ftpResponse=Unset, curlErrorCode=COULDNT_CONNECT, curlErrorMessage=\"Connection refused\", isOK=false }",
 				"=> FTPResult { ftpResponse=NotLoggedIn, curlErrorCode=CURLE_LOGIN_DENIED, curlErrorMessage=\"530 Authentication failed.\", isOK=false }",
 				"=> FTPResult { ftpResponse=LoggedIn, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }",
 				"=> FTPResult { ftpResponse=NotFound, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }", "exists = false",

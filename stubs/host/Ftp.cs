@@ -86,9 +86,10 @@ namespace MuseHost
 			return scheme == "ftps" ? FtpEncryptionMode.Implicit : scheme == "ftpes" ? FtpEncryptionMode.Explicit : FtpEncryptionMode.None;
 		}
 
+		// The credentials go to the server as given (an empty user name too: the server refuses it, as a wrong password).
 		static FtpClient NewClient(string host, int port, string scheme, string user, string password)
 		{
-			var client = new FtpClient(host, user ?? "anonymous", password ?? "anonymous", port);
+			var client = new FtpClient(host, port) { Credentials = new System.Net.NetworkCredential(user ?? "anonymous", password ?? "anonymous") };
 			client.Config.EncryptionMode = Encryption(scheme);
 			client.Config.ValidateAnyCertificate = true;
 			client.Config.ConnectTimeout = client.Config.ReadTimeout = client.Config.DataConnectionConnectTimeout = 10000;
@@ -133,12 +134,13 @@ namespace MuseHost
 		{
 			if (s.host == null) { s.curl = kCurlCouldntConnect; return false; }
 			if (s.scheme == "sftp") { s.message = "sftp sessions are not in the host stand-in"; s.curl = kCurlCouldntConnect; return false; }
-			s.client = NewClient(s.host, s.port, s.scheme, user, password);
+			var c = s.client = NewClient(s.host, s.port, s.scheme, user, password);
 			s.client.Config.DataConnectionType = epsv ? FtpDataConnectionType.EPSV : FtpDataConnectionType.PASV;
-			var c = s.client;
 			s.loggedIn = Do(s, kCurlLoginDenied, () =>
 			{
-				c.Connect();
+				try { c.Connect(); }
+				// FluentFTP answers a refused connection as a timeout, at once: a plain connect tells the two apart.
+				catch (TimeoutException) when (ConnectionRefused(s.host, s.port)) { throw new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionRefused); }
 				var login = c.LastReplies.FirstOrDefault(r => r.Command != null && r.Command.StartsWith("PASS"));
 				var pwd = c.Execute("PWD");
 				s.initialDirectory = pwd.Success ? QuotedPath(pwd.Message) : "";
@@ -147,6 +149,18 @@ namespace MuseHost
 				return login.Code != null ? login : c.LastReply;
 			});
 			return s.loggedIn;
+		}
+
+		static bool ConnectionRefused(string host, int port)
+		{
+			using (var probe = new System.Net.Sockets.TcpClient())
+				try
+				{
+					var connecting = probe.BeginConnect(host, port, null, null);
+					if (connecting.AsyncWaitHandle.WaitOne(1000)) probe.EndConnect(connecting);
+					return false;
+				}
+				catch (System.Net.Sockets.SocketException e) { return e.SocketErrorCode == System.Net.Sockets.SocketError.ConnectionRefused; }
 		}
 
 		// The path in a PWD reply: 257 "/path" is the current directory.
