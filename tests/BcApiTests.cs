@@ -239,6 +239,8 @@ namespace Tests
 			Assert.Contains("/admin/tokens/onetime", output);
 			Assert.Contains("/sites/" + site + "/tokens/onetime", output);
 			Assert.DoesNotContain("CommonUI::manage_site_error", output);
+			// The console URL is the site's system link with Admin/Index2.aspx appended to it.
+			Assert.EndsWith("/admin/" + site + "/", BCAPI.BCAPISiteManager.instance.GetSite(site).systemURL);
 			// The client asks for live sites only, so a deleted one is not found.
 			Assert.Contains("CommonUI::manage_site_error_title: CommonUI::manage_site_error_message", manage(BcServerHost.AddSite(user, "gone" + user, 8), true));
 		}

@@ -263,7 +263,7 @@ namespace BcServer
                     Link("self", self), Link("login", self + "/tokens"), Link("oneTimeToken", b + "/tokens/onetime"),
                     Link("storage", b + "/storage"), Link("forms", b + "/forms"), Link("workflows", b + "/workflows"),
                     Link("deviceRedirects", b + "/redirects"), Link("domains", b + "/domains"),
-                    Link("system", H.baseUrl + "/admin/" + site.id), Link("default", H.baseUrl + "/public/" + site.id + "/"))
+                    Link("system", H.baseUrl + "/admin/" + site.id + "/"), Link("default", H.baseUrl + "/public/" + site.id + "/"))
             };
         }
     }
