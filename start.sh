@@ -6,9 +6,12 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Muse.slnx -nologo -v quiet >&2
 server_out="$(mktemp)"
-ims=()
-if [ -n "${IMS_TOKEN:-}" ]; then ims=(--ims-token "$IMS_TOKEN:${BC_USER:-sam}"); fi
-mono bin/BcServer.exe --user "${BC_USER:-sam}:${BC_PASSWORD:-secret}" --site "${BC_USER:-sam}:mysite" "${ims[@]}" > "$server_out" &
+options=()
+if [ -n "${IMS_TOKEN:-}" ]; then options=(--ims-token "$IMS_TOKEN:${BC_USER:-sam}"); fi
+# An IMS token that the service wants verified (merged with the account's password) before it signs in.
+if [ -n "${IMS_UNVERIFIED_TOKEN:-}" ]; then options+=(--unverified-ims-token "$IMS_UNVERIFIED_TOKEN:${BC_USER:-sam}"); fi
+if [ -n "${BC_TOKEN_LIFETIME:-}" ]; then options+=(--token-lifetime "$BC_TOKEN_LIFETIME"); fi
+mono bin/BcServer.exe --user "${BC_USER:-sam}:${BC_PASSWORD:-secret}" --site "${BC_USER:-sam}:mysite" "${options[@]}" > "$server_out" &
 server=$!
 # The FTP server (pyftpdlib) and SSH server (sshd, for SFTP host keys) keep their files under the run directory.
 run=run; prev=
@@ -26,4 +29,6 @@ echo "FTP server at ftp://$ftp_at (user ${FTP_USER:-sam}/${FTP_PASSWORD:-secret}
   "SSH server at sftp://$(sed -n 's/^sftp //p' "$ftp_out") (host key only)" >&2
 signin=()
 if [ -n "${IMS_TOKEN:-}" ]; then signin=(--pref "IMS.token=$IMS_TOKEN" --pref "IMS.adobeID=${BC_USER:-sam}@example.test" --pref "IMS.userGUID=GUID-${BC_USER:-sam}"); fi
+# The unverified token's Adobe ID is the account's name, so the upgrade dialog merges it with that account's password.
+if [ -n "${IMS_UNVERIFIED_TOKEN:-}" ]; then signin=(--pref "IMS.token=$IMS_UNVERIFIED_TOKEN" --pref "IMS.adobeID=${BC_USER:-sam}" --pref "IMS.userGUID=GUID-${BC_USER:-sam}"); fi
 mono bin/MuseHost.exe --pref "InternalPrefs.BC_DOMAIN=$url" "${signin[@]}" "$@"

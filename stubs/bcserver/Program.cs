@@ -8,7 +8,7 @@ namespace BcServer
     public static class Program
     {
         const string Usage = "usage: BcServer [--port N] [--user NAME:PASS]... [--site USER:NAME[:STATUS]]... "
-            + "[--ims-token TOKEN:USER]... [--token-lifetime SECONDS]";
+            + "[--ims-token TOKEN:USER]... [--unverified-ims-token TOKEN:USER]... [--token-lifetime SECONDS]";
 
         public static int Main(string[] args)
         {
@@ -18,7 +18,7 @@ namespace BcServer
                 for (int i = 0; i < args.Length; i++)
                 {
                     string option = args[i];
-                    if (Array.IndexOf(new[] { "--port", "--user", "--site", "--ims-token", "--token-lifetime" }, option) < 0)
+                    if (Array.IndexOf(new[] { "--port", "--user", "--site", "--ims-token", "--unverified-ims-token", "--token-lifetime" }, option) < 0)
                         throw new ArgumentException("unknown option " + option);
                     if (i + 1 >= args.Length)
                         throw new ArgumentException(option + " needs a value");
@@ -41,6 +41,10 @@ namespace BcServer
                             int colon = value.IndexOf(':');
                             string user = colon < 0 || colon == value.Length - 1 ? null : value.Substring(colon + 1);
                             BcServerHost.AddImsToken(colon < 0 ? value : value.Substring(0, colon), user);
+                            break;
+                        case "--unverified-ims-token":
+                            if (parts.Length < 2) throw new ArgumentException("--unverified-ims-token TOKEN:USER");
+                            BcServerHost.AddUnverifiedImsToken(parts[0], value.Substring(parts[0].Length + 1));
                             break;
                         case "--token-lifetime":
                             BcServerHost.tokenLifetime = TimeSpan.FromSeconds(double.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
