@@ -59,8 +59,9 @@ namespace MuseHost
 			Find("planMasterBadges", window).values["Checked"] = Raise(window, "IsShowingMasterBadgesCallback");
 			Find("planVertical", window).values["Checked"] = Raise(window, "IsVerticalCallback");
 			var size = Find("planThumbSize", window);
-			size.values["Value"] = Convert.ToDouble(Raise(window, "GetThumbnailSizeCallback"));
-			size.values["Text"] = Convert.ToString(Raise(window, "GetThumbnailSizeCallback"));
+			var thumbSize = Raise(window, "GetThumbnailSizeCallback");
+			size.values["Value"] = Convert.ToDouble(thumbSize);
+			size.values["Text"] = Convert.ToString(thumbSize);
 			var site = Get<Engine.MuseSite>(window, "Site");
 			var popup = Find("planDevice", window);
 			var items = PopupItems(popup);

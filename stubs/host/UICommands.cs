@@ -40,7 +40,7 @@ namespace MuseHost
 				foreach (var k in a.Skip(1)) keys |= (byte)(1 << Array.IndexOf(kModKeys, k));
 				Click(Find(a[0]), keys);
 			});
-			Commands.Add("check", "check ID [true|false]                 check or uncheck a checkbox or radio button", a =>
+			Commands.Add("check", "check ID [true|false]                 check or uncheck a checkbox, radio button or list item", a =>
 				SetChecked(Usable(Find(a[0])), a.Count < 2 || bool.Parse(a[1])));
 			Commands.Add("action", "action NAME [VALUE]                   run a named action of the front dialog", a =>
 				EveAction(Front, a[0], a.Count > 1 ? AnyValue.Parse(string.Join(" ", a.Skip(1)).Trim('"')) : null));
