@@ -118,7 +118,7 @@ namespace Tests
 			var results = output.Split('\n').Where(l => l.StartsWith("=> ") || System.Text.RegularExpressions.Regex.IsMatch(l, "^   \\w+ = ")).Select(l => l.Trim()).ToArray();
 			Assert.Equal(new[]
 			{
-				"=> FTPResult { ftpResponse=Unset, curlErrorCode=COULDNT_CONNECT, curlErrorMessage=\"Connection refused\", isOK=false }",
+				"=> FTPResult { ftpResponse=Unset, curlErrorCode=COULDNT_CONNECT, curlErrorMessage=\"Failed to connect to host.\", isOK=false }",
 				"=> FTPResult { ftpResponse=NotLoggedIn, curlErrorCode=CURLE_LOGIN_DENIED, curlErrorMessage=\"530 Authentication failed.\", isOK=false }",
 				"=> FTPResult { ftpResponse=LoggedIn, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }",
 				"=> FTPResult { ftpResponse=NotFound, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }", "exists = false",

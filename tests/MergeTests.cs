@@ -198,7 +198,10 @@ namespace Tests
 			var user = "merge" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			BcServer.BcServerHost.AddAccount(user, "secret");
 			var id = BcServer.BcServerHost.AddSite(user, n);
-			Program.Type("call \"BCAPI.BCAPIASShim, BCAPI\" SignIn fn:signedin \"" + user + "\" \"secret\"", "wait 500");
+			object[] signedIn = null;
+			var signIn = new FunctionObject("signedin", (self, a) => { signedIn = a; return Undefined.Value; });
+			Program.Run(() => { object r; return Bridge.TryCallMethod("BCAPI.BCAPIASShim, BCAPI", "SignIn", new object[] { signIn, user, "secret" }, out r); });
+			Program.WaitFor(() => signedIn != null);
 			var start = "call \"MuseUI.IBEMergeUIController, MuseUI\" StartBCMergeFromAS " + n + " \"\" \"" + id + "\" fn:done false \"explicit\"";
 			Assert.Contains("done called with (\"noChanges\")", Modal(start));
 			Edit(n, TextEdit(n), 1000);

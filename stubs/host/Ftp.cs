@@ -138,9 +138,7 @@ namespace MuseHost
 			s.client.Config.DataConnectionType = epsv ? FtpDataConnectionType.EPSV : FtpDataConnectionType.PASV;
 			s.loggedIn = Do(s, kCurlLoginDenied, () =>
 			{
-				try { c.Connect(); }
-				// FluentFTP answers a refused connection as a timeout, at once: a plain connect tells the two apart.
-				catch (TimeoutException) when (ConnectionRefused(s.host, s.port)) { throw new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.ConnectionRefused); }
+				c.Connect();
 				var login = c.LastReplies.FirstOrDefault(r => r.Command != null && r.Command.StartsWith("PASS"));
 				var pwd = c.Execute("PWD");
 				s.initialDirectory = pwd.Success ? QuotedPath(pwd.Message) : "";
@@ -149,18 +147,6 @@ namespace MuseHost
 				return login.Code != null ? login : c.LastReply;
 			});
 			return s.loggedIn;
-		}
-
-		static bool ConnectionRefused(string host, int port)
-		{
-			using (var probe = new System.Net.Sockets.TcpClient())
-				try
-				{
-					var connecting = probe.BeginConnect(host, port, null, null);
-					if (connecting.AsyncWaitHandle.WaitOne(1000)) probe.EndConnect(connecting);
-					return false;
-				}
-				catch (System.Net.Sockets.SocketException e) { return e.SocketErrorCode == System.Net.Sockets.SocketError.ConnectionRefused; }
 		}
 
 		// The path in a PWD reply: 257 "/path" is the current directory.
