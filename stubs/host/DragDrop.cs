@@ -81,7 +81,7 @@ namespace MuseHost
 			for (; target != null && target.typeName != "DropTargetContainerView"; target = target.parent)
 			{
 				var bounds = Get<object>(target, "Bounds");
-				if (at != null && bounds != null) at = new[] { at[0] + Rect(bounds)[0], at[1] + Rect(bounds)[1] };
+				if (at != null && bounds != null) { var r = Rect(bounds); at = new[] { at[0] + r[0], at[1] + r[1] }; }
 			}
 			if (target == null || !Equals(Raise(target, "DoWantsDragDropEventsCallback"), true)) { Console.WriteLine("  " + Describe(widget) + " takes no drops"); return 0; }
 			var received = Create("ReceiveData");

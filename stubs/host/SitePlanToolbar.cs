@@ -12,7 +12,7 @@ namespace MuseHost
 {
 	public static partial class Toolkit
 	{
-		static readonly string[] kDevices = { "NONE", "DESKTOP", "TABLET", "PHONE" };
+		internal static readonly string[] kDevices = { "NONE", "DESKTOP", "TABLET", "PHONE" };
 
 		static void InstallSitePlanToolbar()
 		{

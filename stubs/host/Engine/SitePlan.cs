@@ -239,7 +239,7 @@ namespace MuseHost.Engine
 				var window = Toolkit.Front;
 				if (value != null && window != null && window.typeName == "SiteWindow")
 				{
-					Toolkit.Raise(window, "SetSiteRenditionCallback", Array.IndexOf(new[] { "NONE", "DESKTOP", "TABLET", "PHONE" }, value.device));
+					Toolkit.Raise(window, "SetSiteRenditionCallback", Array.IndexOf(Toolkit.kDevices, value.device));
 					Toolkit.FollowSitePlan(window);
 				}
 			}
