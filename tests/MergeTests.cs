@@ -188,6 +188,15 @@ namespace Tests
 			Assert.Equal("\"Welcome back\"", Get(n + "_tf.text"));
 		}
 
+		// Calls the service client as the engine does and waits for its completion function.
+		static void Shim(string method, Func<FunctionObject, object[]> args)
+		{
+			object[] answer = null;
+			var done = new FunctionObject(method, (self, a) => { answer = a; return Undefined.Value; });
+			Program.Run(() => { object r; return Bridge.TryCallMethod("BCAPI.BCAPIASShim, BCAPI", method, args(done), out r); });
+			Program.WaitFor(() => answer != null);
+		}
+
 		// The hosting-service merge: the same edits read from the site's storage through the REST client (signed in
 		// to the service and to the site first), applied, and the timestamp stored for the service site.
 		[Fact]
@@ -198,20 +207,16 @@ namespace Tests
 			var user = "merge" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			BcServer.BcServerHost.AddAccount(user, "secret");
 			var id = BcServer.BcServerHost.AddSite(user, n);
-			object[] signedIn = null;
-			var signIn = new FunctionObject("signedin", (self, a) => { signedIn = a; return Undefined.Value; });
-			Program.Run(() => { object r; return Bridge.TryCallMethod("BCAPI.BCAPIASShim, BCAPI", "SignIn", new object[] { signIn, user, "secret" }, out r); });
-			Program.WaitFor(() => signedIn != null);
+			// Signed in as this user (a sign-in while signed in as another keeps that one).
+			if (Program.Run(() => BCAPI.BCAPIASShim.IsSignedIn())) Shim("SignOut", fn => new object[] { fn });
+			Shim("SignIn", fn => new object[] { fn, user, "secret" });
 			var start = "call \"MuseUI.IBEMergeUIController, MuseUI\" StartBCMergeFromAS " + n + " \"\" \"" + id + "\" fn:done false \"explicit\"";
 			Assert.Contains("done called with (\"noChanges\")", Modal(start));
 			Edit(n, TextEdit(n), 1000);
 			foreach (var file in new[] { "muse_manifest.xml", "index.html", "ibe_log.xml" })
 			{
 				var content = File.ReadAllText(Path.Combine(mServers.ftp.root, n, file));
-				object[] answer = null;
-				var done = new FunctionObject("up", (self, a) => { answer = a; return Undefined.Value; });
-				Program.Run(() => { object r; return Bridge.TryCallMethod("BCAPI.BCAPIASShim, BCAPI", "UploadTextFile", new object[] { id, "/" + file, content, 30, 1, done }, out r); });
-				Program.WaitFor(() => answer != null);
+				Shim("UploadTextFile", fn => new object[] { id, "/" + file, content, 30, 1, fn });
 			}
 			var output = Modal(start, "ok", "wait 1500", "ok");
 			Assert.Contains("done called with (\"done\")", output);
