@@ -93,20 +93,21 @@ namespace Tests
 			var saved = Console.Out;
 			System.Diagnostics.Trace.Listeners.Add(listener);
 			Console.SetOut(new MainThreadWriter(heard, saved));
+			System.Threading.Tasks.Task<string> run;
 			try
 			{
-				var run = System.Threading.Tasks.Task.Run(() => Type(start));
+				run = System.Threading.Tasks.Task.Run(() => Type(start));
 				foreach (var line in lines) Host.Enqueue(line);
 				if (!run.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException(start + " did not end");
 				WaitFor(() => Host.Pending == 0 && (Toolkit.Front == null || Toolkit.Front.typeName.EndsWith("Window")));
-				listener.Flush();
-				return run.Result + heard;
 			}
 			finally
 			{
 				Console.SetOut(saved);
 				System.Diagnostics.Trace.Listeners.Remove(listener);
 			}
+			// Read on the main thread: what it goes on doing (a publish) may still be writing to the captured text.
+			return run.Result + Run(() => heard.ToString());
 		}
 
 		// What the program's main thread prints goes to one writer, what others print (the test runner) to the other.

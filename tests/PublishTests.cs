@@ -33,7 +33,12 @@ namespace Tests
 			return answer;
 		}
 
-		static void SignOut() { if (Program.Run(() => BCAPI.BCAPI.instance.isSignedIn)) Shim("SignOut", true); }
+		// After the last test's publish: signed out halfway, its next upload would never answer.
+		static void SignOut()
+		{
+			Program.WaitFor(() => !PublishProgressCSDialogProxy.running);
+			if (Program.Run(() => BCAPI.BCAPI.instance.isSignedIn)) Shim("SignOut", true);
+		}
 
 		static void SignIn(string user) { SignOut(); Assert.Equal(200, Shim("SignIn", true, user, "secret")[0]); }
 
