@@ -20,13 +20,10 @@ namespace Tests
 			var heard = new StringWriter();
 			var listener = new TextWriterTraceListener(heard);
 			Trace.Listeners.Add(listener);
-			try
-			{
-				var output = Program.Type(lines);
-				listener.Flush();
-				return output + heard;
-			}
+			string output;
+			try { output = Program.Type(lines); }
 			finally { Trace.Listeners.Remove(listener); }
+			return output + heard;
 		}
 
 		static void CloseDocuments() { Program.Run(() => { foreach (var w in Toolkit.Windows.Where(w => w.typeName.EndsWith("Window")).ToList()) Toolkit.CloseWindow(w); }); }
