@@ -102,6 +102,8 @@ namespace Tests
 			Assert.Contains("IDS__Dialogs__Site__add_breakpoint_invalid_value", output);
 			Assert.Contains("NumericTextEdit id=prop_maxWidth \"935\"", output);
 			Assert.Equal(2, Program.Run(() => ((MuseHost.Engine.PagePageItem)MuseHost.Commands.Globals["p"]).breakpoints.Count));
+			// The add is one undo step.
+			Assert.Equal("1", Get("site.undoMgr.undoCount"));
 
 			Program.TypeWhileModal("call \"MuseUI.BreakpointPropertiesDialog, MuseUI\" DoBreakpointPropertiesDialog p null null false",
 				"select bkptprop_breakpointColorIndex 3", "set prop_numColumns 6", "ok");

@@ -245,7 +245,12 @@ namespace MuseHost.Engine
 				return mBreakpoints;
 			}
 		}
-		internal void AddBreakpoint(ResponsiveBreakpoint bp) { breakpoints.Add(bp); }
+		// A change of the site: undoing it takes the breakpoint out again.
+		internal void AddBreakpoint(ResponsiveBreakpoint bp)
+		{
+			breakpoints.Add(bp);
+			if (site != null) site.undoMgr.Record(null, null, (Action)(() => breakpoints.Remove(bp)));
+		}
 
 		// From the narrowest to the default one, which reaches to the widest browser (the dialogs read index 0 as the narrowest).
 		public ArrayObject getRegularBreakpoints() { return new ArrayObject(breakpoints.OrderBy(b => b.maxBrowserWidth).Cast<object>().ToArray()); }
