@@ -16,8 +16,8 @@ namespace AS
     public abstract class Wrapper : DynamicObject, IDisposable, IEquatable<Wrapper>
     {
         /// <summary>
-        /// Holds one Class&lt;T&gt; per wrapper type, filled lazily by GetClass; reads happen
-        /// outside the lock and writes inside sClassInstanceLock.
+        /// Holds one Class&lt;T&gt; per wrapper type, filled lazily by GetClass; reads and
+        /// writes happen inside sClassInstanceLock.
         /// </summary>
         private static Dictionary<Type, Wrapper> sClassWrappers = new Dictionary<Type, Wrapper>();
         private static object sClassInstanceLock = new object();
@@ -153,20 +153,15 @@ namespace AS
 
         public static Class<T> GetClass<T>() where T : Wrapper
         {
-            if (!sClassWrappers.ContainsKey(typeof(T)))
+            lock (sClassInstanceLock)
             {
-                lock (sClassInstanceLock)
-                {   
-                    // Checked again inside the lock so two threads that both pass the first test
-                    // create only one Class<T>.
-                    if (!sClassWrappers.ContainsKey(typeof(T)))
-                    {
-                        sClassWrappers[typeof(T)] = new Class<T>();
-                    }
+                if (!sClassWrappers.ContainsKey(typeof(T)))
+                {
+                    sClassWrappers[typeof(T)] = new Class<T>();
                 }
-            }
 
-            return (Class<T>)sClassWrappers[typeof(T)];
+                return (Class<T>)sClassWrappers[typeof(T)];
+            }
         }
 
         protected virtual void Dispose(bool disposing)
