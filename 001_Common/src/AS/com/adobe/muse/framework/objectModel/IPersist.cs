@@ -55,7 +55,8 @@ namespace AS.com.adobe.muse.framework.objectModel
 			} else {
 				IPersist persist = this;
 				while (persist != null && !persist.isPagePageItem) {
-					persist = persist.persistOwner;
+					IPersist owner = persist.persistOwner;
+					persist = owner.obj.IsNull() ? null : owner;
 				}
 				if (persist != null) {
 					page = new PagePageItem(persist.obj);
