@@ -481,42 +481,42 @@ namespace AS.flash.geom
 		public Rectangle(float x, float y, float width, float height) : base(new object[] { x, y, width, height }) {}
 		public float x {
 			get {
-				return (int)obj.GetProperty(Property.x);
+				return (float)(double)obj.GetProperty(Property.x);
 			}
 		}
 		public float y {
 			get {
-				return (int)obj.GetProperty(Property.y);
+				return (float)(double)obj.GetProperty(Property.y);
 			}
 		}
 		public float width {
 			get {
-				return (int)obj.GetProperty(Property.width);
+				return (float)(double)obj.GetProperty(Property.width);
 			}
 		}
 		public float height {
 			get {
-				return (int)obj.GetProperty(Property.height);
+				return (float)(double)obj.GetProperty(Property.height);
 			}
 		}
 		public float left {
 			get {
-				return (int)obj.GetProperty(Property.left);
+				return (float)(double)obj.GetProperty(Property.left);
 			}
 		}
 		public float top {
 			get {
-				return (int)obj.GetProperty(Property.top);
+				return (float)(double)obj.GetProperty(Property.top);
 			}
 		}
 		public float right {
 			get {
-				return (int)obj.GetProperty(Property.right);
+				return (float)(double)obj.GetProperty(Property.right);
 			}
 		}
 		public float bottom {
 			get {
-				return (int)obj.GetProperty(Property.bottom);
+				return (float)(double)obj.GetProperty(Property.bottom);
 			}
 		}
 		/// <summary>
