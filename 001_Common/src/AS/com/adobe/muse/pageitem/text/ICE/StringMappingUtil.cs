@@ -32,7 +32,7 @@ namespace AS.com.adobe.muse.pageitem.text.ICE
         }
 		public static void applyStringMappingOperations( MuseSite site, PagePageItem parentPage, String baseURL, ICEMergeDownloadQueue queue, Obj assetFolder, Obj backupAssetFolder, Array ops, Obj target )
         {
-			GetClass().obj.CallMethod( Method.applyStringMappingOperations, site.obj, parentPage == null ? null : parentPage.obj, baseURL, queue.obj, assetFolder, backupAssetFolder, ops, target );
+			GetClass().obj.CallMethod( Method.applyStringMappingOperations, site.obj, parentPage == null ? null : parentPage.obj, baseURL, queue.obj, assetFolder, backupAssetFolder, ops.obj, target );
         }
 		public static void applyStringMappingOperationsToSyncText( MuseSite site, String baseURL, ICEMergeDownloadQueue queue, Obj assetFolder, Obj backupAssetFolder, Array ops, ContentCollectionRecord ccr, ContentCollectionField ccf)
         {
