@@ -19,14 +19,20 @@ namespace Common.Actionscript
                     {
                         var atoms = argsArray != null ? argsArray.Select(atom => atom).ToArray() : null;
                         object[] atomsObj = atoms != null ? atoms.Select(atom => atom.GetObject()).ToArray() : null;
-                        result = Atom.FromObject(callback.mCallback.DynamicInvoke(atomsObj));
-                        if (atoms != null)
+                        try
                         {
-                            foreach (Atom atom in atoms)
+                            result = Atom.FromObject(callback.mCallback.DynamicInvoke(atomsObj));
+                        }
+                        finally
+                        {
+                            if (atoms != null)
                             {
-                                if (atom != null)
+                                foreach (Atom atom in atoms)
                                 {
-                                     atom.Dispose();
+                                    if (atom != null)
+                                    {
+                                         atom.Dispose();
+                                    }
                                 }
                             }
                         }
