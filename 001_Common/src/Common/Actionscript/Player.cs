@@ -123,16 +123,21 @@ namespace Common.Actionscript
 			if (exceptionThrown && !sHandlingException)
 			{
 				sHandlingException = true;
+				try
+				{
+					var error = new AS.Error(new Atom(exceptionAtomRef));
+					var className = error.asClassName;
+					var msg = error.message;
+					var stack = AS.com.adobe.common.utils.AssertBase.GetErrorStack(error, 8, false);
 
-				var error = new AS.Error(new Atom(exceptionAtomRef));
-				var className = error.asClassName;
-				var msg = error.message;
-				var stack = AS.com.adobe.common.utils.AssertBase.GetErrorStack(error, 8, false);
+					Trace.WriteLine(string.Format("Player exception. Class={0} message={1} stack={2}", className, msg, stack), "Player");
 
-				Trace.WriteLine(string.Format("Player exception. Class={0} message={1} stack={2}", className, msg, stack), "Player");
-
-				sHandlingException = false;
-				throw new ASException(string.Format("{0} [AS Stack: {1}]", string.IsNullOrEmpty(msg) ? className : msg, stack));
+					throw new ASException(string.Format("{0} [AS Stack: {1}]", string.IsNullOrEmpty(msg) ? className : msg, stack));
+				}
+				finally
+				{
+					sHandlingException = false;
+				}
 			}
 		}
 
