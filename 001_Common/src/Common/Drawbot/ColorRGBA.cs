@@ -661,6 +661,10 @@ namespace Common.Drawbot
 			// The background contributes only the coverage that the foreground leaves uncovered.
 			float aB = background.alpha * (1.0f - foreground.alpha);
 			float aT = aF + aB;
+			if ( aT == 0f )
+			{
+				return kTransparent;
+			}
 			// Dividing by the total alpha turns the weighted sum back into a straight color. An
 			// opaque foreground makes aB 0, so the foreground is returned unchanged.
 			float rT = ((background.red * aB) + (foreground.red * aF)) / aT;
@@ -827,7 +831,7 @@ namespace Common.Drawbot
 			foreach ( ThemeColor color in Enum.GetValues( typeof(ThemeColor) ).Cast<ThemeColor>() )
 			{
 				var c = ColorRGBA.GetThemeColor( color );
-				Trace.Write( string.Format( "{0} is #{1:X2}{2:X2}{3:X2}", color, (int) ( 255f * c.red ), (int) ( 255f * c.green ), (int) ( 255f * c.blue ) ) );
+				Trace.WriteLine( string.Format( "{0} is #{1:X2}{2:X2}{3:X2}", color, (int) ( 255f * c.red ), (int) ( 255f * c.green ), (int) ( 255f * c.blue ) ) );
 			}
 		}
 
