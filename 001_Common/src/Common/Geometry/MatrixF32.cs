@@ -247,6 +247,7 @@ namespace Common.Geometry
             float r = m.data[7];
             float s = m.data[8];
 
+            data = new float[9];
             data[0] = a * j + b * n + c * q;
             data[1] = a * k + b * o + c * r;
             data[2] = a * l + b * p + c * s;
@@ -462,7 +463,7 @@ namespace Common.Geometry
             if (scaleX == 1.0f && scaleY == 1.0f)
                 return; // no effect
 
-            if (aboutX != 0 && scaleY != 0)
+            if (aboutX != 0 || aboutY != 0)
             {
                 float xOff = (1.0f - scaleX) * aboutX;
                 float yOff = (1.0f - scaleY) * aboutY;
@@ -477,6 +478,9 @@ namespace Common.Geometry
             {
                 scalePt.x *= scaleX;
                 scalePt.y *= scaleY;
+
+                transPt.x *= scaleX;
+                transPt.y *= scaleY;
             }
         }
 
