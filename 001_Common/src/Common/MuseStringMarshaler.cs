@@ -62,7 +62,17 @@ namespace Common
       // Is there a valid string to marshal?
       if (str != null)
       {
-        mLastNativeDataBuffer = Marshal.StringToHGlobalUni(str);
+        if (managedObj is StringBuilder)
+        {
+          // Allocate the full capacity (plus terminator) so native code can fill the buffer
+          mLastNativeDataBuffer = Marshal.AllocHGlobal((mStringBuilder.Capacity + 1) * 2);
+          Marshal.Copy(str.ToCharArray(), 0, mLastNativeDataBuffer, str.Length);
+          Marshal.WriteInt16(mLastNativeDataBuffer, str.Length * 2, 0);
+        }
+        else
+        {
+          mLastNativeDataBuffer = Marshal.StringToHGlobalUni(str);
+        }
         mDidAllocNativeData = true;
         nativeBuffer = mLastNativeDataBuffer;
       }
@@ -91,6 +101,7 @@ namespace Common
         mStringBuilder.Clear();
         mStringBuilder.Append(destStr);
         destStr = mStringBuilder;
+        mStringBuilder = null;
       }
 
       // ICustomMarshaler needs a way to say that it no longer needs the native data.
@@ -113,6 +124,7 @@ namespace Common
         {
           Marshal.FreeHGlobal(mLastNativeDataBuffer);
         }
+        mStringBuilder = null;
         mLastNativeDataBuffer = System.IntPtr.Zero;
         mDidAllocNativeData = false;
       }
