@@ -49,7 +49,7 @@ namespace Common.UI
         {
             get
             {
-                return mText.Substring(linkRange.Item1, linkRange.Item2 - linkRange.Item1);
+                return linkRange == null ? null : mText.Substring(linkRange.Item1, linkRange.Item2 - linkRange.Item1);
             }
             set
             {
