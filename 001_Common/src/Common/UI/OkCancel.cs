@@ -30,7 +30,7 @@ namespace Common.UI
 				float width = System.Math.Min(kWidth, mBounds.width / 2 - kGap);
 				if (showLeft && showRight) {
 					leftButton.bounds  = new RectF32(mBounds.left, mBounds.top, width, mBounds.height);
-					rightButton.bounds = new RectF32(mBounds.left + kWidth + kGap, mBounds.top, width, mBounds.height);
+					rightButton.bounds = new RectF32(mBounds.left + width + kGap, mBounds.top, width, mBounds.height);
 				} else if(showLeft) {
 					leftButton.bounds = mBounds.Inset(0, 0, kGap, 0);
 				} else {
