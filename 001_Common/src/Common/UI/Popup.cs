@@ -73,9 +73,11 @@ namespace Common.UI
 
 		public object selectedData {
 			get {
-				// The selected value is cast to int and used as a position in mItems, so it must
-				// lie in 0..Count-1 or the list indexer throws ArgumentOutOfRangeException.
-				return mItems[(int)selectedIndex].data;
+				// The selected value is an item ID, so the matching Item is looked up by itemID;
+				// null is returned when no managed item has that ID.
+				long selectedID = selectedIndex;
+				Item selected = mItems.Find(i => i.itemID == selectedID);
+				return selected != null ? selected.data : null;
 			}
 		}
 		public int numItems {
