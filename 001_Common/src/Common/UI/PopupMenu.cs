@@ -363,14 +363,17 @@ namespace Common.UI
 					// this item's ID in the parent.
 					if (!parent.mSubmenus.ContainsKey(itemID))
 					{
-						parent.mSubmenus.Add(itemID, (PopupMenu)ProxyManager.GetProxiedObject(getItemSubmenuCallback(parent.nativeObjPtr, itemID)));
+						PopupMenu found = (PopupMenu)ProxyManager.GetProxiedObject(getItemSubmenuCallback(parent.nativeObjPtr, itemID));
+						if (found == null)
+							return null;
+						parent.mSubmenus.Add(itemID, found);
 					}
 					return parent.mSubmenus[itemID];
 				}
 				set {
 					// A submenu already cached for this ID is disposed before it is replaced,
 					// since the parent owns it.
-					if (parent.mSubmenus.ContainsKey(itemID))
+					if (parent.mSubmenus.ContainsKey(itemID) && !ReferenceEquals(parent.mSubmenus[itemID], value))
 					{
 						parent.mSubmenus[itemID].Dispose();
 					}
