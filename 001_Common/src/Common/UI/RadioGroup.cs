@@ -53,6 +53,7 @@ namespace Common.UI
             button.changed -= HandleRadioButtonChanged;
             removeRadioButtonCallback(nativeObjPtr, button.nativeWidget);
             mButtons.Remove(button);
+            mSelectedIndex = uint.MaxValue;
         }
         
 
