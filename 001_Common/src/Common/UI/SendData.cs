@@ -200,7 +200,7 @@ namespace Common.UI
         retVal = (uint) (data != null ? data.Length : 0);
         if (numBytes > 0 && retVal > 0)
         {
-          Marshal.Copy(data, 0, bufferPtr, (int) numBytes);
+          Marshal.Copy(data, 0, bufferPtr, (int) Math.Min(numBytes, retVal));
         }
       }
       return retVal;
