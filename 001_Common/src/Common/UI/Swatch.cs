@@ -125,7 +125,7 @@ namespace Common.UI {
         public Swatch() {
             RegisterCallbacks();
 
-            clicked += mShowPopupDelegate;
+            editable = true;
         }
 
         static new protected void RegisterCallbacks() {
@@ -315,7 +315,8 @@ namespace Common.UI {
         delegate void UpdatePopupSwatchColorDelegate(Int64 objID,uint rgbColor);
         delegate void UpdateColorToolTipDelegate(Int64 objID,uint rgbColor);
         
-        delegate void IsEditableDelegate(Int64 objID);
+        [return:MarshalAs(UnmanagedType.U1)]
+        delegate bool IsEditableDelegate(Int64 objID);
 
         delegate Int64 GetSwatchUIDFromSelectionDelegate(Int64 objID,IntPtr nativeBuffer,Int64 bufferLen);
         delegate uint GetRGBColorFromSelectionDelegate(Int64 objID);
@@ -384,8 +385,8 @@ namespace Common.UI {
             ((SwatchChooserHost)ProxyManager.GetProxiedObject(objID)).UpdateColorToolTip(color);
         }
 
-        static private void IsEditableCallback(Int64 objID) {
-            ((SwatchChooserHost)ProxyManager.GetProxiedObject(objID)).IsColorEditable();
+        static private bool IsEditableCallback(Int64 objID) {
+            return ((SwatchChooserHost)ProxyManager.GetProxiedObject(objID)).IsColorEditable();
         }
 
         static private Int64 GetSwatchUIDFromSelectionCallback(Int64 objID,IntPtr nativeBuffer,Int64 bufferLen) {
