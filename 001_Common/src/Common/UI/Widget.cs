@@ -82,6 +82,8 @@ namespace Common.UI {
                 var cur = getLayoutBindingFlagsCallback(nativeObjPtr);
                 if(value == LayoutBindingEdge.kCenter) {
                     setLayoutBindingFlagsCallback(nativeObjPtr, cur | LayoutBindingFlags.kHCenter);
+                } else if(value == LayoutBindingEdge.kNear) {
+                    setLayoutBindingFlagsCallback(nativeObjPtr, cur & ~LayoutBindingFlags.kHCenter);
                 } else if(value == LayoutBindingEdge.kFar) {
                     setLayoutBindingFlagsCallback(nativeObjPtr, cur | LayoutBindingFlags.kRight);
                 }
@@ -96,6 +98,8 @@ namespace Common.UI {
                 var cur = getLayoutBindingFlagsCallback(nativeObjPtr);
                 if(value == LayoutBindingEdge.kCenter) {
                     setLayoutBindingFlagsCallback(nativeObjPtr, cur | LayoutBindingFlags.kVCenter);
+                } else if(value == LayoutBindingEdge.kNear) {
+                    setLayoutBindingFlagsCallback(nativeObjPtr, cur & ~LayoutBindingFlags.kVCenter);
                 } else if(value == LayoutBindingEdge.kFar) {
                     setLayoutBindingFlagsCallback(nativeObjPtr, cur | LayoutBindingFlags.kBottom);
                 }
