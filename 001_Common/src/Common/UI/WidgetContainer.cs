@@ -186,7 +186,12 @@ namespace Common.UI
 		/// <exception cref="ArgumentOutOfRangeException">If 'relative' is not a child of the container.</exception>
 		public void InsertChildAfter(Widget child, Widget relative)
 		{
-			mChildWidgets.Insert(mChildWidgets.IndexOf(relative) + 1, child);
+			int relativeIndex = mChildWidgets.IndexOf(relative);
+			if (relativeIndex < 0)
+			{
+				throw new ArgumentOutOfRangeException("relative");
+			}
+			mChildWidgets.Insert(relativeIndex + 1, child);
 			insertChildAfterCallback(nativeObjPtr, child.nativeWidget, relative.nativeWidget);
 
 			HookChildListeners(child);
