@@ -382,6 +382,11 @@ namespace Common.UI
 			{
 				var selectedItem = list.selectedItems.FirstOrDefault();
 
+				if (selectedItem == null)
+				{
+					break;
+				}
+
 				if (itemMixedState)
 				{
 					selectedItem.mixedState = true;
@@ -564,7 +569,7 @@ namespace Common.UI
 						var topColor = new ColorRGBA(0, 0.2f);
 						var bottomColor = new ColorRGBA(2, 0.2f);
 
-						bkg.fill = new Fill(bounds.topLeft, bounds.topRight, topColor, bottomColor);
+						bkg.fill = new Fill(bounds.topLeft, bounds.bottomLeft, topColor, bottomColor);
 
 						var lines = new Graphic();
 						bkg.AddChild(lines);
