@@ -12,6 +12,7 @@ namespace BCAPI
 
         public ASCallBackWrapper(Obj callback, string name = "")
         {
+            apiFuncName = string.IsNullOrEmpty(name) ? GetAPIMethodName() : name;
             startTick = DateTime.Now.Ticks;                     
             completeFunc = callback;     
         }
