@@ -31,7 +31,7 @@ namespace BCAPI
 		public Status GetPartnerEntitlements(out string json)
 		{
 			BCAPIREST webRequest = new BCAPIREST(mURLPartners, BCAPIREST.Method.GET, BCAPIREST.BCReqType.SYSTEM);
-			webRequest.SetTimeout(kSignupTimeout);
+			webRequest.SetTimeout(kEntitlementsTimeout);
 			BCAPIREST.RequestResult requestResult = webRequest.DoRequest();
 			Status status = requestResult.status;
 			if (status == Status.STATUS_OK)
