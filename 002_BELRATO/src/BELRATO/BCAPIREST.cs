@@ -490,7 +490,14 @@ namespace BCAPI
 
             Trace("-- retryOnAuthFailure: " + (this.loginAndRetryOnAuthFailure ? "true" : "false"), "BELRATO:Misc");
 
-            return belratoRESTNativeProxy.BuildRequest();
+            bool built = belratoRESTNativeProxy.BuildRequest();
+            if (!built)
+            {
+                RESTProxyManager.instance.ReleaseProxy(this.belratoRESTNativeProxy);
+                this.belratoRESTNativeProxy = null;
+                this.requestResult = new RequestResult(Status.STATUS_NO_RESPONSE);
+            }
+            return built;
         }
 
         private void DoRequestCurl()
