@@ -63,7 +63,7 @@ namespace BCAPI
                 JToken jt;
                 if (jsonObj.TryGetValue("description", out jt))
                 {
-                    this.description = (string)jt;
+                    this.description = (string)jt ?? string.Empty;
                 }
                 foreach (JToken jLink in jsonObj.GetValue("siteLinks").Value<JArray>())
                 {
@@ -273,6 +273,10 @@ namespace BCAPI
             if(isEqual)
             {
                 isEqual = lastModified.Equals(other.lastModified);
+            }
+            if(isEqual)
+            {
+                isEqual = (contents.Count == other.contents.Count);
             }
             if(isEqual)
             {
