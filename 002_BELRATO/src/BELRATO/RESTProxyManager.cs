@@ -8,6 +8,7 @@ namespace BCAPI
         private List<BCAPIRESTDotnetProxy> mProxies;
         private List<BCAPIRESTDotnetProxy> mAvailableProxies;
         private static RESTProxyManager sInstance = null;
+        private static readonly object sInstanceLock = new object();
 
         public BCAPIRESTDotnetProxy GetProxy()
         {
@@ -41,21 +42,27 @@ namespace BCAPI
 
         public void Terminate()
         {
-            foreach (BCAPIRESTDotnetProxy proxy in mProxies)
+            lock (mProxiesLock)
             {
-                proxy.Dispose();
-            }
+                foreach (BCAPIRESTDotnetProxy proxy in mProxies)
+                {
+                    proxy.Dispose();
+                }
 
-            mAvailableProxies.Clear();
-            mProxies.Clear();
+                mAvailableProxies.Clear();
+                mProxies.Clear();
+            }
         }
 
         public static RESTProxyManager instance
         {
             get
             {
-                if (sInstance == null)
-                    sInstance = new RESTProxyManager();
+                lock (sInstanceLock)
+                {
+                    if (sInstance == null)
+                        sInstance = new RESTProxyManager();
+                }
 
                 return sInstance;
             }
