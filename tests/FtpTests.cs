@@ -124,7 +124,7 @@ namespace Tests
 				"=> FTPResult { ftpResponse=NotFound, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }", "exists = false",
 				"=> FTPResult { ftpResponse=FileActionOK, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }", "exists = true",
 				"=> FTPResult { ftpResponse=FileActionOK, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }",
-				"=> FTPResult { ftpResponse=DataConnClose, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }", "data = 7 bytes \"<log/>\"",
+				"=> FTPResult { ftpResponse=DataConnClose, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }", "data = 6 bytes \"<log/>\"",
 				"=> FTPResult { ftpResponse=NotFound, curlErrorCode=78, curlErrorMessage=\"550 No such file or directory.\", isOK=false }", "data = null",
 				"=> FTPResult { ftpResponse=PathnameCreated, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }",
 				"=> FTPResult { ftpResponse=DataConnClose, curlErrorCode=CURLE_OK, curlErrorMessage=\"\", isOK=true }",

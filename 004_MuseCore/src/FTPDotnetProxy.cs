@@ -213,7 +213,7 @@ namespace MuseCore
 		{
 			if (mContentLength > 0)
 			{
-				mFTPContent = new byte[mContentLength + 1];
+				mFTPContent = new byte[mContentLength];
 				getFTPDataCallback( nativeObjPtr, mFTPContent, mContentLength ) ;
 			}
 		}
