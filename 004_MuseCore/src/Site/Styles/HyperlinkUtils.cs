@@ -78,7 +78,7 @@ namespace MuseCore.Site.Styles {
 			return TestPrefix(href,kTelPrefix,true);
 		}
 		public static bool IsAnchor(string href) {
-			return TestPrefix(href,kAnchorPageItemPrefix);
+			return TestPrefix(href,kAnchorPrefix);
 		}
 
 		public static readonly Regex kProtocolRegex 	= new Regex("^[a-z][a-z0-9\\+\\-\\.]*\\:", RegexOptions.IgnoreCase);
