@@ -74,6 +74,7 @@ namespace MuseCore.export {
 
 		public FTPSupportCode Login(string url, string user, string password, string mode) {
 			LogHelper("Logging in to url "+ url +" with user "+ user +" and mode "+ mode);
+			if (isOpen) CloseFTPSession(mSyncFTP);
 			mSyncFTP = CreateFTPSession(url);
 			int code = LoginFTPSession(mSyncFTP, user, password, mode);
 			int msglen = GetFTPMessage(mSyncFTP, null, 0);
