@@ -213,6 +213,10 @@ namespace Tests
 			var start = "call \"MuseUI.IBEMergeUIController, MuseUI\" StartBCMergeFromAS " + n + " \"\" \"" + id + "\" fn:done false \"explicit\"";
 			Assert.Contains("done called with (\"noChanges\")", Modal(start));
 			Edit(n, TextEdit(n), 1000);
+			// An empty edit log on the service: nothing was edited, and the merge ends.
+			Shim("UploadTextFile", fn => new object[] { id, "/muse_manifest.xml", File.ReadAllText(Path.Combine(mServers.ftp.root, n, "muse_manifest.xml")), 30, 1, fn });
+			Shim("UploadTextFile", fn => new object[] { id, "/ibe_log.xml", "", 30, 1, fn });
+			Assert.Contains("done called with (\"noChanges\")", Modal(start, "answer ok"));
 			foreach (var file in new[] { "muse_manifest.xml", "index.html", "ibe_log.xml" })
 			{
 				var content = File.ReadAllText(Path.Combine(mServers.ftp.root, n, file));

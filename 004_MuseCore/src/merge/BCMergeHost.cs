@@ -293,7 +293,7 @@ namespace MuseCore.merge
                     if (status == BCAPI.BCAPI.Status.STATUS_OK)
                     {
                         onComplete(new IBEMergeResult(IBEMergeResult.IBEMergeStatusCode.OK),
-                                    System.Text.Encoding.UTF8.GetString(bytes));
+                                    (bytes != null) ? System.Text.Encoding.UTF8.GetString(bytes) : string.Empty);
                     }
                     else if (status == BCAPI.BCAPI.Status.STATUS_NO_RESPONSE)
                     {
@@ -333,6 +333,10 @@ namespace MuseCore.merge
                 if (!string.IsNullOrEmpty(site.storageURL) && pageID.StartsWith(site.storageURL))
                 {
                     relURL = pageID.Substring(site.storageURL.Length);
+                }
+                else
+                {
+                    relURL = pageID;
                 }
                 if (relURL.StartsWith("/"))
                 {
