@@ -128,6 +128,9 @@ namespace Tests
 			Assert.Contains("done called with (\"noSyncHistory\")", Modal(Start(n, reason: "open")));
 			Assert.Contains("done called with (\"canceled\")", Merge(n, "cancel"));
 			Assert.Contains("done called with (\"canceled\")", Merge(n, "ok", "wait 1500", "cancel"));
+			// Cancelled before the merge's queued work has run: the outcome is reported once.
+			var output = Merge(n, "ok", "cancel") + Program.Type("wait 1500");
+			Assert.Single(output.Split('\n'), line => line.StartsWith("done called with"));
 			Assert.Equal("\"Welcome to our shop\"", Get(n + "_tf.text"));
 			Assert.True(double.IsNaN(Program.Run(() => ICESyncInfo.getICESyncTimestamp(site, "http://" + mServers.web + "/" + n, ""))));
 			Assert.Contains("done called with (\"ignored\")", Merge(n, "action MiddleButtonClick"));

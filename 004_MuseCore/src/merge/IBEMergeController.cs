@@ -83,6 +83,7 @@ namespace MuseCore.merge
         private UserAction mUA;
         private UserAction mPreviewUA;
         private IIBEBaseMergeObj mPreviewObj;
+        private bool mCancelHandled;
 
         public const string kLogCategory = "IBEMerge";
         public const string kIbeLogPath = "ibe_log.xml";
@@ -107,6 +108,7 @@ namespace MuseCore.merge
         public void Begin()
         {
             mStatus = IBEMergeStatus.Begin;
+            mCancelHandled = false;
 
             if (mInfo.site.DB.isClosing || mInfo.site.DB.isClosed())
             {
@@ -139,6 +141,11 @@ namespace MuseCore.merge
 
             if (mInfo.canceled)
             {
+                if (mCancelHandled)
+                {
+                    return;
+                }
+                mCancelHandled = true;
                 mResult = IBEMergeResultStatus.Canceled;
                 LogToHeadlights();
                 LogToAWS(End);
@@ -246,6 +253,10 @@ namespace MuseCore.merge
                         mInfo.canceled = (mUIController.ShowConnectionErrorAlert() == Alert.ResultButtons.kCancel);
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.CannotParse:
+                        LogHelper("Couldn't parse site login response");
+                        mUIController.ShowError(StrIDS.IBE_SITE_ERROR, false);
+                        mResult = IBEMergeResultStatus.FatalError;
+                        mStatus = IBEMergeStatus.Log;
                         break;
                     case IBEMergeResult.IBEMergeStatusCode.FolderDoesNotExist:
                         LogHelper("Folder doesn't exist, so ending merge");
@@ -844,7 +855,7 @@ namespace MuseCore.merge
                 }
                 else
                 {
-                    mGenerator.ApplyChangesOnFile(file, mUA, true, false);
+                    mInfo.ShouldUpdateTimestamp &= !mGenerator.ApplyChangesOnFile(file, mUA, true, false);
                 }
             }
 
