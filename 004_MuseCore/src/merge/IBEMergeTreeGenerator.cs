@@ -1054,7 +1054,7 @@ namespace MuseCore.merge
                 new_item_content = new ICEMergeParsedTextFromTextFlow(Obj.Create(ICEMergeParsedTextFromTextFlow.GetASClass(), fieldData, canMergeLinks));
             }
 
-            if (!new_item_content.equals(old_item_content))
+            if (new_item_content != null && !new_item_content.equals(old_item_content))
             {
                 item.AddOp(new IBESyncTextOperation(new_item_content, old_item_content, StringMappingUtil.getEditSequence(new_item_content, old_item_content, false)));
             }
