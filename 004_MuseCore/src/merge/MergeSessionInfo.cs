@@ -294,11 +294,14 @@ namespace MuseCore.merge
 
         public void GetCurrentProgress(out int accepted, out int rejected, out double pctParseComplete, out double pctMergeComplete, out double pctDownloadComplete)
         {
-            accepted = mAcceptedCount;
-            rejected = mRejectedCount;
-            pctParseComplete = CalculatePercentage(mPagesParsedCount, mTotalPagesCount);
-            pctMergeComplete = CalculatePercentage(mSyncStepsCompleted, mSyncStepsTotal);
-            pctDownloadComplete = CalculatePercentage(mFilesDownloaded, mTotalFiles);
+            lock (counterLock)
+            {
+                accepted = mAcceptedCount;
+                rejected = mRejectedCount;
+                pctParseComplete = CalculatePercentage(mPagesParsedCount, mTotalPagesCount);
+                pctMergeComplete = CalculatePercentage(mSyncStepsCompleted, mSyncStepsTotal);
+                pctDownloadComplete = CalculatePercentage(mFilesDownloaded, mTotalFiles);
+            }
         }
 
         public void GetCurrentMessage(out string msg)
