@@ -47,7 +47,10 @@ namespace MuseUI
 			mAnNameEdit = GetCellAsWidget<TextEdit>("an_NameEdit");
 			AddAdamCell("anchorName", this, null);
 			AdamCell adamCell = cells["anchorName"];
-			adamCell.stringValue = (string)targetAnchor.name;
+			if (targetAnchor != null)
+			{
+				adamCell.stringValue = (string)targetAnchor.name;
+			}
 			UpdatePropertyModel();
 		}
 
@@ -83,7 +86,7 @@ namespace MuseUI
 			else
 			{
 				Alert.Message(LocStrings.Get((StrIDS)1219), LocStrings.Get((StrIDS)1220), (Alert.ResultButtons)1, (Alert.ResultButtons)1, (Alert.Icon)0);
-				Regex.Replace(text, "\\s+", "-");
+				text = Regex.Replace(text, "\\s+", "-");
 				dynamic val2 = Obj.WrapClass("com.adobe.muse.importExport.html::HTMLUtils");
 				string text2 = (string)val2.cleanupHtmlId(text);
 				((TextEditBase)mAnNameEdit).text = text2;
