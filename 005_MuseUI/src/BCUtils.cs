@@ -291,6 +291,10 @@ namespace MuseUI
                             catch (Exception)
                             {
                             }
+                            finally
+                            {
+                                ping.Dispose();
+                            }
                         }
 
                         if (connectionLive)
@@ -527,6 +531,10 @@ namespace MuseUI
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+            }
+            finally
+            {
+                myProcess.Dispose();
             }
         }
 
