@@ -568,6 +568,7 @@ namespace MuseUI.Canvas
 				mCollection.Dispose();
 				mCollection = null;
 			}
+			siteWindow = null;
 		}
 		
 		public Common.UI.Window siteWindow
@@ -618,6 +619,11 @@ namespace MuseUI.Canvas
 				mLabelText.fontSize = 15;
 				mLabelText.bounds = new RectF32(0, 0, mLabelText.textWidth, 18);
 				mLabelText.visible = true;
+			}
+			else
+			{
+				mLabelText.text = labelText;
+				mLabelText.bounds = new RectF32(0, 0, mLabelText.textWidth, 18);
 			}
 		}
 
@@ -755,24 +761,43 @@ namespace MuseUI.Canvas
 		//~ Drag and drop over the map is forwarded to the last root node.
 		protected override bool HandleDragEnter(PointF32 inPt, ReceiveData inRecData, out DropAction outDropEffect)
 		{
-			var masterNode = rootNodes.Last();
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode == null)
+			{
+				outDropEffect = DropAction.kNone;
+				return false;
+			}
 			return (masterNode.ForwardDragEnter(masterNode.GlobalToLocal(LocalToGlobal(inPt)), inRecData, out outDropEffect));
 		}
 
 		protected override bool HandleDragOver(PointF32 inPt, ReceiveData inRecData, out DropAction outDropEffect)
 		{
-			var masterNode = rootNodes.Last();
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode == null)
+			{
+				outDropEffect = DropAction.kNone;
+				return false;
+			}
 			return (masterNode.ForwardDragOver(masterNode.GlobalToLocal(LocalToGlobal(inPt)), inRecData, out outDropEffect));
 		}
 		
 		protected override void HandleDragLeave(ReceiveData inRecData)
 		{
-			rootNodes.Last().ForwardDragLeave(inRecData);
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode != null)
+			{
+				masterNode.ForwardDragLeave(inRecData);
+			}
 		}
 		
 		protected override bool HandleDrop(PointF32 inPt, ReceiveData inRecData, out DropAction outDropEffect)
 		{
-			var masterNode = rootNodes.Last();
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode == null)
+			{
+				outDropEffect = DropAction.kNone;
+				return false;
+			}
 			return (masterNode.ForwardDrop(masterNode.GlobalToLocal(LocalToGlobal(inPt)), inRecData, out outDropEffect));
 		}
 		/* ========================================================= MISC END ========================================================= */
