@@ -13,7 +13,7 @@ namespace MuseUI.Canvas
 		{
 			var site = Site.Wrap((Obj)mPagePageItem.museSite);
 			bool isMaster = otherPage.pageIsMasterPage;
-			StrIDS undoDescr = (duplicate && isMaster != this.isMaster) ?
+			StrIDS undoDescr = (duplicate || (isMaster && !this.isMaster)) ?
 			                   StrIDS.IDS__SitePlan__Commands__DuplicatePage :
 			                   StrIDS.IDS__SitePlan__Commands__RearrangePage;
 			using(site.BeginUserAction(undoDescr, false)) {
