@@ -115,11 +115,13 @@ namespace MuseUI
                         int width = bmd.width;
                         int height = bmd.height;
 
-                        var rect = new AS.flash.geom.Rectangle (0, 0, width, height);
+                        using (var rect = new AS.flash.geom.Rectangle (0, 0, width, height))
                         // getPixels over the full rectangle returns four bytes per pixel, so a 16
                         // by 16 icon yields 1024 bytes for SetRGBA.
-                        var pixels = new AS.flash.utils.ByteArray( bmd.getPixels( rect.obj ) );
-                        faviconImage.SetRGBA(width, height, pixels.data);
+                        using (var pixels = new AS.flash.utils.ByteArray( bmd.getPixels( rect.obj ) ))
+                        {
+                            faviconImage.SetRGBA(width, height, pixels.data);
+                        }
                     }
                     else
                     {
