@@ -1021,7 +1021,7 @@ namespace MuseUI
                     this.mDisclosureButton.marked = (this.expanded = show);
                     this.EnableDisclosureButton(show || selected);
                     this.mAcceptRejectButtons.visible = (base.selected || this.childSelected);
-					if (shouldSelectSelf) {
+					if (shouldSelectSelf && selectedItem != null) {
 						selectedItem.selected = true;
 						Task.Factory.StartNew(delegate {
 							if (!selectedItem.removed && !selectedItem.HasFocus(false)) {
@@ -1152,8 +1152,8 @@ namespace MuseUI
 				{
 					this.mPageInfo.ShowPage();
 				}
-				bool flag = show && this.mBreakpoints.numItems > 1;
-				if (this.mBreakpoints.visible != flag)
+				bool flag = show && this.mBreakpoints != null && this.mBreakpoints.numItems > 1;
+				if (this.mBreakpoints != null && this.mBreakpoints.visible != flag)
 				{
 					this.mBreakpoints.visible = flag;
 					if (flag)
