@@ -344,8 +344,11 @@ namespace MuseUI
                             // breakpoint, so sorting does not depend on the active breakpoint. The
                             // absolute X is the offset plus the item's own X, for example 100 + 40
                             // = 140.
-                            ResponsiveContext context = ResponsiveContext.CreateContextForPageAtBreakpoint(new ResponsiveBreakpoint(page.getRegularBreakpoints()[0]), page);
-                            mCachedX = PageItemUtils.GetXOffset(item, context) + item.GetX(context);
+                            using (ResponsiveBreakpoint breakpoint = new ResponsiveBreakpoint(page.getRegularBreakpoints()[0]))
+                            using (ResponsiveContext context = ResponsiveContext.CreateContextForPageAtBreakpoint(breakpoint, page))
+                            {
+                                mCachedX = PageItemUtils.GetXOffset(item, context) + item.GetX(context);
+                            }
                         }
                     }
                     return mCachedX.Value;
@@ -363,9 +366,12 @@ namespace MuseUI
                         if (page != null)
                         {
                             PageItem item = new PageItem(mItem.persist);
-                            ResponsiveContext context = ResponsiveContext.CreateContextForPageAtBreakpoint(new ResponsiveBreakpoint(page.getRegularBreakpoints()[0]), page);
                             // Same method as itemX, using the Y offset and the item's own Y.
-                            mCachedY = PageItemUtils.GetYOffset(item, context) + item.GetY(context);
+                            using (ResponsiveBreakpoint breakpoint = new ResponsiveBreakpoint(page.getRegularBreakpoints()[0]))
+                            using (ResponsiveContext context = ResponsiveContext.CreateContextForPageAtBreakpoint(breakpoint, page))
+                            {
+                                mCachedY = PageItemUtils.GetYOffset(item, context) + item.GetY(context);
+                            }
                         }
                     }
                     return mCachedY.Value;
