@@ -226,8 +226,7 @@ namespace MuseUI
         protected void onActiveBreakpointChanged(int cellValue, string cellName)
         {
             Trace.WriteLine("onActiveBreakpointChanged: " + cellValue);
-            AS.Array breakpoints = new AS.Array(targetPage.getRegularBreakpoints());
-
+            using (AS.Array breakpoints = new AS.Array(targetPage.getRegularBreakpoints()))
             using (new Common.UI.EveController.MultiCellChange(this))
             {
                 regularBreakpointIndex = cellValue;
