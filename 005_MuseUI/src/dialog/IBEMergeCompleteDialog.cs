@@ -113,6 +113,7 @@ namespace MuseUI.dialog
             double debugParsePct = 0;
             double debugMergePct = 0;
             double debugDownloadPct = 0;
+            mInfo.RaiseMergeProgressEvent += MergeEventHandler;
             mInfo.GetCurrentProgress(out mAcceptedCount, out mRejectedCount, out debugParsePct, out debugMergePct, out debugDownloadPct);
 
             mCurrentProgress = (int) Math.Round(
@@ -120,10 +121,14 @@ namespace MuseUI.dialog
                 debugMergePct * kMergePercentage +
                 debugDownloadPct * kDownloadPercentage
             );
+            if (debugParsePct >= 100 && debugMergePct >= 100 && debugDownloadPct >= 100)
+            {
+                mCurrentProgress = 100;
+                mOKButton.enabled = true;
+                mLaterButton.enabled = true;
+            }
 
             UpdateUI();
-
-            mInfo.RaiseMergeProgressEvent += MergeEventHandler;
         }
 
         public override bool CloseOnOk()
