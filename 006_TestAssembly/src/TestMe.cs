@@ -98,9 +98,11 @@ public class TestMe
 	//  Test calling ActionScript methods from .NET
 	public static bool TestASMethod()
 	{
-		var rect = Obj.Create("flash.geom::Rectangle", 0, 50, 100, 150);
-		rect.CallMethod("inflate", new object[] { 50, 50 });
-		return (((int)rect["width"] == 200) && ((int)rect["height"] == 250) && ((int)rect["x"] == -50) && ((int)rect["y"] == 0));
+		using (var rect = Obj.Create("flash.geom::Rectangle", 0, 50, 100, 150))
+		{
+			rect.CallMethod("inflate", new object[] { 50, 50 });
+			return (((int)rect["width"] == 200) && ((int)rect["height"] == 250) && ((int)rect["x"] == -50) && ((int)rect["y"] == 0));
+		}
 	}
 
 	//  Test responding to AS events from .NET
@@ -187,7 +189,7 @@ public class TestMe
 				Trace.Write("Proxy URL: " + afterProxyUrl.AbsoluteUri, "BCAPI:REST");
 				var proxy = new WebProxy();
 				proxy.Address = new Uri(afterProxyUrl.AbsoluteUri);
-				proxy.Credentials = new NetworkCredential("PROXY_USER_PLACEHOLDER", "PROXY_PASSWORD_PLACEHOLDER");
+				proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
 				httpWebRequest.Proxy = proxy;
 			}
 		}
@@ -208,6 +210,7 @@ public class TestMe
 			}
 			if (we.Response != null) {
 				Trace.WriteLine("HttpWebRequest exception response status = " + ((HttpWebResponse)we.Response).StatusCode, "BCAPI:REST");
+				we.Response.Close();
 			}
 		} finally {
 			if (httpWebResponse != null) {
