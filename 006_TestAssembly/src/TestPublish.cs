@@ -41,7 +41,7 @@ namespace TestAssembly {
                 Trace.WriteLine("EveTestDialog::InitControls", s);
             }
 
-            Common.UI.Checkbox stickyFooterControl = this.root.GetChild<Common.UI.Checkbox>(kStickyFooter);
+            Common.UI.Checkbox stickyFooterControl = (this.root != null) ? this.root.GetChild<Common.UI.Checkbox>(kStickyFooter) : null;
             if (stickyFooterControl != null) {
                 s = "stickyFooterControl bounds:" + stickyFooterControl.bounds;
                 Trace.WriteLine("EveTestDialog::InitControls", s);
