@@ -1,4 +1,3 @@
-using System;
 using Common;
 using Common.Actionscript;
 using Common.UI;
@@ -15,7 +14,7 @@ namespace MuseUI
 
 		private const string kCancelButton = "cancelButton";
 
-		private const string KAnchorName = "anchorName";
+		private const string kAnchorName = "anchorName";
 
 		private TextEdit mAnNameEdit;
 
@@ -42,11 +41,11 @@ namespace MuseUI
 
 		public override void InitControls()
 		{
-			mOKButton = GetCellAsWidget<TextButton>("okButton");
-			mCancelButton = GetCellAsWidget<TextButton>("cancelButton");
-			mAnNameEdit = GetCellAsWidget<TextEdit>("an_NameEdit");
-			AddAdamCell("anchorName", this, null);
-			AdamCell adamCell = cells["anchorName"];
+			mOKButton = GetCellAsWidget<TextButton>(kOKButton);
+			mCancelButton = GetCellAsWidget<TextButton>(kCancelButton);
+			mAnNameEdit = GetCellAsWidget<TextEdit>(kAnNameEdit);
+			AddAdamCell(kAnchorName, this, null);
+			AdamCell adamCell = cells[kAnchorName];
 			if (targetAnchor != null)
 			{
 				adamCell.stringValue = (string)targetAnchor.name;
@@ -57,40 +56,37 @@ namespace MuseUI
 		public override void ConnectControls()
 		{
 			UpdatePropertyModel();
-			AdamCell adamCell = cells["anchorName"];
-			AdamCell adamCell2 = adamCell;
-			adamCell2.changed = (AdamCell.CellValueChangedHandler)Delegate.Combine(adamCell2.changed, new AdamCell.CellValueChangedHandler(delegate(string cellName, any_regular_t cellValue)
+			cells[kAnchorName].changed += delegate(string cellName, any_regular_t cellValue)
 			{
 				onAnchorNameChanged(cellValue.stringValue, cellName);
-			}));
+			};
 		}
 
 		private void onAnchorNameChanged(string cellValue, string cellName)
 		{
-			((Widget)mOKButton).enabled = (cellValue.Trim().Length > 0);
+			mOKButton.enabled = (cellValue.Trim().Length > 0);
 		}
 
 		public override bool CloseOnOk()
 		{
-			dynamic val = Obj.WrapClass("com.adobe.muse.pageitem.anchor::AnchorUtils");
-			string text = ((TextEditBase)mAnNameEdit).text;
-			if (val.isValidAnchorName(text))
+			dynamic anchorUtils = Obj.WrapClass("com.adobe.muse.pageitem.anchor::AnchorUtils");
+			string text = mAnNameEdit.text;
+			if (anchorUtils.isValidAnchorName(text))
 			{
 				if (targetAnchor != null)
 				{
 					Trace.WriteLine("AnchorNameDialog::\u200BCloseOnOk. Anchor name " + text);
-					val.renameAnchor(targetAnchor, text);
+					anchorUtils.renameAnchor(targetAnchor, text);
 					targetAnchor = null;
 				}
 			}
 			else
 			{
-				Alert.Message(LocStrings.Get((StrIDS)1219), LocStrings.Get((StrIDS)1220), (Alert.ResultButtons)1, (Alert.ResultButtons)1, (Alert.Icon)0);
+				Alert.Message(LocStrings.Get(StrIDS.IDS__Dialogs__AnchorPageDialog__invalid_anchor_name), LocStrings.Get(StrIDS.IDS__Dialogs__AnchorPageDialog__reenter_anchor_name), Alert.ResultButtons.kOk, Alert.ResultButtons.kOk, Alert.Icon.kNone);
 				text = Regex.Replace(text, "\\s+", "-");
-				dynamic val2 = Obj.WrapClass("com.adobe.muse.importExport.html::HTMLUtils");
-				string text2 = (string)val2.cleanupHtmlId(text);
-				((TextEditBase)mAnNameEdit).text = text2;
-				((Widget)mAnNameEdit).GainFocus((Widget.FocusChangeReason)3);
+				dynamic htmlUtils = Obj.WrapClass("com.adobe.muse.importExport.html::HTMLUtils");
+				mAnNameEdit.text = (string)htmlUtils.cleanupHtmlId(text);
+				mAnNameEdit.GainFocus(Widget.FocusChangeReason.ACTIVATION);
 				return false;
 			}
 			return true;
