@@ -1810,17 +1810,17 @@ namespace MuseUI
 				this.mContentLayout.origin = new PointF32(45f, 10f);
 				if (this.errorItem != null && !string.IsNullOrEmpty(this.errorItem.iconID) && !float.IsNaN(this.errorItem.iconSize))
 				{
-					StaticImage item = new StaticImage
+					StaticImage icon = new StaticImage
 					{
 						bounds = new RectF32((this.mContentLayout.origin.x - this.errorItem.iconSize)/2f, this.mContentLayout.origin.y, this.errorItem.iconSize, this.errorItem.iconSize),
 						visible = true,
 						resourceName = this.errorItem.iconID
 					};
-					base.AddChild(item);
+					base.AddChild(icon);
 				}
 				if (this.errorItem != null && !string.IsNullOrEmpty(this.errorItem.message))
 				{
-					StaticText item2 = new StaticText
+					StaticText message = new StaticText
 					{
 						visible = true,
 						multiline = true,
@@ -1828,9 +1828,9 @@ namespace MuseUI
 						height = 11f,
 						fontSize = 11f
 					};
-					item2.width = Math.Max(base.bounds.width - this.errorItem.iconSize - 20f, (float)item2.textWidth + 20f);
-					this.mContentChildren.Add(item2);
-					base.AddChild(item2);
+					message.width = Math.Max(base.bounds.width - this.errorItem.iconSize - 20f, (float)message.textWidth + 20f);
+					this.mContentChildren.Add(message);
+					base.AddChild(message);
 				}
 			}
 			

@@ -1194,9 +1194,9 @@ namespace MuseCore.merge
 
             if (item is IBEMergeSyncItem)
             {
-                IBEMergeSyncItem item2 = (IBEMergeSyncItem)item;
-                item2.ccr.dispatchRecordDataChangedEvent(item2.ccf);
-                page = item2.pages.First();
+                IBEMergeSyncItem syncItem = (IBEMergeSyncItem)item;
+                syncItem.ccr.dispatchRecordDataChangedEvent(syncItem.ccf);
+                page = syncItem.pages.First();
             }
             else if (!(item is IBEMergeErrorItem) && item.parent is IBEMergePage)
             {

@@ -31,16 +31,15 @@ namespace MuseUI.Canvas
 						Common.Geometry.RectF32 aperture = drawingWidget.aperture;
 						Graphic graphic = new Graphic();
 						rectangle.AddChild(graphic);
-						float num = aperture.left + 0.5f + (14f - (aperture.left - bounds.left) % 14f);
-						for (float num2 = aperture.top + 0.5f + (14f - (aperture.top - bounds.top) % 14f); num2 < aperture.bottom; num2 += 14f)
+						for (float y = aperture.top + 0.5f + (14f - (aperture.top - bounds.top) % 14f); y < aperture.bottom; y += 14f)
 						{
-							graphic.MoveTo(new Common.Geometry.PointF32(aperture.left, num2));
-							graphic.LineTo(new Common.Geometry.PointF32(aperture.right, num2));
+							graphic.MoveTo(new Common.Geometry.PointF32(aperture.left, y));
+							graphic.LineTo(new Common.Geometry.PointF32(aperture.right, y));
 						}
-						for (float num3 = num; num3 < aperture.right; num3 += 14f)
+						for (float x = aperture.left + 0.5f + (14f - (aperture.left - bounds.left) % 14f); x < aperture.right; x += 14f)
 						{
-							graphic.MoveTo(new Common.Geometry.PointF32(num3, aperture.top));
-							graphic.LineTo(new Common.Geometry.PointF32(num3, aperture.bottom));
+							graphic.MoveTo(new Common.Geometry.PointF32(x, aperture.top));
+							graphic.LineTo(new Common.Geometry.PointF32(x, aperture.bottom));
 						}
 						graphic.stroke = new Stroke(new ColorRGBA(kGridLines[(int)Math.Round(ColorRGBA.GetThemeBrightness() * 3d)], 1f), 1f);
 					}

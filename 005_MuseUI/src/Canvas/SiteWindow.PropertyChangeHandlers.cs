@@ -106,12 +106,12 @@ namespace MuseUI.Canvas
 
 			if (vertical == true)
             {
-				mPagesMap.scrollerBounds = this.bounds.Inset(((Widget)mMasterMap).desiredWidth + mMasterMap.scrollBarSize, 0f, 0f, 0f);
+				mPagesMap.scrollerBounds = this.bounds.Inset(mMasterMap.desiredWidth + mMasterMap.scrollBarSize, 0f, 0f, 0f);
 				mMasterMap.scrollerBounds = this.bounds.Inset(0f, 0f, mPagesMap.scrollerBounds.width, 0f);
 			}
 			else
             {
-				mPagesMap.scrollerBounds = this.bounds.Inset(0f, 0f, 0f, ((Widget)mMasterMap).desiredHeight + mMasterMap.scrollBarSize);
+				mPagesMap.scrollerBounds = this.bounds.Inset(0f, 0f, 0f, mMasterMap.desiredHeight + mMasterMap.scrollBarSize);
 				mMasterMap.scrollerBounds = this.bounds.Inset(0f, mPagesMap.scrollerBounds.height, 0f, 0f);
 			}
 		}
