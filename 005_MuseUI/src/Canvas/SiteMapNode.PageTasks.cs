@@ -14,7 +14,7 @@ namespace MuseUI.Canvas
 {
     internal partial class SiteMapNode : DropTargetContainerView
     {
-        private void os(HotTextEdit sender, string text)
+        private void PageNameEditChanged(HotTextEdit sender, string text)
         {
             if (!mPagePageItem.deleted && text != mPagePageItem.title)
             {
@@ -32,62 +32,62 @@ namespace MuseUI.Canvas
             }
         }
 
-        private bool ot(Widget sender, int x, int y)
+        private bool PageNameEditMouseMoved(Widget sender, int x, int y)
         {
             mouseOverLabels = true;
             return false;
         }
 
-        private bool ou(Widget sender)
+        private bool PageNameEditMouseExit(Widget sender)
         {
             mouseOverLabels = false;
             return false;
         }
 
-        private bool ov(Widget sender, int x, int y)
+        private bool MasterLabelMouseMoved(Widget sender, int x, int y)
         {
             mouseOverLabels = true;
             return false;
         }
 
-        private bool ow(Widget sender)
+        private bool MasterLabelMouseExit(Widget sender)
         {
             mouseOverLabels = false;
             return false;
         }
 
-        private void ox(ButtonBase sender, ModKey.Keys modKeys)
+        private void AddPageBeforeClicked(ButtonBase sender, ModKey.Keys modKeys)
         {
             CreateSiblingPage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT), true);
         }
 
-        private void oy(ButtonBase sender, ModKey.Keys modKeys)
+        private void AddPageAfterClicked(ButtonBase sender, ModKey.Keys modKeys)
         {
             CreateSiblingPage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT), false);
         }
 
-        private void oz(ButtonBase sender, ModKey.Keys modKeys)
+        private void AddChildPageClicked(ButtonBase sender, ModKey.Keys modKeys)
         {
             CreateChildPage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT));
         }
 
-        private void pa(ButtonBase sender, ModKey.Keys modKeys)
+        private void DeletePageClicked(ButtonBase sender, ModKey.Keys modKeys)
         {
             DeletePage(modKeys.HasFlag(ModKey.Keys.OPTION_ALT));
         }
 
-        private void pb(ButtonBase sender)
+        private void DiscloseHierarchyClicked(ButtonBase sender)
         {
             collapsed = !sender.marked;
         }
 
-        private void pc(SiteMapNode n, float w, float h)
+        private void ChildDesiredSizeChanged(SiteMapNode n, float w, float h)
         {
             LayoutChildren();
             desiredSizeChanged(this, desiredWidth, desiredHeight);
         }
 
-        private bool pd(Widget sender, int x, int y)
+        private bool NodeMouseExit(Widget sender, int x, int y)
         {
             showButtons = false;
             return false;
