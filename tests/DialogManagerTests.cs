@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 10: go to page, anchor name, collect-assets dialogs (opened as the engine or the host opens them and
+	// Go to page, anchor name, collect-assets dialogs (opened as the engine or the host opens them and
 	// driven by typed commands), the document manager's host exports and the warning preferences.
 	public class DialogManagerTests
 	{

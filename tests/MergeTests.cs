@@ -44,7 +44,7 @@ namespace Tests
 		public void Dispose() { mHttp.Stop(); ftp.Dispose(); }
 	}
 
-	// Issue 12: the in-browser-edit merge started as the engine starts it (IBEMergeUIController.StartFTPMergeFromAS /
+	// The in-browser-edit merge started as the engine starts it (IBEMergeUIController.StartFTPMergeFromAS /
 	// StartBCMergeFromAS), on a site made here whose edited pages, manifest and ibe_log.xml are on the server.
 	public class MergeTests : IClassFixture<MergeServers>
 	{

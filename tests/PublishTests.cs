@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 11: publishing a site through MuseUI's doPublishDialog callback (the publish dialog, the pre-publish checks,
+	// Publishing a site through MuseUI's doPublishDialog callback (the publish dialog, the pre-publish checks,
 	// the Typekit dialog) and the engine's export and upload, against the stand-in hosting service.
 	public class PublishTests
 	{
