@@ -160,7 +160,7 @@ namespace MuseCore.merge
                 }
                 else if (imsStatus == IMS_STATUS.IMS_ERROR_SUBS_NO_SUB)
                 {
-                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, (Status)90005);
+                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, Status.SUBSTATUS_IMS_TOKEN_NOT_AVAILABLE);
                 }
                 else if (imsStatus == IMS_STATUS.IMS_ERROR_USER_DATA_NOT_PRESENT)
                 {
@@ -172,7 +172,7 @@ namespace MuseCore.merge
                 }
                 else
                 {
-                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, (Status)101005);
+                    bcapiresult = new BCAPIStatus(Status.STATUS_UNAUTHORIZED, Status.SUBSTATUS_INVALID_TOKEN);
                 }
             }, true, false);
 
@@ -247,10 +247,10 @@ namespace MuseCore.merge
                 }
                 else if (status == BCAPI.BCAPI.Status.STATUS_NOT_FOUND ||
                     (status == BCAPI.BCAPI.Status.STATUS_BAD_REQUEST && 
-                        ((int)substatus == 104019 || 
-                        (int)substatus == 104001 ||
-                        (int)substatus == 104002 ||
-                        (int)substatus == 104009)))
+                        (substatus == Status.SUBSTATUS_CANT_FIND_FOLDER || 
+                        substatus == Status.SUBSTATUS_FILE_NOT_FOUND ||
+                        substatus == Status.SUBSTATUS_NOT_A_FILE ||
+                        substatus == Status.SUBSTATUS_PATH_NOT_FOUND)))
                 {
                     LogHelper("Manifest not found");
                     // A missing manifest is treated like an empty one
