@@ -44,7 +44,7 @@ namespace Tests
 		public void Dispose() { mHttp.Stop(); ftp.Dispose(); }
 	}
 
-	// Issue 12: the in-browser-edit merge started as the engine starts it (IBEMergeUIController.StartFTPMergeFromAS /
+	// The in-browser-edit merge started as the engine starts it (IBEMergeUIController.StartFTPMergeFromAS /
 	// StartBCMergeFromAS), on a site made here whose edited pages, manifest and ibe_log.xml are on the server.
 	public class MergeTests : IClassFixture<MergeServers>
 	{
@@ -128,6 +128,9 @@ namespace Tests
 			Assert.Contains("done called with (\"noSyncHistory\")", Modal(Start(n, reason: "open")));
 			Assert.Contains("done called with (\"canceled\")", Merge(n, "cancel"));
 			Assert.Contains("done called with (\"canceled\")", Merge(n, "ok", "wait 1500", "cancel"));
+			// Cancelled before the merge's queued work has run: the outcome is reported once.
+			var output = Merge(n, "ok", "cancel") + Program.Type("wait 1500");
+			Assert.Single(output.Split('\n'), line => line.StartsWith("done called with"));
 			Assert.Equal("\"Welcome to our shop\"", Get(n + "_tf.text"));
 			Assert.True(double.IsNaN(Program.Run(() => ICESyncInfo.getICESyncTimestamp(site, "http://" + mServers.web + "/" + n, ""))));
 			Assert.Contains("done called with (\"ignored\")", Merge(n, "action MiddleButtonClick"));
@@ -213,6 +216,10 @@ namespace Tests
 			var start = "call \"MuseUI.IBEMergeUIController, MuseUI\" StartBCMergeFromAS " + n + " \"\" \"" + id + "\" fn:done false \"explicit\"";
 			Assert.Contains("done called with (\"noChanges\")", Modal(start));
 			Edit(n, TextEdit(n), 1000);
+			// An empty edit log on the service: nothing was edited, and the merge ends.
+			Shim("UploadTextFile", fn => new object[] { id, "/muse_manifest.xml", File.ReadAllText(Path.Combine(mServers.ftp.root, n, "muse_manifest.xml")), 30, 1, fn });
+			Shim("UploadTextFile", fn => new object[] { id, "/ibe_log.xml", "", 30, 1, fn });
+			Assert.Contains("done called with (\"noChanges\")", Modal(start, "answer ok"));
 			foreach (var file in new[] { "muse_manifest.xml", "index.html", "ibe_log.xml" })
 			{
 				var content = File.ReadAllText(Path.Combine(mServers.ftp.root, n, file));

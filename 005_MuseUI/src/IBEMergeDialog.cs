@@ -1021,7 +1021,7 @@ namespace MuseUI
                     this.mDisclosureButton.marked = (this.expanded = show);
                     this.EnableDisclosureButton(show || selected);
                     this.mAcceptRejectButtons.visible = (base.selected || this.childSelected);
-					if (shouldSelectSelf) {
+					if (shouldSelectSelf && selectedItem != null) {
 						selectedItem.selected = true;
 						Task.Factory.StartNew(delegate {
 							if (!selectedItem.removed && !selectedItem.HasFocus(false)) {
@@ -1152,8 +1152,8 @@ namespace MuseUI
 				{
 					this.mPageInfo.ShowPage();
 				}
-				bool flag = show && this.mBreakpoints.numItems > 1;
-				if (this.mBreakpoints.visible != flag)
+				bool flag = show && this.mBreakpoints != null && this.mBreakpoints.numItems > 1;
+				if (this.mBreakpoints != null && this.mBreakpoints.visible != flag)
 				{
 					this.mBreakpoints.visible = flag;
 					if (flag)
@@ -1810,17 +1810,17 @@ namespace MuseUI
 				this.mContentLayout.origin = new PointF32(45f, 10f);
 				if (this.errorItem != null && !string.IsNullOrEmpty(this.errorItem.iconID) && !float.IsNaN(this.errorItem.iconSize))
 				{
-					StaticImage item = new StaticImage
+					StaticImage icon = new StaticImage
 					{
 						bounds = new RectF32((this.mContentLayout.origin.x - this.errorItem.iconSize)/2f, this.mContentLayout.origin.y, this.errorItem.iconSize, this.errorItem.iconSize),
 						visible = true,
 						resourceName = this.errorItem.iconID
 					};
-					base.AddChild(item);
+					base.AddChild(icon);
 				}
 				if (this.errorItem != null && !string.IsNullOrEmpty(this.errorItem.message))
 				{
-					StaticText item2 = new StaticText
+					StaticText message = new StaticText
 					{
 						visible = true,
 						multiline = true,
@@ -1828,9 +1828,9 @@ namespace MuseUI
 						height = 11f,
 						fontSize = 11f
 					};
-					item2.width = Math.Max(base.bounds.width - this.errorItem.iconSize - 20f, (float)item2.textWidth + 20f);
-					this.mContentChildren.Add(item2);
-					base.AddChild(item2);
+					message.width = Math.Max(base.bounds.width - this.errorItem.iconSize - 20f, (float)message.textWidth + 20f);
+					this.mContentChildren.Add(message);
+					base.AddChild(message);
 				}
 			}
 			

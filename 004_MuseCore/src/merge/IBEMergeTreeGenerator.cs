@@ -1054,7 +1054,7 @@ namespace MuseCore.merge
                 new_item_content = new ICEMergeParsedTextFromTextFlow(Obj.Create(ICEMergeParsedTextFromTextFlow.GetASClass(), fieldData, canMergeLinks));
             }
 
-            if (!new_item_content.equals(old_item_content))
+            if (new_item_content != null && !new_item_content.equals(old_item_content))
             {
                 item.AddOp(new IBESyncTextOperation(new_item_content, old_item_content, StringMappingUtil.getEditSequence(new_item_content, old_item_content, false)));
             }
@@ -1194,9 +1194,9 @@ namespace MuseCore.merge
 
             if (item is IBEMergeSyncItem)
             {
-                IBEMergeSyncItem item2 = (IBEMergeSyncItem)item;
-                item2.ccr.dispatchRecordDataChangedEvent(item2.ccf);
-                page = item2.pages.First();
+                IBEMergeSyncItem syncItem = (IBEMergeSyncItem)item;
+                syncItem.ccr.dispatchRecordDataChangedEvent(syncItem.ccf);
+                page = syncItem.pages.First();
             }
             else if (!(item is IBEMergeErrorItem) && item.parent is IBEMergePage)
             {

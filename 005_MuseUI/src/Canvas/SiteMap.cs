@@ -31,16 +31,15 @@ namespace MuseUI.Canvas
 						Common.Geometry.RectF32 aperture = drawingWidget.aperture;
 						Graphic graphic = new Graphic();
 						rectangle.AddChild(graphic);
-						float num = aperture.left + 0.5f + (14f - (aperture.left - bounds.left) % 14f);
-						for (float num2 = aperture.top + 0.5f + (14f - (aperture.top - bounds.top) % 14f); num2 < aperture.bottom; num2 += 14f)
+						for (float y = aperture.top + 0.5f + (14f - (aperture.top - bounds.top) % 14f); y < aperture.bottom; y += 14f)
 						{
-							graphic.MoveTo(new Common.Geometry.PointF32(aperture.left, num2));
-							graphic.LineTo(new Common.Geometry.PointF32(aperture.right, num2));
+							graphic.MoveTo(new Common.Geometry.PointF32(aperture.left, y));
+							graphic.LineTo(new Common.Geometry.PointF32(aperture.right, y));
 						}
-						for (float num3 = num; num3 < aperture.right; num3 += 14f)
+						for (float x = aperture.left + 0.5f + (14f - (aperture.left - bounds.left) % 14f); x < aperture.right; x += 14f)
 						{
-							graphic.MoveTo(new Common.Geometry.PointF32(num3, aperture.top));
-							graphic.LineTo(new Common.Geometry.PointF32(num3, aperture.bottom));
+							graphic.MoveTo(new Common.Geometry.PointF32(x, aperture.top));
+							graphic.LineTo(new Common.Geometry.PointF32(x, aperture.bottom));
 						}
 						graphic.stroke = new Stroke(new ColorRGBA(kGridLines[(int)Math.Round(ColorRGBA.GetThemeBrightness() * 3d)], 1f), 1f);
 					}
@@ -568,6 +567,7 @@ namespace MuseUI.Canvas
 				mCollection.Dispose();
 				mCollection = null;
 			}
+			siteWindow = null;
 		}
 		
 		public Common.UI.Window siteWindow
@@ -618,6 +618,11 @@ namespace MuseUI.Canvas
 				mLabelText.fontSize = 15;
 				mLabelText.bounds = new RectF32(0, 0, mLabelText.textWidth, 18);
 				mLabelText.visible = true;
+			}
+			else
+			{
+				mLabelText.text = labelText;
+				mLabelText.bounds = new RectF32(0, 0, mLabelText.textWidth, 18);
 			}
 		}
 
@@ -755,24 +760,43 @@ namespace MuseUI.Canvas
 		//~ Drag and drop over the map is forwarded to the last root node.
 		protected override bool HandleDragEnter(PointF32 inPt, ReceiveData inRecData, out DropAction outDropEffect)
 		{
-			var masterNode = rootNodes.Last();
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode == null)
+			{
+				outDropEffect = DropAction.kNone;
+				return false;
+			}
 			return (masterNode.ForwardDragEnter(masterNode.GlobalToLocal(LocalToGlobal(inPt)), inRecData, out outDropEffect));
 		}
 
 		protected override bool HandleDragOver(PointF32 inPt, ReceiveData inRecData, out DropAction outDropEffect)
 		{
-			var masterNode = rootNodes.Last();
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode == null)
+			{
+				outDropEffect = DropAction.kNone;
+				return false;
+			}
 			return (masterNode.ForwardDragOver(masterNode.GlobalToLocal(LocalToGlobal(inPt)), inRecData, out outDropEffect));
 		}
 		
 		protected override void HandleDragLeave(ReceiveData inRecData)
 		{
-			rootNodes.Last().ForwardDragLeave(inRecData);
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode != null)
+			{
+				masterNode.ForwardDragLeave(inRecData);
+			}
 		}
 		
 		protected override bool HandleDrop(PointF32 inPt, ReceiveData inRecData, out DropAction outDropEffect)
 		{
-			var masterNode = rootNodes.Last();
+			var masterNode = rootNodes.LastOrDefault();
+			if (masterNode == null)
+			{
+				outDropEffect = DropAction.kNone;
+				return false;
+			}
 			return (masterNode.ForwardDrop(masterNode.GlobalToLocal(LocalToGlobal(inPt)), inRecData, out outDropEffect));
 		}
 		/* ========================================================= MISC END ========================================================= */
