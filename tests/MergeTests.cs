@@ -117,6 +117,12 @@ namespace Tests
 			Assert.Equal(1000.0, Program.Run(() => ICESyncInfo.getICESyncTimestamp(site, "http://" + mServers.web + "/" + n, "")));
 			// Edits older than the stored timestamp (and files not in the manifest or in a skipped folder) are no changes.
 			Assert.Contains("done called with (\"noChanges\")", Merge(n, "answer ok"));
+			// A block link whose tooltip and target alone were edited: accepting it applies both.
+			Program.Type("callfn " + n + "_img setGraphicAttr \"hyperlinkURL\" \"http://shop.example/\" null");
+			Edit(n, ImageEdit(n).Replace("<img", "<a class=\"block\" href=\"http://shop.example/\" title=\"Tip\" target=\"_blank\"><img").Replace("/></div>", "/></a></div>"), 2000);
+			Assert.Contains("done called with (\"done\")", Merge(n, "ok", "wait 1500", "ok"));
+			Assert.Equal("\"Tip\"", Get(n + "_img.codegen_Title"));
+			Assert.Equal("\"target_blank\"", Get(n + "_img.hyperlinkTarget"));
 		}
 
 		[Fact]

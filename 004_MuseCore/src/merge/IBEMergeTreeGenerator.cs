@@ -1334,6 +1334,14 @@ namespace MuseCore.merge
                             pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKURL, url, SpecialResponsiveContext.kUnused, "*");
                             pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKANIMATION, HyperlinkUtils.NeedsSwingAnimation(mInfo.site, pi.parentPage, url) ? "anim_swing" : null, SpecialResponsiveContext.kUnused, null);
                         }
+                        if (aLinkOp.toolTipChanged)
+                        {
+                            global::MuseCore.utils.PageItemUtils.SetTitle(pi, aLinkOp.tooltip);
+                        }
+                        if (aLinkOp.targetChanged)
+                        {
+                            pi.SetGraphicAttr(GeneratedGraphicAttributes.Attr.HYPERLINKTARGET, aLinkOp.target, SpecialResponsiveContext.kUnused, "*");
+                        }
                     }
                 }
             } // end for each op on item
