@@ -713,7 +713,8 @@ public class TestMe
 				myListBox.RemoveAllItems();
 			};
 
-			mReenabler.Elapsed += (timerObject, timerArgs) => {
+			// The timer elapses on a pool thread: the widgets are changed on the app's own thread.
+			mReenabler.Elapsed += (timerObject, timerArgs) => Player.RunOnAPEThread(() => {
 				var t = GetChild<UI.TextButton>("btn");
 				t.enabled = true;
 				t.text = "A Button!";
@@ -725,7 +726,8 @@ public class TestMe
 				myRadioButtons.GetChild("r1").enabled = true;
 				myRadioButtons.GetChild("r2").enabled = true;
 				mReenabler.Stop();
-			};
+				return true;
+			});
 		}
 		
 		private class SwatchChooserCallbacks : Common.UI.ISwatchChooserCallbacks
