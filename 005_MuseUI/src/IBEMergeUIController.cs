@@ -273,9 +273,10 @@ namespace MuseUI
 
 		public void RestorePalettes()
 		{
-			if (palettesWereHidden && ActiveContext.currentMode == ActiveContext.ModeType.design)
+			if (palettesWereHidden)
 			{
 				OWL.AdjustUIVisibility(OWLAdjustUIVisibilityOptions.kPalettesOnly);
+				palettesWereHidden = false;
 			}
 		}
 
